@@ -1,0 +1,25 @@
+using Briretec.Mos.Core.Aspects;
+using Briretec.Mos.Core.DataTypes;
+using Briretec.Mos.Core.ObjectModel;
+using PostSharp.Extensibility;
+
+namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor
+{
+    /// <summary>
+    /// Describes an address for a sequence-form ASDU; Option always reports SQ.
+    /// </summary>
+    public sealed class MonSQMonitorAddress : MonMonitorDataAddress<MonSQMonitorAddressPrototype>
+    {
+        internal MonSQMonitorAddress(MonObjectStamp stamp, MonDataType dataType) : base(stamp, dataType)
+        {
+        }
+        /// <summary>
+        /// Returns the matching concrete prototype type, so callers need no cast.
+        /// </summary>
+        public override MonSQMonitorAddressPrototype GetKnownPrototype(MonPrototypeSettings settings)
+        {
+            return new MonSQMonitorAddressPrototype(this, settings);
+        }
+        public override MonMonitorASDUOption Option => MonMonitorASDUOption.SQ;
+    }
+}

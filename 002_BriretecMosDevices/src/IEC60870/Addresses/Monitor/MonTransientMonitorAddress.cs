@@ -1,0 +1,45 @@
+namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor
+{
+#region Usings
+
+using Briretec.Mos.Core.DataTypes;
+using Briretec.Mos.Core.ObjectModel;
+#endregion
+/// <summary>
+/// Sealed, so the protected constructor below can only be called from inside this class. The type
+/// argument binds this address to the transient prototype type.
+/// </summary>
+public sealed class MonTransientMonitorAddress : MonMonitorDataAddress<MonTransientMonitorAddressPrototype>
+{
+    //--Methods-----------------------------------------------
+    public override MonTransientMonitorAddressPrototype GetKnownPrototype(MonPrototypeSettings settings)
+    {
+        // Each call builds a separate prototype from this address and the given settings.
+        return new MonTransientMonitorAddressPrototype(this, settings);
+    }
+
+    //--Protected Constructors--------------------------------------
+    // -----------------------------------------------------------------------------------------------
+    /** Initializes a new instance of the @ref MonTransientMonitorAddress class.
+    * @param stamp  The stamp.
+    * @param dataType The data type.
+    */
+    // -----------------------------------------------------------------------------------------------
+    protected MonTransientMonitorAddress(MonObjectStamp stamp, MonDataType dataType)
+        : base(stamp, dataType)
+    {
+    }
+
+    /// <summary>
+    /// Always Transient. Apart from the prototype type, this value is the only difference from the
+    /// COT, Timestamp and Quality addresses.
+    /// </summary>
+    public override MonMonitorASDUOption Option
+    {
+        get
+        {
+            return MonMonitorASDUOption.Transient;
+        }
+    }
+}
+}

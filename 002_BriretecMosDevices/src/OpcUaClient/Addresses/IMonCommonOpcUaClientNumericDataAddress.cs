@@ -1,0 +1,21 @@
+using Briretec.Mos.Core.Assembler;
+using Briretec.Mos.Core.Misc;
+using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Core.ObjectModel.ComponentModel;
+using Briretec.Mos.Core.Validation;
+
+namespace Briretec.Mos.Devices.OpcUaClient.Addresses
+{
+    using Briretec.Mos.Core.DataAddress;
+
+    /// <summary>
+    /// Node id address given as a numeric uint.
+    /// </summary>
+    [Contracts]
+    public interface IMonCommonOpcUaClientNumericDataAddress : IMonCommonOpcUaClientDataAddress
+    {
+        [VerboseName]
+        [BindableProperty(Index = 2)]
+        uint Address { get; set; }
+    }
+}

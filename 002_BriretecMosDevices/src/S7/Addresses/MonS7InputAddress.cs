@@ -1,0 +1,29 @@
+using System;
+using Briretec.Mos.Core;
+using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Devices.Properties;
+
+
+namespace Briretec.Mos.Devices.S7.Addresses
+{
+    public class MonS7InputAddress : MonS7DataAddress
+    {
+        /// <summary>
+        /// An input address has no child items, so any child change notification throws.
+        /// </summary>
+        protected override void ChildItemsChangedCoreHandler(object sender, IMonCollectionChangedArgs<IMonTrackingObject> args)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override MonS7DataAddressPrototype GetKnownPrototype(MonPrototypeSettings settings)
+        {
+            return new MonS7InputAddressPrototype(this, settings);
+        }
+
+        public override bool IsReadOnly
+        {
+            get { return false; }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Briretec.Mos.Core.Aspects
+{
+	/// <summary>
+	/// A marker for the reference property.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Property)]
+	public sealed class MonObjectReferenceAttribute : Attribute
+	{
+	}
+}

@@ -1,0 +1,8 @@
+namespace Briretec.Mos.Core.DataModel.Composer
+{
+    public enum MonDecomposeSerializationConverterMode
+    {
+        Reference,
+        Location
+    }
+}

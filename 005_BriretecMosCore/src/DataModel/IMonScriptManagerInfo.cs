@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+using Briretec.Mos.Core.DataModel.Buffer;
+using Briretec.Mos.Core.Scripts;
+using Briretec.Mos.Core.Security;
+using Briretec.Mos.Core.Security.Auth;
+
+namespace Briretec.Mos.Core.DataModel
+{
+    public interface IMonScriptManagerInfo : IMonObjectTreeManagerInfo, IMonSlotIndexHolder
+    {
+        IEnumerable<MonModule> Modules { get; }
+
+        IEnumerable<MonExpressionGroup> Groups { get; }
+
+        IEnumerable<MonExpression> Expressions { get; }
+    }
+}

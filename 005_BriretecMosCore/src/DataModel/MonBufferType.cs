@@ -1,0 +1,18 @@
+namespace Briretec.Mos.Core.DataModel
+{
+    /// <summary>
+    /// Members get implicit values 0 to 7 in declaration order. Inserting or reordering shifts the
+    /// value of every later member.
+    /// </summary>
+    public enum MonBufferType
+    {
+        _defaults,
+        _security,
+        _tags,
+        _devices,
+        _timeSeries,
+        _stores,
+        _scripts,
+        _other
+    }
+}

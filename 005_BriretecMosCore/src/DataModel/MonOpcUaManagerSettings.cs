@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using Briretec.Mos.Core.Json;
+using Briretec.Mos.Core.OpcUa;
+using Briretec.Mos.Core.Security;
+
+using Newtonsoft.Json;
+
+namespace Briretec.Mos.Core.DataModel
+{
+    /// <summary>
+    /// Persisted OPC UA settings; initializers give the defaults used when JSON omits a member, and
+    /// the four policy properties of the interface are derived from SecurityPolicies.
+    /// </summary>
+    public class MonOpcUaManagerSettings : MonObjectTreeManagerInfo, IMonOpcUaManagerInfo
+    {
+        #region Endpoints
+
+        public bool IsTcpEnabled { get; set; } = true;
+        /// <summary>
+        /// Default port when none is configured.
+        /// </summary>
+        public ushort TcpPort { get; set; } = 43043;
+
+        #endregion
+
+        #region Server security
+
+        public bool AllowAnonymousLogin { get; set; } = true;
+
+        /// <summary>
+        /// Must hold entries whose Policy is "None", "Basic128Rsa15", "Basic256" and
+        /// "Basic256Sha256"; a missing name makes the matching interface property throw
+        /// InvalidOperationException from First, and a null array throws ArgumentNullException.
+        /// </summary>
+        public MonOpcUaSecurityPolicy[] SecurityPolicies { get; private set; }
+		public IEnumerable<MonX509Certificate> Certificates { get; private set; }
+		public string TcpEndpointUrl { get; set; }
+
+        /// <summary>
+        /// Evaluated on every access, not cached, so it always reflects the current array.
+        /// </summary>
+        MonOpcUaSecurityPolicy IMonOpcUaManagerInfo.NoneSecurityPolicy => SecurityPolicies.First(x => x.Policy == "None");
+        MonOpcUaSecurityPolicy IMonOpcUaManagerInfo.Basic128Rsa15SecurityPolicy => SecurityPolicies.First(x => x.Policy == "Basic128Rsa15");
+        MonOpcUaSecurityPolicy IMonOpcUaManagerInfo.Basic256SecurityPolicy => SecurityPolicies.First(x => x.Policy == "Basic256");
+        MonOpcUaSecurityPolicy IMonOpcUaManagerInfo.Basic256Sha256SecurityPolicy  => SecurityPolicies.First(x => x.Policy == "Basic256Sha256");
+
+        /// <summary>
+        /// The client-side converter is given for this member so the private key of the bundle is
+        /// hidden when sent to a client.
+        /// </summary>
+        [MonJsonMemberSettings(ClientConverter = typeof(MonX509BundleHidePrivateKeyJsonConverter))]
+
+        public MonX509Bundle ServerCertificate { get; set; }
+
+		public bool AutoAddClientCertificate { get; set; } = true;
+
+        public MonSslVerificationMode ClientCertificateVerificationMode { get; set; } = MonSslVerificationMode.CertificateThumbprint;
+
+        #endregion
+
+        #region QoS
+
+        public int MaxNotificationQueueSize { get; set; } = 100;
+        public int MaxMessageQueueSize { get; set; } = 100;
+
+        /// <summary>
+        /// 65535 is also used for the string, byte string, array and buffer limits below.
+        /// </summary>
+        public int MaxNotificationsPerPublish { get; set; } = 65535;
+        /// <summary>
+        /// Timeouts, lifetimes and intervals here are in milliseconds, e.g. 12000 is 12 s and
+        /// 1800000 is 30 min.
+        /// </summary>
+        public int MinSessionTimeout { get; set; } = 12000;
+        public int MaxSessionTimeout { get; set; } = 1800000;
+        public int MaxSessionCount { get; set; } = 128;
+        public int MaxBrowseContinuationPoints { get; set; } = 10;
+
+        public int MinSubscriptionLifetime { get; set; } = 10000;
+		public int MaxSubscriptionLifetime { get; set; } = 3600000;
+
+        public int MinPublishingInterval { get; set; } = 100;
+        public int MaxPublishingInterval { get; set; } = 3600000;
+        /// <summary>
+        /// No initializer, so it defaults to 0.
+        /// </summary>
+        public int MinSamplingInterval { get; set; }
+
+        public int OperationTimeout { get; set; } = 120000;
+        public int MaxStringLength { get; set; } = 65535;
+        public int MaxByteStringLength { get; set; } = 65535;
+        public int MaxArrayLength { get; set; } = 65535;
+        /// <summary>
+        /// 1048576 bytes is 1 MiB.
+        /// </summary>
+        public int MaxMessageSize { get; set; } = 1048576;
+        public int MaxBufferSize { get; set; } = 65535;
+
+		public int ChannelLifetime { get; set; } = 600000;
+		public int SecurityTokenLifetime { get; set; } = 3600000;
+        public int MaxSubscriptionCount { get; set; } = 100;
+
+        #endregion
+
+        #region Briretec Configuration
+
+        /// <summary>
+        /// No initializer, so it takes the enum's default value; it is also never copied from the
+        /// manager.
+        /// </summary>
+        public MonConfigurationMethodsAccessMode ConfigurationMethodsAccessMode { get; set; }
+
+        public bool BrowseTagProperties { get; set; } = false;
+        public bool BrowseTagGroupProperties { get; set; } = false;
+        
+        public MonServerObjectsAccessMode ServerObjectsAccessMode { get; set; } = MonServerObjectsAccessMode.ReadOnly;
+        public bool AllowAnonymousServerObjectsAccess { get; set; } = true;
+        
+        public bool BrowseTimeSeriesProperties { get; set; } = false;
+        public bool BrowseTimeSeriesGroupProperties { get; set; } = false;
+        
+        public bool BrowseExpressionProperties { get; set; } = false;
+        public bool BrowseExpressionGroupProperties { get; set; } = false;
+        
+        public IEnumerable<MonOpcUaAlias> Aliases { get; private set; }
+        public MonOpcUaAliasMode AliasMode { get; set; }
+        public int AliasMaxExecutionTime { get; set; } = 1000;
+
+        public int MaxHistoryContinuationPoints { get; set; } = 10;
+        /// <summary>
+        /// Both history limits default to 0 when not set.
+        /// </summary>
+        public long MinHistoryProcessingInterval { get; set; }
+        public long MaxHistoryTimeDomain { get; set; }
+
+        #endregion
+
+        /// <summary>
+        /// Json.NET passes the three collections through this constructor, since their setters are
+        /// private; all other members are set after construction, so their defaults apply when
+        /// missing.
+        /// </summary>
+        [JsonConstructor]
+        internal MonOpcUaManagerSettings(MonOpcUaSecurityPolicy[] securityPolicies, IEnumerable<MonX509Certificate> certificates, IEnumerable<MonOpcUaAlias> aliases)
+        {
+            SecurityPolicies = securityPolicies;
+            Certificates = certificates;
+            Aliases = aliases;
+        }
+        /// <summary>
+        /// Snapshot of a live manager; collections come through the JSON constructor first, then
+        /// scalars are copied and overwrite the defaults.
+        /// </summary>
+        internal MonOpcUaManagerSettings(MonOpcUaManager manager)
+            : this(manager.GetSecurityPolicies(), manager.Certificates, manager.Aliases)
+        {
+            IsTcpEnabled = manager.IsTcpEnabled;
+            AllowAnonymousLogin = manager.AllowAnonymousLogin;
+            MaxMessageQueueSize = manager.MaxMessageQueueSize;
+            MaxNotificationQueueSize = manager.MaxNotificationQueueSize;
+            MaxNotificationsPerPublish = manager.MaxNotificationsPerPublish;
+            MaxSessionCount = manager.MaxSessionCount;
+            MaxSessionTimeout = manager.MaxSessionTimeout;
+            MinSessionTimeout = manager.MinSessionTimeout;
+            TcpPort = manager.TcpPort;
+            TcpEndpointUrl = manager.TcpEndpointUrl;
+            ServerObjectsAccessMode = manager.ServerObjectsAccessMode;
+            AllowAnonymousServerObjectsAccess = manager.AllowAnonymousServerObjectsAccess;
+            BrowseTagProperties = manager.BrowseTagProperties;
+            BrowseTagGroupProperties = manager.BrowseTagGroupProperties;
+            BrowseTimeSeriesProperties = manager.BrowseTimeSeriesProperties;
+            BrowseTimeSeriesGroupProperties = manager.BrowseTimeSeriesGroupProperties;
+            BrowseExpressionProperties = manager.BrowseExpressionProperties;
+            BrowseExpressionGroupProperties = manager.BrowseExpressionGroupProperties;
+            MaxBrowseContinuationPoints = manager.MaxBrowseContinuationPoints;
+            MinSubscriptionLifetime = manager.MinSubscriptionLifetime;
+            MaxSubscriptionLifetime = manager.MaxSubscriptionLifetime;
+            MinPublishingInterval = manager.MinPublishingInterval;
+            MaxPublishingInterval = manager.MaxPublishingInterval;
+            MinSamplingInterval = manager.MinSamplingInterval;
+            AutoAddClientCertificate = manager.AutoAddClientCertificate;
+            ClientCertificateVerificationMode = manager.ClientCertificateVerificationMode;
+            AliasMode = manager.AliasMode;
+            AliasMaxExecutionTime = manager.AliasMaxExecutionTime;
+            ServerCertificate = manager.ServerCertificate;
+            ChannelLifetime = manager.ChannelLifetime;
+            OperationTimeout = manager.OperationTimeout;
+            MaxStringLength = manager.MaxStringLength;
+            MaxByteStringLength = manager.MaxByteStringLength;
+            MaxArrayLength = manager.MaxArrayLength;
+            MaxMessageSize = manager.MaxMessageSize;
+            MaxBufferSize = manager.MaxBufferSize;
+            SecurityTokenLifetime = manager.SecurityTokenLifetime;
+            MaxSubscriptionCount = manager.MaxSubscriptionCount; 
+            MaxHistoryContinuationPoints = manager.MaxHistoryContinuationPoints;
+            MinHistoryProcessingInterval = manager.MinHistoryProcessingInterval;
+            MaxHistoryTimeDomain = manager.MaxHistoryTimeDomain;
+        }
+
+        /// <summary>
+        /// Always throws NotSupportedException; settings are built from a manager or JSON, not from
+        /// a context.
+        /// </summary>
+        public override void Configure(IMonContext context)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System.ComponentModel;
+using Briretec.Common.Infrastructure;
+using Briretec.Mos.Core.TypeConverters;
+
+namespace Briretec.Mos.Core.Devices
+{
+    /// <summary>
+    /// The description type converter shows the display names below in place of the raw member
+    /// names.
+    /// </summary>
+    [TypeConverter(typeof(EnumDescriptionTypeConverter))]
+    public enum MonNetworkTransportType : long
+    {
+        [MonDisplayName(Name = "TCP/IP")]
+        Tcp,
+
+        [MonDisplayName(Name = "UDP")]
+        Udp,
+
+        [MonDisplayName(Name = "RTU over TCP/IP")]
+        RtuOverTcp
+    }
+}

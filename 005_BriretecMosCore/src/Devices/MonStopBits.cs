@@ -1,0 +1,12 @@
+namespace Briretec.Mos.Core.Devices
+{
+    /// <summary>
+    /// Serial stop bit count. One5 stands for one and a half stop bits.
+    /// </summary>
+    public enum MonStopBits : long
+    {
+        One,
+        One5,
+        Two
+    }
+}

@@ -1,0 +1,10 @@
+namespace Briretec.Mos.Core.Devices.Runtime.Services
+{
+    public interface IMonInactiveService
+    {
+        /// <summary>
+        /// Runs while the device is inactive.
+        /// </summary>
+        void InactiveAction();
+    }
+}

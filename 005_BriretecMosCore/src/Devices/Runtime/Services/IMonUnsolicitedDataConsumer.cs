@@ -1,0 +1,10 @@
+namespace Briretec.Mos.Core.Devices.Runtime.Services
+{
+    public interface IMonUnsolicitedDataConsumer
+    {
+        /// <summary>
+        /// Processes received unsolicited data.
+        /// </summary>
+        void CheckUnsolicitedData();
+    }
+}

@@ -1,0 +1,81 @@
+using Briretec.Mos.Core.TimeSeries;
+using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Core.StoreAddresses;
+
+namespace Briretec.Mos.Core.GroupActions {
+    public sealed class MonTimeSeriesGroupAction
+        : MonHistoryObjectGroupAction<IMonTimeSeriesGroup, MonTimeSeries,
+            MonTimeSeriesPreparedGroupActionSettings, MonTimeSeriesGroupActionSettings> {
+
+        /// <inheritdoc />
+        public override void ModifyItem(
+            MonTimeSeries series,
+            MonTimeSeriesPreparedGroupActionSettings preparedSettings) {
+            // Base changes are applied first, so a failure below never undoes the shared property
+            // changes.
+            base.ModifyItem(series, preparedSettings);
+
+            // Every step below swallows its own exception, so one rejected value leaves the rest
+            // of this item's changes and the other items unaffected.
+            if (preparedSettings.Settings.ModifyStoreProvider) {
+                try {
+                    // The prototype is read before the provider is replaced, because switching
+                    // providers may change or clear the existing address.
+                    var prototype = series.StoreAddress
+                        ?.GetPrototype<IMonStoreAddressPrototype>(MonPrototypeSettings.Deep);
+                    // StoreProvider may be null if the path was empty or no identical object was
+                    // found; it is still assigned.
+                    series.StoreProvider = preparedSettings.StoreProvider;
+
+                    // The address is reset only when asked and no prototype could be taken from
+                    // the old address.
+                    if (preparedSettings.Settings.LeaveAddressEmpty && prototype == null)
+                        series.ResetStoreAddress();
+                }
+                catch { }
+            }
+
+            if (preparedSettings.Settings.ModifyDeadband) {
+                try {
+                    series.Deadband = preparedSettings.Settings.Deadband;
+                }
+                catch { }
+            }
+
+            if (preparedSettings.Settings.ModifyDeadbandMode) {
+                try {
+                    series.DeadbandMode = preparedSettings.Settings.DeadbandMode;
+                }
+                catch { }
+            }
+
+            if (preparedSettings.Settings.ModifySamplingMode) {
+                try {
+                    series.SamplingMode = preparedSettings.Settings.SamplingMode;
+                }
+                catch { }
+            }
+
+            if (preparedSettings.Settings.ModifyRepeatLastSample) {
+                try {
+                    series.RepeatLastSample = preparedSettings.Settings.RepeatLastSample;
+                }
+                catch { }
+            }
+
+            if (preparedSettings.Settings.ModifyRepeatLastSampleFactor) {
+                try {
+                    series.RepeatLastSampleFactor = preparedSettings.Settings.RepeatLastSampleFactor;
+                }
+                catch { }
+            }
+
+            if (preparedSettings.Settings.ModifySamplingDeltaFactor) {
+                try {
+                    series.SamplingDeltaFactor = preparedSettings.Settings.SamplingDeltaFactor;
+                }
+                catch { }
+            }
+        }
+    }
+}

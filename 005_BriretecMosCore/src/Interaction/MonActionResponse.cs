@@ -1,0 +1,4 @@
+namespace Briretec.Mos.Core.Interaction
+{
+	public abstract class MonActionResponse { }
+}

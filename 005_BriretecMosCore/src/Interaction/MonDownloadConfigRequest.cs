@@ -1,0 +1,6 @@
+namespace Briretec.Mos.Core.Interaction
+{
+	public sealed class MonDownloadConfigRequest : MonLongActionRequest
+	{
+	}
+}

@@ -1,0 +1,45 @@
+using Briretec.Mos.Core.Runtime;
+using Briretec.Mos.Core.Properties;
+using Briretec.Mos.Common.Trace;
+using Briretec.Common.Configuration;
+using PostSharp.Reflection;
+using Briretec.Mos.Core.Json;
+using Newtonsoft.Json;
+using Briretec.Mos.Core.BusinessFramework;
+using Briretec.Mos.Common;
+using Briretec.Mos.Core.Configuration;
+using Briretec.Binary;
+using Briretec.Common.Collections;
+using Briretec.Mos.Core.Json.Serializers;
+using Briretec.Mos.Core.Scripting.JS.Execution;
+using Briretec.Mos.Core.Scripting.JS;
+
+namespace Briretec.Mos.Core.ObjectModel
+{
+    /// <summary>
+    /// Base for tracked server objects keyed by a MonNumericId; it only fixes the identifier type
+    /// and forwards both construction paths to MonTrackingObject.
+    /// </summary>
+    public abstract class MonNumericIdObject<TParent, TRTObject, TPrototype> : MonTrackingObject<MonNumericId, TParent, TRTObject, TPrototype>
+        where TParent : IMonContextDependent, IMonTrackingObject
+        where TRTObject : IMonRuntimeObject
+        where TPrototype : IMonObjectPrototype
+    {
+        /// <summary>
+        /// Builds a new object within the given context, which must not be null.
+        /// </summary>
+        protected MonNumericIdObject([NotNull]IMonContext context, MonNumericId id, MonInstanceOptions options) : base(context, id, options)
+        {
+
+        }
+
+        /// <summary>
+        /// Newtonsoft.Json uses this constructor when restoring the object, passing the stored id
+        /// and stamp instead of a context.
+        /// </summary>
+        [JsonConstructor]
+        protected MonNumericIdObject(MonNumericId id, MonObjectStamp stamp) : base(id, stamp)
+        {
+        }
+    }    
+}

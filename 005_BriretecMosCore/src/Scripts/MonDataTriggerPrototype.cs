@@ -1,0 +1,35 @@
+namespace Briretec.Mos.Core.Scripts
+{
+    using Newtonsoft.Json;
+    using ObjectModel;
+
+    public sealed class MonDataTriggerPrototype : MonExpressionTriggerPrototype<MonDataTrigger>
+    {
+        internal MonDataTriggerPrototype(MonDataTrigger original, MonPrototypeSettings settings)
+            : base(original, settings)
+        {
+            // The source path is captured only in Create mode; in other modes Path stays null
+            // unless set by deserialization.
+            if (settings.Mode == MonPrototypingMode.Create)
+            {
+                Path = MonPathUtils.GetObjectWeakPath(original.Source);
+            }
+        }
+
+        [JsonConstructor]
+        private MonDataTriggerPrototype(MonTextId originalId, IMonObjectPrototype[] childPrototypes, MonPrototypeSettings settings, MonWeakPath path)
+            : base(originalId, childPrototypes, settings)
+        {
+            Path = path;
+        }
+
+        protected override MonDataTrigger CreateObject(MonExpression owner, MonTextId newId, MonInstanceOptions options)
+        {
+            // OriginalId is passed instead of newId, so the recreated trigger keeps the original
+            // identifier.
+            return owner.AddDataTriggerInternal(OriginalId, Path, options);
+        }
+
+        public MonWeakPath Path { get; private set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Briretec.Mos.Core.Utils
+{
+    /// <summary>
+    /// Ascending is zero and is therefore the default order.
+    /// </summary>
+    public enum MonCompareMode
+    {
+        Ascending,
+
+        Descending
+    }
+}

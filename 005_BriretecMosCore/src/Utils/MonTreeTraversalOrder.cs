@@ -1,0 +1,12 @@
+namespace Briretec.Mos.Core.Utils
+{
+    /// <summary>
+    /// PreOrder visits a node before its children; PostOrder visits it after them.
+    /// </summary>
+    public enum MonTreeTraversalOrder
+    {
+        PreOrder,
+
+        PostOrder
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+using Briretec.Mos.Core.Devices.Runtime;
+using Lextm.SharpSnmpLib.Pipeline;
+
+namespace Briretec.Mos.Devices.Runtime.Snmp
+{
+    /// <summary>
+    /// Per-endpoint state for trap reception: host, port, community, message handlers and events
+    /// raised for received traps and informs.
+    /// </summary>
+    public class MonSnmpTrapBundle : MonDriverBundle<MonScanBufferItem>
+    {
+        /// <summary>
+        /// The listener argument is accepted but not stored.
+        /// </summary>
+        public MonSnmpTrapBundle(object listener, string host, int port, string community, IMessageHandler[] handlers)
+        {
+            Host = host;
+            Port = port;
+            Community = community;
+            Handlers = handlers;
+        }
+
+        public IMessageHandler[] Handlers { get; set; }
+        public int Port { get; set; }
+        public string Host { get; set; }
+        public string Community { get; set; }
+        internal void Unsubscribe()
+        {
+        }
+        public event EventHandler<TrapV2MessageReceivedEventArgs> TrapV2Revieved;
+        public event EventHandler<TrapV1MessageReceivedEventArgs> TrapV1Revieved;
+        public event EventHandler<InformRequestMessageReceivedEventArgs> InformRequestRevieved;
+
+        /// <summary>
+        /// The null-conditional invoke makes raising an event with no subscribers a no-op; the
+        /// TrapV1 and inform methods below behave the same way.
+        /// </summary>
+        protected virtual void OnTrapV2Revieved(object sender, TrapV2MessageReceivedEventArgs args)
+        {
+            TrapV2Revieved?.Invoke(sender, args);
+        }
+        protected virtual void OnTrapV1Revieved(object sender, TrapV1MessageReceivedEventArgs args)
+        {
+            TrapV1Revieved?.Invoke(sender, args);
+        }
+        protected virtual void OnInformRequestRevieved(object sender, InformRequestMessageReceivedEventArgs args)
+        {
+            InformRequestRevieved?.Invoke(sender, args);
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using Briretec.Common.Utils;
+using Briretec.Mos.Core;
+using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Core.StoreAddresses;
+
+
+namespace Briretec.Mos.Stores.Common.Addresses
+{
+    public abstract class MonTimeSeriesDbStorePathAddressPrototype<TAddress> : MonTimeSeriesDbStoreAddressPrototype<TAddress>, IMonTimeSeriesDbStorePathAddressPrototype
+        where TAddress : IMonTimeSeriesDbStorePathAddress
+    {
+        protected MonTimeSeriesDbStorePathAddressPrototype(TAddress original, MonPrototypeSettings settings)
+            : base(original, settings)
+        {
+        }
+
+
+
+        protected MonTimeSeriesDbStorePathAddressPrototype(IMonObjectPrototype[] childPrototypes, MonPrototypeSettings settings)
+            : base(childPrototypes, settings)
+        {
+        }
+
+
+
+        /// <summary>
+        /// Two path prototypes are equal only if the base checks pass and both have exactly the
+        /// same runtime type.
+        /// </summary>
+        protected override void EqualsCore(IMonStoreAddressPrototype prot, MonImmutableFalse trigger)
+        {
+            base.EqualsCore(prot, trigger);
+
+            // A null prototype also fails here, because its type is null and never matches.
+            if (prot?.GetType() != GetType())
+                trigger.TurnOff();
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using Briretec.Common.Utils;
+using Briretec.Mos.Core.DataAddress;
+
+namespace Briretec.Mos.Stores.DataConnectors.Addresses
+{
+    public abstract class MonAbstractSetAddressComparer<T> : MonAbstractConnectorAddressComparer<T>
+        where T : IMonCommonAbstractSetAddress
+    {
+        /// <summary>
+        /// Sort keys in turn: field name by ordinal, then cursor mode, then row index.
+        /// </summary>
+        protected override void CompareImpl(IMonComparisionEdgeState<T> edge)
+        {
+            base.CompareImpl(edge);
+            edge
+                .WithComparision((f, s) => string.CompareOrdinal(f.FieldName, s.FieldName))
+                .WithComparision(o => (int)o.CursorMode)
+                .WithComparision(o => o.RowIndex,
+                    o =>
+                    {
+                        switch (o.CursorMode)
+                        {
+                            case MonDataSetAddressCursorMode.Undefined:
+                            case MonDataSetAddressCursorMode.Head:
+                            case MonDataSetAddressCursorMode.Tail:
+                                return true;
+                            case MonDataSetAddressCursorMode.Any:
+                            case MonDataSetAddressCursorMode.Index:
+                                return false;
+
+                            default:
+                                throw new System.ArgumentOutOfRangeException();
+                        }
+                    });
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Briretec.Mos.Stores.Mongo
+{
+    /// <summary>
+    /// Document database flavour being targeted.
+    /// </summary>
+    public enum MonNoSqlType : long
+    {
+        MongoDb,
+
+        CosmosDb
+    }
+}

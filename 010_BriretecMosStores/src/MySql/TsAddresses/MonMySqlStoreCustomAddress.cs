@@ -1,0 +1,71 @@
+using Briretec.Mos.Core;
+using Briretec.Mos.Core.Aspects;
+using Briretec.Mos.Core.Logging;
+using Briretec.Mos.Core.Metadata.Jobs;
+using Briretec.Mos.Core.Metadata.Variables;
+using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Core.References;
+using Briretec.Mos.Core.Runtime;
+using Briretec.Mos.Core.Serializers;
+using Briretec.Mos.Core.StoreAddresses;
+using Briretec.Mos.Core.TimeSeries;
+using Briretec.Mos.Core.TimeSeries.Metadata.Job;
+using Briretec.Mos.Core.Transactions;
+using Briretec.Mos.Core.Validation;
+using Briretec.Mos.Stores.Common.Addresses;
+using Briretec.Mos.Stores.MySql;
+using Newtonsoft.Json;
+using PostSharp.Extensibility;
+
+
+namespace Briretec.Mos.Stores.MySql.TsAddresses
+{
+  /// <summary>
+  /// Custom-form MySQL address attached to a time series.
+  /// </summary>
+  public sealed class MonMySqlStoreCustomAddress
+    : MonTimeSeriesDbStoreCustomAddress<MonMySqlStoreCustomAddressPrototype>,
+      IMonMySqlStoreAddress
+  {
+    protected MonMySqlStoreCustomAddress(
+      IMonContext context,
+      MonInstanceOptions options
+      )
+      : base(
+        context,
+        options
+      )
+    {
+    }
+
+
+    protected MonMySqlStoreCustomAddress(
+      MonObjectStamp stamp
+      )
+      : base(
+        stamp
+      )
+    {
+    }
+
+
+    #region Methods
+
+    /// <summary>
+    /// Captures this address as a prototype so it can be copied or serialized with the given
+    /// settings.
+    /// </summary>
+    public override MonMySqlStoreCustomAddressPrototype GetKnownPrototype
+      (
+      MonPrototypeSettings settings
+      )
+    {
+      return new MonMySqlStoreCustomAddressPrototype(
+        this,
+        settings
+      );
+    }
+
+    #endregion
+  }
+}

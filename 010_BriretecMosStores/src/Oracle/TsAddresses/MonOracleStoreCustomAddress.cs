@@ -1,0 +1,21 @@
+using Briretec.Mos.Core;
+using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Stores.Common.Addresses;
+using PostSharp.Patterns.Model;
+using System.Net.Http;
+
+namespace Briretec.Mos.Stores.Oracle.TsAddresses
+{
+    [Publish]
+    public sealed partial class MonOracleStoreCustomAddress 
+        : MonTimeSeriesDbStoreCustomAddress<MonOracleStoreCustomAddressPrototype>
+        , IMonOracleAddress
+    {
+        /// <summary>
+        /// Returns an editable copy of this address that can recreate it later.
+        /// </summary>
+        public override MonOracleStoreCustomAddressPrototype GetKnownPrototype(
+            MonPrototypeSettings settings) =>
+            new MonOracleStoreCustomAddressPrototype(this, settings);
+    }
+}

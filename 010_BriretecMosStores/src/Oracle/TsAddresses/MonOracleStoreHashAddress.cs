@@ -1,0 +1,20 @@
+using Briretec.Mos.Core;
+using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Stores.Common.Addresses;
+using PostSharp.Patterns.Model;
+using System.Net.Http;
+
+namespace Briretec.Mos.Stores.Oracle.TsAddresses
+{
+    [Publish]    
+    public sealed partial class MonOracleStoreHashAddress 
+        : MonTimeSeriesDbHashAddress<MonOracleStoreHashAddressPrototype>
+        , IMonOracleAddress
+    {   
+        /// <summary>
+        /// Returns an editable copy of this hash address that can recreate it later.
+        /// </summary>
+        public override MonOracleStoreHashAddressPrototype GetKnownPrototype(MonPrototypeSettings settings) =>
+            new MonOracleStoreHashAddressPrototype(this, settings);        
+    }
+}
