@@ -1,0 +1,18 @@
+// Small working replacement for the NModbus library (no registry serves it), written for this
+// project from its callers in part 007 (Modbus/Driver, Modbus/Underlying).
+namespace Briretec.Mos.Devices.Runtime.Modbus.Driver
+{
+    /// <summary>
+    /// The four Modbus tables of one slave.
+    /// </summary>
+    public interface ISlaveDataStore
+    {
+        IPointSource<bool> CoilDiscretes { get; }
+
+        IPointSource<bool> CoilInputs { get; }
+
+        IPointSource<ushort> HoldingRegisters { get; }
+
+        IPointSource<ushort> InputRegisters { get; }
+    }
+}

@@ -1,0 +1,46 @@
+// Small working replacement for the NModbus library (no registry serves it), written for this
+// project from its callers in part 007 (Modbus/Driver, Modbus/Underlying).
+using System;
+using Briretec.Mos.Devices.Runtime.Modbus.Driver.Message;
+
+namespace Briretec.Mos.Devices.Runtime.Modbus.Driver
+{
+    /// <summary>
+    /// Thrown when a slave answers a request with a Modbus exception response.
+    /// </summary>
+    public class SlaveException : Exception
+    {
+        private readonly SlaveExceptionResponse _response;
+
+        public SlaveException()
+        {
+        }
+
+        public SlaveException(string message)
+            : base(message)
+        {
+        }
+
+        public SlaveException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+
+        public SlaveException(SlaveExceptionResponse response)
+            : base(response.ToString())
+        {
+            _response = response;
+        }
+
+        /// <summary>
+        /// The exception code of the slave's answer, 0 when the exception was built from a text.
+        /// </summary>
+        public byte SlaveExceptionCode => _response?.SlaveExceptionCode ?? 0;
+
+        public byte FunctionCode => _response?.FunctionCode ?? 0;
+
+        public byte SlaveAddress => _response?.SlaveAddress ?? 0;
+
+        public string SlaveExceptionMessage => _response != null ? _response.ToString() : Message;
+    }
+}
