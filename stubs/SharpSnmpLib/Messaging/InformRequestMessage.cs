@@ -1,0 +1,27 @@
+// Small working replacement for Lextm.SharpSnmpLib (no registry serves it), written for this
+// project from its callers in part 007 (Snmp).
+using System.Collections.Generic;
+using Lextm.SharpSnmpLib;
+
+namespace Lextm.SharpSnmpLib.Messaging
+{
+    /// <summary>
+    /// InformRequest: a notification the receiver confirms with a response.
+    /// </summary>
+    public sealed class InformRequestMessage : CommunityMessage
+    {
+        public InformRequestMessage(int requestId, VersionCode version, OctetString community, IList<Variable> variables)
+            : base(version, community, new InformRequestPdu(requestId, 0, 0, variables))
+        {
+        }
+
+        internal InformRequestMessage(VersionCode version, OctetString community, InformRequestPdu pdu)
+            : base(version, community, pdu)
+        {
+        }
+
+        public int RequestId => Pdu().RequestId.ToInt32();
+
+        public IList<Variable> Variables => Pdu().Variables;
+    }
+}

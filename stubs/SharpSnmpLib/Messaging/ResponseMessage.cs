@@ -1,0 +1,31 @@
+// Small working replacement for Lextm.SharpSnmpLib (no registry serves it), written for this
+// project from its callers in part 007 (Snmp).
+using System.Collections.Generic;
+using Lextm.SharpSnmpLib;
+
+namespace Lextm.SharpSnmpLib.Messaging
+{
+    /// <summary>
+    /// Response: the agent's answer with error status, error index and variables.
+    /// </summary>
+    public sealed class ResponseMessage : CommunityMessage
+    {
+        public ResponseMessage(int requestId, VersionCode version, OctetString community, ErrorCode error, int index, IList<Variable> variables)
+            : base(version, community, new ResponsePdu(requestId, (int)error, index, variables))
+        {
+        }
+
+        internal ResponseMessage(VersionCode version, OctetString community, ResponsePdu pdu)
+            : base(version, community, pdu)
+        {
+        }
+
+        public int RequestId => Pdu().RequestId.ToInt32();
+
+        public ErrorCode ErrorStatus => (ErrorCode)Pdu().ErrorStatus.ToInt32();
+
+        public int ErrorIndex => Pdu().ErrorIndex.ToInt32();
+
+        public IList<Variable> Variables => Pdu().Variables;
+    }
+}

@@ -1,0 +1,19 @@
+// Small working replacement for Lextm.SharpSnmpLib (no registry serves it), written for this
+// project from its callers in part 007 (Snmp).
+namespace Lextm.SharpSnmpLib.Messaging
+{
+    public static class SnmpMessageExtension
+    {
+        /// <summary>
+        /// The type of the message's PDU.
+        /// </summary>
+        public static SnmpType TypeCode(this ISnmpMessage message) => message.Pdu().TypeCode;
+
+        /// <summary>
+        /// The request id that pairs a request with its response.
+        /// </summary>
+        public static int MessageId(this ISnmpMessage message) => message.Pdu().RequestId.ToInt32();
+
+        public static int RequestId(this ISnmpMessage message) => message.Pdu().RequestId.ToInt32();
+    }
+}

@@ -1,0 +1,16 @@
+// Small working replacement for Lextm.SharpSnmpLib (no registry serves it), written for this
+// project from its callers in part 007 (Snmp).
+namespace Lextm.SharpSnmpLib
+{
+    /// <summary>
+    /// noSuchObject exception value of a v2c response.
+    /// </summary>
+    public sealed class NoSuchObject : ISnmpData
+    {
+        public SnmpType TypeCode => SnmpType.NoSuchObject;
+
+        public byte[] ToBytes() => Ber.Tlv((int)TypeCode, new byte[0]);
+
+        public override string ToString() => "NoSuchObject";
+    }
+}

@@ -1,0 +1,11 @@
+// Small working replacement for Lextm.SharpSnmpLib (no registry serves it), written for this
+// project from its callers in part 007 (Snmp).
+namespace Lextm.SharpSnmpLib.Pipeline
+{
+    /// <summary>
+    /// The objects an agent pipeline serves; a trap receiver keeps it empty.
+    /// </summary>
+    public sealed class ObjectStore
+    {
+    }
+}

@@ -1,0 +1,21 @@
+// Small working replacement for Lextm.SharpSnmpLib (no registry serves it), written for this
+// project from its callers in part 007 (Snmp).
+using System;
+using System.Net;
+using Lextm.SharpSnmpLib.Messaging;
+
+namespace Lextm.SharpSnmpLib.Pipeline
+{
+    public sealed class TrapV2MessageReceivedEventArgs : EventArgs
+    {
+        public TrapV2MessageReceivedEventArgs(IPEndPoint sender, TrapV2Message message)
+        {
+            Sender = sender;
+            TrapV2Message = message;
+        }
+
+        public IPEndPoint Sender { get; }
+
+        public TrapV2Message TrapV2Message { get; }
+    }
+}

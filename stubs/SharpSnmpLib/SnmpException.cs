@@ -1,0 +1,23 @@
+// Small working replacement for Lextm.SharpSnmpLib (no registry serves it), written for this
+// project from its callers in part 007 (Snmp).
+using System;
+
+namespace Lextm.SharpSnmpLib
+{
+    public class SnmpException : Exception
+    {
+        public SnmpException()
+        {
+        }
+
+        public SnmpException(string message)
+            : base(message)
+        {
+        }
+
+        public SnmpException(string message, Exception inner)
+            : base(message, inner)
+        {
+        }
+    }
+}
