@@ -1,0 +1,21 @@
+// Small working replacement for lib60870 (IEC 60870-5-101/104; no registry serves it), written for
+// this project from its callers in part 007 (IEC60870).
+namespace Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS101
+{
+    /// <summary>
+    /// Scaled value (SVA): a signed 16-bit integer.
+    /// </summary>
+    public class ScaledValue
+    {
+        public ScaledValue(short value)
+        {
+            ShortValue = value;
+        }
+
+        public short ShortValue { get; set; }
+
+        public int Value => ShortValue;
+
+        public override string ToString() => ShortValue.ToString();
+    }
+}

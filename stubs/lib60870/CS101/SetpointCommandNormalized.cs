@@ -1,0 +1,53 @@
+// Small working replacement for lib60870 (IEC 60870-5-101/104; no registry serves it), written for
+// this project from its callers in part 007 (IEC60870).
+using System;
+using System.Collections.Generic;
+using Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS101.TypeIDs.Impl;
+
+namespace Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS101
+{
+    /// <summary>
+    /// Set-point command, normalized value, with qualifier (QOS). Type C_SE_NA_1.
+    /// </summary>
+    public class SetpointCommandNormalized : InformationObject
+    {
+        public SetpointCommandNormalized(int objectAddress, float value, SetpointCommandQualifier qos)
+            : this(objectAddress, value, qos, TypeID.C_SE_NA_1)
+        {
+        }
+
+        protected SetpointCommandNormalized(int objectAddress, float value, SetpointCommandQualifier qos, TypeID type)
+            : base(objectAddress, type)
+        {
+            NormalizedValue = value;
+            QOS = qos;
+        }
+
+        /// <summary>
+        /// Decodes the element at i of m; extraSize octets (a time tag) follow it.
+        /// </summary>
+        internal SetpointCommandNormalized(ApplicationLayerParameters parameters, byte[] m, int index, bool isSequence, TypeID type, int extraSize)
+            : base(0, type)
+        {
+            var i = ElementStart(parameters, m, index, isSequence, 3 + extraSize, out var address);
+            ObjectAddress = address;
+            NormalizedValue = ReadShort(m, i) / 32768f;
+            QOS = new SetpointCommandQualifier(m[i + 2]);
+        }
+
+        public float NormalizedValue { get; set; }
+
+        public SetpointCommandQualifier QOS { get; set; }
+
+        public override int GetEncodedSize() => 3;
+
+        protected override void EncodeElement(List<byte> frame)
+        {
+            AddShort(frame, (int)Math.Max(short.MinValue, Math.Min(short.MaxValue, Math.Round(NormalizedValue * 32768f))));
+            frame.Add(QOS.GetEncodedValue());
+        }
+
+        internal static IPrivateIOFactory Factory(TypeID type, int extraSize) =>
+            new DelegateIOFactory((p, m, i, s) => new SetpointCommandNormalized(p, m, i, s, type, extraSize), 3 + extraSize);
+    }
+}
