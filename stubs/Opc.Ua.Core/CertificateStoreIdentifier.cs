@@ -1,0 +1,11 @@
+// Plain in-process stand-in for the OPC UA stack: names a certificate store (no store is read
+// in-process).
+namespace Opc.Ua
+{
+    public class CertificateStoreIdentifier
+    {
+        public string StoreType { get; set; }
+
+        public string StorePath { get; set; }
+    }
+}

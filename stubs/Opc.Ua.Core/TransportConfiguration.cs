@@ -1,0 +1,10 @@
+// Plain in-process stand-in for the OPC UA stack: a transport binding of an application.
+namespace Opc.Ua
+{
+    public class TransportConfiguration
+    {
+        public string UriScheme { get; set; }
+
+        public string TypeName { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+// Plain in-process stand-in for the OPC UA stack: the view a browse is limited to (in-process: the whole address space).
+namespace Opc.Ua
+{
+    public class ViewDescription
+    {
+        public NodeId ViewId { get; set; }
+
+        public static bool IsDefault(ViewDescription view) => view == null || NodeId.IsNull(view.ViewId);
+    }
+}
