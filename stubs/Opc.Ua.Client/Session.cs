@@ -140,7 +140,25 @@ namespace Opc.Ua.Client
                 var authenticationToken = server.CreateSession(description, SessionName, clientCertificate, requestedSessionTimeout,
                     out var revisedSessionTimeout);
                 SessionTimeout = revisedSessionTimeout;
-                server.ActivateSession(authenticationToken, Identity?.GetIdentityToken());
+
+                try
+                {
+                    server.ActivateSession(authenticationToken, Identity?.GetIdentityToken());
+                }
+                catch
+                {
+                    // A session that cannot be activated is closed again on the server.
+                    try
+                    {
+                        server.CloseSession(authenticationToken, true);
+                    }
+                    catch (ServiceResultException)
+                    {
+                    }
+
+                    throw;
+                }
+
                 return authenticationToken;
             });
 

@@ -54,10 +54,14 @@ namespace Opc.Ua
                 return null;
             }
 
+            IInProcessSessionServer server;
+
             lock (s_lock)
             {
-                return s_servers.TryGetValue(key, out var server) && server.IsRunning ? server : null;
+                s_servers.TryGetValue(key, out server);
             }
+
+            return server != null && server.IsRunning ? server : null;
         }
 
         /// <summary>Finds the server of the URL or throws BadNotConnected, as a refused connection does.</summary>

@@ -12,14 +12,11 @@ namespace Opc.Ua
 
         private readonly object _lock = new object();
         private EndpointDescriptionCollection _endpoints = new EndpointDescriptionCollection();
-        private bool _started;
+        private volatile bool _started;
 
         public ApplicationConfiguration Configuration { get; private set; }
 
-        internal bool IsStarted
-        {
-            get { lock (_lock) { return _started; } }
-        }
+        internal bool IsStarted => _started;
 
         public void Start(ApplicationConfiguration configuration)
         {
