@@ -16,7 +16,10 @@ namespace Opc.Ua.Configuration
         /// <summary>The server started by Start.</summary>
         public ServerBase Server { get; private set; }
 
-        /// <summary>Starts the server with the application configuration; failures fault the task.</summary>
+        /// <summary>
+        /// Starts the server with the application configuration on the calling thread (as the
+        /// stack's own Start runs until its first wait); a failure faults the returned task.
+        /// </summary>
         public Task Start(ServerBase server)
         {
             if (server == null)
@@ -24,11 +27,16 @@ namespace Opc.Ua.Configuration
                 throw new ArgumentNullException(nameof(server));
             }
 
-            return Task.Run(() =>
+            try
             {
                 server.Start(ApplicationConfiguration);
                 Server = server;
-            });
+                return Task.CompletedTask;
+            }
+            catch (Exception e)
+            {
+                return Task.FromException(e);
+            }
         }
 
         public void Stop()
