@@ -50,7 +50,7 @@ namespace Briretec.Mos.Core {
 		/// Регистрация объекта
 		/// </summary>
 		/// <param name="creator">Регистрируемый объект</param>
-		void RegisterObject([Properties.NotNull]IMonTrackingObject creator);
+		void RegisterObject([Annotations.NotNull]IMonTrackingObject creator);
 
 		/// <summary>
 		/// Адрес сервера контекста

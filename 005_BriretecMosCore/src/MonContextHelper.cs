@@ -1,4 +1,3 @@
-using Briretec.Mos.Core.Logging;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Utils;
 

@@ -81,13 +81,13 @@ namespace Briretec.Mos.Core.Aspects
 			// when no operation is recorded.
 			args.SetNewValue(args.Value);
 
-			Func<MonUpdateFieldOperation> updateFieldOperationFunc = () =>
-				new MonUpdateFieldOperation(context, (IMonSummaryTrackingObject)args.Instance,
+			Func<MonFlexibleUpdateOperation> updateFieldOperationFunc = () =>
+				new MonFlexibleUpdateOperation(context, (IMonSummaryTrackingObject)args.Instance,
 					args.Location.PropertyInfo, args.Value, oldValue, _relatedProperties);
 
 			// Begin may return null; then no state change is made and nothing is completed, but
 			// notifications and references are still handled.
-			using (var operationContext = MonOperationContext<MonUpdateFieldOperation, IMonSummaryTrackingObject>.Begin(subject, updateFieldOperationFunc))
+			using (var operationContext = MonOperationContext<MonFlexibleUpdateOperation, IMonSummaryTrackingObject>.Begin(subject, updateFieldOperationFunc))
 			{
 				if (operationContext != null)
 					subject.State.SetNewState(MonObjectState.Modified, _bringsImportantChanges);
@@ -113,7 +113,7 @@ namespace Briretec.Mos.Core.Aspects
 					// Outside deserialization, references are rewritten only while changes are
 					// being recorded; during deserialization only the new referent gains a
 					// reference.
-					if (!isDuringDeserialization && context.ChangeTracker.CurrentMode == MonChangeTrackingMode.RecordingAndTrackingChanges)
+					if (!isDuringDeserialization && context.ChangeTracker.CurrentMode == MonChangeTrackerMode.Tracking)
 					{
 						// Object references adding/removing
 						oldTrackingObject?.GetReferenceCollector().RemoveReference(subject, args.Location.PropertyInfo);

@@ -11,6 +11,7 @@ using Briretec.Mos.Core.Stores;
 using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Core.Tags;
+using Briretec.Mos.Core.Transactions;
 using PostSharp.Aspects.Advices;
 using PostSharp.Serialization;
 using System;
@@ -220,7 +221,7 @@ namespace Briretec.Mos.Core.Aspects
 
 			// This check runs after initialization, so a suspended tracker still leaves the object
 			// marked initialized before the exception.
-			if (context.ChangeTracker.CurrentMode != MonChangeTrackingMode.RecordingAndTrackingChanges)
+			if (context.ChangeTracker.CurrentMode != MonChangeTrackerMode.Tracking)
 				throw new SomethingWentWrongException(Resources
 					.Error_MonInstanceAspect_IllegalBehaviorTrackerIsSuspended);
 		}

@@ -62,7 +62,7 @@ namespace Briretec.Mos.Core.Aspects
 
 			lock (monObject.Context.SyncRoot)
 			{
-				if (monObject.Context.ChangeTracker.CurrentMode != MonChangeTrackingMode.RecordingAndTrackingChanges)
+				if (monObject.Context.ChangeTracker.CurrentMode != MonChangeTrackerMode.Tracking)
 					return;
 
 				// Check the state of the instance before every method call.
@@ -118,7 +118,7 @@ namespace Briretec.Mos.Core.Aspects
 
 			lock (monObject.Context.SyncRoot)
 			{
-				if (monObject.Context.ChangeTracker.CurrentMode != MonChangeTrackingMode.RecordingAndTrackingChanges)
+				if (monObject.Context.ChangeTracker.CurrentMode != MonChangeTrackerMode.Tracking)
 					return;
 				
 				var isErrorOccured = args.Exception != null;

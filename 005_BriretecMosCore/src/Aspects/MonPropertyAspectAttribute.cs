@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Security;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Security.Impersonation;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
 using PostSharp.Aspects;
@@ -99,7 +98,7 @@ namespace Briretec.Mos.Core.Aspects
 			// so concurrent writes on the same context cannot interleave scopes.
 			lock (targetObject.Context.SyncRoot)
 			{
-				if (targetObject.Context.ChangeTracker.CurrentMode != MonTransactionMode.Recording)
+				if (targetObject.Context.ChangeTracker.CurrentMode != MonChangeTrackerMode.Tracking)
 				{
 					// Outside recording mode the write is dropped entirely: the new value is never
 					// stored.

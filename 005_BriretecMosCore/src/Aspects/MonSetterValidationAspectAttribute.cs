@@ -120,7 +120,7 @@ namespace Briretec.Mos.Core.Aspects
                         // affects the ones after it.
                         switch (validationMetaProvider.ValidationMode)
                         {
-                            case MonValidationMode.Immediate:
+                            case MonValidationMode.Immediately:
                                 tuple.Item1.ValidateValue(args.Instance, newValue);
                                 break;
                             case MonValidationMode.Deferred:

@@ -10,6 +10,12 @@ namespace Briretec.Mos.Core.Common {
 		/// <summary>
 		/// Значения сортируются по невозрастанию, пример: 30, 20, 20, 10
 		/// </summary>
-		Descending
+		Descending,
+		/// <summary>
+		/// No order asked for: values are taken as the source gives them.
+		/// </summary>
+		None,
+		Asc = Ascending,
+		Desc = Descending
 	}
 }

@@ -13,7 +13,7 @@ namespace Briretec.Mos.Core.Converters
         where TConverter : IMonValueConverter
     {
         protected MonValueConverterPrototype(
-                [Properties.NotNull] TConverter original, MonPrototypeSettings settings)
+                [Annotations.NotNull] TConverter original, MonPrototypeSettings settings)
             : base(original, settings)
         {
         }
@@ -28,7 +28,7 @@ namespace Briretec.Mos.Core.Converters
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        [Properties.NotifyPropertyChangedInvocator]
+        [Annotations.NotifyPropertyChangedInvocator]
         protected virtual void RaisePropertyChanged(
             [System.Runtime.CompilerServices.CallerMemberName]
             string propertyName = null)

@@ -1,6 +1,5 @@
 using CsvHelper.Configuration.Attributes;
 using Briretec.Mos.Core.Common.History;
-using Briretec.Mos.Core.Device;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Tags;
 using System;

@@ -5,7 +5,6 @@ using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Scripts;
 using Briretec.Mos.Core.Security;
 using Briretec.Mos.Core.Tags;
-using Briretec.Mos.Core.Time;
 using Briretec.Mos.Core.Utils;
 using System;
 using System.Collections.Generic;

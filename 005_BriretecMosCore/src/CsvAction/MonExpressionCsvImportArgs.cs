@@ -1,6 +1,5 @@
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Tags;
-using Briretec.Mos.Core.Time;
 
 namespace Briretec.Mos.Core.CsvAction
 {

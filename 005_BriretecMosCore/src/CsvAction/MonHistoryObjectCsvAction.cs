@@ -4,7 +4,6 @@ using Briretec.Mos.Core.Common;
 using Briretec.Mos.Core.Common.History;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Security;
-using Briretec.Mos.Core.ValueConversion;
 using System.Runtime.CompilerServices;
 
 namespace Briretec.Mos.Core.CsvAction

@@ -56,14 +56,14 @@ namespace Briretec.Mos.Core.CsvAction
             var devicePath = String.Empty;
             if (t.Device != null)
             {
-                devicePath = t.Device.GetDeviceGroupObviousName();
+                devicePath = MonPathUtils.GetDeviceGroupObviousName(t.Device);
             }
 
             record.TagGroup = groupPath;
             record.Tag = t.ID.Text;
             record.DeviceGroup = devicePath;
             record.Device = t.Device == null ?
-                String.Empty : t.Device.GetDeviceObviousPathWithoutGroup(".");
+                String.Empty : MonPathUtils.GetDeviceObviousPathWithoutGroup(t.Device, ".");
             record.Address = t.DataAddress == null ?
                 String.Empty : t.DataAddress.DisplayText;
             record.UpdateRate = t.UpdateRate;

@@ -189,10 +189,10 @@ namespace Briretec.Mos.Core.CsvAction
                 switch (timeSeries.DataSource.GetParent())
                 {
                     case MonTagGroup tagGroup:
-                        tagGroupPath = tagGroup.GetTagGroupObviousPath(".");
+                        tagGroupPath = MonPathUtils.GetTagGroupObviousPath(tagGroup, ".");
                         break;
                     case MonExpressionGroup scriptGroup:
-                        tagGroupPath = scriptGroup.GetExpressionGroupObviousPath(".");
+                        tagGroupPath = MonPathUtils.GetExpressionGroupObviousPath(scriptGroup, ".");
                         break;
                     default:
                         break;

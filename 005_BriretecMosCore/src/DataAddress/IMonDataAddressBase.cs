@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using Briretec.Mos.Core.Csv;
 using Briretec.Mos.Core.DataModel.Buffer;
 using Briretec.Mos.Core.Json;
 using Briretec.Mos.Core.Metadata;
@@ -49,6 +48,19 @@ namespace Briretec.Mos.Core.DataAddress
         IEC60870_5,
         OpcUaClient,
         PgsqlConnector,
-        DataConnector
+        DataConnector,
+
+        // The names the address kinds of the other parts give to their place in this order.
+        ByStartAddress = Modbus,
+        Address = S7,
+        Secondary = Snmp,
+        Alphanumeric = InfluxConnector,
+        SortByGroup = IEC60870_5,
+        Tag = PgsqlConnector,
+        Primary = DataConnector,
+        SpecificConnector = DataConnector,
+        AnyOrder = DataConnector,
+        Variable = DataConnector,
+        ByColumnSetThenByValueThenByCursorMode = DataConnector
     }
 }

@@ -27,7 +27,24 @@ namespace Briretec.Mos.Core.DataAddress
         None = 0,
         FromCache = 1,
         OnDemand = 2,
-        Both = FromCache | OnDemand
+        Both = FromCache | OnDemand,
+
+        // The names the address kinds of the other parts give to these modes: values read into
+        // the cache by polling, subscription or events, and values read from the source when asked.
+        Cyclic = FromCache,
+        Poll = FromCache,
+        Polled = FromCache,
+        SubscribeOnValueChange = FromCache,
+        Event = FromCache,
+        Offline = FromCache,
+        Current = FromCache,
+        Enumerate = FromCache,
+        ReadOnDemand = OnDemand,
+        OnlyOnRest = OnDemand,
+        Synchronous = OnDemand,
+        Online = OnDemand,
+        IndirectValue = OnDemand,
+        Any = Both
     }
 
     [Flags]
@@ -41,5 +58,11 @@ namespace Briretec.Mos.Core.DataAddress
         /// and any flag added later is also included.
         /// </summary>
         All = -1,
+
+        // The names the address kinds of the other parts give to these modes.
+        NotWritable = None,
+        OnDemand = Single,
+        Synchronous = Single,
+        Any = All
     }
 }

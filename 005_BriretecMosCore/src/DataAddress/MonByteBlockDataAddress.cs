@@ -6,14 +6,13 @@ using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Permissions;
-using Briretec.Mos.Core.ProgressNotification.ErrorHandling;
 using Briretec.Mos.Core.Properties;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Validation;
 using Newtonsoft.Json;
 using PostSharp.Aspects;
 using PostSharp.Extensibility;
-using NotNullAttribute = Briretec.Mos.Core.Properties.NotNullAttribute;
+using NotNullAttribute = Briretec.Mos.Core.Annotations.NotNullAttribute;
 
 namespace Briretec.Mos.Core.DataAddress
 {

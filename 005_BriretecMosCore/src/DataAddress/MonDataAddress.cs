@@ -53,9 +53,9 @@ namespace Briretec.Mos.Core.DataAddress
         protected override void PropertyChangingInterceptor(MonPropertyChangingEventArgs args)
         {
             base.PropertyChangingInterceptor(args);
-            // The data-type check runs only with no context or while change tracking is off, so a
-            // tracked change leaves the parent's value converter as it is here.
-            if (Context is null || Context.ChangeTracker.CurrentMode == MonChangeTrackingMode.None)
+            // The data-type check runs only with no context or in the normal tracking mode, so a
+            // replay (undo, redo or sync) leaves the parent's value converter as it is here.
+            if (Context is null || Context.ChangeTracker.CurrentMode == MonChangeTrackerMode.Tracking)
             {
                 if (args.PropertyName == nameof(DataType))
                 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Briretec.Mos.Core.DataModel.Buffer;
 using Briretec.Mos.Core.Devices;
-using Briretec.Mos.Core.Security.Auth;
 
 namespace Briretec.Mos.Core.DataModel
 {

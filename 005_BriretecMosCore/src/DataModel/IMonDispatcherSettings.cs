@@ -1,4 +1,3 @@
-using Briretec.Mos.Core.DataModel.Settings.Head;
 
 namespace Briretec.Mos.Core.DataModel
 {

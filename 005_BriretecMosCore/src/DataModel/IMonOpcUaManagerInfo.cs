@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Briretec.Mos.Core.DataModel.Buffer;
-using Briretec.Mos.Core.DataModel.Settings.OpcUa;
 using Briretec.Mos.Core.OpcUa;
 using Briretec.Mos.Core.Security;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Briretec.Mos.Core.DataModel.Buffer;
 using Briretec.Mos.Core.Scripts;
 using Briretec.Mos.Core.Security;
-using Briretec.Mos.Core.Security.Auth;
 
 namespace Briretec.Mos.Core.DataModel
 {

@@ -6,13 +6,13 @@ namespace Briretec.Mos.Core.DataModel
     /// </summary>
     public enum MonBufferType
     {
-        _defaults,
-        _security,
-        _tags,
-        _devices,
-        _timeSeries,
-        _stores,
-        _scripts,
-        _other
+        Defaults,
+        Security,
+        Tags,
+        Devices,
+        TimeSeries,
+        Stores,
+        Scripts,
+        Other
     }
 }

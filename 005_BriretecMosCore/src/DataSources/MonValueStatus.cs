@@ -286,6 +286,20 @@ namespace Briretec.Mos.Core.DataSources
         BadExpectedStreamToBlock = -2135687168,
         BadWouldBlock = -2135621632,
         BadSyntaxError = -2135556096,
-        BadMaxConnectionsReached = -2135490560
+        BadMaxConnectionsReached = -2135490560,
+
+        // The names other parts use for the same codes.
+        None = Good,
+        Ok = Good,
+        Success = Good,
+        Bad_NotFound = BadNotFound,
+        Bad_NotReadable = BadNotReadable,
+        Bad_UnexpectedError = BadUnexpectedError,
+        Bad_UserAccessDenied = BadUserAccessDenied,
+        OpcUaStatusBadOutOfRange = BadOutOfRange,
+        TimedOut = BadTimeout,
+        TimeoutError = BadTimeout,
+        CommNotResponding = BadTimeout,
+        DriverFailure = BadDeviceFailure
     }
 }

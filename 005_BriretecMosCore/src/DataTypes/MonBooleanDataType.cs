@@ -88,7 +88,7 @@ namespace Briretec.Mos.Core.DataTypes
             if (value is DateTime dateTime)
             {
                 // Only DateTime.MinValue counts as false.
-                return dateTime != DateTime.MinValue;
+                return dateTime != System.DateTime.MinValue;
             }
 
             if (value is string str)
@@ -105,7 +105,7 @@ namespace Briretec.Mos.Core.DataTypes
                     return SmoothConvertScalarValue(doubleValue);
                 }
 
-                if (DateTime.TryParse(str, out var result))
+                if (System.DateTime.TryParse(str, out var result))
                 {
                     return SmoothConvertScalarValue(result);
                 }

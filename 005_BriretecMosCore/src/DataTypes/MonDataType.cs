@@ -227,7 +227,7 @@ namespace Briretec.Mos.Core.DataTypes {
 		/// <summary>
 		/// All the data types by name dictionary.
 		/// </summary>
-		public static readonly Dictionary<string, MonDataType> DataTypes = new[]
+		public static readonly Dictionary<string, MonDataType> DataTypes = new MonDataType[]
 		{
 			Boolean,Byte,Double,DWord,Float,DInt,Int,String,Word,Long,QWord,DateTime,
 			BooleanArray,ByteArray,DoubleArray,DWordArray,FloatArray,DIntArray,IntArray,WordArray,LongArray,QWordArray,DateTimeArray }.ToDictionary(x => x.Name, StringComparer.OrdinalIgnoreCase);
@@ -243,7 +243,7 @@ namespace Briretec.Mos.Core.DataTypes {
 		/// <summary>
 		/// All the numeric data types dictionary.
 		/// </summary>
-		public static readonly Dictionary<string, MonDataType> NumericDataTypes = new[]
+		public static readonly Dictionary<string, MonDataType> NumericDataTypes = new MonDataType[]
 			{
 				Boolean,Byte,Double,DWord,Float,DInt,Int,String,Word,Long,QWord,DateTime,
 				BooleanArray,ByteArray,DoubleArray,DWordArray,FloatArray,DIntArray,IntArray,WordArray,LongArray,QWordArray,DateTimeArray

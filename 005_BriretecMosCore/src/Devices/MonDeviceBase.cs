@@ -25,7 +25,6 @@ using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Core.Validation;
-using Briretec.Mos.Core.Validation.Constraints;
 
 namespace Briretec.Mos.Core.Devices
 {
@@ -242,6 +241,14 @@ namespace Briretec.Mos.Core.Devices
             return (T) (object) CreateSubDeviceInstance(id, MonReflectionUtils.GetShortQualifiedName(typeof(T)), options);
         }
 
+        [MonCallerAccess]
+        [MonPermission(MonDevicePermissions.CreateDevice)]
+        [DisplayName("Create sub device")]
+        private IMonSubDevice CreateSubDevice([NotNull] MonTextId id, [NotNull] string typeName)
+        {
+            return CreateSubDeviceInstance(id, typeName, MonInstanceOptions.AsNew());
+        }
+
         private IMonSubDevice CreateSubDeviceInstance([NotNull] MonTextId id, [NotNull] string typeName, MonInstanceOptions options)
         {
             // Both sides are cast to MonIdBase so the null test uses MonIdBase's equality rather
@@ -386,7 +393,7 @@ namespace Briretec.Mos.Core.Devices
         {
             // One id and one path are passed, so the first element of the result is the single
             // copied sub-device.
-            return MonPathUtils.Recreate(this, new[] {newId}, new[] {path}, Context, MonPrototypeSettings.Deep)[0];
+            return MonPathUtils.Recreate<IMonSubDevice, MonTextId>(this, new[] {newId}, new[] {path}, Context, MonPrototypeSettings.Deep)[0];
         }
 
         [MonCallerAccess]
@@ -394,7 +401,15 @@ namespace Briretec.Mos.Core.Devices
         [DisplayName("Copy sub devices")]
         public IMonSubDevice[] CopySubDevices(IList<MonTextId> newIds, IList<MonStrongPath> paths)
         {
-            return MonPathUtils.Recreate(this, newIds, paths, Context, MonPrototypeSettings.Deep);
+            return MonPathUtils.Recreate<IMonSubDevice, MonTextId>(this, newIds, paths, Context, MonPrototypeSettings.Deep);
+        }
+
+        [MonCallerAccess]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
+        [DisplayName("Move sub device")]
+        private void MoveSubDevice([NotNull] MonStrongPath subDeviceSrcPath)
+        {
+            MonMosUtils.MoveObjectHelper<MonTextId, IMonSubDevice, IMonDeviceBaseInternal>(subDeviceSrcPath, this);
         }
 
         public void MoveSubDevice([NotNull] TSubDevice subDevice)

@@ -7,7 +7,6 @@ using Briretec.Common.Infrastructure.Errors;
 using Briretec.Common.Utils;
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.DataModel.Buffer;
-using Briretec.Mos.Core.Devices.Persistence;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Validation;
 using Briretec.Mos.Core.Infrastructure;
@@ -162,7 +161,7 @@ namespace Briretec.Mos.Core.Devices
 
                 // Defaults are applied only to freshly created devices; any other origin type
                 // keeps the state it was built with.
-                if (options.OriginType == MonObjectOriginType.Default)
+                if (options.OriginType == MonOriginType.New)
                 {
                     if (result is IMonDefaultInitializer initObject)
                     {
@@ -392,7 +391,7 @@ namespace Briretec.Mos.Core.Devices
 
         #region Constructors
 
-        protected MonDeviceGroup(IMonContext context, MonTextId id, MonInstanceOptions options)
+        internal MonDeviceGroup(IMonContext context, MonTextId id, MonInstanceOptions options)
             : base(context, id, options)
         {
             // A new group always starts with an empty collection; devices are added afterwards.

@@ -22,9 +22,19 @@ using Briretec.Common.Infrastructure.Errors;
 
 namespace Briretec.Mos.Core.Devices
 {
-public sealed class MonDeviceManager : MonManagerBase<MonRuntimeManager<MonDeviceManager, MonManagerPrototype<MonDeviceManager>, MonRuntimeInfo>, MonManagerPrototype<MonDeviceManager>>, IMonDeviceGroupInternal
+public sealed class MonDeviceManager : MonManagerBase<MonRuntimeManager<MonDeviceManager, MonManagerPrototype<MonDeviceManager>, MonRuntimeInfo>, MonManagerPrototype<MonDeviceManager>>, IMonDeviceGroupInternal,
+    IMonHierarchicalNodeInternal<MonTextId, IMonDeviceGroup>, IMonHierarchicalNode<IMonDeviceTreeObject>
 {
         public static readonly MonTextId DeviceManagerId = new MonTextId("DeviceManager");
+
+        /// <summary>
+        /// The context holds one device manager, always under DeviceManagerId; its collections come
+        /// from FillCore.
+        /// </summary>
+        internal MonDeviceManager([NotNull] IMonContext context, MonInstanceOptions options)
+            : base(context, DeviceManagerId, options)
+        {
+        }
 
         private MonDeviceGroupCollection _groupCollection;
         private MonDeviceCollection _deviceCollection;
@@ -180,7 +190,7 @@ public sealed class MonDeviceManager : MonManagerBase<MonRuntimeManager<MonDevic
         {
             // Copies a single group through the batch copy and returns its only result. The
             // prototype settings are Deep, so the group's contents are copied too.
-            return this.Recreate<MonDeviceGroup, MonTextId>(new[] { id }, new[] { groupPath },this.Context, MonPrototypeSettings.Deep)[0];
+            return MonPathUtils.Recreate<MonDeviceGroup, MonTextId>(this, new[] { id }, new[] { groupPath },this.Context, MonPrototypeSettings.Deep)[0];
         }
 
         /// <summary>
@@ -195,7 +205,7 @@ public sealed class MonDeviceManager : MonManagerBase<MonRuntimeManager<MonDevic
         {
             // newIds and groupPaths are paired by index: the group at each path is copied under
             // the id at the same position.
-            return this.Recreate<MonDeviceGroup, MonTextId>(newIds, groupPaths, this.Context, MonPrototypeSettings.Deep);
+            return MonPathUtils.Recreate<MonDeviceGroup, MonTextId>(this, newIds, groupPaths, this.Context, MonPrototypeSettings.Deep);
         }
         
         [MonCallerAccess]
@@ -298,7 +308,7 @@ public sealed class MonDeviceManager : MonManagerBase<MonRuntimeManager<MonDevic
         {
             // Each device path is paired with the id at the same index, and devices are
             // deep-copied like groups.
-            return this.Recreate<IMonPrimaryDevice, MonTextId>(deviceIds, devicePaths, this.Context, MonPrototypeSettings.Deep);
+            return MonPathUtils.Recreate<IMonPrimaryDevice, MonTextId>(this, deviceIds, devicePaths, this.Context, MonPrototypeSettings.Deep);
         }
 
 

@@ -8,7 +8,6 @@ using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.Collections;
 using Briretec.Mos.Core.ObjectModel.References;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Core.Services;
 using Briretec.Mos.Core.Utils;
 using Newtonsoft.Json;
 

@@ -18,6 +18,19 @@ namespace Briretec.Mos.Core.Devices
         Udp,
 
         [MonDisplayName(Name = "RTU over TCP/IP")]
-        RtuOverTcp
+        RtuOverTcp,
+
+        /// <summary>
+        /// A serial line carried over Ethernet by a gateway; a Modbus server cannot serve it.
+        /// </summary>
+        SerialOverEthernet,
+
+        /// <summary>
+        /// Other names of the same transports.
+        /// </summary>
+        TCP = Tcp,
+        UDP = Udp,
+        Serial = RtuOverTcp,
+        TcpWithRtu = RtuOverTcp
     }
 }

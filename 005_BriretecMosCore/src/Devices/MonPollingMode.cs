@@ -6,6 +6,17 @@ namespace Briretec.Mos.Core.Devices
     public enum MonPollingMode : long
     {
         Default,
-        OnDemand
+        OnDemand,
+
+        /// <summary>
+        /// The names the devices use for the same two modes: the default cycle keeps polling
+        /// always, with demand polling off; on demand, automatic polling is disabled and demand
+        /// polling is on.
+        /// </summary>
+        KeepPolling = Default,
+        Always = Default,
+        Off = Default,
+        On = OnDemand,
+        Disabled = OnDemand
     }
 }

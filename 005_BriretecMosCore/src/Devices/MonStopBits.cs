@@ -7,6 +7,12 @@ namespace Briretec.Mos.Core.Devices
     {
         One,
         One5,
-        Two
+        Two,
+
+        /// <summary>
+        /// Other names of the same counts.
+        /// </summary>
+        OneStopBit = One,
+        OnePointFive = One5
     }
 }

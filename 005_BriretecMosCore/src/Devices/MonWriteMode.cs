@@ -6,6 +6,22 @@ namespace Briretec.Mos.Core.Devices
     public enum MonWriteMode : long
     {
         Default,
-        Batch
+        Batch,
+
+        /// <summary>
+        /// The names the devices use for the two modes. One value per request (Default): the
+        /// confirmed, atomic and on-change writes, and the channels that leave writing to others
+        /// (Off, None, UnsolicitedOnly). Values gathered into blocks (Batch): the burst and fast
+        /// writes.
+        /// </summary>
+        Confirm = Default,
+        Atomic = Default,
+        OnChange = Default,
+        WriteAll = Default,
+        UnsolicitedOnly = Default,
+        Off = Default,
+        None = Default,
+        Burst = Batch,
+        Fast = Batch
     }
 }

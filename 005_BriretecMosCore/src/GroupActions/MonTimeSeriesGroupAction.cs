@@ -22,7 +22,7 @@ namespace Briretec.Mos.Core.GroupActions {
                     // The prototype is read before the provider is replaced, because switching
                     // providers may change or clear the existing address.
                     var prototype = series.StoreAddress
-                        ?.GetPrototype<IMonStoreAddressPrototype>(MonPrototypeSettings.Deep);
+                        ?.GetPrototype(MonPrototypeSettings.Deep) as IMonStoreAddressPrototype;
                     // StoreProvider may be null if the path was empty or no identical object was
                     // found; it is still assigned.
                     series.StoreProvider = preparedSettings.StoreProvider;

@@ -16,8 +16,8 @@ namespace Briretec.Mos.Core.GroupActions {
             // The provider is looked up once per run, not per item; without a path it stays null.
             if (Settings.ModifyStoreProvider
                 && Settings.StoreProviderPath != null)
-                StoreProvider = MonPathUtils
-                    .FindIdenticalObject<IMonStoreProvider>(Settings.StoreProviderPath, context);
+                StoreProvider = (IMonStoreProvider)MonPathUtils
+                    .FindIdenticalObject(Settings.StoreProviderPath, context);
         }
     }
 }

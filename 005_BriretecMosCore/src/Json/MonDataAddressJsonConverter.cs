@@ -1,5 +1,4 @@
 using Briretec.Mos.Core.DataAddress;
-using Briretec.Mos.Core.Runtime.Interfaces;
 using Briretec.Mos.Core.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;

@@ -9,7 +9,6 @@ using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using static Briretec.Common.Infrastructure.MonObjectsUtils;
 
 namespace Briretec.Mos.Core.Json
 {

@@ -1,4 +1,3 @@
-using Briretec.Mos.Core.Converters.Logical;
 using Briretec.Mos.Core.Converters.Scaling;
 using Newtonsoft.Json;
 

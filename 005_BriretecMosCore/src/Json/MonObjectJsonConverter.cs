@@ -3,7 +3,6 @@ using Briretec.Common.Infrastructure;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Core.Runtime.Interfaces;
 using Briretec.Mos.Core.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
@@ -60,7 +59,7 @@ namespace Briretec.Mos.Core.Json
             {
                 serializer.SerializationBinder.BindToName(value.GetType(), out _assembly, out _type);
             }
-            writer.WritePropertyName(JsonConvert.TypeNameProperty); writer.WriteValue($"{_type}, {_assembly}");
+            writer.WritePropertyName("$type"); writer.WriteValue($"{_type}, {_assembly}");
 
             WriteJsonCore(writer, value, serializer);
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Briretec.Mos.Core.Licensing;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Utils;
 using Newtonsoft.Json;

@@ -6,7 +6,6 @@ using Briretec.Common.Infrastructure;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Core.Runtime.Interfaces;
 using Briretec.Mos.Core.Utils;
 
 namespace Briretec.Mos.Core.Json

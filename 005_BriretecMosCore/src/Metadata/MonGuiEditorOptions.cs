@@ -23,6 +23,13 @@ namespace Briretec.Mos.Core.Metadata
         /// <summary>
         /// The custom editor will be resolved by a specified type
         /// </summary>
-        Custom =        ComboBox | RadioButtons
+        Custom =        ComboBox | RadioButtons,
+        Optional =      0b100,
+        Advanced =      0b1000,
+
+        // The names the metadata tables of the other parts use for the same options.
+        None =          Standard,
+        Combobox =      ComboBox,
+        CustomEdit =    Custom
     }
 }

@@ -5,21 +5,12 @@ using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataModel.Buffer;
 using Briretec.Mos.Core.Devices;
-using Briretec.Mos.Core.Devices.RequestManager;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.SubDevice;
-using Briretec.Mos.Core.Devices.Utils;
-using Briretec.Mos.Core.ExpressionGlue;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.Collections;
 using Briretec.Mos.Core.ObjectModel.References;
 using Briretec.Mos.Core.Security;
-using Briretec.Mos.Core.Store;
-using Briretec.Mos.Core.Store.Backlog;
-using Briretec.Mos.Core.Store.Buffer;
-using Briretec.Mos.Core.Store.ContentBlock;
-using Briretec.Mos.Core.Subscription;
-using Briretec.Mos.Core.Tags.ValueConverter;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
 using TimeZoneConverter;
@@ -405,6 +396,13 @@ namespace Briretec.Mos.Core.Metadata
 		public static readonly Dictionary<string, MonObjectPropertyMetadata> HistoryObjectGeneric3Properties =	new Dictionary<string, MonObjectPropertyMetadata>(){
 	{"HistoryAccessRights", new MonObjectPropertyMetadata(true, MonGuiEditorOptions.Standard)},
 };
+
+		// Names of device properties that the metadata tables of the device parts share.
+		public const string PropSslVerificationMode = "SslVerificationMode";
+		public const string PropCustomCaCertificate = "CustomCaCertificate";
+		public const string PropClientCertificate = "ClientCertificate";
+		public const string PropWriteMode = "WriteMode";
+		public const string PropPollingMode = "PollingMode";
 
 		/// <summary>
 		/// Keys are the text shown for each choice and values are the enum members they select.
@@ -819,7 +817,7 @@ namespace Briretec.Mos.Core.Metadata
 		/// </summary>
 		private class MonBrevityDeviceCollection: MonOrderedObjectContainer<MonTextId, IMonSubDevice, IMonDeviceBase>
 		{
-			internal MonBrevityDeviceCollection(MonBrevityDevice owner, IEnumerable<MonBrevityDevice> items)
+			internal MonBrevityDeviceCollection(MonBrevityDevice owner, IEnumerable<IMonSubDevice> items)
 				: base(owner, items, MonInternalCollectionKind.SimpleCollection)
 			{
 			}

@@ -10,11 +10,11 @@ namespace Briretec.Mos.Core.Metadata
     /// </summary>
     public class MonObjectMetadataAttribute : Attribute
     {
-        public MonObjectMetadataAttribute([NotNull] Type @class, string properties, [CanBeNull] string propertiesOrder)
+        public MonObjectMetadataAttribute([NotNull] Type @class, string propertyName, [CanBeNull] string propertyListMetaName = null)
         {
             Class = @class ?? throw new ArgumentNullException(nameof(@class));
-            Properties = properties;
-            PropertiesOrder = propertiesOrder;
+            Properties = propertyName;
+            PropertiesOrder = propertyListMetaName;
         }
 
         public Type Class { get; }

@@ -1,13 +1,9 @@
 using System.Xml.Serialization;
 using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Core.DataModel.Buffer;
-using Briretec.Mos.Core.DataModel.Conditions;
 using Briretec.Mos.Core.Metadata;
-using Briretec.Mos.Core.Method.Events;
-using Briretec.Mos.Core.Method.Steps;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.Collections;
-using Briretec.Mos.Core.ObjectModel.Interfaces;
 using Briretec.Mos.Core.ObjectModel.References;
 using Briretec.Mos.Core.Runtime.Method;
 using Briretec.Mos.Core.Transactions;
@@ -17,6 +13,12 @@ namespace Briretec.Mos.Core.Method {
     [MonObjectMetadata(typeof(MonObjectMetadata), null, "MethodInputArgumentPropertiesOrder")]
     [ObservableFullMemberwiseClonable, DefaultInstanceProvider(typeof(MonMethodInputArgumentPrototype))]
     public sealed partial class MonMethodInputArgument : MonMethodArgument<MonMethodInputArgumentPrototype, MonRuntimeMethodInputArgument>, IMonMethodInputArgument {
+        internal MonMethodInputArgument(IMonContext context, MonTextId id, MonInstanceOptions options) : base(context, id, options) {
+        }
+
+        private MonMethodInputArgument(MonTextId id, MonObjectStamp stamp) : base(id, stamp) {
+        }
+
         /// <summary>
         /// Input arguments do not accept child collection changes; any such notification throws
         /// NotSupportedException.

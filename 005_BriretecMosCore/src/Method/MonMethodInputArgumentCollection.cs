@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Briretec.Common;
 using Briretec.Mos.Core.Json;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Resources;
 using Briretec.Mos.Core.Scripts;
 using Briretec.Mos.Core.Validation;
 

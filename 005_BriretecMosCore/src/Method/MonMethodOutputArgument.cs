@@ -3,7 +3,6 @@ using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.Collections;
 using Briretec.Mos.Core.ObjectModel.References;
-using Briretec.Mos.Core.Resources;
 using Briretec.Mos.Core.Runtime.Method;
 using Briretec.Mos.Core.Transactions;
 using PostSharp.Patterns.Model;
@@ -20,7 +19,7 @@ namespace Briretec.Mos.Core.Method
         /// <summary>
         /// Used when a new output argument is created inside a context with instance options.
         /// </summary>
-        protected MonMethodOutputArgument(IMonContext context, MonTextId id, MonInstanceOptions options)
+        internal MonMethodOutputArgument(IMonContext context, MonTextId id, MonInstanceOptions options)
             : base(context, id, options)
         {
         }

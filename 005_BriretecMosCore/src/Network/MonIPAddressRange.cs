@@ -3,7 +3,6 @@ using Briretec.Common;
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.Json;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Resources;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Validation;
 using NetTools;

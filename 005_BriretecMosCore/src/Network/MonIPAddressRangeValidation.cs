@@ -1,5 +1,4 @@
 using System;
-using Briretec.Mos.Core.Resources;
 using Briretec.Mos.Core.Validation;
 using NetTools;
 

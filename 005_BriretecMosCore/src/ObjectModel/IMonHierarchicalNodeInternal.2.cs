@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using Briretec.Common.Helpers;
 using Briretec.Mos.Core.Permissions;
-using Briretec.Mos.Core.Serializers;
 using Briretec.Mos.Core.Transactions;
 using Newtonsoft.Json;
 

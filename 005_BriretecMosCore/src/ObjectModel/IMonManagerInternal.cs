@@ -1,6 +1,5 @@
 using Briretec.Mos.Core.DataModel;
 using Briretec.Mos.Core.ObjectModel.References;
-using Briretec.Mos.Core.Serializers;
 using Briretec.Mos.Core.Transactions;
 using Newtonsoft.Json;
 using PostSharp.Patterns.Contracts;

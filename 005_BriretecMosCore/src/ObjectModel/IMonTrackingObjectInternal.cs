@@ -55,5 +55,10 @@ namespace Briretec.Mos.Core.ObjectModel
         void StateChangingHandler(object sender, MonStateChangedEventArgs e);
 
         bool IsLocal { get; }
+
+        /// <summary>
+        /// The generation of the object; -1 while it is not given.
+        /// </summary>
+        long Generation { get; }
     }
 }

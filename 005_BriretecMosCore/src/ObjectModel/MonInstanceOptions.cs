@@ -26,7 +26,7 @@ namespace Briretec.Mos.Core.ObjectModel
         /// <summary>
         /// Copies skip validation and record how many levels below the copied origin they are.
         /// </summary>
-        public static MonInstanceOptions AsCopy(int depth)
+        public static MonInstanceOptions AsCopy(int depth = 0)
         {
             return new MonInstanceOptions(MonValidationMode.Ignored, MonOriginType.Based, depth);
         }

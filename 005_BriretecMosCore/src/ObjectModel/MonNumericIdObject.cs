@@ -1,18 +1,8 @@
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Common.Trace;
-using Briretec.Common.Configuration;
 using PostSharp.Reflection;
 using Briretec.Mos.Core.Json;
 using Newtonsoft.Json;
-using Briretec.Mos.Core.BusinessFramework;
-using Briretec.Mos.Common;
-using Briretec.Mos.Core.Configuration;
-using Briretec.Binary;
-using Briretec.Common.Collections;
-using Briretec.Mos.Core.Json.Serializers;
-using Briretec.Mos.Core.Scripting.JS.Execution;
-using Briretec.Mos.Core.Scripting.JS;
 
 namespace Briretec.Mos.Core.ObjectModel
 {

@@ -157,7 +157,7 @@ namespace Briretec.Mos.Core.ObjectModel
             return _collection.GetItemById(id);
         }
         
-        public TItem GetItemByIdEx(TID id, [Properties.NotNull] MonObjectStamp uid)
+        public TItem GetItemByIdEx(TID id, [Annotations.NotNull] MonObjectStamp uid)
         {
             if (uid is null)
             {
@@ -303,7 +303,7 @@ namespace Briretec.Mos.Core.ObjectModel
             // other mode the item keeps a null stamp.
             if (item.Stamp == null)
             {
-                if (Owner.Context.ChangeTracker.CurrentMode == MonodomainContextTransactionMode.Tracked)
+                if (Owner.Context.ChangeTracker.CurrentMode == MonChangeTrackerMode.Tracking)
                 {
                     trackingItem.GenerateStamp(Owner.Context.ChangeTracker.CurrentTransaction);
                 }

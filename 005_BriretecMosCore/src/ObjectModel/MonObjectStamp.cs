@@ -184,6 +184,10 @@ namespace Briretec.Mos.Core.ObjectModel
         {
             return string.Format(CultureInfo.InvariantCulture, "(uuid = {0}, sn = {1})", Uuid, SerialNumber);
         }
+        /// <summary>
+        /// The text form of the stamp (its base64), which identifies the stamp.
+        /// </summary>
+        public string Thumbprint => ToBase64();
         public Guid Uuid { get; }
         public long SerialNumber { get; }
     }

@@ -6,9 +6,7 @@ using Briretec.Mos.Core.Devices.SubDevice;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.Method;
 using Briretec.Mos.Core.OpcUa;
-using Briretec.Mos.Core.PrecedentCollections;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Core.ProtocolSettings;
 using Briretec.Mos.Core.Scripts;
 using Briretec.Mos.Core.Security;
 using Briretec.Mos.Core.StoreAddresses;
@@ -195,7 +193,7 @@ namespace Briretec.Mos.Core.ObjectModel
         /// </summary>
         /// <param name="target">The object.</param>
         /// <returns>The path to object.</returns>
-        public static MonWeakPath GetObjectWeakPath([NotNull] IMonTrackingObject target)
+        public static MonWeakPath GetObjectWeakPath([NotNull] this IMonTrackingObject target)
         {
             return new MonWeakPath(
                 MonTreeUtils.GetTreeItemPath(
@@ -672,7 +670,7 @@ namespace Briretec.Mos.Core.ObjectModel
                     break;
                 }
 
-                case MonObjectType.DeviceAddress:
+                case MonObjectType.DataAddress:
                 {
                     var hierarchicalNode = node as IMonHierarchicalNodeInternal<MonSingleId, IMonDataAddressBase>;
                     if (hierarchicalNode != null)
@@ -771,7 +769,7 @@ namespace Briretec.Mos.Core.ObjectModel
                     break;
                 }
 
-                case MonObjectType.LinkedModule:
+                case MonObjectType.IncludedModule:
                 {
                     var hierarchicalNode = node as IMonHierarchicalNodeInternal<MonStampId, MonLinkedModule>;
                     if (hierarchicalNode != null)
@@ -782,7 +780,7 @@ namespace Briretec.Mos.Core.ObjectModel
                     break;
                 }
 
-                case MonObjectType.LocalClientAccessInfo:
+                case MonObjectType.ClientRight:
                 {
                     var hierarchicalNode = node as IMonHierarchicalNodeInternal<MonStampId, MonLocalClientAccessInfo>;
                     if (hierarchicalNode != null)
@@ -815,7 +813,7 @@ namespace Briretec.Mos.Core.ObjectModel
                     break;
                 }
 
-                case MonObjectType.MethodInputArgument:
+                case MonObjectType.MonMethodInputArgument:
                 {
                     var hierarchicalNode = node as IMonHierarchicalNodeInternal<MonTextId, IMonMethodInputArgument>;
                     if (hierarchicalNode != null)
@@ -826,7 +824,7 @@ namespace Briretec.Mos.Core.ObjectModel
                     break;
                 }
 
-                case MonObjectType.MethodOutputArgument:
+                case MonObjectType.MonMethodOutputArgument:
                 {
                     var hierarchicalNode = node as IMonHierarchicalNodeInternal<MonTextId, IMonMethodOutputArgument>;
                     if (hierarchicalNode != null)
@@ -1054,7 +1052,7 @@ namespace Briretec.Mos.Core.ObjectModel
         /// <exception cref="System.ArgumentException">The length of the specified identifiers (parameter "ids") and paths (parameter "paths") arrays is not same.</exception>
         /// <exception cref="System.InvalidOperationException">The object on the specified path does not exist.</exception>
         public static T[] Recreate<T, TID>(
-            IMonTrackingObject owner,
+            this IMonTrackingObject owner,
             IList<TID> ids,
             IList<MonStrongPath> paths,
             IMonContext context,
@@ -1122,7 +1120,7 @@ namespace Briretec.Mos.Core.ObjectModel
         /// </returns>
         /// <exception cref="InvalidOperationException">Could not find the source parent on the path</exception>
         public static T[] RecreateSpan<T, TID>(
-            IMonSummaryTrackingObject dest,
+            this IMonSummaryTrackingObject dest,
             [Annotations.CanBeNull] Func<IMonContext, TID, MonInstanceOptions, T> construct,
             IList<TID> ids,
             [Annotations.NotNull] MonStrongPath sourcePath, 
@@ -1282,7 +1280,7 @@ namespace Briretec.Mos.Core.ObjectModel
         /// <param name="path">The string path.</param>
         /// <param name="absolute">if set to <c>true</c> [absolute].</param>
         /// <returns>The weak path to tag.</returns>
-        public static MonWeakPath TransformToTagPath(string path, bool absolute = true)
+        public static MonWeakPath TransformToTagPath(this string path, bool absolute = true)
         {
             if (string.IsNullOrWhiteSpace(path))
             {
@@ -1329,7 +1327,7 @@ namespace Briretec.Mos.Core.ObjectModel
         /// <param name="path">The string path.</param>
         /// <returns></returns>
         /// <exception cref="ArgumentException">path</exception>
-        public static MonWeakPath TransformToTagGroupPath(string path)
+        public static MonWeakPath TransformToTagGroupPath(this string path)
         {
             // Null or empty gives the tag manager path alone, which means the root group, with no
             // exception.

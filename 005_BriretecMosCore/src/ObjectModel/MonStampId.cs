@@ -1,6 +1,5 @@
 using System;
 using Newtonsoft.Json;
-using Briretec.Common.Extensions;
 using Briretec.Common.Infrastructure.Errors;
 using Briretec.Mos.Core.Properties;
 

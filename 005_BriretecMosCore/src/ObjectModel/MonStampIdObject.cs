@@ -2,6 +2,7 @@ using System;
 using PostSharp.Extensibility;
 using Briretec.Mos.Core.ObjectModel.Collections;
 using Briretec.Mos.Core.Runtime;
+using Newtonsoft.Json;
 
 namespace Briretec.Mos.Core.ObjectModel
 {
@@ -18,10 +19,19 @@ namespace Briretec.Mos.Core.ObjectModel
         #region Implementation of IMonIndexInfoProvider
 
         /// <summary>
-        /// The object acts as its own index, so a container reads its key directly from the object.
+        /// Each object keeps its own position in every ordered container that holds it.
         /// </summary>
-        IMonIndexInfo IMonIndexInfoProvider.Index => this;
+        IMonIndexInfo IMonIndexInfoProvider.Index { get; } = new MonHybridIndexInfo(1);
 
         #endregion
+
+        protected MonStampIdObject([NotNull] IMonContext context, MonStampId id, MonInstanceOptions options) : base(context, id, options)
+        {
+        }
+
+        [JsonConstructor]
+        protected MonStampIdObject(MonStampId id, MonObjectStamp stamp) : base(id, stamp)
+        {
+        }
     }
 }

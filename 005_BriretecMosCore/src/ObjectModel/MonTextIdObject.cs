@@ -1,19 +1,15 @@
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.DataModel.Buffer;
-using Briretec.Mos.Core.Diagnostics;
-using Briretec.Mos.Core.Execution;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.ObjectModel.Collections;
-using Briretec.Mos.Core.ObjectModel.Customization;
-using Briretec.Mos.Core.ObjectModel.Reflection;
 using Briretec.Mos.Core.ObjectModel.References;
 using Briretec.Mos.Core.Runtime;
-using Briretec.Mos.Core.Serialization;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Core.Validation;
 using System;
 using System.Linq;
+using Newtonsoft.Json;
 
 namespace Briretec.Mos.Core.ObjectModel
 {
@@ -39,6 +35,15 @@ namespace Briretec.Mos.Core.ObjectModel
         IMonIndexInfo IMonIndexInfoProvider.Index
         {
             get;
+        } = new MonHybridIndexInfo(1);
+
+        protected MonTextIdObject([NotNull] IMonContext context, MonTextId id, MonInstanceOptions options) : base(context, id, options)
+        {
+        }
+
+        [JsonConstructor]
+        protected MonTextIdObject(MonTextId id, MonObjectStamp stamp) : base(id, stamp)
+        {
         }
 
         /// <summary>

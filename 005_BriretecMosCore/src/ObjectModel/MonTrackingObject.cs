@@ -638,6 +638,8 @@ namespace Briretec.Mos.Core.ObjectModel
 
         bool IMonTrackingObjectInternal.IsLocal => false;
 
+        long IMonTrackingObjectInternal.Generation => _generation;
+
         #endregion
 
         #region object defase
@@ -688,6 +690,7 @@ namespace Briretec.Mos.Core.ObjectModel
         #region fileds
 
         private readonly MonStateChain _state;
+        private long _generation = -1;
         private IMonContext _context;
         private TParent _parent;
 

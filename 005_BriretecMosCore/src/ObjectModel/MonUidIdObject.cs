@@ -1,4 +1,5 @@
 using Briretec.Mos.Core.ObjectModel.Collections;
+using Newtonsoft.Json;
 
 namespace Briretec.Mos.Core.ObjectModel
 {
@@ -14,5 +15,15 @@ namespace Briretec.Mos.Core.ObjectModel
         where TRTObject : Runtime.IMonRuntimeObject
         where TPrototype : IMonObjectPrototype
     {
+        IMonIndexInfo IMonIndexInfoProvider.Index { get; } = new MonHybridIndexInfo(1);
+
+        protected MonUidIdObject([NotNull] IMonContext context, MonUidId id, MonInstanceOptions options) : base(context, id, options)
+        {
+        }
+
+        [JsonConstructor]
+        protected MonUidIdObject(MonUidId id, MonObjectStamp stamp) : base(id, stamp)
+        {
+        }
     }
 }

@@ -1,12 +1,7 @@
 using System.Collections.Generic;
 using Briretec.Common;
-using Briretec.Common.Utility;
-using Briretec.Mos.Core.DataStrategies;
 using Briretec.Mos.Core.Json;
-using Briretec.Mos.Core.Localization;
 using Briretec.Mos.Core.Metadata;
-using Briretec.Mos.Core.NodeProtocols;
-using Briretec.Mos.Core.Objects;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.References;
 using Briretec.Mos.Core.Security;

@@ -37,6 +37,21 @@ namespace Briretec.Mos.Core.OpcUa
         
         #endregion
 
+        #region Constructors
+
+        internal MonOpcUaAlias(IMonContext context, MonNumericId id, MonInstanceOptions options)
+            : base(context, id, options)
+        {
+        }
+
+        [JsonConstructor]
+        private MonOpcUaAlias(MonNumericId id, MonObjectStamp stamp)
+            : base(id, stamp)
+        {
+        }
+
+        #endregion
+
         #region Persistent
         
         public const int DEFAULT_SOURCE_NAMESPACE_INDEX = -1;
@@ -72,10 +87,9 @@ namespace Briretec.Mos.Core.OpcUa
         #region Properties
 
         /// <summary>
-        /// Index information comes from the owning manager's alias collection, so this throws or
-        /// misreports if Manager is not yet set.
+        /// Keeps the index the alias has in each collection that holds it.
         /// </summary>
-        IMonIndexInfo IMonIndexInfoProvider.Index => Manager.Aliases;
+        IMonIndexInfo IMonIndexInfoProvider.Index { get; } = new MonHybridIndexInfo(1);
         
         /// <summary>
         /// ID is overridden only to attach the permission and caller-access attributes; storage

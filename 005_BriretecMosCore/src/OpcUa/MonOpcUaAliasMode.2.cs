@@ -13,6 +13,14 @@ namespace Briretec.Mos.Core.OpcUa
         /// <summary>
         /// Always execute alias and the node that was found first is used
         /// </summary>
-        Always
+        Always,
+
+        /// <summary>
+        /// Aliases are not used
+        /// </summary>
+        Off,
+
+        Legacy = IfNodeIdDoesntExist,
+        Multilevel = Always
     }
 }

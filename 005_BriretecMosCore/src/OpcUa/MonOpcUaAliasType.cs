@@ -13,6 +13,9 @@ namespace Briretec.Mos.Core.OpcUa
         /// <summary>
         /// Interpret the pattern and replacement strings as regular expressions to be applied the original NodeId string
         /// </summary>
-        Regex
+        Regex,
+
+        Equals = Simple,
+        RegEx = Regex
     }
 }

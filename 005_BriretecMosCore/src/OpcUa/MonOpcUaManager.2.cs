@@ -9,26 +9,18 @@ using Briretec.Common;
 
 
 using Briretec.Mos.Core;
-using Briretec.Mos.Core.Gates;
 using Briretec.Mos.Core.Infrastructure;
-using Briretec.Mos.Core.Inspection;
 
-using Briretec.Mos.Core.InputFramework.Binding;
 using Briretec.Mos.Core.Json;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.OpcUa.Runtime;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Core.Registry;
 using Briretec.Mos.Core.Security;
-using Briretec.Mos.Core.Search;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
-using Utility = Briretec.Common.Utility;
-using Briretec.Mos.Core.View;
 
-using Briretec.Mos.Core.Tagging;
 
 namespace Briretec.Mos.Core.OpcUa
 {

@@ -24,8 +24,8 @@ namespace Briretec.Mos.Core.OpcUa
 		#region Properties
 
 		/// <summary>
-		/// Each setting below stores its value only in Prototype and holds no copy of its own, so a
-		/// get always returns whatever the prototype currently holds. Changing one under the
+		/// Each setting below stores its value in its backing field, which names the setting through
+		/// MonAspectSettings, so a get returns the value last set. Changing one under the
 		/// "Startup Settings" category only edits the stored configuration. The setters do no range
 		/// checks, so zero or negative values pass through unchanged.
 		/// </summary>
@@ -36,10 +36,10 @@ namespace Briretec.Mos.Core.OpcUa
 		[MonCallerAccess(IsAllowed = true)]
 		public int MaxSessionCount
 		{
-			get => Prototype.MaxSessionCount;
+			get => _maxSessionCount;
 			set
 			{
-				Prototype.MaxSessionCount = value;
+				_maxSessionCount = value;
 			}
 		}
 
@@ -54,10 +54,10 @@ namespace Briretec.Mos.Core.OpcUa
 		[MonCallerAccess(IsAllowed = true)]
 		public bool BrowseTagProperties
 		{
-			get => Prototype.BrowseTagProperties;
+			get => _browseTagProperties;
 			set
 			{
-				Prototype.BrowseTagProperties = value;
+				_browseTagProperties = value;
 			}
 		}
 
@@ -68,10 +68,10 @@ namespace Briretec.Mos.Core.OpcUa
 		[MonCallerAccess(IsAllowed = true)]
 		public bool BrowseTagGroupProperties
 		{
-			get => Prototype.BrowseTagGroupProperties;
+			get => _browseTagGroupProperties;
 			set
 			{
-				Prototype.BrowseTagGroupProperties = value;
+				_browseTagGroupProperties = value;
 			}
 		}
 
@@ -86,10 +86,10 @@ namespace Briretec.Mos.Core.OpcUa
 		[MonCallerAccess(IsAllowed = true)]
 		public int ChannelLifetime
 		{
-			get => Prototype.ChannelLifetime;
+			get => _channelLifetime;
 			set
 			{
-				Prototype.ChannelLifetime = value;
+				_channelLifetime = value;
 			}
 		}
 
@@ -100,10 +100,10 @@ namespace Briretec.Mos.Core.OpcUa
 		[MonCallerAccess(IsAllowed = true)]
 		public int OperationTimeout
 		{
-			get => Prototype.OperationTimeout;
+			get => _operationTimeout;
 			set
 			{
-				Prototype.OperationTimeout = value;
+				_operationTimeout = value;
 			}
 		}
 
@@ -114,10 +114,10 @@ namespace Briretec.Mos.Core.OpcUa
 		[MonCallerAccess(IsAllowed = true)]
 		public int MaxStringLength
 		{
-			get => Prototype.MaxStringLength;
+			get => _maxStringLength;
 			set
 			{
-				Prototype.MaxStringLength = value;
+				_maxStringLength = value;
 			}
 		}
 
@@ -128,10 +128,10 @@ namespace Briretec.Mos.Core.OpcUa
 		[MonCallerAccess(IsAllowed = true)]
 		public int MaxByteStringLength
 		{
-			get => Prototype.MaxByteStringLength;
+			get => _maxByteStringLength;
 			set
 			{
-				Prototype.MaxByteStringLength = value;
+				_maxByteStringLength = value;
 			}
 		}
 
@@ -142,10 +142,10 @@ namespace Briretec.Mos.Core.OpcUa
 		[MonCallerAccess(IsAllowed = true)]
 		public int MaxArrayLength
 		{
-			get => Prototype.MaxArrayLength;
+			get => _maxArrayLength;
 			set
 			{
-				Prototype.MaxArrayLength = value;
+				_maxArrayLength = value;
 			}
 		}
 
@@ -161,10 +161,10 @@ namespace Briretec.Mos.Core.OpcUa
 		[MonCallerAccess(IsAllowed = true)]
 		public int MaxMessageSize
 		{
-			get => Prototype.MaxMessageSize;
+			get => _maxMessageSize;
 			set
 			{
-				Prototype.MaxMessageSize = value;
+				_maxMessageSize = value;
 			}
 
 		}
@@ -176,10 +176,10 @@ namespace Briretec.Mos.Core.OpcUa
 		[MonCallerAccess(IsAllowed = true)]
 		public int MaxBufferSize
 		{
-			get => Prototype.MaxBufferSize;
+			get => _maxBufferSize;
 			set
 			{
-				Prototype.MaxBufferSize = value;
+				_maxBufferSize = value;
 			}
 		}
 
@@ -194,10 +194,10 @@ namespace Briretec.Mos.Core.OpcUa
 		[MonCallerAccess(IsAllowed = true)]
 		public int SecurityTokenLifetime
 		{
-			get => Prototype.SecurityTokenLifetime;
+			get => _securityTokenLifetime;
 			set
 			{
-				Prototype.SecurityTokenLifetime = value;
+				_securityTokenLifetime = value;
 			}
 		}
 

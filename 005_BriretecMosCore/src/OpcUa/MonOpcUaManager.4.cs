@@ -1,13 +1,9 @@
-using Briretec.Mos.Core.ComponentModel;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.Json;
 using Briretec.Mos.Core.Metadata;
-using Briretec.Mos.Core.Models;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.OpcUa.Runtime;
-using Briretec.Mos.Core.OpcUa.Values;
 using Briretec.Mos.Core.Permissions;
-using Briretec.Mos.Core.Querying;
 using Briretec.Mos.Core.Security;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Validation;
@@ -16,7 +12,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Web;
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.DataModel.Aliases;
 using Briretec.Mos.Core.Runtime;
 
 namespace Briretec.Mos.Core.OpcUa;

@@ -21,7 +21,6 @@ namespace Briretec.Mos.Core.OpcUa
     /// <summary>
     /// OPC UA Interface Manager.
     /// </summary>
-    [MonObjectMetadataAttribute(typeof(MonObjectMetadata), "OpcUaProperties", "OpcUaPropertiesOrder")]
     public sealed partial class MonOpcUaManager : 
         MonManagerBase<IMonRuntimeOpcUaManager, MonOpcUaManagerPrototype>,
         IMonHierarchicalNodeInternal<MonThumbprintId, MonX509Certificate>,
@@ -41,8 +40,8 @@ namespace Briretec.Mos.Core.OpcUa
         [MonSubCategory(@"Historical Access")]
         public long MinHistoryProcessingInterval
         {
-            get { return Get<long>(); }
-            set { Set(value); }
+            get { return _minHistoryProcessingInterval; }
+            set { _minHistoryProcessingInterval = value; }
         }
 
         [MonCallerAccess(IsAllowed = true)]
@@ -53,8 +52,8 @@ namespace Briretec.Mos.Core.OpcUa
         [MonSubCategory(@"Historical Access")]
         public long MaxHistoryTimeDomain
         {
-            get { return Get<long>(); }
-            set { Set(value); }
+            get { return _maxHistoryTimeDomain; }
+            set { _maxHistoryTimeDomain = value; }
         }
 
         [MonChildContainer]

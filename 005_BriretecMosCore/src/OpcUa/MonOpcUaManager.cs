@@ -82,9 +82,6 @@ namespace Briretec.Mos.Core.OpcUa
         public const bool DEFAULT_BROWSE_TAG_PROPERTIES = false;
         public const MonConfigurationMethodsAccessMode DEFAULT_CONFIGURATION_METHODS_ACCESS_MODE = MonConfigurationMethodsAccessMode.NotAllowed;
 
-        private bool _isTcpEnabled;
-        private bool _allowAnonymousLogin;
-        private ushort _tcpPort;
 
         private MonX509CertificateCollection _certificateCollection;
         private MonOpcUaSecurityPolicyCollection _securityPolicyCollection;
@@ -92,82 +89,44 @@ namespace Briretec.Mos.Core.OpcUa
 
         private MonOpcUaAliasCollection _aliasCollection;
 
-        private int _maxNotificationQueueSize;
-        private int _maxMessageQueueSize;
-        private int _maxNotificationsPerPublish;
-        private int _minSessionTimeout;
-        private int _maxSessionTimeout;
-        private int _maxSessionCount;
-        private int _channelLifetime;
-        private int _operationTimeout;
-        private int _maxStringLength;
-        private int _maxByteStringLength;
-        private int _maxArrayLength;
-        private int _maxMessageSize;
-        private int _maxBufferSize;
-        private int _securityTokenLifetime;
-        private string _tcpEndpointUrl;
-        private MonX509Bundle _serverCertificate;
-        private MonServerObjectsAccessMode _serverObjectsAccessMode;
-        private bool _allowAnonymousServerObjectsAccess;
         private bool _suspendRestart;
-        private bool _browseTagProperties;
         public const bool DEFAULT_BROWSE_TAG_GROUP_PROPERTIES = false;
-        private bool _browseTagGroupProperties;
         public const bool DEFAULT_BROWSE_TIME_SERIES_PROPERTIES = false;
-        private bool _browseTimeSeriesProperties;
         public const bool DEFAULT_BROWSE_TIME_SERIES_GROUP_PROPERTIES = false;
-        private bool _browseTimeSeriesGroupProperties;
         public const bool DEFAULT_BROWSE_EXPRESSION_PROPERTIES = false;
-        private bool _browseExpressionProperties;
         public const bool DEFAULT_BROWSE_EXPRESSION_GROUP_PROPERTIES = false;
-        private bool _browseExpressionGroupProperties;
         public const int DEFAULT_MAX_BROWSE_CONTINUATION_POINTS = 10;
-        private int _maxBrowseContinuationPoints;
         /// <summary>
         /// 10000 ms is a minimum subscription lifetime of 10 s. The maximum of 3600000 ms is 1
         /// hour.
         /// </summary>
         public const int DEFAULT_MIN_SUBSCRIPTION_LIFETIME = 10000;
-        private int _minSubscriptionLifetime;
         public const int DEFAULT_MAX_SUBSCRIPTION_LIFETIME = 3600000;
-        private int _maxSubscriptionLifetime;
         /// <summary>
         /// The publishing interval defaults to the range 100 ms to 3600000 ms (1 hour). 100 is also
         /// the lowest allowed minimum.
         /// </summary>
         public const int DEFAULT_MIN_PUBLISHING_INTERVAL = 100;
-        private int _minPublishingInterval;
         public const int DEFAULT_MAX_PUBLISHING_INTERVAL = 3600000;
-        private int _maxPublishingInterval;
         /// <summary>
         /// 0 puts no lower limit on the sampling interval.
         /// </summary>
         public const int DEFAULT_MIN_SAMPLING_INTERVAL = 0;
-        private int _minSamplingInterval;
         public const bool DEFAULT_AUTO_ADD_CLIENT_CERTIFICATE = true;
-        private bool _autoAddClientCertificate;
         public const MonSslVerificationMode DEFAULT_CLIENT_CERTIFICATE_VERIFICATION_MODE = MonSslVerificationMode.CertificateThumbprint;
-        private MonSslVerificationMode _clientCertificateVerificationMode;
         public const MonOpcUaAliasMode DEFAULT_ALIAS_MODE = MonOpcUaAliasMode.IfNodeIdDoesntExist;
-        private MonOpcUaAliasMode _aliasMode;
         public const int DEFAULT_ALIAS_MAX_EXECUTION_TIME = 1000;
-        private int _aliasMaxExecutionTime;
         public const int DEFAULT_MAX_SUBSCRIPTION_COUNT = 100;
-        private int _maxSubscriptionCount;
         public const int DEFAULT_MAX_HISTORY_CONTINUATION_POINTS = 10;
-        private int _maxHistoryContinuationPoints;
         /// <summary>
         /// The history processing interval is a long, in milliseconds per its display name.
         /// </summary>
         public const long DEFAULT_MIN_HISTORY_PROCESSING_INTERVAL = 0L;
-        private long _minHistoryProcessingInterval;
         /// <summary>
         /// Declared as int, but the backing field _maxHistoryTimeDomain is a long. The display name
         /// gives the unit as minutes.
         /// </summary>
         public const int DEFAULT_MAX_HISTORY_TIME_DOMAIN = 0;
-        private long _maxHistoryTimeDomain;
 
         public const string MAX_BROWSE_CONTINUATION_POINTS_DISPLAY_NAME = "Max. Browse Continuation Points";
         /// <summary>
@@ -253,6 +212,19 @@ namespace Briretec.Mos.Core.OpcUa
         IMonObjectCollection<MonNumericId, MonOpcUaAlias> IMonHierarchicalNodeInternal<MonNumericId, MonOpcUaAlias>.Collection => _aliasCollection;
         #endregion
 
+        #region Constructors
+
+        /// <summary>
+        /// The context holds one OPC UA manager, always under OpcUaManagerId; its settings and
+        /// child collections come from FillCore.
+        /// </summary>
+        internal MonOpcUaManager([NotNull] IMonContext context, MonInstanceOptions options)
+            : base(context, OpcUaManagerId, options)
+        {
+        }
+
+        #endregion
+
         #region Methods
 
         protected override void ChildItemsChangedCoreHandler(
@@ -312,10 +284,11 @@ namespace Briretec.Mos.Core.OpcUa
         {
             base.StateChangingCore(e);
 
-            // Only Modified states caused by a failure or a forced change mark the server for
-            // restart. Ordinary edits and other sources leave the restart token as it is.
+            // Only Modified states caused by an undo (a failed change rolled back) or a forced change
+            // mark the server for restart. Ordinary edits and other sources leave the restart token
+            // as it is.
             if (e.Next.State == MonObjectState.Modified &&
-                   (e.Source == MonStateChangedSource.Failure ||
+                   (e.Source == MonStateChangedSource.Undo ||
                     e.Source == MonStateChangedSource.Forced))
             {
                 GenerateRestartToken();

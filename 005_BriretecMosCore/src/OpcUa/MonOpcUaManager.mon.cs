@@ -8,7 +8,6 @@ namespace Briretec.Mos.Core.OpcUa {
   /// <summary>
   /// Represents a manager of opc ua server.
   /// </summary>
-  [MonObjectMetadata(typeof(MonObjectMetadata), "OpcUaProperties", "OpcUaPropertiesOrder")]
   public sealed partial class MonOpcUaManager : MonManagerBase<IMonRuntimeOpcUaManager, MonOpcUaManagerPrototype> {
     /// <summary>
     /// Each backing field is tied through RelatedProperties to the public property named in the

@@ -105,7 +105,7 @@ namespace Briretec.Mos.Core.OpcUa
             if (e.Next.State == MonObjectState.Modified)
             {
                 // We have a change caused by properly updating
-                if ((e.Source == MonStateChangedSource.Public) ||
+                if ((e.Source == MonStateChangedSource.New) ||
                     (e.Source == MonStateChangedSource.Forced))
                 {
                     // Now we want to ensure that the other side of the connection is forced to reconnect.

@@ -23,6 +23,9 @@ namespace Briretec.Mos.Core.OpcUa
         /// <summary>
         /// Perform the operations on the server objects transparently.
         /// </summary>
-        ReadWrite
+        ReadWrite,
+
+        None = NotAllowed,
+        Read = ReadOnly
     }
 }

@@ -89,6 +89,32 @@ namespace Briretec.Mos.Core.OpcUa
 
         protected override IMonRuntimeObject GetRuntimeInstanceImpl() => new MonRuntimeX509Certificate(this);
 
+        /// <summary>
+        /// Keeps the index the certificate has in each collection that holds it.
+        /// </summary>
+        IMonIndexInfo IMonIndexInfoProvider.Index { get; } = new MonHybridIndexInfo(1);
+
+        /// <summary>
+        /// A certificate is named by its thumbprint; the other fields are read from cert.
+        /// </summary>
+        internal MonX509Certificate(IMonContext context, [NotNull] X509Certificate2 cert, bool isTrusted, MonInstanceOptions options)
+            : base(context, new MonThumbprintId(cert.Thumbprint), options)
+        {
+            InitializeFromCert(cert);
+            IsTrusted = isTrusted;
+        }
+
+        /// <summary>
+        /// Json.NET restores a certificate from its stored RawData; IsTrusted is set afterwards
+        /// through its setter.
+        /// </summary>
+        [JsonConstructor]
+        private MonX509Certificate(MonThumbprintId id, MonObjectStamp stamp, byte[] rawData)
+            : base(id, stamp)
+        {
+            InitializeFromCert(new X509Certificate2(rawData));
+        }
+
         #region Properties
 
         /// <summary>

@@ -1,5 +1,5 @@
 using System;
-using JetBrains.Annotations;
+using Briretec.Mos.Core.Annotations;
 
 namespace Briretec.Mos.Core.Properties
 {

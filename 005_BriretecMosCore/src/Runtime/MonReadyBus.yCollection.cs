@@ -11,7 +11,11 @@ namespace Briretec.Mos.Core.Runtime {
     /// </summary>
     public enum MonReadyBusyRemoveCause {
         MoveOrUpdate,
-        Kill
+        Kill,
+        Dead = Kill,
+        RemoveCauseTagIsDead = Kill,
+        Detached = MoveOrUpdate,
+        NewValueReceived = MoveOrUpdate
     }
 
     public enum MonReadyBusyState {

@@ -20,7 +20,7 @@ namespace Briretec.Mos.Core.Runtime
             // Scans only loaded assemblies whose name contains "Briretec" and which pass the
             // signature check; assemblies loaded later are not scanned.
             var assemblies = AppDomain.CurrentDomain.GetAssemblies().Where(x => x.GetName().Name.Contains("Briretec") &&
-                                                                                x.IsBriretecSignedAssembly()).ToArray();
+                                                                                BriretecUtils.IsBriretecSignedAssembly(x)).ToArray();
             foreach (var assembly in assemblies)
             {
                 var instanceResolver = (MonRuntimeInstanceResolverAttribute)assembly.GetCustomAttributes(typeof(MonRuntimeInstanceResolverAttribute), false).FirstOrDefault();

@@ -1,21 +1,10 @@
 namespace Briretec.Mos.Core.Runtime
 {
-	using Briretec.Mos.Core.Alarming;
-	using Briretec.Mos.Core.Channels;
 	using Briretec.Mos.Core.DataAddress;
-	using Briretec.Mos.Core.DataItems;
 	using Briretec.Mos.Core.DataModel;
-	using Briretec.Mos.Core.Drivers;
-	using Briretec.Mos.Core.Diagnostics;
-	using Briretec.Mos.Core.Editors;
-	using Briretec.Mos.Core.Expressions;
-	using Briretec.Mos.Core.Jobs;
-	using Briretec.Mos.Core.Log;
 	using Briretec.Mos.Core.ObjectModel;
-	using Briretec.Mos.Core.Triggers;
 	using Briretec.Mos.Core.Utils;
 	using Briretec.Mos.Core.Properties;
-	using Briretec.Mos.Core.OpcUa.Nodes;
 
 	/// <summary>
 	/// Runtime wrapper for a manager; starting and stopping do nothing beyond what the base class

@@ -43,7 +43,7 @@ namespace Briretec.Mos.Core.Runtime
             _creator = creator;
 
             // Only server contexts may host runtime objects.
-            if (_creator.Context is IMonServerContext == false) throw new NotSupportedException();
+            if (((IMonContextDependent)_creator).Context is IMonServerContext == false) throw new NotSupportedException();
 
             if (_creator.Stamp == null) throw new ArgumentException(nameof(_creator));
 
@@ -70,7 +70,7 @@ namespace Briretec.Mos.Core.Runtime
 
             switch (e.Next.State)
             {
-                case MonObjectState.Activated:
+                case MonObjectState.Modified:
                 {
                     _mustUpdate = true;
                     break;
@@ -338,9 +338,9 @@ namespace Briretec.Mos.Core.Runtime
         }
 
         [PublicAPI]
-        public IMonContext Context => _creator.Context;
+        public IMonContext Context => ((IMonContextDependent)_creator).Context;
 
-        public long SerialNumber => _creator.MetaInfo.SerialNumber;
+        public long SerialNumber => ((IMonProvideObjectMetaInfo)_creator).MetaInfo.SerialNumber;
 
         protected override void OnChildDetached(IMonRuntimeObject child)
         {

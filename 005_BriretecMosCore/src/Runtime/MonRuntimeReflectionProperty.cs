@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 
 namespace Briretec.Mos.Core.Runtime
@@ -20,6 +21,15 @@ namespace Briretec.Mos.Core.Runtime
 
             TargetProperty = targetProperty;
         }
+
+        protected MonRuntimeReflectionProperty(IMonRuntimeObject owner, PropertyInfo targetProperty,
+            IEnumerable<Enum> accessPermissions, Func<object, object> convertTo, Func<object, object> convertBack)
+            : base(owner, accessPermissions, convertTo, convertBack)
+        {
+            TargetProperty = targetProperty ?? throw new ArgumentNullException(nameof(targetProperty));
+        }
+
+        protected PropertyInfo _targetProperty => TargetProperty;
 
 
         public override string Name => TargetProperty.Name;

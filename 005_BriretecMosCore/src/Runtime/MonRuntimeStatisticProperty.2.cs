@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using Briretec.Mos.Core.Runtime.Interfaces;
 using Briretec.Mos.Core.Transactions;
 
 namespace Briretec.Mos.Core.Runtime

@@ -1,3 +1,5 @@
+using DiffMatchPatch;
+
 namespace Briretec.Mos.Core.Scripts
 {
     /// <summary>

@@ -2,15 +2,12 @@ using System;
 using System.ComponentModel;
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.Collections;
-using Briretec.Mos.Core.Collections.Generic;
 using Briretec.Mos.Core.DataModel.Buffer;
 using Briretec.Mos.Core.Infrastructure;
-using Briretec.Mos.Core.Logging;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.References;
 using Briretec.Mos.Core.Permissions;
-using Briretec.Mos.Core.Resources;
 using Briretec.Mos.Core.Scripts.Runtime;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Transactions;
@@ -103,7 +100,7 @@ namespace Briretec.Mos.Core.Scripts
         [MonAspectSettings( RelatedProperties= new [] { nameof(Source) } )]
         private MonTag _source;
 
-		protected MonDataTrigger( IMonContext context, MonTextId id, MonTag source, MonInstanceOptions options)
+		internal MonDataTrigger( IMonContext context, MonTextId id, MonTag source, MonInstanceOptions options)
 			: base(context, id, options )
 		{
             // A data trigger cannot exist without a tag, so both constructors reject a null

@@ -8,9 +8,9 @@ namespace Briretec.Mos.Core.Scripts
         internal MonDataTriggerPrototype(MonDataTrigger original, MonPrototypeSettings settings)
             : base(original, settings)
         {
-            // The source path is captured only in Create mode; in other modes Path stays null
-            // unless set by deserialization.
-            if (settings.Mode == MonPrototypingMode.Create)
+            // The source path is captured only in Deep mode, the mode copies are made in; in other
+            // modes Path stays null unless set by deserialization.
+            if (settings.Mode == MonPrototypeMode.Deep)
             {
                 Path = MonPathUtils.GetObjectWeakPath(original.Source);
             }

@@ -1,7 +1,5 @@
 using Briretec.Common.Infrastructure.Errors;
-using Briretec.Common.Primitives;
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.Constants;
 using Briretec.Mos.Core.DataModel.Buffer;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Infrastructure;

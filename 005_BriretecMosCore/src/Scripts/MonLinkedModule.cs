@@ -39,9 +39,26 @@ namespace Briretec.Mos.Core.Scripts
 				// When the referenced module is reset, this link drops itself from its holder
 				// instead of keeping a null module.
 				case "_module":
-					Parent.Exclude(this);
+					Parent.Exclude(new[] { this });
 					break;
 			}
+		}
+
+		/// <summary>
+		/// A link is named by the stamp of the module it links, so one module is linked to a holder
+		/// at most once.
+		/// </summary>
+		internal MonLinkedModule(IMonContext context, [NotNull] MonModule module, MonInstanceOptions options)
+			: base(context, MonStampId.CreateFrom(module), options)
+		{
+			_module = module;
+		}
+
+		[JsonConstructor]
+		private MonLinkedModule(MonStampId id, MonObjectStamp stamp, MonModule module)
+			: base(id, stamp)
+		{
+			_module = module;
 		}
 
 		#region Runtime

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
+using DiffMatchPatch;
 using System.Linq.Expressions;
 using System.Reflection;
 using Briretec.Mos.Core.Aspects;
@@ -25,7 +26,7 @@ namespace Briretec.Mos.Core.Scripts {
     [MonAspectSettings(RelatedProperties = new[] { "Code" })]
     private string _code = string.Empty;
 
-    protected MonModule(IMonContext context, MonTextId id, MonInstanceOptions options) : base(context, id, options) {
+    internal MonModule(IMonContext context, MonTextId id, MonInstanceOptions options) : base(context, id, options) {
     }
 
     protected MonModule(MonTextId id, MonObjectStamp stamp) : base(id, stamp) {

@@ -1,9 +1,9 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Briretec.Mos.Core.Annotations;
-using Briretec.Mos.Core.CommonSchema.Scripts;
 using Briretec.Mos.Core.ObjectModel;
 using Newtonsoft.Json;
+using PostSharp.Patterns.Model;
 
 namespace Briretec.Mos.Core.Scripts
 {

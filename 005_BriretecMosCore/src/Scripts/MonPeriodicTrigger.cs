@@ -53,7 +53,7 @@ namespace Briretec.Mos.Core.Scripts {
 		[MonAspectSettings(RelatedProperties = new string[] { nameof(Interval) })]
 		private uint _interval = DEFAULT_INTERVAL;
 
-		private MonPeriodicTrigger(IMonContext context, MonTextId id, uint interval, MonInstanceOptions options) : base(context, id, options) {
+		internal MonPeriodicTrigger(IMonContext context, MonTextId id, uint interval, MonInstanceOptions options) : base(context, id, options) {
 			Interval = interval;
 		}
 

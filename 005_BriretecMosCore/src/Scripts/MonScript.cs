@@ -2,10 +2,12 @@ namespace Briretec.Mos.Core.Scripts
 {
     using System.ComponentModel;
     using System.Linq;
+    using DiffMatchPatch;
 
     using Aspects;
     using Common;
-    using Runtime;
+    using Briretec.Mos.Core.Runtime;
+    using ObjectModel;
     using Security;
 
     /// <summary>

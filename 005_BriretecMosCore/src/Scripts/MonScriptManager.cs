@@ -9,10 +9,8 @@ using Briretec.Mos.Core.GroupActions;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.Collections;
-using Briretec.Mos.Core.ObjectModel.Description;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Core.Resources;
 using Briretec.Mos.Core.Scripts.Runtime;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
@@ -24,7 +22,7 @@ namespace Briretec.Mos.Core.Scripts
     ///   Root element of the script object's tree.
     /// </summary>
     public sealed class MonScriptManager : MonManagerBase<MonRuntimeScriptManager, MonManagerPrototype<MonScriptManager>>,
-        IMonExpressionGroupInternal
+        IMonExpressionGroupInternal, IMonHierarchicalNodeInternal<MonTextId, MonModule>, IMonHierarchicalNode<MonModule>
     {
         #region Statements
 
@@ -119,6 +117,19 @@ namespace Briretec.Mos.Core.Scripts
         {
             add { GroupsChanged += value; }
             remove { GroupsChanged -= value; }
+        }
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// The context holds one script manager, always under ScriptManagerId; its collections come
+        /// from FillCore.
+        /// </summary>
+        internal MonScriptManager([NotNull] IMonContext context, MonInstanceOptions options)
+            : base(context, ScriptManagerId, options)
+        {
         }
 
         #endregion

@@ -1,4 +1,5 @@
 using System.Linq;
+using DiffMatchPatch;
 
 namespace Briretec.Mos.Core.Scripts {
 	public static class MonScriptUtils {

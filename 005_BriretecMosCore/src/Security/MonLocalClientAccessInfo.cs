@@ -8,15 +8,12 @@ using PostSharp.Patterns.Contracts;
 using PostSharp.Patterns.Model;
 using Briretec.Common.Infrastructure.Errors;
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.Contracts;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.ObjectModel.Bindings;
 using Briretec.Mos.Core.ObjectModel.References;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Core.Roles.Runtime;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Scripts;
 using Briretec.Mos.Core.Security.Runtime;
@@ -42,6 +39,19 @@ namespace Briretec.Mos.Core.Security
         /// </summary>
         [MonAspectSettings(RelatedProperties = new[] { nameof(Role) })]
         private MonRole _role;
+
+        internal MonLocalClientAccessInfo(IMonContext context, [NotNull] MonRole role, MonInstanceOptions options)
+            : base(context, MonStampId.CreateFrom(role), options)
+        {
+            _role = role;
+        }
+
+        [Newtonsoft.Json.JsonConstructor]
+        private MonLocalClientAccessInfo(MonStampId id, MonObjectStamp stamp, MonRole role)
+            : base(id, stamp)
+        {
+            _role = role;
+        }
 
         /// <summary>
         /// Child collection changes are never expected on an access entry, which holds no child

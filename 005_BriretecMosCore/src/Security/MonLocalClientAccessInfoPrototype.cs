@@ -104,7 +104,7 @@ namespace Briretec.Mos.Core.Security
                 Permissions
             });
 
-            return itemsToHash.ToArray().GetCustomHashCode();
+            return BriretecUtils.GetCustomHashCode(itemsToHash);
         }
 
         public MonWeakPath RolePath { get; private set; }

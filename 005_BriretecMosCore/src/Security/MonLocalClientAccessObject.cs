@@ -134,6 +134,14 @@ namespace Briretec.Mos.Core.Security
         [MonCallerAccess]
         [MonPermission(IsDynamic = true)]
         [DisplayName("Delete permission(s)")]
+        private void DeletePermissions(IList<MonStampId> ids, IList<MonObjectStamp> stamps)
+        {
+            _localClientPermissions?.RemoveItems(ids, stamps);
+        }
+
+        [MonCallerAccess]
+        [MonPermission(IsDynamic = true)]
+        [DisplayName("Delete permission(s)")]
         protected void DeletePermissions(int index, int count, MonObjectStamp uid)
         {
             // Does nothing when no collection exists.

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Briretec.Common.Extensions;
 using Briretec.Mos.Core.ObjectModel;
 
 namespace Briretec.Mos.Core.Security

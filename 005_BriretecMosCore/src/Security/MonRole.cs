@@ -1,5 +1,4 @@
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.Harmony;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.ObjectModel;

@@ -594,6 +594,14 @@ namespace Briretec.Mos.Core.Security
     public static readonly MonTextId SecurityManagerId =
       new MonTextId("SecurityManager");
 
+    /// <summary>
+    /// The context holds one such manager, always under SecurityManagerId.
+    /// </summary>
+    internal MonSecurityManager([NotNull] IMonContext context, MonInstanceOptions options)
+        : base(context, SecurityManagerId, options)
+    {
+    }
+
     #endregion Public Constants
   }
 }

@@ -23,6 +23,25 @@ namespace Briretec.Mos.Core.Security
         [MonObjectReference, MonAspectSettings(RelatedProperties = new[] {nameof(Role)})]
         private MonRole _role;
 
+        internal MonUserRole(IMonContext context, MonRole role, MonInstanceOptions options)
+            : base(context, MonStampId.CreateFrom(role), options)
+        {
+            _role = role;
+        }
+
+        private MonUserRole(MonRole role, MonObjectStamp stamp)
+            : base(MonStampId.CreateFrom(role), stamp)
+        {
+            _role = role;
+        }
+
+        [Newtonsoft.Json.JsonConstructor]
+        private MonUserRole(MonStampId id, MonObjectStamp stamp, MonRole role)
+            : base(id, stamp)
+        {
+            _role = role;
+        }
+
         protected override void ChildItemsChangedCoreHandler
             (object sender, IMonCollectionChangedArgs<IMonTrackingObject> args)
         {

@@ -2,7 +2,6 @@ using System;
 using Briretec.Common.Infrastructure.Errors;
 using Briretec.Common.Utils;
 using Briretec.Mos.Core.Devices;
-using Briretec.Mos.Core.Licensing;
 using Briretec.Mos.Core.Properties;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Transactions;

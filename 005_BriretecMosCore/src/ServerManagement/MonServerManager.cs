@@ -2,17 +2,13 @@ using System;
 using System.ComponentModel;
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.DataModel;
-using Briretec.Mos.Core.Events;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Permissions;
-using Briretec.Mos.Core.ProtocolDrivers;
 using Briretec.Mos.Core.Properties;
 using Briretec.Mos.Core.ServerManagement.Runtime;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
-using Briretec.Common.Enumerable;
-using Briretec.Common.SerializationHelper;
 using Newtonsoft.Json;
 
 namespace Briretec.Mos.Core.ServerManagement
@@ -30,6 +26,14 @@ namespace Briretec.Mos.Core.ServerManagement
 		/// This is the fixed text identifier of the single server manager instance.
 		/// </summary>
 		public static readonly MonTextId MonServerManagerId = new MonTextId("ServerManager");
+
+		/// <summary>
+		/// The context holds one such manager, always under MonServerManagerId.
+		/// </summary>
+		internal MonServerManager([NotNull] IMonContext context, MonInstanceOptions options)
+		    : base(context, MonServerManagerId, options)
+		{
+		}
 
 		/// <summary>
 		/// <para><i>en:</i> The default web API access mode.</para>

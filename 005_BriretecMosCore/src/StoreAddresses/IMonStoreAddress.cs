@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 namespace Briretec.Mos.Core.StoreAddresses
 {
     public interface IMonStoreAddress :
-        IMonCommonStoreAddress, IMonUniqueObject<MonSingleId>,
+        IMonCommonStoreAddress, IMonUniqueObject<MonSingleId>, IMonSummaryTrackingObject,
         IMonNotifyPropertyChanging, IComparable, IComparable<IMonStoreAddress>, IMonDisplayTextPresenter,
         IMonCommonDisplayTextPresenter
     {

@@ -1,12 +1,8 @@
 using System;
 using System.ComponentModel;
-using Briretec.Common.Exceptions;
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.CodeReference;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Core.ProtocolDrivers;
-using Briretec.Mos.Core.ServerInstance;
 using Briretec.Mos.Core.StoreAddresses.Runtime;
 using Briretec.Mos.Core.Transactions;
 

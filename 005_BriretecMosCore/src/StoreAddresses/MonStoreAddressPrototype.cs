@@ -2,16 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Briretec.Mos.Core.AddressSelectors;
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.CodeReference;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Core.ProtocolDrivers;
 using Briretec.Mos.Core.Runtime.History;
 using Briretec.Mos.Core.StoreAddresses.Runtime;
 using Briretec.Mos.Core.Utils;
-using Briretec.Mos.Core.Utils.Ranges;
 using Briretec.Common.Utils;
 
 namespace Briretec.Mos.Core.StoreAddresses
@@ -147,7 +143,7 @@ namespace Briretec.Mos.Core.StoreAddresses
 	        // the order they were added.
 	        var tmp = new List<object>();
 	        GetHashCodeCore(tmp);
-	        return tmp.ToArray().GetCustomHashCode();
+	        return BriretecUtils.GetCustomHashCode(tmp);
         }
         #endregion
 	}

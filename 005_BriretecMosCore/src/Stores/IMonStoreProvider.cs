@@ -8,7 +8,7 @@ using Newtonsoft.Json;
 
 namespace Briretec.Mos.Core.Stores
 {
-    public interface IMonStoreProvider : IMonCommonStoreProvider, IMonTextIdObject,
+    public interface IMonStoreProvider : IMonCommonStoreProvider, IMonTextIdObject, IMonSummaryTrackingObject,
         IMonNotifyPropertyChanging, IMonIndexInfoProvider
     {
         /// <summary>
@@ -20,7 +20,7 @@ namespace Briretec.Mos.Core.Stores
         /// <summary>
         /// NotNull applies to the array itself, not to its elements.
         /// </summary>
-        bool IsSupportedAddressTypes([NotNull] Type[] addressTypes);
+        bool IsSupportedAddressTypes([NotNull] params Type[] addressTypes);
 
         IMonStoreAddressPrototype GetDefaultStoreAddress(MonTimeSeries timeSeries, MonPrototypeSettings settings);
 

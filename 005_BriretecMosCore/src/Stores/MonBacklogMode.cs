@@ -8,5 +8,11 @@ namespace Briretec.Mos.Core.Stores
         None,
 
         Cyclic,
+
+        /// <summary>
+        /// No backlog on disk: a full memory buffer drops its oldest samples and says so in the
+        /// log.
+        /// </summary>
+        Overwrite,
     }
 }

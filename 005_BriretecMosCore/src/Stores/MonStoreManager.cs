@@ -24,6 +24,14 @@ namespace Briretec.Mos.Core.Stores
     {
         public static readonly MonTextId StoreManagerId = new MonTextId("StoreManager");
 
+        /// <summary>
+        /// The context holds one such manager, always under StoreManagerId.
+        /// </summary>
+        internal MonStoreManager([NotNull] IMonContext context, MonInstanceOptions options)
+            : base(context, StoreManagerId, options)
+        {
+        }
+
         private MonStoreProviderCollection _storeProviderCollection;
 
         /// <summary>
@@ -279,7 +287,7 @@ namespace Briretec.Mos.Core.Stores
         [MonPermission(MonStorePermissions.CreateStore | MonStorePermissions.UpdateStore)]
         [DisplayName("Copy data store")]
         public IMonStoreProvider CopyStoreProvider(MonTextId id, MonStrongPath path) =>
-            this.Recreate(
+            this.Recreate<IMonStoreProvider, MonTextId>(
                 new[] {id}, new[] {path}, Context, MonPrototypeSettings.Deep)[0];
 
         [MonCallerAccess(IsAllowed = true)]
@@ -287,7 +295,7 @@ namespace Briretec.Mos.Core.Stores
         [DisplayName("Copy data store(s)")]
         public IMonStoreProvider[] CopyStoreProviders(
             [NotNull] MonTextId[] newIds, [NotNull] MonStrongPath[] paths) =>
-            this.Recreate(newIds, paths, Context, MonPrototypeSettings.Deep);
+            this.Recreate<IMonStoreProvider, MonTextId>(newIds, paths, Context, MonPrototypeSettings.Deep);
 
         [MonCallerAccess]
         [MonPermission(MonStorePermissions.CreateStore | MonStorePermissions.UpdateStore)]
@@ -295,7 +303,7 @@ namespace Briretec.Mos.Core.Stores
         private IMonStoreProvider[] CopyDataStoresPrivate(
             IList<MonTextId> ids, MonStrongPath sourcePath, int index, int count,
             MonObjectStamp checker) =>
-            this.RecreateSpan(null, ids, sourcePath, index, count, checker, MonPrototypeSettings.Deep);
+            this.RecreateSpan<IMonStoreProvider, MonTextId>(null, ids, sourcePath, index, count, checker, MonPrototypeSettings.Deep);
 
         /// <summary>
         /// Copies a span of the own collection, using the stamp read at that index and count as the

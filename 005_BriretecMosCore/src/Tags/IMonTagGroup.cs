@@ -12,7 +12,7 @@ namespace Briretec.Mos.Core.Tags
     /// </summary>
     public interface IMonTagGroup :
         IMonHierarchicalNode<IMonTagGroup>, IMonHierarchicalNode<MonTag>,
-        IMonTextIdObject, IMonNotifyPropertyChanging, IMonIndexInfoProvider,
+        IMonTextIdObject, IMonSummaryTrackingObject, IMonNotifyPropertyChanging, IMonIndexInfoProvider,
         IMonPathPublisher, IMonPathObserver
     {
         MonTagGroup CreateGroup(MonTextId id);

@@ -10,7 +10,6 @@ using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.Collections;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Core.Reporting;
 using Briretec.Mos.Core.Security;
 using Briretec.Mos.Core.Tags.Runtime;
 using Briretec.Mos.Core.Tags.Validation;
@@ -60,7 +59,7 @@ namespace Briretec.Mos.Core.Tags
 
         #endregion
 
-        protected MonTag(IMonContext context, MonTextId id, MonInstanceOptions options)
+        internal MonTag(IMonContext context, MonTextId id, MonInstanceOptions options)
             : base(context, id, options)
         {
         }

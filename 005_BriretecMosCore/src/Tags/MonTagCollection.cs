@@ -7,7 +7,7 @@ namespace Briretec.Mos.Core.Tags
 {
     public class MonTagCollection : MonOrderedObjectContainer<MonTextId, MonTag, IMonTagGroup>
     {
-        internal MonTagCollection (IMonTagGroup owner, [CanBeNull] IEnumerable<MonTag> items)
+        internal MonTagCollection (IMonTagGroup owner, [CanBeNull] IEnumerable<MonTag> items = null)
             : base(owner, items, MonInternalCollectionKind.HashedCollection)
         { }
 

@@ -7,7 +7,7 @@ namespace Briretec.Mos.Core.Tags
 {
     public class MonTagGroupCollection : MonOrderedObjectContainer<MonTextId, IMonTagGroup, IMonTagGroup>
     {
-        internal MonTagGroupCollection(IMonTagGroup owner, [CanBeNull] IEnumerable<IMonTagGroup> items)
+        internal MonTagGroupCollection(IMonTagGroup owner, [CanBeNull] IEnumerable<IMonTagGroup> items = null)
             : base(owner, items, MonInternalCollectionKind.HashedCollection)
         {
         }

@@ -4,16 +4,13 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using MoreLinq;
-using Briretec.Common.Collections;
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.CsvAction;
-using Briretec.Mos.Core.Event;
+using Briretec.Mos.Core.DataModel;
 using Briretec.Mos.Core.GroupActions;
 using Briretec.Mos.Core.Infrastructure;
-using Briretec.Mos.Core.Infrastructure.Runtime;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.Collections;
-using Briretec.Mos.Core.ObjectModel.Replicator;
 using Briretec.Mos.Core.ObjectModel.References;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Properties;
@@ -32,6 +29,14 @@ namespace Briretec.Mos.Core.Tags
         /// Parameter name in inspector
         /// </summary>
         public static readonly MonTextId TagsManagerId = new MonTextId("TagsManager");
+
+        /// <summary>
+        /// The context holds one such manager, always under TagsManagerId.
+        /// </summary>
+        internal MonTagManager([NotNull] IMonContext context, MonInstanceOptions options)
+            : base(context, TagsManagerId, options)
+        {
+        }
 
         /// <summary>
         /// Default csv serializer column delimiter.
@@ -357,7 +362,7 @@ namespace Briretec.Mos.Core.Tags
             // Concurrency checks are gathered for this node, and for subgroups too when
             // ApplyToSubgroups is set, so that the bulk action covers the same hierarchy it was
             // checked against.
-            var concurrencyChecks = this.GetHierarchyConcurrencyChecks(settings.ApplyToSubgroups);
+            var concurrencyChecks = this.GetHierarchyConcurrencyChecks<MonTextId, IMonTagGroup, MonTextId, MonTag>(settings.ApplyToSubgroups);
 
             PerformActionPrivate(settings, concurrencyChecks);
         }

@@ -20,9 +20,9 @@ namespace Briretec.Mos.Core.Tags
         internal MonTagPrototype([NotNull] MonTag original, MonPrototypeSettings settings)
             : base(original, settings)
         {
-            // The device link is stored only in Normal mode and only when a device is set;
+            // The device link is stored only in Deep mode and only when a device is set;
             // otherwise DevicePath stays null and Fill leaves the new tag's device untouched.
-            if (settings.Mode == MonPrototypeSettingsMode.Normal && original.Device != null)
+            if (settings.Mode == MonPrototypeMode.Deep && original.Device != null)
                 this.DevicePath = MonPathUtils.GetObjectWeakPath(original.Device);
 
             UpdateRate = original.UpdateRate;

@@ -14,7 +14,7 @@ namespace Briretec.Mos.Core.TimeSeries
     /// </summary>
     public interface IMonTimeSeriesGroup :
         IMonHierarchicalNode<IMonTimeSeriesGroup>, IMonHierarchicalNode<MonTimeSeries>,
-        IMonTextIdObject, IMonNotifyPropertyChanging, IMonIndexInfoProvider,
+        IMonTextIdObject, IMonSummaryTrackingObject, IMonNotifyPropertyChanging, IMonIndexInfoProvider,
         IMonPathPublisher, IMonPathObserver
     {
         MonTimeSeriesGroup CreateGroup(MonTextId groupId);

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Reflection;
 using Briretec.Common.Infrastructure.Errors;
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.AuditEvents;
 using Briretec.Mos.Core.Common.History;
 using Briretec.Mos.Core.Converters;
 using Briretec.Mos.Core.DataModel.Buffer;
@@ -51,7 +50,7 @@ namespace Briretec.Mos.Core.TimeSeries
         /// Creates a new, empty series in the given context; store, address and converter stay
         /// unset until assigned.
         /// </summary>
-        protected MonTimeSeries(IMonContext context, MonTextId id, MonInstanceOptions options)
+        protected internal MonTimeSeries(IMonContext context, MonTextId id, MonInstanceOptions options)
             : base(context, id, options)
         {
         }
@@ -71,7 +70,7 @@ namespace Briretec.Mos.Core.TimeSeries
             if (storeAddress != null)
             {
                 _storeAddressContainer = new MonFieldContainerCollection<MonSingleId, IMonStoreAddress, MonTimeSeries>(this,
-                    null, nameof(StoreAddress));
+                    null, new[] { nameof(StoreAddress) });
                 // Throws if the provider does not support the address type, so a stored address
                 // must match its stored provider.
                 SetStoreAddressCore(storeAddress);
@@ -82,7 +81,7 @@ namespace Briretec.Mos.Core.TimeSeries
                 _converterContainer = new MonValueConverterContainer(
                     this,
                     null,
-                    nameof(ValueConverter));
+                    new[] { nameof(ValueConverter) });
                 // Throws if the converter cannot convert to Double.
                 SetValueConverterCore(valueConverter);
             }

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Security;
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.AuditEvents;
 using Briretec.Mos.Core.Converters;
 using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.Infrastructure;

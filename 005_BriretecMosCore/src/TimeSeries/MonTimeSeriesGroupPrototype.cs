@@ -1,5 +1,4 @@
 using System;
-using Briretec.Mos.Core.Diagnostics;
 using Briretec.Mos.Core.ObjectModel;
 using Newtonsoft.Json;
 

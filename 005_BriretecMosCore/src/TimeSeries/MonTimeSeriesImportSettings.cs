@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using Briretec.Mos.Core.DataSources;
-using Briretec.Mos.Core.Expressions;
 using Briretec.Mos.Core.ObjectModel;
 using System.ComponentModel;
 

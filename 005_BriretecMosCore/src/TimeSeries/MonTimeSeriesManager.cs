@@ -24,6 +24,14 @@ public sealed class MonTimeSeriesManager : MonManagerBase<MonRuntimeTimeSeriesMa
 
 	public static readonly MonTextId TimeSeriesManagerId = new MonTextId("TimeSeriesManager");
 
+	/// <summary>
+	/// The context holds one such manager, always under TimeSeriesManagerId.
+	/// </summary>
+	internal MonTimeSeriesManager([NotNull] IMonContext context, MonInstanceOptions options)
+	    : base(context, TimeSeriesManagerId, options)
+	{
+	}
+
 #region children	
 	
 	private MonTimeSeriesGroupCollection _groupCollection;

@@ -17,9 +17,9 @@ namespace Briretec.Mos.Core.TimeSeries
         public MonTimeSeriesPrototype(MonTimeSeries original, MonPrototypeSettings settings)
             : base(original, settings)
         {
-            // Store and data source paths are captured only for transaction backups; other modes
+            // Store and data source paths are captured only for deep prototypes; other modes
             // leave them null, so Fill keeps the new series' own store and source.
-            if (settings.Mode == MonPrototypeMode.TransactionBackup)
+            if (settings.Mode == MonPrototypeMode.Deep)
             {
                 if (original.StoreProvider != null)
                     StoreProviderPath = original.StoreProvider.GetObjectWeakPath();

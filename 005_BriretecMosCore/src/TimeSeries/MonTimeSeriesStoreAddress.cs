@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.AuditEvents;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Permissions;
@@ -44,7 +43,7 @@ namespace Briretec.Mos.Core.TimeSeries
             if (_storeAddressContainer == null)
             {
                 _storeAddressContainer = new MonFieldContainerCollection<MonSingleId, IMonStoreAddress, MonTimeSeries>(this,
-                    null, nameof(StoreAddress));
+                    null, new[] { nameof(StoreAddress) });
             }
             _storeAddressContainer.Set(address);
 

@@ -49,7 +49,7 @@ namespace Briretec.Mos.Core.TimeSeries
                 _converterContainer = new MonValueConverterContainer(
                     this,
                     null,
-                    nameof(ValueConverter));
+                    new[] { nameof(ValueConverter) });
             }
             _converterContainer.Set(converter);
         }

@@ -1,12 +1,7 @@
-using Briretec.Common.Helpers;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataModel;
-using Briretec.Mos.Core.Extensions;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.References;
-using Briretec.Mos.Core.References;
-using Briretec.Mos.Core.Serializers;
-using Briretec.Mos.Core.Services;
 using Newtonsoft.Json;
 using PostSharp.Patterns.Contracts;
 using System.Collections;

@@ -189,9 +189,8 @@ namespace Briretec.Mos.Core.Transactions
               // touched by several operations is counted once.
               foreach (var x in _operations.SelectMany(op => op.AffectedItems.OfType<IMonDisplayTextPresenter>()))
               {
-                // Taken by ref so the stage flag is written into the object's own MetaInfo, not
-                // into a local copy.
-                ref var metaInfo = ref ((IMonProvideObjectMetaInfo)x).MetaInfo;
+                // MetaInfo is a class, so the stage flag is written into the object's own MetaInfo.
+                var metaInfo = ((IMonProvideObjectMetaInfo)x).MetaInfo;
 
                 if (metaInfo.HandleStage == 1)
                 {
@@ -214,7 +213,7 @@ namespace Briretec.Mos.Core.Transactions
               // _displays = [A, B].
               foreach (var x in _operations.SelectMany(op => op.AffectedItems.OfType<IMonDisplayTextPresenter>()))
               {
-                ref var metaInfo = ref ((IMonProvideObjectMetaInfo)x).MetaInfo;
+                var metaInfo = ((IMonProvideObjectMetaInfo)x).MetaInfo;
 
                 if (metaInfo.HandleStage != 1)
                 {
@@ -361,7 +360,7 @@ namespace Briretec.Mos.Core.Transactions
     /// Returns false when a transaction is already open. The monitor is held for a transaction's
     /// lifetime, so only its owning thread can reach that check while one is open.
     /// </summary>
-    public bool OpenTransaction(MonTransactionDescriptor descriptor, MonTransactionSettings settings, MonProgressReporter reporter)
+    public bool OpenTransaction(MonTransactionDescriptor descriptor, MonTransactionSettings settings, MonProgressReporter reporter = null)
     {
       lock (_context.SyncRoot)
       {
@@ -645,9 +644,9 @@ namespace Briretec.Mos.Core.Transactions
       }
     }
 
-    internal void UndoAllInternal(bool raiseUndoEvents, bool moveToRedo)
+    internal void UndoAllInternal(bool writeToChangelog, bool moveToRedo = false)
     {
-      Undo(_undoStack.Count, raiseUndoEvents, moveToRedo);
+      Undo(_undoStack.Count, writeToChangelog, moveToRedo);
     }
 
     public void UndoAll()

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Utils;
-using NotNull = Briretec.Mos.Core.Properties.NotNullAttribute;
+using NotNullAttribute = Briretec.Mos.Core.Annotations.NotNullAttribute;
 
 namespace Briretec.Mos.Core.Transactions {
 	/// <summary>

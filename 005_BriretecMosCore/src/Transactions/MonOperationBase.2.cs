@@ -9,7 +9,7 @@ namespace Briretec.Mos.Core.Transactions
     /// One reversible edit; the wrappers below run the core change first and then move the state of
     /// each affected object.
     /// </summary>
-    public abstract class MonOperationBase
+    public abstract class MonOperationBase : IMonOperationBase
     {
         #region PROTECTED ABSTRACT METHODS
 
@@ -95,6 +95,20 @@ namespace Briretec.Mos.Core.Transactions
             }
 
             affectedObject.State.SetNewState(GetAffectedObjectState(affectedObject));
+        }
+
+        #endregion
+
+        #region IMonOperationBase
+
+        IEnumerable<IMonTrackingObject> IMonOperationBase.AffectedItems => GetAffectedObjectsProtected().Cast<IMonTrackingObject>();
+
+        void IMonOperationBase.Undo() => Undo();
+
+        void IMonOperationBase.Redo() => Redo();
+
+        void IMonOperationBase.SuccessfulCompletion()
+        {
         }
 
         #endregion

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Briretec.Mos.Core.ObjectModel;
 using MoreLinq.Extensions;
-using NotNull = Briretec.Mos.Core.Properties.NotNullAttribute;
+using NotNullAttribute = Briretec.Mos.Core.Annotations.NotNullAttribute;
 
 namespace Briretec.Mos.Core.Transactions {
 	public abstract class MonOperationBase<TItem> : IMonOperationBase

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Briretec.Mos.Core.Annotations;
-using Briretec.Mos.Core.Extensions;
 
 namespace Briretec.Mos.Core.Utils
 {

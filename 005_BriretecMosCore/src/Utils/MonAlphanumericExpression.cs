@@ -41,7 +41,7 @@ namespace Briretec.Mos.Core.Utils
 
 		public override int GetHashCode()
 		{
-			return _parts.GetCustomHashCode();
+			return BriretecUtils.GetCustomHashCode(_parts);
 		}
 
 		public static bool operator ==(MonAlphanumericExpression a, MonAlphanumericExpression b)
@@ -426,7 +426,7 @@ namespace Briretec.Mos.Core.Utils
 			case MonAlphanumericPartKind.String:
 				return string.GetHashCode(_text.Span);
 			case MonAlphanumericPartKind.Number:
-				return new object[]{_number, _minDigitsCount}.GetCustomHashCode();
+				return BriretecUtils.GetCustomHashCode(new object[]{_number, _minDigitsCount});
 			default:
 				throw new ArgumentOutOfRangeException();
 			}

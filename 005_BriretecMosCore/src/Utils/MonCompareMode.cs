@@ -7,6 +7,10 @@ namespace Briretec.Mos.Core.Utils
     {
         Ascending,
 
-        Descending
+        Descending,
+
+        // The names other parts use for the default, ascending order.
+        Default = Ascending,
+        Normal = Ascending
     }
 }

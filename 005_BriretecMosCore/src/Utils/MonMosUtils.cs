@@ -27,10 +27,8 @@ using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Core.Devices.Runtime.Services;
 using Briretec.Mos.Core.Infrastructure;
-using Briretec.Mos.Core.Licensing;
 using Briretec.Mos.Core.Method;
 using Briretec.Mos.Core.Metadata;
-using Briretec.Mos.Core.Metadata.Paths;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.References;
 using Briretec.Mos.Core.OpcUa;
@@ -47,7 +45,6 @@ using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Core.Transactions;
 using Opc.Ua;
-using AccessLevels = Briretec.Mos.Core.DataAddress.AccessLevels;
 
 namespace Briretec.Mos.Core.Utils
 {
@@ -84,6 +81,39 @@ namespace Briretec.Mos.Core.Utils
         public static readonly MonValueStatus NotSupported = MonValueStatus.BadNotSupported;
 
         internal static bool IsDefaultDataFileMode;
+
+        /// <summary>
+        /// The largest Int32, for APIs that take "no limit" as a count.
+        /// </summary>
+        public const int MaxInt32 = int.MaxValue;
+
+        /// <summary>
+        /// Creates the operation that records a change of the owner's collection and adds it to the
+        /// current transaction. Returns null when nothing is to be recorded: while the owner is
+        /// still being loaded, or when no transaction is open (undo, redo and replays).
+        /// </summary>
+        public static TOperation AddOperationHelper<TOperation>(IMonSummaryTrackingObject owner, Func<TOperation> construct)
+            where TOperation : class, IMonOperationBase
+        {
+            if (owner == null)
+                throw new ArgumentNullException(nameof(owner));
+            if (construct == null)
+                throw new ArgumentNullException(nameof(construct));
+
+            if (!owner.MetaInfo.IsInitialized)
+                return null;
+
+            var tracker = owner.Context?.ChangeTracker;
+            if (tracker == null || tracker.CurrentMode != MonChangeTrackerMode.Tracking)
+                return null;
+
+            var operation = construct();
+            var transaction = tracker.CurrentTransaction;
+            transaction.AddOperation(operation);
+            transaction.Reporter?.UpdateOperationCount();
+
+            return operation;
+        }
 
         #region GetMonObjectClass/GetMonObjectType
 
@@ -250,7 +280,7 @@ namespace Briretec.Mos.Core.Utils
 
         #endregion
 
-        public static MonTransactionSettings GetTransactionSettings(MemberInfo memberInfo)
+        public static MonTransactionSettings GetTransactionSettings(this MemberInfo memberInfo)
         {
             if (memberInfo == null)
                 throw new ArgumentNullException("memberInfo");
@@ -592,7 +622,7 @@ namespace Briretec.Mos.Core.Utils
 
         #endregion
 
-        public static string GetDisplayName(MemberInfo member, bool extractTemplate = true)
+        public static string GetDisplayName(this MemberInfo member, bool extractTemplate = true)
         {
             if (member == null)
                 throw new ArgumentNullException("member");
@@ -826,7 +856,7 @@ namespace Briretec.Mos.Core.Utils
 
 
 
-        public static bool IsNumeric(object value)
+        public static bool IsNumeric(this object value)
         {
             return value is byte ||
                    value is Int16 ||
@@ -997,7 +1027,7 @@ namespace Briretec.Mos.Core.Utils
 
         #region CreateDesignPropertyProjection
 
-        public static MonRuntimeSimpleDesignProperty CreateDesignPropertyProjection(IMonRuntimeObject owner, PropertyInfo propertyInfo)
+        public static MonRuntimeSimpleDesignProperty CreateDesignPropertyProjection(this IMonRuntimeObject owner, PropertyInfo propertyInfo)
         {
             if (owner == null)
                 throw new ArgumentNullException(nameof(owner));
@@ -1007,7 +1037,7 @@ namespace Briretec.Mos.Core.Utils
             return new MonRuntimeSimpleDesignProperty(owner, propertyInfo, null);
         }
 
-        public static MonRuntimeSimpleDesignProperty CreateDesignPropertyProjection(IMonRuntimeObject owner, PropertyInfo propertyInfo, MonObjectPropertyMetadata metadata)
+        public static MonRuntimeSimpleDesignProperty CreateDesignPropertyProjection(this IMonRuntimeObject owner, PropertyInfo propertyInfo, MonObjectPropertyMetadata metadata)
         {
             if (owner == null)
                 throw new ArgumentNullException(nameof(owner));
@@ -1019,7 +1049,22 @@ namespace Briretec.Mos.Core.Utils
             return new MonRuntimeSimpleDesignProperty(owner, propertyInfo, metadata);
         }
 
-        public static MonRuntimeStatisticProperty<T> CreateDiagnosticPropertyProjection<T>(IMonRuntimeObject owner, object target, PropertyInfo propertyInfo)
+        /// <summary>
+        /// Projects a property of the creator that is written back to the creator (a design-time
+        /// setting); the permissions guard writes, and the converters map the value both ways.
+        /// </summary>
+        public static MonRuntimeDesigntimeProperty CreateDesigntimePropertyProjection(IMonRuntimeObject owner, PropertyInfo propertyInfo,
+            IEnumerable<Enum> accessPermissions = null, Func<object, object> convertTo = null, Func<object, object> convertBack = null)
+        {
+            if (owner == null)
+                throw new ArgumentNullException(nameof(owner));
+            if (propertyInfo == null)
+                throw new ArgumentNullException(nameof(propertyInfo));
+
+            return new MonRuntimeDesigntimeProperty(owner, propertyInfo, accessPermissions, convertTo, convertBack);
+        }
+
+        public static MonRuntimeStatisticProperty<T> CreateDiagnosticPropertyProjection<T>(this IMonRuntimeObject owner, object target, PropertyInfo propertyInfo)
         {
             if (owner == null)
                 throw new ArgumentNullException(nameof(owner));
@@ -1183,7 +1228,7 @@ namespace Briretec.Mos.Core.Utils
             {
                 switch (device.ActionAfterCommLost)
                 {
-                    case MonActionAfterCommLost.MarkTagsAsBad:
+                    case MonActionAfterCommLost.ResetTagsToDefaultValue:
                         break;
 
                     case MonActionAfterCommLost.KeepTagsLastValue:
@@ -1214,7 +1259,7 @@ namespace Briretec.Mos.Core.Utils
             return count;
         }
 
-        public static IList<MonConcurrencyCheck> GetHierarchyConcurrencyChecks<TNodeId, TNode, TItemId, TItem>(TNode start, bool recursive)
+        public static IList<MonConcurrencyCheck> GetHierarchyConcurrencyChecks<TNodeId, TNode, TItemId, TItem>(this TNode start, bool recursive)
             where TNodeId : MonIdBase
             where TNode : IMonUniqueObject<TNodeId>, IMonHierarchicalNode<TNode>, IMonHierarchicalNode<TItem>
             where TItemId : MonIdBase
@@ -1225,9 +1270,9 @@ namespace Briretec.Mos.Core.Utils
 
             if (!recursive)
             {
-                // When not recursive, only the start node produces a check, which matches the
-                // array of one slot.
-                filter = (TNode x) => (object)x == (object)start;
+                // When not recursive, every node but the start is skipped, so only the start
+                // produces a check, which matches the array of one slot.
+                filter = (TNode x) => (object)x != (object)start;
                 checks = new MonConcurrencyCheck[1];
             }
             else
@@ -1307,7 +1352,7 @@ namespace Briretec.Mos.Core.Utils
         /// </summary>
         /// <param name="subject">A manager to validate.</param>
         /// <returns><see langword="true"/> when a concurrency check must be performed.</returns>
-        public static bool ShouldConcurrentAccessCheck(IMonSummaryTrackingObject subject)
+        public static bool ShouldConcurrentAccessCheck(this IMonSummaryTrackingObject subject)
         {
             // Currently always true, so every add or remove on a collection gets a concurrency
             // check.

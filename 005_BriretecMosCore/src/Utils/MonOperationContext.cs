@@ -34,9 +34,9 @@ namespace Briretec.Mos.Core.Utils
                 throw new InvalidOperationException(Resources.Error_BadExecutionContext);
             }
 
-            // Only builds an operation when the tracker mode is None; in any other mode no
+            // Only builds an operation while changes are tracked; during undo, redo or sync no
             // operation is built and null is returned.
-            if (subject.Context.ChangeTracker.CurrentMode == ChangeMode.None)
+            if (subject.Context.ChangeTracker.CurrentMode == MonChangeTrackerMode.Tracking)
             {
                 TOperation trackOperation = construct();
                 return new MonOperationContext<TOperation, TItem>(subject.Context, trackOperation);

@@ -17,6 +17,8 @@ namespace Briretec.Mos.Core.Utils
         Us,
 
         [EnumMember(Value = "ns")]
-        Ns
+        Ns,
+
+        Second = S
     }
 }

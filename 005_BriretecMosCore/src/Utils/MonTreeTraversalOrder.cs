@@ -7,6 +7,11 @@ namespace Briretec.Mos.Core.Utils
     {
         PreOrder,
 
-        PostOrder
+        PostOrder,
+
+        /// <summary>
+        /// Children before their parents, as PostOrder.
+        /// </summary>
+        BottomUp = PostOrder
     }
 }

@@ -12,7 +12,7 @@ namespace Briretec.Mos.Core.Validation
         protected override void ValidateTypedValueCore(IMonTrackingObject owner, MonIdBase newValue)
         {
             // Before initialization any id may be assigned, including the first id.
-            if (owner.MetaInfo.IsInitialized && !owner.GetId().CanBeChanged)
+            if (((IMonProvideObjectMetaInfo) owner).MetaInfo.IsInitialized && !owner.GetId().CanBeChanged)
             {
                 if (!Equals(owner.GetId(), newValue))
                     throw new ArgumentException("Attempt to modify an immutable id");

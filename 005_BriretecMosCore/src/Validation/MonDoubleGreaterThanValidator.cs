@@ -10,7 +10,7 @@ namespace Briretec.Mos.Core.Validation
     /// </summary>
     public class MonDoubleGreaterThanValidator : MonPropertyValidatorBase
     {
-        protected override void ValidateValueCore(object owner, [Properties.NotNull] object newValue)
+        protected override void ValidateValueCore(object owner, [Annotations.NotNull] object newValue)
         {
             if (newValue == null) throw new ArgumentNullException(nameof(newValue));
 

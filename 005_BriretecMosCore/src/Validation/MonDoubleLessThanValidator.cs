@@ -13,7 +13,7 @@ namespace Briretec.Mos.Core.Validation
         #region Окружение
         /***********************************************/
 
-        protected override void ValidateValueCore(object owner, [Properties.NotNull] object newValue)
+        protected override void ValidateValueCore(object owner, [Annotations.NotNull] object newValue)
         {
             // Null would otherwise convert to 0 and could pass the check.
             if (newValue == null)

@@ -16,7 +16,12 @@ namespace Briretec.Mos.Core.Validation
         {
             Begin,
             End,
-            BeginOrEnd
+            BeginOrEnd,
+
+            // The names the store addresses use for the same modes.
+            BeginAndEnd = BeginOrEnd,
+            Strict = BeginOrEnd,
+            EndsWithSpace = End
         }
 
         private ValidationMode _mode = DEFAULT_VALIDATION_MODE;

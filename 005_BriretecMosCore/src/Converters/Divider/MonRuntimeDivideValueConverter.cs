@@ -33,7 +33,7 @@ namespace Briretec.Mos.Core.Converters.Divider
 
 			// Division is done in double, so a divider of 0 yields infinity or NaN instead of an
 			// exception; 10 with divider 4 gives 2.5.
-			return Convert.ToDouble(value) / prototype.Divider;
+			return System.Convert.ToDouble(value) / prototype.Divider;
 		}
 
         protected override object ConvertBackCore(object value)
@@ -45,7 +45,7 @@ namespace Briretec.Mos.Core.Converters.Divider
             this.GetKnownState(MonRuntimeStateType.Current, out prototype);
 
             // The inverse of the forward step: 2.5 with divider 4 gives back 10.
-            return Convert.ToDouble(value) * prototype.Divider;
+            return System.Convert.ToDouble(value) * prototype.Divider;
         }
 
         public override MonDataType GetDataType(MonDataType sourceDataType)

@@ -34,7 +34,7 @@ namespace Briretec.Mos.Core.Converters.Scaling
 
 			// Maps from the raw range onto the scaled range; with the default raw 0..100 and
 			// scaled 0..10000, a raw 25 gives 2500.
-			return MathUtils.LinearScaling(prototype.ScaledLow, prototype.ScaledHight, prototype.RawLow, prototype.RawHight, Convert.ToDouble(value));
+			return MathUtils.LinearScaling(prototype.ScaledLow, prototype.ScaledHight, prototype.RawLow, prototype.RawHight, System.Convert.ToDouble(value));
 		}
 
         protected override object ConvertBackCore(object value)
@@ -47,7 +47,7 @@ namespace Briretec.Mos.Core.Converters.Scaling
 
             // Same mapping with the range pairs swapped, so a scaled 2500 comes back as raw 25
             // under the defaults.
-            return MathUtils.LinearScaling(prototype.RawLow, prototype.RawHight, prototype.ScaledLow, prototype.ScaledHight, Convert.ToDouble(value));
+            return MathUtils.LinearScaling(prototype.RawLow, prototype.RawHight, prototype.ScaledLow, prototype.ScaledHight, System.Convert.ToDouble(value));
         }
 
         public override MonDataType GetDataType(MonDataType sourceDataType)

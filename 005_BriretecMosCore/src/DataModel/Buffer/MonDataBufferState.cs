@@ -10,6 +10,11 @@ namespace Briretec.Mos.Core.DataModel.Buffer
     {
         Unchanged,
         PartialChanges,
-        FullChanges
+        FullChanges,
+
+        // The names the data storage gives to the states: section changes only, or sections that
+        // were moved or dropped, so that all of them are written again.
+        Modified = PartialChanges,
+        Collapsed = FullChanges
     }
 }

@@ -183,7 +183,7 @@ namespace Briretec.Mos.Core.DataModel.Composer
                 {
                     if (((IMonTrackingHelper) subject).State.IsDead)
                     {
-                        AppendDeadBranch(context, result.DeadBranches, subject, 2, reporter);
+                        AppendDeadBranch(context, result.DeadObjects, subject, 2, reporter);
                         continue;
                     }
 
@@ -192,7 +192,7 @@ namespace Briretec.Mos.Core.DataModel.Composer
                     var data = serialize(subject, settings, serializer);
                     
                     var item = new MonSlotItem<IMonTrackingObject, T>(subject, data);
-                    result.Items.Add(item);
+                    result.Objects.Add(item);
                     reporter?.UpdateOperationCount();
                 }
 
@@ -234,7 +234,7 @@ namespace Briretec.Mos.Core.DataModel.Composer
         }
 
         public MonDecompositionResult<IMonTrackingObject, Stream> DecomposeAll(
-            IMonContext context, IEnumerable<IMonTrackingObject> subjects, MonProgressReporter reporter)
+            IMonContext context, IEnumerable<IMonTrackingObject> subjects, MonProgressReporter reporter = null)
         {
             if (context == null) throw new ArgumentNullException(nameof(context));
 
@@ -242,7 +242,7 @@ namespace Briretec.Mos.Core.DataModel.Composer
         }
 
         public MonDecompositionResult<IMonTrackingObject, Stream> DecomposeAll(IMonContext context,
-            MonProgressReporter reporter)
+            MonProgressReporter reporter = null)
         {
             if (context == null) throw new ArgumentNullException(nameof(context));
             return DecomposeInternal(context, MonMosUtils.Unwrap(context), SerializeToStream, true, reporter);
@@ -381,7 +381,7 @@ namespace Briretec.Mos.Core.DataModel.Composer
                     // Head managers get a stamp rebuilt from this server's uid and their
                     // predefined serial, so a slot saved under another server still matches the
                     // keys Compose looks up.
-                    if (bufferType == MonBufferType.Internal)
+                    if (bufferType == MonBufferType.Defaults)
                     {
                         var id = data["ID"]?.Value<string>();
 

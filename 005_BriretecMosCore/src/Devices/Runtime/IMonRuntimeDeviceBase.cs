@@ -1,3 +1,4 @@
+using Briretec.Common.Utils;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -92,6 +93,23 @@ namespace Briretec.Mos.Core.Devices.Runtime
         MonRuntimeValueStatus TranslateExceptionToStatus(Exception exception);
 
         MonFinalValueState WriteSingleTag(MonRuntimeTag tag, object value);
+
+        /// <summary>
+        /// The channel this device communicates through (the device itself for a channel).
+        /// </summary>
+        IMonRuntimePrimaryDevice GetPrimaryDevice();
+
+        /// <summary>
+        /// Counts a good or a bad response of the device in its diagnostics.
+        /// </summary>
+        void IncreaseGoodResponses();
+
+        void IncreaseBadResponses();
+
+        /// <summary>
+        /// Logs a message on behalf of source.
+        /// </summary>
+        void Log(object source, string message, MonLogEventType type);
 
         bool IsChannel { get; }
 

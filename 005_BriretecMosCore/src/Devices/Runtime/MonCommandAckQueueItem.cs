@@ -29,6 +29,8 @@ namespace Briretec.Mos.Core.Devices.Runtime
             return string.Format(Properties.Resources.Error_MonCommandWritingQueueItem_FailedToExecuteCommand, _command.DisplayName, error);
         }
 
+        public override string GetHint() => _command.DisplayName;
+
         protected override void AfterCompletion()
         {
             base.AfterCompletion();

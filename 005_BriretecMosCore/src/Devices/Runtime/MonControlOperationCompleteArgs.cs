@@ -11,7 +11,7 @@ namespace Briretec.Mos.Core.Devices.Runtime
     public class MonControlOperationCompleteArgs
     {
         public MonControlOperationCompleteArgs(
-            [Briretec.Mos.Core.Properties.NotNull] IMonRuntimeDeviceBase device, MonRuntimeValueStatus operationStatus,
+            [Briretec.Mos.Core.Annotations.NotNull] IMonRuntimeDeviceBase device, MonRuntimeValueStatus operationStatus,
             object value, DateTime operationTimeUtc, Exception error = null)
         {
             Device = device ?? throw new ArgumentNullException(nameof(device));

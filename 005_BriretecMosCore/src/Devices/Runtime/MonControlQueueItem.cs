@@ -15,11 +15,16 @@ namespace Briretec.Mos.Core.Devices.Runtime
 
         public abstract string GetErrorMessage(string error);
 
+        /// <summary>
+        /// Names what the item operates on, for messages about it.
+        /// </summary>
+        public abstract string GetHint();
+
         private readonly System.Threading.ManualResetEvent _signal = new System.Threading.ManualResetEvent(false);
         public object Value { get; }
 
         protected MonControlQueueItem(
-            [Briretec.Mos.Core.Properties.NotNull] MonControlOperationCompleteCallback<T> callback, object value)
+            [Briretec.Mos.Core.Annotations.NotNull] MonControlOperationCompleteCallback<T> callback, object value)
         {
             _callback = callback ?? throw new System.ArgumentNullException(nameof(callback));
             Value = value;
@@ -45,7 +50,7 @@ namespace Briretec.Mos.Core.Devices.Runtime
     }
 
         protected abstract T CreateCallbackCompleteArgs(IMonRuntimeDeviceBase device,
-            MonRuntimeValueStatus operationStatus, object actualValue, DateTime operationTimeUtc, [Briretec.Mos.Core.Properties.CanBeNull]Exception error);
+            MonRuntimeValueStatus operationStatus, object actualValue, DateTime operationTimeUtc, [Briretec.Mos.Core.Annotations.CanBeNull]Exception error);
 
         public IMonControlOperationSignal GetSignal()
         {
@@ -56,7 +61,7 @@ namespace Briretec.Mos.Core.Devices.Runtime
         {
             private readonly MonControlQueueItem<T> _owner;
 
-            public MonControlOperationSignal([Briretec.Mos.Core.Properties.NotNull] MonControlQueueItem<T> owner)
+            public MonControlOperationSignal([Briretec.Mos.Core.Annotations.NotNull] MonControlQueueItem<T> owner)
             {
                 _owner = owner ?? throw new ArgumentNullException(nameof(owner));
             }

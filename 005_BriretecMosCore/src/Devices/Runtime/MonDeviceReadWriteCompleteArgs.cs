@@ -1,7 +1,7 @@
 using System;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Core.Tags.Runtime;
+using Briretec.Mos.Core.DataSources;
 
 namespace Briretec.Mos.Core.Devices.Runtime
 {

@@ -1,6 +1,6 @@
 using System.Threading;
 using Briretec.Mos.Core.DataAddress;
-using Briretec.Mos.Core.Tags.Runtime;
+using Briretec.Mos.Core.DataSources;
 
 namespace Briretec.Mos.Core.Devices.Runtime
 {

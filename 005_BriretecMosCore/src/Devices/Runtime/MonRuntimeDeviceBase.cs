@@ -1,9 +1,6 @@
 using Briretec.Common.Utils;
-using Briretec.ME.Constants;
 using Briretec.Mos.Core.Collections;
-using Briretec.Mos.Core.Communication;
 using Briretec.Mos.Core.DataAddress;
-using Briretec.Mos.Core.Devices.Runtime.Initialization;
 using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Core.Devices.Runtime.Services;
 using Briretec.Mos.Core.Devices.SubDevice;
@@ -13,8 +10,6 @@ using Briretec.Mos.Core.OpcUa.Runtime;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Runtime.History;
-using Briretec.Mos.Core.Serialization;
-using Briretec.Mos.Core.Serialization.Json;
 using Briretec.Mos.Core.Tags.Runtime;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.License.Errors;
@@ -31,9 +26,8 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Briretec.Mos.Core.DataSources;
-using Briretec.Mos.Core.Native;
+using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Core.Tools;
 
 namespace Briretec.Mos.Core.Devices.Runtime
 {
@@ -386,7 +380,7 @@ namespace Briretec.Mos.Core.Devices.Runtime
             throw new NotSupportedException();
         }
 
-        public IEnumerable<MonReadHistoryGroupBase> BeginHistoryRead(MonReadHistoryParameters @params, IEnumerable<(int serverIndex, IMonHistoryItemInfoProvider infoProvider, IAggregateCalculator calculator, MonHistoryContinuePoint continuePoint)> itemsToRead)
+        public IEnumerable<MonReadHistoryGroupBase> BeginHistoryRead(MonReadHistoryParameters @params, IEnumerable<(int key, IMonHistoryItemInfoProvider info, IAggregateCalculator c, MonHistoryContinuePoint continuePoint)> itemsToRead)
         {
             return GetHistoryReader().BeginHistoryRead(FeatureBase, @params, itemsToRead);
         }
@@ -500,6 +494,53 @@ namespace Briretec.Mos.Core.Devices.Runtime
         public virtual MonRuntimeValueStatus DefaultBadCommStatus => MonValueStatus.BadNoCommunication;
 
         public MonGetChannelService Gcs => this.Services.GetService<MonGetChannelService>();
+
+        public MonRuntimeStatisticProperty<long> MaxPollingDurationRSP => DiagnosticService.MaxPollingDurationRSP;
+
+        public MonRuntimeStatisticProperty<T> CreateDiagnosticPropertyProjection<T>(object target, PropertyInfo propertyInfo)
+        {
+            return MonMosUtils.CreateDiagnosticPropertyProjection<T>(this, target, propertyInfo);
+        }
+
+        public MonRuntimeSimpleDesignProperty CreateDesignPropertyProjection(PropertyInfo propertyInfo, MonObjectPropertyMetadata metadata)
+        {
+            return MonMosUtils.CreateDesignPropertyProjection(this, propertyInfo, metadata);
+        }
+
+        /// <summary>
+        /// The channel this device communicates through: the device itself for a channel,
+        /// otherwise the nearest channel above it.
+        /// </summary>
+        public IMonRuntimePrimaryDevice GetPrimaryDevice()
+        {
+            IMonRuntimeHierarchy node = this;
+            while (node != null)
+            {
+                if (node is IMonRuntimePrimaryDevice primaryDevice)
+                {
+                    return primaryDevice;
+                }
+
+                node = (node as IMonRuntimeObject)?.Parent;
+            }
+
+            throw new InvalidOperationException($"The device {GetId(MonRuntimeStateType.Current)} has no primary device");
+        }
+
+        public void IncreaseGoodResponses()
+        {
+            DiagnosticService?.UpdateGoodResponses();
+        }
+
+        public void IncreaseBadResponses()
+        {
+            DiagnosticService?.UpdateBadResponses();
+        }
+
+        public void Log(object source, string message, MonLogEventType type)
+        {
+            Context.Log(source, message, type);
+        }
 
         /// <summary>
         ///     Создает сервис асинхронных операций

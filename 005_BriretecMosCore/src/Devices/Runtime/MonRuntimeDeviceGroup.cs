@@ -1,4 +1,3 @@
-using Briretec.Common.ObjectModel;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.Collections;
 using Briretec.Mos.Core.OpcUa.Runtime;

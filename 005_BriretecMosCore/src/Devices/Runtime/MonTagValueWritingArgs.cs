@@ -106,6 +106,8 @@ namespace Briretec.Mos.Core.Devices.Runtime
         /// </summary>
         public override string GetErrorMessage([CanBeNull] string error) => string.Format(Resources.MonStdDevice_WriteValueFailedBecause, Address, error ?? string.Empty);
 
+        public override string GetHint() => Address.ToString();
+
         public IMonDataAddressPrototype Address { get; }
 
         public uint UpdateRate { get; }

@@ -3,7 +3,6 @@ using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Properties;
 using Briretec.Mos.Core.Runtime;
-using Briretec.Mos.Core.Services.Components.Base.RuntimeRequests;
 
 namespace Briretec.Mos.Core.Devices.Runtime
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Briretec.Common.ObjectModel;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.Collections;
 using Briretec.Mos.Core.Properties;

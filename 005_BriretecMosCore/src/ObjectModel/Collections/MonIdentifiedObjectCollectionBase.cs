@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Briretec.Common.Annotations;
+using Briretec.Mos.Core.Annotations;
 using Briretec.Common.Infrastructure.Errors;
 
 namespace Briretec.Mos.Core.ObjectModel.Collections

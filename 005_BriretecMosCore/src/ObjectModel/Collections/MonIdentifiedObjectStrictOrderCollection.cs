@@ -1,5 +1,5 @@
 using System;
-using Briretec.Common.Annotations;
+using Briretec.Mos.Core.Annotations;
 using Briretec.Common.Infrastructure.Errors;
 
 namespace Briretec.Mos.Core.ObjectModel.Collections

@@ -2,7 +2,6 @@ using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Common.History;
 using Briretec.Mos.Core.Converters;
 using Briretec.Common.Infrastructure;
-using Briretec.Mos.Core.DataAddress.Builder;
 
 namespace Briretec.Mos.Core.Runtime.History
 {

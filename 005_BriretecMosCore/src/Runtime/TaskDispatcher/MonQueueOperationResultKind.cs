@@ -6,6 +6,7 @@ namespace Briretec.Mos.Core.Runtime.TaskDispatcher
     /// </summary>
     public enum MonQueueOperationResultKind
     {
+        Default,
         Ok,
         Overflow,
         Destroyed

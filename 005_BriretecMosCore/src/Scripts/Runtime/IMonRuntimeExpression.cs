@@ -18,7 +18,7 @@ namespace Briretec.Mos.Core.Scripts.Runtime
         /// completeCallback receives the queued result together with the arguments that were passed
         /// in.
         /// </summary>
-        void RunScript(MonRuntScriptArgs args, Action<MonQueuedCompleteCallbackArgs<MonRuntScriptArgs>> completeCallback);
+        void RunScript(MonRuntScriptArgs args, Action<MonQueuedCompleteCallbackArgs<MonRuntScriptArgs>> completeCallback = null);
         
         /// <summary>
         /// Connects the modules this expression refers to.

@@ -6,9 +6,6 @@ using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.DataSources.Runtime;
 using Briretec.Mos.Core.DataTypes;
-using Briretec.Mos.Core.DataTypes.Runtime;
-using Briretec.Mos.Core.IO;
-using Briretec.Mos.Core.IO.Runtime;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Runtime;
@@ -169,13 +166,13 @@ namespace Briretec.Mos.Core.Scripts.Runtime
             }
         }
 
-        private void StopListeningDataSource([Properties.NotNull] IMonRuntimeDataSource source)
+        private void StopListeningDataSource([Annotations.NotNull] IMonRuntimeDataSource source)
         {
             source.PropertyChanged -= DataSourcePropertyChanged;
             source.ValueChanged -= DataSourceValueChanged;
         }
 
-        private void StartListenDataSource([Properties.NotNull] IMonRuntimeDataSource source)
+        private void StartListenDataSource([Annotations.NotNull] IMonRuntimeDataSource source)
         {
             // Seed the script-visible state before subscribing, so JsObject holds a value even
             // before the first change event.

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Briretec.Mos.Core.Common.Runtime;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Devices;
-using Briretec.Mos.Core.ExpressionService;
-using Briretec.Mos.Core.ExpressionService.Runtime;
 using Briretec.Mos.Core.Properties;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Transactions;

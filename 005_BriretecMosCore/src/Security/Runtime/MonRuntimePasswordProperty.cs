@@ -33,7 +33,7 @@ namespace Briretec.Mos.Core.Security.Runtime
         protected override MonRuntimeValueStatus SetValueCore(object value)
         {
             // A null value throws here, because ToString is called on it.
-            _runtimeUser.GetCreator().SetPassword(value.ToString());
+            _runtimeUser.KnownCreator.SetPassword(value.ToString());
             return MonValueStatus.Good;
         }
 

@@ -1,7 +1,6 @@
 using System;
 using Briretec.Mos.Core.DataModel;
 using Briretec.Mos.Core.Runtime;
-using Briretec.Mos.Core.ServerInstance;
 
 namespace Briretec.Mos.Core.ServerManagement.Runtime
 {

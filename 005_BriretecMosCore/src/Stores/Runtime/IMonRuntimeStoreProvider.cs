@@ -1,4 +1,5 @@
 using System;
+using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.OpcUa.Runtime;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Runtime.History;
@@ -34,6 +35,11 @@ namespace Briretec.Mos.Core.Stores.Runtime
             IMonStoreAddressPrototype previousAddress);
 
         void ShowValuesOverflowMessage(MonRuntimeTimeSeries timeSeries);
+
+        /// <summary>
+        /// The name of the store in its current state.
+        /// </summary>
+        MonTextId GetId();
 
         string FeatureBase { get; }
 

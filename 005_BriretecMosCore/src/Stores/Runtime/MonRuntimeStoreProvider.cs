@@ -12,12 +12,12 @@ using System.Threading.Tasks;
 using Briretec.Common.Infrastructure.Errors;
 using Briretec.Common.Utils;
 using Briretec.Mos.Core.Devices.Runtime;
+using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.OpcUa.Runtime;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Properties;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Runtime.History;
-using Briretec.Mos.Core.Runtime.Requests;
 using Briretec.Mos.Core.StoreAddresses;
 using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Core.TimeSeries.Runtime;
@@ -387,6 +387,8 @@ namespace Briretec.Mos.Core.Stores.Runtime
         public virtual MonHistorianCapabilities HistorianCapabilities => MonHistorianCapabilities.Unsupported;
         public bool IsEnabled => true;
 
+        public MonTextId GetId() => (MonTextId)GetId(MonRuntimeStateType.Current);
+
         public string FeatureBase => "hist-data";
 
         public override MonRuntimeActionPriority FinalActionPriority => MonRuntimeActionPriority.PostAction;
@@ -437,7 +439,7 @@ namespace Briretec.Mos.Core.Stores.Runtime
             foreach (var dispatcher in _dispatchers)
                 dispatcher.Deactivate(true, CancellationToken.None);
             _dispatchers.Clear();
-            _changesQueue.TryDequeueAll();
+            _changesQueue.Clear();
         }
 
         /// <summary>
@@ -919,8 +921,8 @@ namespace Briretec.Mos.Core.Stores.Runtime
         }
 
         public IEnumerable<MonReadHistoryGroupBase> BeginHistoryRead(MonReadHistoryParameters @params,
-            IEnumerable<(int Index, IMonHistoryItemInfoProvider ItemInfoProvider, IAggregateCalculator Aggregate,
-                MonHistoryContinuePoint ContinuePoint)> itemsToRead)
+            IEnumerable<(int key, IMonHistoryItemInfoProvider info, IAggregateCalculator c,
+                MonHistoryContinuePoint continuePoint)> itemsToRead)
         {
             return GetHistoryReader().BeginHistoryRead(FeatureBase, @params, itemsToRead);
         }

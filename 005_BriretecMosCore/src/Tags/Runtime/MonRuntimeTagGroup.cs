@@ -1,4 +1,3 @@
-using Briretec.Mos.Core.Diagnostics;
 using Briretec.Mos.Core.OpcUa.Runtime;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Properties;

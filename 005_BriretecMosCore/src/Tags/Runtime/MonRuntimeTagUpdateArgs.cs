@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Briretec.Mos.Core.DataAddress;
-using Briretec.Mos.Core.Devices.Runtime.Dispatchers;
+using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 
 namespace Briretec.Mos.Core.Tags.Runtime
 {

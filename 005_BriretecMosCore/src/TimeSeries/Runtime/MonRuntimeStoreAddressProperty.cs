@@ -3,18 +3,13 @@ namespace Briretec.Mos.Core.TimeSeries.Runtime
 	using System;
 	using System.Diagnostics.CodeAnalysis;
 
-	using Briretec.Mos.Core.Channels;
-	using Briretec.Mos.Core.DataItems;
 	using Briretec.Mos.Core.DataSources;
 	using Briretec.Mos.Core.DataModel;
-	using Briretec.Mos.Core.Drivers;
-	using Briretec.Mos.Core.Jobs;
 	using Briretec.Mos.Core.ObjectModel;
 	using Briretec.Mos.Core.Properties;
 	using Briretec.Mos.Core.Runtime;
 	using Briretec.Mos.Core.Validation;
 	using Briretec.Mos.Core.StoreAddresses;
-	using Briretec.Mos.Core.StoreFormats;
 	using Briretec.Mos.Core.Stores;
 
 	/// <summary>

@@ -5,11 +5,8 @@ namespace Briretec.Mos.Core.TimeSeries.Runtime
 	using System.Diagnostics.CodeAnalysis;
 	using System.Linq;
 
-	using Briretec.Mos.Core.Channels;
 	using Briretec.Mos.Core.DataSources;
 	using Briretec.Mos.Core.DataModel;
-	using Briretec.Mos.Core.Drivers;
-	using Briretec.Mos.Core.Jobs;
 	using Briretec.Mos.Core.ObjectModel;
 	using Briretec.Mos.Core.Properties;
 	using Briretec.Mos.Core.Runtime;

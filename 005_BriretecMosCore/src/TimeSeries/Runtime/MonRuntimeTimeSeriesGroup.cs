@@ -1,5 +1,4 @@
 using System.Collections.Concurrent;
-using Briretec.Mos.Core.Diagnostics;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.OpcUa.Runtime;
 using Briretec.Mos.Core.Permissions;

@@ -3,27 +3,16 @@ namespace Briretec.Mos.Core.TimeSeries.Runtime
 	using System.ComponentModel;
 	using System.Diagnostics.CodeAnalysis;
 
-	using Briretec.Mos.Core.Channels;
-	using Briretec.Mos.Core.DataItems;
 	using Briretec.Mos.Core.DataSources;
-	using Briretec.Mos.Core.Data.Filters;
 	using Briretec.Mos.Core.DataModel;
-	using Briretec.Mos.Core.Jobs;
-	using Briretec.Mos.Core.Log;
 	using Briretec.Mos.Core.ObjectModel;
 	using Briretec.Mos.Core.Properties;
 	using Briretec.Mos.Core.Runtime;
 	using Briretec.Mos.Core.Validation;
 	using Briretec.Mos.Core.StoreAddresses;
-	using Briretec.Mos.Core.StoreFormats;
 	using Briretec.Mos.Core.Stores;
 	using Briretec.Mos.Core.OpcUa;
-	using Briretec.Mos.Core.OpcUa.Conversion;
-	using Briretec.Mos.Core.OpcUa.Nodes;
-	using Briretec.Mos.Core.Alarming;
-	using Briretec.Mos.Core.Editors;
 	using Briretec.Mos.Core.Permissions;
-	using Briretec.Mos.Core.Events;
 	using Briretec.Mos.Core.OpcUa.Runtime;
 
 using Briretec.Mos.Core.Utils;

@@ -1,5 +1,6 @@
 using Briretec.Common.Utils;
 using Briretec.Mos.Core.DataAddress;
+using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Core.Devices.Runtime.Dispatchers;
 using Briretec.Mos.Core.Devices.Runtime.Exceptions;
 using System;

@@ -1,5 +1,6 @@
 using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Core.DataAddress;
+using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.Devices.Runtime.Dispatchers;
 using System.Collections.Generic;

@@ -97,7 +97,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Dispatchers
 				_lastReadTimeStamp = MonDateTimeUtils.UptimeMilliseconds;
 				_isBusy = false;
 				var d = (long)Owner.MaxPollingDurationRSP.GetActualValue();
-				Owner.MaxPollingDurationRSP.SetValue(Math.Max(d, _durationAccum));
+				Owner.MaxPollingDurationRSP.UpdateValue(Math.Max(d, _durationAccum));
 				_durationAccum = 0;
 			}
 		}

@@ -1,7 +1,6 @@
 using Briretec.Common.Utils;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.Devices.Runtime.Blocks;
-using Briretec.Mos.License.Properties;
 using System;
 using System.Collections.Generic;
 using System.Linq;

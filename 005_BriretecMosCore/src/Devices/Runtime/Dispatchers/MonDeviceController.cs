@@ -1,5 +1,6 @@
 using Briretec.Common.Utils;
 using Briretec.Mos.Core.DataAddress;
+using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Core.Tags.Runtime;
 using Briretec.Mos.Core.Utils;
 using System;
@@ -148,18 +149,20 @@ namespace Briretec.Mos.Core.Devices.Runtime.Dispatchers
 			// All values for one address reach its tags in a single update. Values for addresses
 			// no longer mapped are dropped.
 			var groups = values.GroupBy(x => x.Address).ToArray();
+			MonTagValueChangedQueuedTask previousTagTask = null;
 			foreach (var group in groups)
 			{
 				var address = (TBaseAddress)group.Key;
 				if (_addressMaps.ContainsKey(address))
 				{
 					var infoMap = _addressMaps[address];
-					var args = new MonRuntimeTagUpdateArgs(address, infoMap.AddressHashCode, group.Select(x => x.RawState).ToArray());
+					var args = new MonTagValueChangedArgs(address, infoMap.AddressHashCode, group.Select(x => x.RawState).ToArray(), MonSourceValuesOrder.Unspecified);
 					foreach (var tag in infoMap.Tags)
 					{
 						infoMap.LastTimeUtc = args.LastValue.UtcTime;
 						infoMap.LastTimestamp = MonDateTimeUtils.UptimeMilliseconds;
-						tag.UpdateState(Owner, args);
+						// Each update waits for the previous one, so the tags are updated in order.
+						previousTagTask = tag.UpdateState(Owner, args, previousTagTask);
 					}
 				}
 			}

@@ -1,4 +1,4 @@
-using Briretec.Mos.Core.Tags.Runtime;
+using Briretec.Mos.Core.DataSources;
 using System;
 
 namespace Briretec.Mos.Core.Devices.Runtime.Exceptions

@@ -9,6 +9,6 @@ namespace Briretec.Mos.Core.Devices.Runtime.Obtainers
         /// <summary>
         /// Each attached base address paired with its obtainer info.
         /// </summary>
-        IEnumerable<(TBaseAddress Key, MonObtainerAddressInfo Value)> Addresses { get; }
+        IEnumerable<(TBaseAddress Address, MonObtainerAddressInfo Info)> Addresses { get; }
     }
 }

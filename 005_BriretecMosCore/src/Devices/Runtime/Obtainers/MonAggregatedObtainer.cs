@@ -78,7 +78,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Obtainers
 
             List<TGroup> result = new List<TGroup>();
 
-            foreach (var pair in aggregated.Index())
+            foreach (var pair in MoreLinq.MoreEnumerable.Index(aggregated))
             {
                 var groupKey = pair.Key;
                 // Each group receives its own new address info objects built from the tags, so

@@ -66,7 +66,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Obtainers
                 actualError = ex;
             }
 
-            return new MonRawValueState(value, originalStatus, actualStatus, utcTime, actualError);
+            return new MonRawValueState(value, originalStatus, actualStatus, utcTime, actualError) { DataType = originType };
         }
 
         /// <summary>
@@ -80,7 +80,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Obtainers
             }
 
             // Both statuses are the same because no device value was decoded to differ from.
-            return new MonRawValueState(dataType.GetDefaultValue(), status, status, utcTime, error) { KeepActualValue = keepActualValue };
+            return new MonRawValueState(dataType.GetDefaultValue(), status, status, utcTime, error) { KeepActualValue = keepActualValue, DataType = dataType };
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Obtainers
         /// 1) ошибки валидации в MosRuntimeValue, если вернется слишком шокирующее значение, например слишком глубокий double с точки зрения CLR
         /// 2) ошибка отдачи числового массива приводит к краху лавиной всего MOS, не возможно отладить обычными способами
         /// </summary>
-        public static MonRawValueState FromValue([NotNull] MonDataType originType, bool strict, object? value, MonRuntimeValueStatus status, DateTime utcTime, Exception? error)
+        public static MonRawValueState FromValue([NotNull] MonDataType originType, bool strict, object? value, MonRuntimeValueStatus status, DateTime utcTime, Exception? error = null)
         {
             if (originType == null)
             {
@@ -132,13 +132,13 @@ namespace Briretec.Mos.Core.Devices.Runtime.Obtainers
                 actualError = error;
             }
 
-            return new MonRawValueState(actualValue, originalStatus, actualStatus, utcTime, actualError);
+            return new MonRawValueState(actualValue, originalStatus, actualStatus, utcTime, actualError) { DataType = originType };
         }
 
         /// <summary>
         /// создать состояние по типу (используется для очистки)
         /// </summary>
-        public static MonRawValueState FromType([NotNull] MonDataType originType, MonRuntimeValueStatus status, DateTime utcTime, Exception error)
+        public static MonRawValueState FromType([NotNull] MonDataType originType, MonRuntimeValueStatus status, DateTime utcTime, Exception error = null)
         {
             // Uses the strict path with the type default, whose type normally matches and so
             // passes through unconverted.
@@ -242,6 +242,104 @@ namespace Briretec.Mos.Core.Devices.Runtime.Obtainers
             // The value is stored unchecked and may be null or of any type.
             return new MonRawValueState(value, status, status, utcTime, error);
         }
+
+        /// <summary>
+        /// Creates a state from a value by a round trip through the bytes of the data type, so the
+        /// stored value has the form the data type itself produces. A failed conversion gives the
+        /// default value with BadTypeMismatch.
+        /// </summary>
+        public static MonRawValueState CreateFromValue([NotNull] MonDataType dataType, object value, MonRuntimeValueStatus status, DateTime utcTime, Exception error = null)
+        {
+            if (dataType == null)
+            {
+                throw new ArgumentNullException(nameof(dataType));
+            }
+
+            byte[] bytes;
+            try
+            {
+                bytes = dataType.GetBytes(value);
+            }
+            catch (Exception ex)
+            {
+                // Only GetBytes failures land here; CreateFromBytes handles its own.
+                return new MonRawValueState(dataType.GetDefaultValue(), status, MonValueStatus.BadTypeMismatch, utcTime, ex) { DataType = dataType };
+            }
+
+            return CreateFromBytes(dataType, bytes, status, utcTime, error);
+        }
+
+        /// <summary>
+        /// Used when a read produced no data; the value is the type's default and the status tells
+        /// why.
+        /// </summary>
+        public static MonRawValueState CreateWithoutValue([NotNull] MonDataType dataType, MonRuntimeValueStatus status, DateTime utcTime, Exception error = null, bool keepActualValue = false)
+        {
+            if (dataType == null)
+            {
+                throw new ArgumentNullException(nameof(dataType));
+            }
+
+            return new MonRawValueState(dataType.GetDefaultValue(), status, status, utcTime, error) { KeepActualValue = keepActualValue, DataType = dataType };
+        }
+
+        /// <summary>
+        /// Stores the value as given, without the bytes round trip.
+        /// </summary>
+        public static MonRawValueState CreateWithoutAddress([NotNull] MonDataType dataType, object value, MonRuntimeValueStatus status, DateTime utcTime, Exception error)
+        {
+            if (dataType == null)
+            {
+                throw new ArgumentNullException(nameof(dataType));
+            }
+
+            return new MonRawValueState(value, status, status, utcTime, error) { DataType = dataType };
+        }
+
+        /// <summary>
+        /// Interprets the raw state as the final state of a tag: the value is passed through the
+        /// converter, and a converter failure gives the default value of the data type with a bad
+        /// status while the raw value is kept as the initial value.
+        /// </summary>
+        public Tags.Runtime.MonFinalValueState ToFinalState(IMonRuntimeValueConverter converter)
+        {
+            var initialValue = Value;
+            object convertedValue;
+            var status = Status;
+            var error = Error;
+
+            if (converter != null)
+            {
+                try
+                {
+                    convertedValue = converter.Convert(initialValue);
+                }
+                catch (InvalidCastException ex)
+                {
+                    error = ex;
+                    status = MonValueStatus.BadTypeMismatch;
+                    convertedValue = DataType?.GetDefaultValue();
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                    status = MonValueStatus.Bad;
+                    convertedValue = DataType?.GetDefaultValue();
+                }
+            }
+            else
+            {
+                convertedValue = initialValue;
+            }
+
+            return new Tags.Runtime.MonFinalValueState(initialValue, convertedValue, status, UtcTime, error);
+        }
+
+        /// <summary>
+        /// The data type the value was made for; null for states made without one (Null, Unknown).
+        /// </summary>
+        [CanBeNull]
+        public MonDataType DataType { get; private set; }
 
         /// <summary>
         /// flag - WriteOrigin/WriteTarget method should skip setting a new value when FormatException/OverflowException is occupated

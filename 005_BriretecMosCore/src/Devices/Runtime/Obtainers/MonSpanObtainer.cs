@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Briretec.Mos.Core.DataAddress;
-using Briretec.Mos.Core.Devices.Obsolete;
 using Briretec.Mos.Core.Devices.Runtime.Helpers;
 using Briretec.Mos.Core.Devices.Runtime.PollingGroups;
 using Briretec.Mos.Core.Utils;

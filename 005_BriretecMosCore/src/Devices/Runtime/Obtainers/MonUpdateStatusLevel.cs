@@ -10,6 +10,17 @@ namespace Briretec.Mos.Core.Devices.Runtime.Obtainers
 
         IgnorePolling = 500,
 
-        Anyway = 1000
+        Anyway = 1000,
+
+        /// <summary>
+        /// A status change that must reach the tags: the same level as Anyway.
+        /// </summary>
+        Compulsory = Anyway,
+
+        /// <summary>
+        /// Above every status change, so an obtainer with this minimal level takes no status
+        /// changes at all; its values change only with the values read.
+        /// </summary>
+        Success = 10000
     }
 }

@@ -8,7 +8,6 @@ using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.Devices.Runtime.Obtainers;
-using Briretec.Mos.Core.Objects;
 using Briretec.Mos.Core.ObjectModel.Collections;
 using Briretec.Mos.Core.Utils;
 

@@ -4,7 +4,6 @@ using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Obtainers;
-using Briretec.Mos.Core.Objects;
 
 namespace Briretec.Mos.Core.Devices.Runtime.PollingGroups
 {

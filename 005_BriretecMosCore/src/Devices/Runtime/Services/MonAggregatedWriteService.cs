@@ -49,8 +49,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Services
                 // Builds (original index, address, value) so every block can point back into the
                 // job's arrays; e.g. index 3 pairs Addresses[3] with Values[3].
                 var indexedAddrAndValueZipedTuples
-                = tagJob.Addresses
-                    .Index()
+                = MoreEnumerable.Index(tagJob.Addresses)
                     .Zip(tagJob.Values)
                     .Select(pair => (pair.Item1.Key, pair.Item1.Value, pair.Item2));
 

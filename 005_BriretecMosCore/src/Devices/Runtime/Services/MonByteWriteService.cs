@@ -73,8 +73,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Services
             {
                 // Addresses are first grouped by write block key; only addresses sharing a key may
                 // share a block.
-                var keyedGroups = tagWriteJob.Addresses
-                    .Index()
+                var keyedGroups = MoreLinq.MoreEnumerable.Index(tagWriteJob.Addresses)
                     .Select(p => new MonAddressIndexInfo(p.Key, p.Value))
                     .GroupBy(x => GetWritingBlockKey(driver, prototype, x.Address), x => x);
 

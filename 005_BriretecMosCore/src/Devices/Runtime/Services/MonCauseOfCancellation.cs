@@ -12,6 +12,11 @@ namespace Briretec.Mos.Core.Devices.Runtime.Services
         FromRunToDead,
         FromStopToDead,
         Stop,
-        RunOrRerun
+        RunOrRerun,
+
+        /// <summary>
+        /// The loop of a live device is cancelled to run again: the same cause as RunOrRerun.
+        /// </summary>
+        FromDeadToRun = RunOrRerun
     }
 }

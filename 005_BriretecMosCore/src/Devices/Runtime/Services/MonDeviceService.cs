@@ -1,6 +1,5 @@
 using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Core.DataSources;
-using Briretec.Mos.Core.Storage;
 using Briretec.Mos.Core.Utils;
 using System;
 

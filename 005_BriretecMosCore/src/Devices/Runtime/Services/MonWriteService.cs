@@ -4,7 +4,6 @@ using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.Devices.Runtime.Helpers;
 using Briretec.Mos.Core.Devices.Runtime.Obtainers;
-using Briretec.Mos.Core.Helpers;
 using Briretec.Mos.Core.Properties;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Tags;
@@ -163,19 +162,19 @@ namespace Briretec.Mos.Core.Devices.Runtime.Services
                     var address = new MonArrayMiddleman<TBaseAddress>(tagJob.Addresses, index);
                     // Per-item blocks are not grouped, so the group key stays at its default.
                     block = new MonTagWriteBlock<TGroupKey, TBaseAddress>(job:        job, 
-                                                                          groupKey:   default,
+                                                                          key:        default,
                                                                           updateRate: tagJob.UpdateRate,
                                                                           values:     value, 
                                                                           addresses:  address, 
                                                                           results:    result, 
-                                                                          stamps:     stamp);
+                                                                          timestamps: stamp);
                 } 
                 else if (commandJob != null) 
                 {
                     block = new MonCommandWriteBlock(job: job, 
                                                      values: value, 
                                                      results: result, 
-                                                     stamps: stamp, 
+                                                     timestamps: stamp, 
                                                      command: commandJob.Command);
                 } 
                 else 
@@ -467,7 +466,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Services
                     var msg = MonWriteServiceUtils.GetBadResultMessage(block, null, null);
                     Owner.Log(msg, MonLogEventType.Error);
                 } else {
-                    Owner.DiagnosticService.SetCommunicationState(isActive: true);
+                    Owner.DiagnosticService.SetCommunicationState(state: true);
                     Owner.DiagnosticService.UpdateGoodResponses();
                 }
                 BlockWritingCompleted?.Invoke(this, new MonBlockWriteCompletedEventArgs(block));
@@ -489,7 +488,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Services
             // results.
             if (blockIndex == 0) {
                 job.SetResults(status, DateTime.UtcNow, exception);
-                job.InvokeCallback(Owner, fullComplete: true);
+                job.InvokeCallback(Owner, resetCountdown: true);
             } else {
                 for (var k = blockIndex; k < blocks.Count; k += 1) {
                     var currentBlock = blocks[k];
@@ -533,7 +532,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Services
                             ? Owner.DefaultBadCommStatus 
                             : MonMosUtils.CancelledStatus;
                     job.SetResults(status, DateTime.UtcNow, ex);
-                    job.InvokeCallback(Owner, fullComplete: true);
+                    job.InvokeCallback(Owner, resetCountdown: true);
                     cancellationToken.ThrowIfCancellationRequested();
                     continue;
                 }
@@ -585,7 +584,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Services
                         } 
                         catch(MonCommunicationException ce) 
                         {
-                            Owner.DiagnosticService.SetCommunicationState(isActive: false);
+                            Owner.DiagnosticService.SetCommunicationState(state: false);
                             status = Owner.TranslateExceptionToStatus(ce);
                             SetResultsWhenJobFailed(job: job, blocks: blockList, blockIndex: i, status: status, exception: ex);
                             throw;

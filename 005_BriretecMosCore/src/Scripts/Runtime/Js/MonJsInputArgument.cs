@@ -17,7 +17,7 @@ namespace Briretec.Mos.Core.Scripts.Runtime.Js
 		public MonJsInputArgument(string name, string description, MonDataType dataType, object initialValue)
 			: base(name, description, dataType)
 		{
-			Value = dataType.ConvertValueFrom(initialValue);
+			Value = dataType.ConvertValueFrom(initialValue, false);
 		}
 
 		public object Value { get; }

@@ -1,0 +1,16 @@
+using System;
+
+namespace Briretec.Mos.Core.Aspects
+{
+	/// <summary>
+	/// Marks a class, or a field or property of it, as part of the tracked state of its instances.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
+	public sealed class MonInstanceAttribute : Attribute
+	{
+		/// <summary>
+		/// The versions whose stored instances this class reads, as a version pattern ("1.*.*.*").
+		/// </summary>
+		public string CompatibleVersions { get; set; }
+	}
+}

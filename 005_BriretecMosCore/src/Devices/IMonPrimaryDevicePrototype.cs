@@ -1,0 +1,9 @@
+namespace Briretec.Mos.Core.Devices
+{
+    /// <summary>
+    /// The prototype of a primary device (a channel).
+    /// </summary>
+    public interface IMonPrimaryDevicePrototype : IMonDevicePrototype, IMonCommonPrimaryDevice
+    {
+    }
+}

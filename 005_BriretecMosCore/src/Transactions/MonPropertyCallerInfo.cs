@@ -1,0 +1,74 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Briretec.Mos.Core.Json;
+using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Core.Properties;
+using Newtonsoft.Json;
+
+namespace Briretec.Mos.Core.Transactions
+{
+    /// <summary>
+    /// A transaction started by setting a property: the property name and the new value, kept in
+    /// a form that survives JSON (tracked objects as their paths, numbers with their type).
+    /// </summary>
+    public sealed class MonPropertyCallerInfo : MonCallerInfo
+    {
+        [JsonConstructor]
+        public MonPropertyCallerInfo(string propertyName, object newValue, string displayName)
+        {
+            PropertyName = propertyName ?? throw new ArgumentNullException(nameof(propertyName));
+            NewValue = MonCallerValues.ToStored(ConvertParameter(newValue));
+            DisplayName = displayName ?? propertyName;
+        }
+
+        [JsonProperty("propertyName")]
+        public string PropertyName { get; private set; }
+
+        /// <summary>
+        /// The new value in its stored form; a descriptor interceptor may replace it.
+        /// </summary>
+        [JsonProperty("newValue")]
+        public object NewValue { get; set; }
+
+        [JsonProperty("displayName")]
+        public string DisplayName { get; private set; }
+
+        protected override void CallImpl(IMonTrackingObject subject)
+        {
+            var property = (PropertyInfo)GetMemberInfo(subject);
+            var value = ConvertParameterBack(((IMonContextDependent)subject).Context, NewValue);
+
+            property.SetValue(subject, MonCallerValues.ToType(value, property.PropertyType));
+        }
+
+        public override MemberInfo GetMemberInfo(object targetObject)
+        {
+            if (targetObject == null)
+                throw new ArgumentNullException(nameof(targetObject));
+
+            // The most derived declaration wins when a property is hidden by a derived class.
+            for (var type = targetObject.GetType(); type != null; type = type.BaseType)
+            {
+                var property = type
+                    .GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(p => p.Name == PropertyName);
+
+                if (property != null)
+                    return property;
+            }
+
+            throw new MissingMemberException(targetObject.GetType().FullName, PropertyName);
+        }
+
+        public override string GetErrorIntro()
+        {
+            return string.Format(Resources.Error_MonPropertyCallerInfo_FailedToChangeTo, DisplayName, MonCallerValues.ToText(NewValue));
+        }
+
+        public override string GetTextDescription()
+        {
+            return string.Format(Resources.Text_MonPropertyCallerInfo_GetTextDescription_ModifyTo, DisplayName, MonCallerValues.ToText(NewValue));
+        }
+    }
+}

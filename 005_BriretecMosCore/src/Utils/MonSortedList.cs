@@ -1,0 +1,66 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Briretec.Mos.Core.Utils
+{
+    /// <summary>
+    /// A list kept in the order of its comparer. Items that compare equal stay in the order they
+    /// were added. Enumerators support Reset while the list is unchanged.
+    /// </summary>
+    public class MonSortedList<T> : IEnumerable<T>
+    {
+        private readonly IComparer<T> _comparer;
+        private readonly List<T> _items = new List<T>();
+
+        public MonSortedList(IComparer<T> comparer)
+        {
+            _comparer = comparer ?? throw new ArgumentNullException(nameof(comparer));
+        }
+
+        public void Add(T item)
+        {
+            // Insert after the last item that does not sort after the new one.
+            var low = 0;
+            var high = _items.Count;
+            while (low < high)
+            {
+                var middle = (low + high) / 2;
+                if (_comparer.Compare(_items[middle], item) <= 0)
+                {
+                    low = middle + 1;
+                }
+                else
+                {
+                    high = middle;
+                }
+            }
+
+            _items.Insert(low, item);
+        }
+
+        public bool Remove(T item)
+        {
+            return _items.Remove(item);
+        }
+
+        public void Clear()
+        {
+            _items.Clear();
+        }
+
+        public int Count => _items.Count;
+
+        public T this[int index] => _items[index];
+
+        public IEnumerator<T> GetEnumerator()
+        {
+            return _items.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+}

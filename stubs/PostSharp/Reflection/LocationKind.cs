@@ -1,0 +1,14 @@
+// Stand-in for PostSharp (not served by any registry here): declares only the types and members
+// the project names, so its files compile. Nothing is woven; aspects run only where code calls them.
+
+namespace PostSharp.Reflection
+{
+	/// <summary>Kind of a location (field, property, parameter or return value).</summary>
+	public enum LocationKind
+	{
+		Field,
+		Property,
+		Parameter,
+		ReturnValue
+	}
+}
