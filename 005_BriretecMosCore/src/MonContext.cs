@@ -16,6 +16,7 @@ using Briretec.Mos.Core.Stores;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Core.Transactions;
+using Briretec.Mos.Core.Utils;
 
 namespace Briretec.Mos.Core
 {
@@ -147,6 +148,15 @@ namespace Briretec.Mos.Core
                 _scriptManager = scriptManager;
                 _storeManager = storeManager;
                 _timeSeriesManager = timeSeriesManager;
+
+                // Objects read from JSON (or built by the factories of the default data) come
+                // through their stored constructors, which MonInstanceAspect left uninitialized;
+                // nothing weaves it, so they are marked here, once the tree is filled.
+                foreach (var item in this.Unwrap().Where(x => !((IMonProvideObjectMetaInfo)x).MetaInfo.IsInitialized))
+                {
+                    ((IMonTrackingObjectInternal)item).Initialized(MonInitializationOrigin.Deserialization);
+                    ((IMonProvideObjectMetaInfo)item).MetaInfo.IsInitialized = true;
+                }
             }
 
             RaisePropertyChanged(nameof(ServerManager));

@@ -16,7 +16,8 @@ namespace Briretec.Mos.Core.Aspects
 	class MonFieldAspectAttribute
 		: LocationInterceptionAspect
 	{
-		private bool _bringsImportantChanges;
+		// A change is important unless MonAspectSettingsAttribute says otherwise (its default).
+		private bool _bringsImportantChanges = true;
 		private string[] _relatedProperties;
 
 		#region CompileTimeValidate & RuntimeInitialize

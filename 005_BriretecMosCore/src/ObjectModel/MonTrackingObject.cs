@@ -49,6 +49,10 @@ namespace Briretec.Mos.Core.ObjectModel
 
             _metaInfo.IsAlive = true;
 
+            // Nothing weaves MonInstanceAspect, so a new object is marked initialized here, as its
+            // OnInstanceConstructed did: from now on its changes are recorded.
+            ((IMonTrackingObjectInternal)this).Initialized(MonInitializationOrigin.NewInstance);
+            _metaInfo.IsInitialized = true;
         }
 
         /// <summary>

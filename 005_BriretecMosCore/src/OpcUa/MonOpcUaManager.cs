@@ -44,7 +44,7 @@ namespace Briretec.Mos.Core.OpcUa
         public const string UA_PROPERTY_PREFIX = "_";
         public const string EXPRESSIONS_ROOT_NODE_NAME = "Expressions";
         public const ushort DEFAULT_TCP_UA_PORT = 43043;
-        public static readonly string ENDPOINT_URL_FORMAT = string.Concat("opc.tcp://{0}:", DEFAULT_TCP_UA_PORT);
+        public static readonly string ENDPOINT_URL_FORMAT = "opc.tcp://{0}:{1}";
         public const int DEFAULT_MAX_NOTIFICATION_QUEUE_SIZE = 100;
         public const int DEFAULT_MAX_MESSAGE_QUEUE_SIZE = 100;
         public const int DEFAULT_MAX_NOTIFICATIONS_PER_PUBLISH = 65535;

@@ -8,3 +8,5 @@ using Briretec.Common.Utils;
 [assembly: InternalsVisibleTo("Briretec.Mos.Core.Runtime, PublicKey=" + BriretecUtils.BRIRETEC_HEX_PUBLIC_KEY)]
 [assembly: InternalsVisibleTo("Briretec.Mos.Server, PublicKey=" + BriretecUtils.BRIRETEC_HEX_PUBLIC_KEY)]
 [assembly: InternalsVisibleTo("Briretec.Mos.Stores, PublicKey=" + BriretecUtils.BRIRETEC_HEX_PUBLIC_KEY)]
+// The tests derive their contexts from MonContext, with a change tracker of their own.
+[assembly: InternalsVisibleTo("Briretec.Mos.Tests, PublicKey=" + BriretecUtils.BRIRETEC_HEX_PUBLIC_KEY)]

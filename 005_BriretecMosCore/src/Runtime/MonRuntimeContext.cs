@@ -29,7 +29,7 @@ namespace Briretec.Mos.Core.Runtime
     /// Root of the live object tree: owns every runtime object in a stamp-keyed table and drives
     /// them through the start, final-action and shutdown passes.
     /// </summary>
-    public sealed class MonRuntimeContext : MonRuntimeHierarchy
+    public sealed partial class MonRuntimeContext : MonRuntimeHierarchy
     {
         private readonly IMonServerContext _context;
         /// <summary>
@@ -42,6 +42,7 @@ namespace Briretec.Mos.Core.Runtime
         {
             Options = options ?? throw new ArgumentNullException(nameof(options));
             _context = context ?? throw new ArgumentNullException(nameof(context));
+            Instance = this;
 
             LicenseManager = new MonLicenseManager();
         }

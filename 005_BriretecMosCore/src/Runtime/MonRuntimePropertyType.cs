@@ -2,7 +2,11 @@ namespace Briretec.Mos.Core.Runtime {
     public enum MonRuntimePropertyType {
         Design,
         Diagnostics,
-        Command
+        Command,
+        // Names under which part 006 (OPC UA client access) asks for the same kinds.
+        Mos = Design,
+        Engineering = Diagnostics,
+        OpcUa = Command
     }
 
     /// <summary>
@@ -10,7 +14,23 @@ namespace Briretec.Mos.Core.Runtime {
     /// </summary>
     public enum MonRuntimeStateType {
         Current,
-        Previous
+        Previous,
+        // Names under which part 006 (Core.Runtime) asks for the live state.
+        Snapshot = Current,
+        Known = Current,
+        Origin = Current,
+        Offline = Current,
+        Default = Current,
+        Prototype = Current,
+        // Names under which part 011 (stores runtime) asks for the live state.
+        Compiled = Current,
+        Running = Current,
+        Applied = Current,
+        Created = Current,
+        Design = Current,
+        // Names under which part 007 (devices runtime) asks for the live state.
+        Commissioned = Current,
+        Source = Current
     }
 
     public enum MonRuntimeStructureChangedMode {

@@ -22,6 +22,16 @@ namespace Briretec.Mos.Core.Security
         /// </summary>
         CustomCa = 2,
 
-        CertificateThumbprint = 3
+        CertificateThumbprint = 3,
+
+        // The names part 011 (stores runtime) uses: no check, the system's roots, a custom CA,
+        // the server's own certificate without its chain.
+        NoVerification = AcceptAny,
+        Encrypted = AcceptAny,
+        MonAllowUnverified = AcceptAny,
+        Full = VerifyByOs,
+        MonUseOSRoot = VerifyByOs,
+        MonUseCustomRoot = CustomCa,
+        ServerOnlyWithoutChainVerification = CertificateThumbprint
     }
 }

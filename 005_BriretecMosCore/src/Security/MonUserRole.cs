@@ -29,13 +29,15 @@ namespace Briretec.Mos.Core.Security
             _role = role;
         }
 
+        // The stored data leaves out the ID of a stamp-ID object (it is the role's stamp), so
+        // this is the constructor an object is read through.
+        [Newtonsoft.Json.JsonConstructor]
         private MonUserRole(MonRole role, MonObjectStamp stamp)
             : base(MonStampId.CreateFrom(role), stamp)
         {
             _role = role;
         }
 
-        [Newtonsoft.Json.JsonConstructor]
         private MonUserRole(MonStampId id, MonObjectStamp stamp, MonRole role)
             : base(id, stamp)
         {

@@ -1,10 +1,12 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.Json;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Properties;
 using Newtonsoft.Json;
+using PostSharp.Aspects;
 
 namespace Briretec.Mos.Core.Transactions
 {
@@ -38,8 +40,18 @@ namespace Briretec.Mos.Core.Transactions
         {
             var property = (PropertyInfo)GetMemberInfo(subject);
             var value = ConvertParameterBack(((IMonContextDependent)subject).Context, NewValue);
+            value = MonCallerValues.ToType(value, property.PropertyType);
 
-            property.SetValue(subject, MonCallerValues.ToType(value, property.PropertyType));
+            // Nothing weaves the setter, so the set runs the advices woven around it: an unchanged
+            // value is not set (MonPropertyAspectAttribute), a new one is set and recorded in the
+            // open transaction, with the object's new state (MonFieldAspectAttribute).
+            if (Equals(property.GetValue(subject), value))
+                return;
+
+            var binding = new MonPropertyLocationBinding(property);
+            var fieldAspect = new MonFieldAspectAttribute();
+            fieldAspect.RuntimeInitialize(binding.LocationInfo);
+            fieldAspect.OnSetValue(new LocationInterceptionArgs(subject, binding, value));
         }
 
         public override MemberInfo GetMemberInfo(object targetObject)

@@ -64,6 +64,15 @@ namespace Briretec.Mos.Core.Transactions
         [JsonProperty("callerInfo")]
         public MonCallerInfo CallerInfo { get; private set; }
 
+        /// <summary>
+        /// The descriptor without its call, for a changelog sent back to the context that made the
+        /// transaction: that context replays it from its own copy and needs only the ids.
+        /// </summary>
+        public MonTransactionDescriptor CreateLightweight()
+        {
+            return new MonTransactionDescriptor(ContextUid, TransactionId, SerialNumber, TargetObjectPath, null);
+        }
+
         public override string ToString()
         {
             return CallerInfo.GetTextDescription();

@@ -34,5 +34,15 @@ namespace Briretec.Mos.Core.Utils
 
             throw new ArgumentException($"The expression '{selector}' does not read a property", nameof(selector));
         }
+
+        /// <summary>
+        /// The same, for a source held under another type than the one the selector reads, as in
+        /// creator.GetPropertyInfo&lt;MonModbusTcpDevice&gt;(x =&gt; x.Host) with creator an
+        /// IMonModbusDevice.
+        /// </summary>
+        public static PropertyInfo GetPropertyInfo<T>(this object source, Expression<Func<T, object>> selector)
+        {
+            return GetPropertyInfo(default(T), selector);
+        }
     }
 }

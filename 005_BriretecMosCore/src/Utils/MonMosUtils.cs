@@ -367,6 +367,11 @@ namespace Briretec.Mos.Core.Utils
                 if (isNewContext == false)
                     throw new InvalidOperationException(Resources.Error_FailedToOpenTransactionAlreadyOpened);
 
+                // The call runs in a scope of the transaction, as the aspects woven around a
+                // setter or a method opened one (nothing weaves them): its changes are recorded
+                // there, and undone when it fails.
+                context.ChangeTracker.CurrentTransaction.OpenScope();
+
                 MonOpenTransactionArgs args = new MonOpenTransactionArgs(null, callerInfo);
                 
                 ((IMonTrackingObjectInternal)target).AfterOpenTransactionCallback(args);
@@ -394,6 +399,8 @@ namespace Briretec.Mos.Core.Utils
                 // failure they receive the Failed result that the catch blocks recorded.
                 if (isNewContext)
                 {
+                    context.ChangeTracker.CurrentTransaction.CloseScope(transactionResult.ResultType == MonTransactionResultType.Failed);
+
                     MonCloseTransactionArgs closeArgs = new MonCloseTransactionArgs(null, callerInfo, transactionResult);
 
                     ((IMonTrackingObjectInternal)target).BeforeCloseTransactionCallback(closeArgs);

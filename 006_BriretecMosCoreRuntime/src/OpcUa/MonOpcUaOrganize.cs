@@ -197,7 +197,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa
             {
                 switch (e.Mode)
                 {
-                    case MonRuntimeStructureChangedMode.Changed: // Create, or replace
+                    case MonRuntimeStructureChangedMode.Attach: // Create, or replace
                         // The walk goes up the parent chain to an ancestor marked as root. When
                         // none is found the child is not under a root hierarchy and no node is
                         // created for it. A parent that is not a runtime object makes the walk
@@ -219,7 +219,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa
                             }
                         }
                         break;
-                    case MonRuntimeStructureChangedMode.Removed: // Remove
+                    case MonRuntimeStructureChangedMode.Detach: // Remove
                         // Plain variables get nodes only through the create action. Without it no
                         // node was ever made, so there is nothing to remove.
                         if (!(e.Child is IMonRuntimeOpcUaOrganize) && _createVariableAction == null)

@@ -9,7 +9,6 @@ using Opc.Ua.Server;
 using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Validation;
-using Briretec.Mos.Core.Nodes;
 
 namespace Briretec.Mos.Core.Runtime.OpcUa
 {
@@ -33,7 +32,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa
 
 		public static MonRuntimeValueStatus TransformOpcUaCodeToStatus( StatusCode statusCode )
 		{
-			return new MonRuntimeValueStatus( statusCode );
+			return new MonRuntimeValueStatus( statusCode.Code );
 		}
 
 		#endregion MonRuntimeValueStatus
@@ -271,11 +270,11 @@ namespace Briretec.Mos.Core.Runtime.OpcUa
 				message = exception.Message;
 				statusCode = StatusCodes.BadInvalidArgument;
 			}
-			else if (exception is System.Reflection.TargetInvocationException)
+			else if (exception is global::System.Reflection.TargetInvocationException)
 			{
 				// Uses the inner exception's message when present, since the wrapper's own message
 				// says little about the cause.
-				Exception innerException = ((System.Reflection.TargetInvocationException)exception).InnerException;
+				Exception innerException = ((global::System.Reflection.TargetInvocationException)exception).InnerException;
 				message = innerException?.Message ?? exception.Message;
 				statusCode = StatusCodes.Bad;
 			}

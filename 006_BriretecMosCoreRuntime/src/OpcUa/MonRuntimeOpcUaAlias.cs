@@ -5,19 +5,10 @@ using Opc.Ua;
 
 using Briretec.Mos.Core.OpcUa;
 using Briretec.Mos.Core.OpcUa.Runtime;
-using Briretec.Mos.Core.Tags.Configuration;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Core.DataTypes;
-using Briretec.Mos.Core.DataTypes.Resources;
-using Briretec.Mos.Core.Folders;
-using Briretec.Mos.Core.Resources;
 using Briretec.Mos.Core.Tags;
-using Briretec.Mos.Core.Tags.View;
-using Briretec.Mos.Core.Tags.View.Core;
-using Briretec.Mos.Core.Tags.View.Core.Runtime;
 using Briretec.Mos.Core.Validation;
-using Briretec.Mos.Core.Nodes;
-using Briretec.Mos.Core.Runtime.Tags.View.Core;
 
 namespace Briretec.Mos.Core.Runtime.OpcUa
 {

@@ -204,9 +204,9 @@ namespace Briretec.Mos.Core.Runtime.OpcUa
             StopUaServer(false);
         }
 
-        public override MonRuntimeActionPriority FinalActionPriority => MonRuntimeActionPriority.Low;
+        public override MonRuntimeActionPriority FinalActionPriority => MonRuntimeActionPriority.PostAction;
 
-        public override MonRuntimeActionPriority RunPriority => MonRuntimeActionPriority.Normal;
+        public override MonRuntimeActionPriority RunPriority => MonRuntimeActionPriority.DoesntMatter;
 
         protected override void FinalActionCore()
         {

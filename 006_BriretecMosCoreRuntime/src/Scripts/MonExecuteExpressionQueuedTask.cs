@@ -2,7 +2,7 @@ using System;
 using Briretec.Mos.Core.Runtime.TaskDispatcher;
 using Briretec.Mos.Core.Scripts;
 using Briretec.Mos.Core.Scripts.Runtime;
-using Briretec.Mos.Core.Runtime.Annotations;
+using Briretec.Mos.Core.Annotations;
 
 namespace Briretec.Mos.Core.Runtime.Scripts
 {

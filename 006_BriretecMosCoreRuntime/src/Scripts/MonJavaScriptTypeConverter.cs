@@ -24,44 +24,44 @@ namespace Briretec.Mos.Core.Runtime.Scripts
                 // through.
                 if (value.GetType() == typeof(sbyte[]))
                 {
-                    result = engine.Realm.Intrinsics.Int8Array.Construct((sbyte[])value);
+                    result = engine.Intrinsics.Int8Array.Construct((sbyte[])value);
                     return true;
                 }
                 if (value.GetType() == typeof(byte[]))
                 {
                     // A byte array maps to Uint8Array, so script code sees byte buffers, such as
                     // hash results, as typed arrays rather than plain object arrays.
-                    result = engine.Realm.Intrinsics.Uint8Array.Construct((byte[])value);
+                    result = engine.Intrinsics.Uint8Array.Construct((byte[])value);
                     return true;
                 }
                 if (value.GetType() == typeof(short[]))
                 {
-                    result = engine.Realm.Intrinsics.Int16Array.Construct((short[])value);
+                    result = engine.Intrinsics.Int16Array.Construct((short[])value);
                     return true;
                 }
                 if (value.GetType() == typeof(ushort[]))
                 {
-                    result = engine.Realm.Intrinsics.Uint16Array.Construct((ushort[])value);
+                    result = engine.Intrinsics.Uint16Array.Construct((ushort[])value);
                     return true;
                 }
                 if (value.GetType() == typeof(int[]))
                 {
-                    result = engine.Realm.Intrinsics.Int32Array.Construct((int[])value);
+                    result = engine.Intrinsics.Int32Array.Construct((int[])value);
                     return true;
                 }
                 if (value.GetType() == typeof(uint[]))
                 {
-                    result = engine.Realm.Intrinsics.Uint32Array.Construct((uint[])value);
+                    result = engine.Intrinsics.Uint32Array.Construct((uint[])value);
                     return true;
                 }
                 if (value.GetType() == typeof(float[]))
                 {
-                    result = engine.Realm.Intrinsics.Float32Array.Construct((float[])value);
+                    result = engine.Intrinsics.Float32Array.Construct((float[])value);
                     return true;
                 }
                 if (value.GetType() == typeof(double[]))
                 {
-                    result = engine.Realm.Intrinsics.Float64Array.Construct((double[])value);
+                    result = engine.Intrinsics.Float64Array.Construct((double[])value);
                     return true;
                 }
             }

@@ -44,6 +44,28 @@ namespace Briretec.Mos.Core.Runtime.Scripts
         }
 
         /// <summary>
+        ///     Convert CLR byte array into a Jurassic <c>Uint8Array</c>.
+        /// </summary>
+        /// <param name="engine">Operational javascript engine instance.</param>
+        /// <param name="bytes">Bytes to copy into the typed array.</param>
+        /// <returns>Jurassic typed array, or null for a null input.</returns>
+        public static TypedArrayInstance ToJurassic(ScriptEngine engine, byte[] bytes)
+        {
+            if (bytes == null)
+            {
+                return null;
+            }
+
+            TypedArrayInstance typedArray = engine.Uint8Array.Construct(bytes.Length, 0, null);
+            for (int i = 0; i < bytes.Length; i++)
+            {
+                typedArray.SetPropertyValue((uint)i, (int)bytes[i], true);
+            }
+
+            return typedArray;
+        }
+
+        /// <summary>
         ///     Convert CLR type object into the <see cref="Jurassic.Library.ObjectInstance"/> object.
         /// </summary>
         /// <param name="engine">Operational javascript engine instance.</param>
@@ -242,6 +264,28 @@ namespace Briretec.Mos.Core.Runtime.Scripts
                 // The underlying state object itself is returned, so later changes made through it
                 // are shared with the script instance.
                 return stateInstance.ClrValueState;
+            }
+
+            // Typed array value: a view of one-byte elements gives its bytes, any other view its
+            // element values.
+            TypedArrayInstance typedArrayInstance = value as TypedArrayInstance;
+            if (typedArrayInstance != null)
+            {
+                if (typedArrayInstance.ByteLength == typedArrayInstance.Length)
+                {
+                    byte[] buffer = typedArrayInstance.Buffer.ToArray();
+                    byte[] view = new byte[typedArrayInstance.ByteLength];
+                    Array.Copy(buffer, typedArrayInstance.ByteOffset, view, 0, view.Length);
+                    return view;
+                }
+
+                object[] elements = new object[typedArrayInstance.Length];
+                for (int i = 0; i < elements.Length; i++)
+                {
+                    elements[i] = typedArrayInstance.GetPropertyValue((uint)i);
+                }
+
+                return elements;
             }
 
             // String value.

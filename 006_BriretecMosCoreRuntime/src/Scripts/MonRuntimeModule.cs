@@ -1,5 +1,5 @@
 using System;
-using Esprima.Ast;
+using Acornima.Ast;
 using Briretec.Common.Utils;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Permissions;
@@ -79,8 +79,8 @@ namespace Briretec.Mos.Core.Runtime.Scripts
         /// <summary>
         /// Assumes the module id is a MonTextId; any other id type throws here.
         /// </summary>
-        public string Name => ((MonTextId) GetId()).Text;
-        public Script Program { get; private set; }
+        public string Name => ((MonTextId) GetId(MonRuntimeStateType.Current)).Text;
+        public Jint.Prepared<Script>? Program { get; private set; }
         public bool HasError { get; private set; }
     }
 }

@@ -86,6 +86,18 @@ namespace Briretec.Mos.Core.DataModel.Composer
                     var prop = result.Properties.First(x => x.PropertyName == "ID");
                     result.Properties.Remove(prop);
                 }
+                // An object is read through its constructor that takes the stored stamp (the one
+                // MonInstanceAspect leaves uninitialized), where none is marked JsonConstructor.
+                var constructor = result.OverrideCreator != null ? null : objectType
+                    .GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+                    .SingleOrDefault(c => c.GetParameters().Any(p => p.ParameterType == typeof(MonObjectStamp)));
+                if (constructor != null)
+                {
+                    result.OverrideCreator = args => constructor.Invoke(args);
+                    result.CreatorParameters.Clear();
+                    foreach (var parameter in CreateConstructorParameters(constructor, result.Properties))
+                        result.CreatorParameters.Add(parameter);
+                }
                 // Registration happens after the object is fully populated, so its stamp is
                 // already set when it is added.
                 result.OnDeserializedCallbacks.Add(DeserializationCallback);

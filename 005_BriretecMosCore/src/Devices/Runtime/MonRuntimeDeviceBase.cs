@@ -192,7 +192,7 @@ namespace Briretec.Mos.Core.Devices.Runtime
         /// Each design property is projected into a runtime property here. UpdateSnapshotCore
         /// refreshes them from each new prototype.
         /// </summary>
-        internal MonRuntimeDeviceBase(TDTObject creator)
+        protected internal MonRuntimeDeviceBase(TDTObject creator)
             : base(creator)
         {
             _currentStage = MonMainLoopStage.Stop;

@@ -5,6 +5,13 @@ namespace Briretec.Mos.Core.Runtime.History {
     public enum MonReadHistoryStage : byte {
         Left = 1,
         Data = 2,
-        Right = 3
+        Right = 3,
+        // The names part 011 (stores runtime) uses: the left bound, the data between, the right bound.
+        LeftBound = Left,
+        Raw = Left,
+        GeneralData = Data,
+        Middle = Data,
+        Bounded = Data,
+        RightBound = Right
     }
 }

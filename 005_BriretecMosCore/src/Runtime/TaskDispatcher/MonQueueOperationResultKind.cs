@@ -8,6 +8,7 @@ namespace Briretec.Mos.Core.Runtime.TaskDispatcher
     {
         Default,
         Ok,
+        Success = Ok,
         Overflow,
         Destroyed
     }

@@ -220,7 +220,9 @@ namespace Briretec.Mos.Core.Stores.Runtime
             TDispatcher[] newDispatchers,
             int blockIndex);
 
-        protected abstract void ValidateStoreProviderCore(MonImmutableTrue signal, TPrototype prototype);
+        protected virtual void ValidateStoreProviderCore(MonImmutableTrue signal, TPrototype prototype)
+        {
+        }
 
         protected abstract Task WriteDataCoreAsync(
             CancellationToken cancellationToken,
@@ -940,6 +942,10 @@ namespace Briretec.Mos.Core.Stores.Runtime
         /// </summary>
         public class MonPrepareResult
         {
+            public MonPrepareResult(IList<TMeta> agentIds) : this(agentIds, false)
+            {
+            }
+
             public MonPrepareResult(IList<TMeta> agentIds, bool noIdle)
             {
                 AgentIds = agentIds;

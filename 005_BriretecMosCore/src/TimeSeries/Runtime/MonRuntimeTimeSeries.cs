@@ -98,6 +98,16 @@ namespace Briretec.Mos.Core.TimeSeries.Runtime
         /// </summary>
         public IMonStoreAddressPrototype StoreAddress => _storeAddress;
 
+        /// <summary>
+        /// The path under which stores register the series (part 011 reads history by it).
+        /// </summary>
+        public string Path => MonPathUtils.GetTimeSeriesObviousPath((MonTimeSeries)GetCreator());
+
+        /// <summary>
+        /// The comment of the series in its current state.
+        /// </summary>
+        public string Comment => Current?.Comment;
+
         public void GetValueState(out MonFinalValueState state)
         {
             lock (_sampleLock)

@@ -33,8 +33,8 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System {
 
             switch (proto.ClientCertificateVerificationMode) {
 
-                case MonSslVerificationMode.NoVerification:
-                case MonSslVerificationMode.StrictCaVerification: {
+                case MonSslVerificationMode.AcceptAny:
+                case MonSslVerificationMode.VerifyByOs: {
 
                     if (MonCertificateUtils.CertificateValidationCallback(
                         proto.ClientCertificateVerificationMode, appCertificate, null)) {
@@ -44,8 +44,8 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System {
                     break;
                 }
 
-                case MonSslVerificationMode.RelaxedCaVerification:
-                case MonSslVerificationMode.CertificateMatch: {
+                case MonSslVerificationMode.CustomCa:
+                case MonSslVerificationMode.CertificateThumbprint: {
 
                     foreach (var currentCert in storedCertificates) {
 
@@ -74,8 +74,8 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System {
             else {
 
                 if (proto.AutoAddClientCertificate && (
-                    proto.ClientCertificateVerificationMode == MonSslVerificationMode.RelaxedCaVerification ||
-                        proto.ClientCertificateVerificationMode == MonSslVerificationMode.CertificateMatch)) {
+                    proto.ClientCertificateVerificationMode == MonSslVerificationMode.CustomCa ||
+                        proto.ClientCertificateVerificationMode == MonSslVerificationMode.CertificateThumbprint)) {
                     
                     _runtime.AddCertificateToStore(appCertificate, false);
                     _runtime.Log(Resources.Error_MonOpcUaManager_CertificateAddedToStoreCertificateRejected,

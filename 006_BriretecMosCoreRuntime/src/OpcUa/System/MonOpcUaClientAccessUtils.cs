@@ -51,23 +51,23 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System {
                     switch (operationType) {
 
                         case MonOpcUaClientOpType.Read:
-                            permission = MonClientAccessPermissions.BrowseItem;
+                            permission = MonClientAccessPermissions.ReadValue;
                             break;
 
                         case MonOpcUaClientOpType.Write:
-                            permission = MonClientAccessPermissions.WriteItem;
+                            permission = MonClientAccessPermissions.WriteValue;
                             break;
 
                         case MonOpcUaClientOpType.Browse:
-                            permission = MonClientAccessPermissions.BrowseAddress;
+                            permission = MonClientAccessPermissions.Browsing;
                             break;
 
                         case MonOpcUaClientOpType.ReadHistory:
-                            permission = MonClientAccessPermissions.HistoryRead;
+                            permission = MonClientAccessPermissions.ReadHistory;
                             break;
 
                         case MonOpcUaClientOpType.Call:
-                            permission = MonClientAccessPermissions.CallMethod;
+                            permission = MonClientAccessPermissions.Execute;
                             break;
 
                         default:
@@ -84,11 +84,11 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System {
                         switch (property.PropertyType) {
 
                             case MonRuntimePropertyType.Mos:
-                                permission = MonClientAccessPermissions.BrowseMosProperties;
+                                permission = MonClientAccessPermissions.ReadSetting;
                                 break;
 
                             case MonRuntimePropertyType.Engineering:
-                                permission = MonClientAccessPermissions.BrowseEngineeringProperties;
+                                permission = MonClientAccessPermissions.ReadDiagnostic;
                                 break;
 
                             case MonRuntimePropertyType.OpcUa:
@@ -103,15 +103,15 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System {
                         switch (property.PropertyType) {
 
                             case MonRuntimePropertyType.Mos:
-                                permission = MonClientAccessPermissions.WriteMosProperties;
+                                permission = MonClientAccessPermissions.WriteSetting;
                                 break;
 
                             case MonRuntimePropertyType.Engineering:
-                                permission = MonClientAccessPermissions.WriteEngineeringProperties;
+                                permission = MonClientAccessPermissions.WriteDiagnostic;
                                 break;
 
                             case MonRuntimePropertyType.OpcUa:
-                                permission = MonClientAccessPermissions.WriteOpcUaProperties;
+                                permission = MonClientAccessPermissions.Execute;
                                 break;
 
                             default:
@@ -120,7 +120,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System {
                     }
                     else if (operationType == MonOpcUaClientOpType.Browse) {
 
-                        permission = MonClientAccessPermissions.BrowseAddress;
+                        permission = MonClientAccessPermissions.Browsing;
                     }
                     else {
 
@@ -132,9 +132,9 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System {
                     throw new ArgumentOutOfRangeException(nameof(node));
                 }
 
-                if (permission == MonClientAccessPermissions.BrowseAddress) {
+                if (permission == MonClientAccessPermissions.Browsing) {
 
-                    if (objToCheck is IMonRuntimeOpcUaOrganize {OrganizeType: MonOpcUaOrganizeType.Organize}) {
+                    if (objToCheck is IMonRuntimeOpcUaOrganize {OrganizeType: MonOpcUaOrganizeType.Folder}) {
 
                         return false;
                     }
@@ -151,7 +151,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System {
 
                     ok = !user.HasClientAccess(objToCheck.Category, permission);
                 }
-                else if (localResult == MonLocalClientAccessResult.Granted) {
+                else if (localResult == MonLocalClientAccessResult.Accept) {
 
                     ok = false;
                 }

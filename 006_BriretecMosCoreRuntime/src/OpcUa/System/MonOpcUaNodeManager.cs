@@ -4,10 +4,8 @@ using Briretec.Common;
 using Briretec.Common.Infrastructure;
 using Briretec.Common.Infrastructure.Errors;
 using Briretec.Common.Utils;
-using Briretec.Common.Utils.OpcUa;
 using Briretec.Mos.Core.Common.History;
 using Briretec.Mos.Core.DataAddress;
-using Briretec.Mos.Core.Events;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.OpcUa;
 using Briretec.Mos.Core.OpcUa.Runtime;
@@ -17,7 +15,6 @@ using Briretec.Mos.Core.Properties;
 using Briretec.Mos.Core.Runtime.History;
 using Briretec.Mos.Core.Runtime.OpcUa.Variables;
 using Briretec.Mos.Core.Runtime.Scripts;
-using Briretec.Mos.Core.Runtime.Stores;
 using Briretec.Mos.Core.Scripts;
 using Briretec.Mos.Core.Scripts.Runtime;
 using Briretec.Mos.Core.Security;
@@ -269,7 +266,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
             handle.MonitoredNode = second;
             
             // create a globally unique identifier.
-            var monitoredItemId = Utils.IncrementIdentifier(ref globalIdCounter);
+            var monitoredItemId = Opc.Ua.Utils.IncrementIdentifier(ref globalIdCounter);
 
             // add item.
             var sampleIntervalUsed = itemToCreate.RequestedParameters.SamplingInterval;
@@ -408,7 +405,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 		{
 			var tagsPath = new MonWeakPath(new[]
 			{
-				new MonWeakPathPoint(MonTagManager.TagsManagerId, MonObjectType.TagManager)
+				new MonWeakPathPoint(MonTagManager.TagsManagerId, MonObjectType.TagsManager)
 			});
 
             var devicesPath = new MonWeakPath(new[]
@@ -423,7 +420,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 
             var seriesPath = new MonWeakPath(new[]
             {
-				new MonWeakPathPoint(MonTimeSeriesManager.TimeSeriesManagerId, MonObjectType.SeriesManager)
+				new MonWeakPathPoint(MonTimeSeriesManager.TimeSeriesManagerId, MonObjectType.TimeSeriesManager)
 			});
 
 			var storesPath = new MonWeakPath(new[]
@@ -592,7 +589,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 	            if (child == null || child.NodeId != property.NodeId) continue;
 
                 // An unchanged value raises nothing.
-                if (Utils.IsEqual(newPropertyValue, previousPropertyValue)) continue;
+                if (Opc.Ua.Utils.IsEqual(newPropertyValue, previousPropertyValue)) continue;
 
 
                 foreach (var item in mn.DataChangeMonitoredItems)
@@ -868,7 +865,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 				newNode.DisplayName = new LocalizedText(newNode.BrowseName.Name);
 
 				// Leaf groups are typed BaseObjectType and all others FolderType.
-				if (group.OrganizeType == MonOpcUaOrganizeType.Leaf)
+				if (group.OrganizeType == MonOpcUaOrganizeType.Structure)
 				{
 					newNode.TypeDefinitionId = ObjectTypeIds.BaseObjectType;
 				}
@@ -1509,7 +1506,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 				// One Pending continuation point from LeftBoundTime is shared by all timed-out
 				// nodes. A node that arrived with its own continuation point gets that one back,
 				// so a retry resumes from the same place.
-				var continuePoint = new MonHistoryContinuePoint(param.LeftBoundTime, MonReadHistoryStage.Pending);
+				var continuePoint = new MonHistoryContinuePoint(param.LeftBoundTime, MonReadHistoryStage.Left);
 
                 var bytes = continuePoint.ToBytes();
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Briretec.Mos.Core.Runtime.OpcUa.System;
-using Briretec.Mos.Core.Runtime.Tags.Runtime;
 using Briretec.Mos.Core.Tags.Runtime;
 
 

@@ -50,8 +50,13 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Instances
     /// <summary>
     ///		Bundle instance for Javascript' execution context.
     /// </summary>
-    public sealed class MonJurassicBundle : ObjectInstance
+    public sealed class MonJurassicBundle : MonJurassicObjectInstance
 	{
+		/// <summary>
+		///		The shared bundle holds Jint values; this engine converts the values set here.
+		/// </summary>
+		private static readonly Jint.Engine JintConverter = new Jint.Engine();
+
 		/// <summary>
 		///		Initialize new <see cref="MonJurassicBundle"/> class instance.
 		/// </summary>
@@ -77,11 +82,10 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Instances
             string stringKey = key as string;
             // Only names that are not real members reach here, so keys like "get", "set" or "size"
             // are readable only through get().
-            if (stringKey != null && MonRuntimeScriptManager.Bundle.TryGetValue(stringKey, out object value))
+            if (stringKey != null && MonRuntimeScriptManager.Bundle.TryGetValue(stringKey, out Jint.Native.JsValue value))
             {
-                // Stored values are returned without conversion, so they must be values this
-                // engine can handle.
-                return value;
+                // The bundle is shared with the Jint scripts; stored values come back as CLR values.
+                return value.ToObject();
             }
 
             // Try next.
@@ -97,7 +101,8 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Instances
 		public void Set(string key, object value)
 		{
 			// Same as hashmap's indexer.
-			MonRuntimeScriptManager.Bundle.AddOrUpdate(key, value, (k, o) => value);
+			var jsValue = Jint.Native.JsValue.FromObject(JintConverter, MonJurassicUtils.FromJurassic(value));
+			MonRuntimeScriptManager.Bundle.AddOrUpdate(key, jsValue, (k, o) => jsValue);
 		}
 
 		/// <summary>
@@ -108,7 +113,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Instances
 		public bool Delete(string key)
 		{
 			// The removed value is discarded; only success is reported.
-			object value;
+			Jint.Native.JsValue value;
 			// The result is false when the key was absent.
 			return MonRuntimeScriptManager.Bundle.TryRemove(key, out value);
 		}
@@ -132,13 +137,13 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Instances
 		public object Get(string key)
 		{
 			// Try value.
-			object value;
+			Jint.Native.JsValue value;
 			// A null key depends on the shared dictionary; a concurrent dictionary throws on null.
 			if (MonRuntimeScriptManager.Bundle.TryGetValue(key, out value))
 			{
 				// A key stored with a null value and a missing key both return null; use has() to
 				// tell them apart.
-				return value;
+				return value.ToObject();
 			}
 
 			// Not found.
@@ -166,7 +171,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Instances
         {
             // The snapshot is taken while enumerating a shared dictionary, so concurrent writes
             // may or may not appear.
-            return MonJurassicUtils.ToJSArray(this.Engine, MonRuntimeScriptManager.Bundle.Select(x => new MonJurassicBundlePair(this.Engine, x.Key, x.Value)));
+            return MonJurassicUtils.ToJSArray(this.Engine, MonRuntimeScriptManager.Bundle.Select(x => new MonJurassicBundlePair(this.Engine, x.Key, x.Value.ToObject())));
         }
 
         /// <summary>

@@ -49,7 +49,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Instances
     /// <summary>
     ///		Data map instance for Javascript' execution context.
     /// </summary>
-    public sealed class MonJurassicDataMap : ObjectInstance
+    public sealed class MonJurassicDataMap : MonJurassicObjectInstance
 	{
 		/// <summary>
 		///		Execution context native object.

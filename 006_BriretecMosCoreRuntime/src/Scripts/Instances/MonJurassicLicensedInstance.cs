@@ -47,7 +47,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Instances
             {
                 // The instance must have been built with a target; the prototype-only constructors
                 // leave Target null, so reaching this line from one of them would throw.
-                Target.Log(this,
+                Target.Log(
                     string.Format(
                         Resources.Text_Demo_DemoTimerForStarted__DemoTimeExpiresInMinutes,
                         info.FeatureFriendlyName,

@@ -9,7 +9,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Instances
     /// Represents a js `Map` function, which allows a key to be used to store a value.
     /// A key-value pair must be represented by type inheriting <see cref="MonJurassicPair{TKey,TValue}"/>.
     /// </summary>
-    public abstract class MonJurassicMap<TPair, TKey, TValue> : ObjectInstance
+    public abstract class MonJurassicMap<TPair, TKey, TValue> : MonJurassicObjectInstance
         where TPair : MonJurassicPair<TKey, TValue>
     {
         /// <summary>

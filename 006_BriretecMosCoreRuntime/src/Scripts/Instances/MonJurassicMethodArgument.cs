@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics.CodeAnalysis;
 using Jurassic;
 using Jurassic.Library;
 using Briretec.Mos.Core.Scripts.Runtime.Jint.Method;

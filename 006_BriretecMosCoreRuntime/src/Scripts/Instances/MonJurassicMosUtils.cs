@@ -251,8 +251,8 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Instances
             // Try find store with the path.
             MonWeakPath storePath = new MonWeakPath(new[]
             {
-                new MonWeakPathPoint(MonStoreManager.StoreManagerId, MonObjectType.StoreSlot),
-                new MonWeakPathPoint(new MonTextId(name), MonObjectType.Store)
+                new MonWeakPathPoint(MonStoreManager.StoreManagerId, MonObjectType.StoreManager),
+                new MonWeakPathPoint(new MonTextId(name), MonObjectType.StoreProvider)
             });
 
             // The store is located under the fixed store-manager slot and its name id.

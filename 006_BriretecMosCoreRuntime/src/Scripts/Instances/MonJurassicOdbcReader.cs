@@ -2,7 +2,7 @@ using System;
 using System.Data.Odbc;
 using Jurassic;
 using Jurassic.Library;
-using Briretec.Mos.Core.Runtime.Annotations;
+using Briretec.Mos.Core.Annotations;
 
 namespace Briretec.Mos.Core.Runtime.Scripts.Instances
 {

@@ -147,7 +147,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Js
             var wpath = new MonWeakPath(new[]
             {
                 new MonWeakPathPoint(MonStoreManager.StoreManagerId, MonObjectType.StoreManager),
-                new MonWeakPathPoint(new MonTextId(name), MonObjectType.Store)
+                new MonWeakPathPoint(new MonTextId(name), MonObjectType.StoreProvider)
             });
 
             if (!Target.RuntimeContext.TryFindObject<IMonRuntimeStoreProvider>(wpath, out var store))
@@ -207,7 +207,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Js
             var wpath = new MonWeakPath(new[]
             {
                 new MonWeakPathPoint(MonStoreManager.StoreManagerId, MonObjectType.StoreManager),
-                new MonWeakPathPoint(new MonTextId(name), MonObjectType.Store)
+                new MonWeakPathPoint(new MonTextId(name), MonObjectType.StoreProvider)
             });
             
             if (!Target.RuntimeContext.TryFindObject<IMonRuntimeStoreProvider>(wpath, out var store))
@@ -238,7 +238,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Js
                 // derived and referenced to the appropriate context).
                 Target.RuntimeContext.TryFindObject<IMonRuntimeObject>(new MonWeakPath(new[]
                 {
-                    new MonWeakPathPoint(Tags.MonTagManager.TagsManagerId, MonObjectType.TagManager)
+                    new MonWeakPathPoint(Tags.MonTagManager.TagsManagerId, MonObjectType.TagsManager)
                 }), out var obj);
 
                 // obtain the object's context:
@@ -293,7 +293,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Js
             // Blocks until the poll result arrives; the returned state carries true and the poll
             // status stamped with the current UTC time.
             var state = device.ObtainService.DemandPoll();
-            return MonJsValueState.CreateFromClr(true, state.StatusCode, DateTime.UtcNow);
+            return MonJsValueState.CreateFromClr(true, (int)state, DateTime.UtcNow);
         }
 
         public bool IsGood(int status)

@@ -47,7 +47,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Js
                 {
                     results[destinationIndex] = MonJsValueState.CreateFromClr(
                         result.ActualValue,
-                        result.Status,
+                        (int)result.Status,
                         result.UtcTime);
                 }
             }
@@ -126,7 +126,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Js
         public MonJsValueState[] WriteToTagsByPaths(string groupPath, string[] relativePaths, object[] values)
         {
             var pathResult = groupPath.TransformToTagGroupPath();
-            var context = Target.GetCreator().Context;
+            var context = ((IMonContextDependent)Target.GetCreator()).Context;
 
             var group = pathResult.FindSimilarObject<IMonTagGroup>(context);
 
@@ -145,7 +145,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Js
 
         public MonJsValueState[] WriteToTagsByPaths(string[] absolutePaths, object[] values)
         {
-            var context = Target.GetCreator().Context;
+            var context = ((IMonContextDependent)Target.GetCreator()).Context;
             return WriteToTagsByPaths(context.TagManager, absolutePaths, values);
         }
 

@@ -1,5 +1,6 @@
 using System.Linq;
 using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Scripts.Runtime.Js;
 
 namespace Briretec.Mos.Core.Runtime.Scripts.Js
@@ -17,7 +18,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Js
         public string[] GetTagNames(string groupPath)
         {
             var pathResult = groupPath.TransformToTagGroupPath();
-            var context = Target.GetCreator().Context;
+            var context = ((IMonContextDependent)Target.GetCreator()).Context;
 
             var group = pathResult.FindSimilarObject<IMonTagGroup>(context);
 
@@ -33,7 +34,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Js
         public MonObjectStamp[] GetTagStamps(string groupPath)
         {
             var pathResult = groupPath.TransformToTagGroupPath();
-            var context = Target.GetCreator().Context;
+            var context = ((IMonContextDependent)Target.GetCreator()).Context;
 
             var group = pathResult.FindSimilarObject<IMonTagGroup>(context);
 
@@ -51,7 +52,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Js
         public string[] GetGroupNames(string path)
         {
             var pathResult = path.TransformToTagGroupPath();
-            var context = Target.GetCreator().Context;
+            var context = ((IMonContextDependent)Target.GetCreator()).Context;
 
             var group = pathResult.FindSimilarObject<IMonTagGroup>(context);
 

@@ -15,6 +15,26 @@ namespace Briretec.Mos.Core.Devices.Runtime.Obtainers
 
         Unsolicited = 1 << 1,
 
-        Full = -1
+        Full = -1,
+
+        // The names the device runtimes (part 007) use: a polled master (Active, Read, Writable),
+        // points that take values only from what is sent to them (OnlyAdded), values pushed by
+        // the device (Write), both (All).
+        Active = Poll,
+
+        Read = Poll,
+
+        Writable = Poll,
+
+        OnlyAdded = None,
+
+        Write = Unsolicited,
+
+        All = Full,
+
+        // The names part 011 (stores runtime) uses: values read by polling groups only.
+        GroupReadingOnly = Poll,
+
+        BulkReadSupport = Poll
     }
 }

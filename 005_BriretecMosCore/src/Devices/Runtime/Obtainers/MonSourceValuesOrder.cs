@@ -9,6 +9,26 @@ namespace Briretec.Mos.Core.Devices.Runtime.Obtainers
 
         Descending,
 
-        Unspecified
+        Unspecified,
+
+        // The names the device runtimes (part 007) use: only Descending is read back in reverse.
+        Original = Ascending,
+
+        Vertical = Ascending,
+
+        Optional = Unspecified,
+
+        RoundRobin = Unspecified,
+
+        // The names part 011 (stores runtime) uses.
+        Standard = Ascending,
+
+        Direct = Ascending,
+
+        QueryOrder = Ascending,
+
+        Requested = Ascending,
+
+        Reverse = Descending
     }
 }
