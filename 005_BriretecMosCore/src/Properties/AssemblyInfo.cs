@@ -4,6 +4,7 @@ using Briretec.Common.Utils;
 // The parts that read Core's internal resource strings (Briretec.Mos.Core.Properties.Resources);
 // every Briretec assembly carries the same public key.
 [assembly: InternalsVisibleTo("Briretec.Mos.Devices, PublicKey=" + BriretecUtils.BRIRETEC_HEX_PUBLIC_KEY)]
+[assembly: InternalsVisibleTo("Briretec.Mos.Devices.Runtime, PublicKey=" + BriretecUtils.BRIRETEC_HEX_PUBLIC_KEY)]
 [assembly: InternalsVisibleTo("Briretec.Mos.Client, PublicKey=" + BriretecUtils.BRIRETEC_HEX_PUBLIC_KEY)]
 [assembly: InternalsVisibleTo("Briretec.Mos.Core.Runtime, PublicKey=" + BriretecUtils.BRIRETEC_HEX_PUBLIC_KEY)]
 [assembly: InternalsVisibleTo("Briretec.Mos.Server, PublicKey=" + BriretecUtils.BRIRETEC_HEX_PUBLIC_KEY)]

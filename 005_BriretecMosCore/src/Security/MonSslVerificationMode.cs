@@ -32,6 +32,7 @@ namespace Briretec.Mos.Core.Security
         Full = VerifyByOs,
         MonUseOSRoot = VerifyByOs,
         MonUseCustomRoot = CustomCa,
+        Custom = CustomCa,
         ServerOnlyWithoutChainVerification = CertificateThumbprint
     }
 }

@@ -51,7 +51,7 @@ namespace Briretec.Mos.Core.Utils
         /// <summary>
         /// Sets every element of the list to value.
         /// </summary>
-        public static void Fill<T>([NotNull] IList<T> list, T value)
+        public static void Fill<T>([NotNull] this IList<T> list, T value)
         {
             if (list == null)
             {

@@ -53,6 +53,30 @@ namespace Briretec.Mos.Core.Tags.Runtime
             return new MonFinalValueState(source.SourceValue, source.ActualValue, originalStatus, status, utcTime, error);
         }
 
+        /// <summary>
+        /// The final value of a raw state: the converter applied to its value, and the result
+        /// converted to the target type; a conversion that fails gives the type's default value
+        /// with a bad status.
+        /// </summary>
+        public static MonFinalValueState FromOrigin(MonFinalizingOptions options)
+        {
+            if (options == null) throw new ArgumentNullException(nameof(options));
+            var final = options.Origin.ToFinalState(options.Converter);
+            if (options.TargetType == null || final.ActualValue == null || options.TargetType.GetClrType() == final.ActualValue.GetType())
+                return final;
+
+            try
+            {
+                var actual = options.TargetType.ConvertValueFrom(final.ActualValue, options.Strict);
+                return new MonFinalValueState(final.SourceValue, actual, final.OriginalStatus, final.Status, final.UtcTime, final.Error);
+            }
+            catch (Exception ex)
+            {
+                return new MonFinalValueState(final.SourceValue, options.TargetType.GetDefaultValue(), final.OriginalStatus,
+                    DataSources.MonValueStatus.BadTypeMismatch, final.UtcTime, ex);
+            }
+        }
+
         public object SourceValue { get; }
 
         public object ActualValue { get; }

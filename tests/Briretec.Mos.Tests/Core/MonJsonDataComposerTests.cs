@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using Briretec.Mos.Core.DataModel.Composer;
+using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Core.Security;
+using Briretec.Mos.Core.Tags;
+using Briretec.Mos.Core.Utils;
+using Xunit;
+
+namespace Briretec.Mos.Tests.Core
+{
+    /// <summary>
+    /// The composer writes a context as one JSON slot per object and reads the slots back into
+    /// the same tree in a new context, with every object's stamp.
+    /// </summary>
+    [Collection(MonTestContext.CollectionName)]
+    public class MonJsonDataComposerTests
+    {
+        [Fact]
+        public void WritesAndReadsBackTheData()
+        {
+            var uid = Guid.NewGuid();
+            var context = MonTestContext.CreateDefault(uid);
+            context.Call(context.TagManager, nameof(MonTagManager.CreateGroup), new MonTextId("G1"));
+            context.Call(context.TagManager.Groups.Single(), nameof(MonTagGroup.CreateTag), new MonTextId("T1"));
+            context.Set(context.TagManager.Groups.Single().Tags.Single(), nameof(MonTag.Comment), "boiler");
+
+            var slots = MonTestContext.ToSlots(MonJsonDataComposer.Server.DecomposeAll(context));
+            var loaded = MonTestContext.Load(uid, uid, slots);
+
+            Assert.Equal(context.Unwrap().Select(x => x.Stamp), loaded.Unwrap().Select(x => x.Stamp));
+            var tag = Assert.Single(Assert.Single(loaded.TagManager.Groups).Tags);
+            Assert.Equal("boiler", tag.Comment);
+            Assert.Equal(MonObjectState.Unchanged, tag.State.Current);
+            Assert.Same(loaded, tag.Context);
+            Assert.Equal(MonUser.SuperUserId, Assert.Single(loaded.SecurityManager.Users).ID);
+
+            // Objects read back are tracked like the others: a change to them is recorded.
+            loaded.Set(tag, nameof(MonTag.Comment), "pump");
+            loaded.ChangeTracker.CommitChanges();
+            Assert.Equal("pump", (string)loaded.Saved[tag.Stamp]["Comment"]);
+        }
+    }
+}
