@@ -1,22 +1,16 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using Briretec.Common.Exceptions;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.DataModel.Buffer;
-using Briretec.Mos.Core.DataModel.Resolvers;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Devices.SubDevice;
 using Briretec.Mos.Core.Infrastructure;
-using Briretec.Mos.Core.IO;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.Collections;
 using Briretec.Mos.Core.ObjectModel.References;
 using Briretec.Mos.Core.Permissions;
-using Briretec.Mos.Core.Services;
-using Briretec.Mos.Core.Services.Logging;
-using Briretec.Mos.Core.Services.Parsing.KeyValue;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Validation;
 using Briretec.Mos.Devices.IEC60870.Addresses;
@@ -44,7 +38,7 @@ namespace Briretec.Mos.Devices.IEC60870
         /// <summary>
         /// Common Address
         /// </summary>
-        [MonPermission(MonDevicePermissions.Edit)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
         [DisplayName("Common Address")]
         [Category("General")]
@@ -62,7 +56,7 @@ namespace Briretec.Mos.Devices.IEC60870
             }
         }
 
-        [MonPermission(MonDevicePermissions.Edit)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
         [DisplayName("Enable Reads")]
         [Category("General")]
@@ -139,21 +133,21 @@ namespace Briretec.Mos.Devices.IEC60870
 
         /// <summary>
         /// Unlike the neighbouring properties, this one has no Category or MonSubCategory, so it is
-        /// grouped separately in property views. It still needs the Edit permission.
+        /// grouped separately in property views. It still needs the Update Device permission.
         /// </summary>
-        [MonPermission(MonDevicePermissions.Edit)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
         [DisplayName("Discard oldest")]
         public bool DiscardOldest
         {
             get
             {
-                return _discardOldest;
+                return discardOldest;
             }
 
             set
             {
-                _discardOldest = value;
+                discardOldest = value;
             }
         }
 
@@ -161,10 +155,10 @@ namespace Briretec.Mos.Devices.IEC60870
 
         #region CommandTimeOut
         /// <summary>
-        /// Setting this requires the Edit device permission, and both bounds checks below apply to
+        /// Setting this requires the Update Device permission, and both bounds checks below apply to
         /// every assignment through this property.
         /// </summary>
-        [MonPermission(MonDevicePermissions.Edit)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
         [DisplayName("Command Timeout (ms)")]
         [Category("General")]
@@ -175,11 +169,11 @@ namespace Briretec.Mos.Devices.IEC60870
         {
             get
             {
-                return _commandWaitTime;
+                return commandWaitTime;
             }
             set
             {
-                _commandWaitTime = value;
+                commandWaitTime = value;
             }
         }
 
@@ -302,22 +296,22 @@ namespace Briretec.Mos.Devices.IEC60870
 
         private int GetTestInterval()
         {
-            return _testInterval;
+            return testInterval;
         }
 
         private void SetTestInterval(int value)
         {
-            _testInterval = value;
+            testInterval = value;
         }
 
         private MonIEC60870Schedule GetTestMode()
         {
-            return _testMode;
+            return testMode;
         }
 
         private void SetTestMode(MonIEC60870Schedule value)
         {
-            _testMode = value;
+            testMode = value;
         }
 
         private int GetCommonAddress()
@@ -340,7 +334,7 @@ namespace Briretec.Mos.Devices.IEC60870
         }
 
         /// <summary>
-        /// This assigns the field directly, skipping the Edit permission check on EnableReads.
+        /// This assigns the field directly, skipping the Update Device permission check on EnableReads.
         /// </summary>
         private void SetEnableReads(bool value)
         {
@@ -349,20 +343,20 @@ namespace Briretec.Mos.Devices.IEC60870
 
         private bool GetDiscardOldest()
         {
-            return _discardOldest;
+            return discardOldest;
         }
 
         /// <summary>
-        /// This assigns the field directly, skipping the Edit permission check on DiscardOldest.
+        /// This assigns the field directly, skipping the Update Device permission check on DiscardOldest.
         /// </summary>
         private void SetDiscardOldest(bool value)
         {
-            _discardOldest = value;
+            discardOldest = value;
         }
 
         private int GetCommandWaitTime()
         {
-            return _commandWaitTime;
+            return commandWaitTime;
         }
 
         /// <summary>
@@ -371,7 +365,7 @@ namespace Briretec.Mos.Devices.IEC60870
         /// </summary>
         private void SetCommandWaitTime(int value)
         {
-            _commandWaitTime = value;
+            commandWaitTime = value;
         }
 
         #endregion Private methods

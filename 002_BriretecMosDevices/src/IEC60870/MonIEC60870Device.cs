@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Briretec.Common.Utilities;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.Devices;
@@ -139,7 +138,7 @@ namespace Briretec.Mos.Devices.IEC60870
             return _parser.Parse(str, settings);
         }
 
-        [MonPermission(MonDevicePermissions.ViewOperatorData)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
         [DisplayName(TIME_SYNC_MODE_DISPLAY_NAME)]
         [Category("Services")]
@@ -166,7 +165,7 @@ namespace Briretec.Mos.Devices.IEC60870
         /// </summary>
         [MonIntLessThanValidation(FieldName = TIME_SYNC_INTERVAL_DISPLAY_NAME, Second = MAX_TIME_SYNC_INTERVAL)]
         [MonIntGreaterThanValidation(FieldName = TIME_SYNC_INTERVAL_DISPLAY_NAME, Second = MIN_TIME_SYNC_INTERVAL)]
-        [MonPermission(MonDevicePermissions.ViewOperatorData)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
         [DisplayName(TIME_SYNC_INTERVAL_DISPLAY_NAME)]
         [Category("Services")]
@@ -185,7 +184,7 @@ namespace Briretec.Mos.Devices.IEC60870
             }
         }
 
-        [MonPermission(MonDevicePermissions.ViewOperatorData)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
         [DisplayName(DEVICE_TIME_ZONE_DISPLAY_NAME)]
         [Category("General")]
@@ -208,7 +207,7 @@ namespace Briretec.Mos.Devices.IEC60870
             }
         }
 
-        [MonPermission(MonDevicePermissions.ViewOperatorData)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
         [DisplayName(TIME_SYNC_INITIALIZATION_DISPLAY_NAME)]
         [Category("Services")]
@@ -231,7 +230,7 @@ namespace Briretec.Mos.Devices.IEC60870
         /// GIInterval shares its bounds with CI through MIN_GI_CI_INTERVAL and MAX_GI_CI_INTERVAL,
         /// so changing those constants moves both ranges.
         /// </summary>
-        [MonPermission(MonDevicePermissions.ViewOperatorData)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
         [DisplayName(GI_INTERVAL_DISPLAY_NAME)]
         [MonIntGreaterThanValidation(FieldName = GI_INTERVAL_DISPLAY_NAME, Second = MIN_GI_CI_INTERVAL)]

@@ -1,7 +1,5 @@
 using System.ComponentModel;
 using Briretec.Common;
-using Briretec.Common.Collections.Specialized;
-using Briretec.Common.Interfaces;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.Devices;
@@ -13,15 +11,9 @@ using Briretec.Mos.Core.ObjectModel.Collections;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Validation;
-using Briretec.Mos.Devices.IEC60870.IO;
-using Briretec.Mos.Devices.IEC60870.Metadata;
-using Briretec.Mos.Devices.IEC60870.Protocol;
 using Briretec.Mos.Devices.IEC60870.Runtime;
-using Briretec.Mos.Devices.IEC60870.Runtime.Buffers;
-using Briretec.Mos.Devices.IEC60870.Runtime.NewIO;
 using Briretec.Mos.Devices.IEC60870.Validation;
 using Briretec.Mos.Devices.Metadata;
-using Briretec.Mos.Devices.Permissions;
 using Newtonsoft.Json;
 
 namespace Briretec.Mos.Devices.IEC60870;
@@ -69,9 +61,9 @@ public abstract class MonIEC60870PrimaryDevice<TParent, TPrototype, TSubDevice, 
   private MonSizeOfCA _sizeOfCa = DEFAULT_SIZE_OF_CA;
 
   /// <summary>
-  /// Changing any of these settings requires the Configure device permission.
+  /// Changing any of these settings requires the Update Device permission.
   /// </summary>
-  [MonPermission(MonDevicePermissions.Configure)]
+  [MonPermission(MonDevicePermissions.UpdateDevice)]
   [MonCallerAccess]
   [DisplayName(SIZE_OF_CA_DISPLAY_NAME)]
   [MonSizeOfCommonAddressValidation]
@@ -85,7 +77,7 @@ public abstract class MonIEC60870PrimaryDevice<TParent, TPrototype, TSubDevice, 
   [MonAspectSettings(RelatedProperties = new[] { nameof(SizeOfCOT) })]
   private MonSizeOfCOT _sizeOfCot;
 
-  [MonPermission(MonDevicePermissions.Configure)]
+  [MonPermission(MonDevicePermissions.UpdateDevice)]
   [MonCallerAccess]
   [DisplayName(SIZE_OF_COT_DISPLAY_NAME)]
   [Category("Address Settings")]
@@ -98,7 +90,7 @@ public abstract class MonIEC60870PrimaryDevice<TParent, TPrototype, TSubDevice, 
   [MonAspectSettings(RelatedProperties = new[] { nameof(SizeOfIOA) })]
   private MonSizeOfIOA _sizeOfIoa;
 
-  [MonPermission(MonDevicePermissions.Configure)]
+  [MonPermission(MonDevicePermissions.UpdateDevice)]
   [MonCallerAccess]
   [DisplayName(SIZE_OF_IOA_DISPLAY_NAME)]
   [Category("Address Settings")]
@@ -111,7 +103,7 @@ public abstract class MonIEC60870PrimaryDevice<TParent, TPrototype, TSubDevice, 
   [MonAspectSettings(RelatedProperties = new[] { nameof(MaxASDUSize) })]
   private int _maxAsduSize;
 
-  [MonPermission(MonDevicePermissions.Configure)]
+  [MonPermission(MonDevicePermissions.UpdateDevice)]
   [MonCallerAccess]
   [DisplayName(MAX_ASDU_SIZE_DISPLAY_NAME)]
   [MonIntGreaterThanValidation(FieldName = MAX_ASDU_SIZE_DISPLAY_NAME, Second = MIN_MAX_ASDU_SIZE)]
@@ -147,7 +139,7 @@ public abstract class MonIEC60870PrimaryDevice<TParent, TPrototype, TSubDevice, 
   [MonAspectSettings(RelatedProperties = new[] { nameof(OriginatorAddress) })]
   private int _originatorAddress = DEFAULT_ORIGINATOR_ADDRESS;
 
-  [MonPermission(MonDevicePermissions.Configure)]
+  [MonPermission(MonDevicePermissions.UpdateDevice)]
   [MonCallerAccess]
   [DisplayName(ORIGINATOR_ADDRESS_DISPLAY_NAME)]
   [MonIntGreaterThanValidation(FieldName = ORIGINATOR_ADDRESS_DISPLAY_NAME, Second = MIN_ORIGINATOR_ADDRESS)]
@@ -167,7 +159,7 @@ public abstract class MonIEC60870PrimaryDevice<TParent, TPrototype, TSubDevice, 
   [MonAspectSettings(RelatedProperties = new[] { nameof(MaxQueueSize) })]
   private int _maxQueueSize = DEFAULT_MAX_QUEUE_SIZE;
 
-  [MonPermission(MonDevicePermissions.Configure)]
+  [MonPermission(MonDevicePermissions.UpdateDevice)]
   [MonCallerAccess]
   [DisplayName(MAX_QUEUE_SIZE_DISPLAY_NAME)]
   [MonIntGreaterThanValidation(FieldName = MAX_QUEUE_SIZE_DISPLAY_NAME, Second = MIN_MAX_QUEUE_SIZE)]

@@ -69,10 +69,10 @@ namespace Briretec.Mos.Devices.IEC60870
         #region Properties
 
         /// <summary>
-        /// Editing Priority is governed by the device Mask permission; the getter and setter
+        /// Editing Priority is governed by the Update Device permission; the getter and setter
         /// perform no range check.
         /// </summary>
-        [MonPermission(MonDevicePermissions.Mask)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess(IsAllowed = true)]
         [DisplayName("Priority")]
         [Category("General")]

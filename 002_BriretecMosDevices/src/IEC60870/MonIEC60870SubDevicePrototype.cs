@@ -2,7 +2,6 @@ using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Core.Validation;
-using Briretec.Mos.Core.Validation.Aspect;
 using Briretec.Mos.Devices.IEC60870.Validation.Attributes;
 
 namespace Briretec.Mos.Devices.IEC60870

@@ -1,6 +1,6 @@
 using System.Collections.Generic; 
 using Briretec.Mos.Core.Metadata;
-using Briretec.Mos.Devices.Monitorings;
+using Briretec.Mos.Devices.Modbus;
 
 namespace Briretec.Mos.Devices.Metadata
 {

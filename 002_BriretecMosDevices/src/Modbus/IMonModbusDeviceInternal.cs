@@ -3,8 +3,6 @@
 using Briretec.Mos.Core.Assembler;
 using Briretec.Mos.Core.Validation;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.DataModel.Delta;
-using Briretec.Mos.Core.DataModel.Snapshot;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Common.Infrastructure;

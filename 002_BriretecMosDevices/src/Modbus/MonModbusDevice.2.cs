@@ -31,7 +31,7 @@ namespace Briretec.Mos.Devices.Modbus
         /// value under one minute.
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.EditConfiguration)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonIntLessThanValidation(Second = 60000, FieldName = "Request Timeout (ms)")]
         [DisplayName("Request Timeout (ms)")]
         public sealed override Int32 RequestTimeout
@@ -44,7 +44,7 @@ namespace Briretec.Mos.Devices.Modbus
         /// When set, register bit writes use function 22; the flag is only stored here.
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.EditConfiguration)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Use Function 22 for Register Bit Writes")]
         [Category("Data")]
         [MonSubCategory("Function")]
@@ -55,7 +55,7 @@ namespace Briretec.Mos.Devices.Modbus
         }
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.EditConfiguration)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Zero-based Addressing")]
         [Category("General")]
         [MonSubCategory("Main")]
@@ -70,7 +70,7 @@ namespace Briretec.Mos.Devices.Modbus
         /// Holds a code page number for text values; it is stored without any range check here.
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.EditConfiguration)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Code page")]
         public Int32 CodePage
         {
@@ -210,44 +210,6 @@ namespace Briretec.Mos.Devices.Modbus
             _firstDwordLowIn64BitDataTypes = value;
         }
 
-        #endregion
-
-        #region Private fields
-        
-        /// <summary>
-        /// These look like fields but are private properties; the aspect settings tie each one to
-        /// the public property named in RelatedProperties, and their values live in the matching
-        /// default members.
-        /// </summary>
-        [MonAspectSettings(RelatedProperties = new[] { nameof(UseFunction06ForSingleRegisterWrites) })]
-        private Boolean _useFunction06ForSingleRegisterWrites
-        {
-            // Reads and writes pass straight through to UseFunction06Default, so both always hold
-            // the same value.
-            get { return UseFunction06Default; }
-            set { UseFunction06Default = value; }
-        }
-
-        [MonAspectSettings(RelatedProperties = new[] { nameof(UseFunction05ForSingleCoilWrites) })]
-        private Boolean _useFunction05ForSingleCoilWrites
-        {
-            // Reads and writes pass straight through to UseFunction05Default, so both always hold
-            // the same value.
-            get { return UseFunction05Default; }
-            set { UseFunction05Default = value; }
-        }
-
-        /// <summary>
-        /// Backed by FirstWordLowIn32BitDefault rather than by storage of its own, so setting the
-        /// local byte order also changes that value, and the reverse.
-        /// </summary>
-        [MonAspectSettings(RelatedProperties = new[] { nameof(UseBigEndianByteOrder) })]
-        private Boolean _useLocalModbusByteOrder
-        {
-            get { return FirstWordLowIn32BitDefault; }
-            set { FirstWordLowIn32BitDefault = value; }
-        }
-        
         #endregion
     }
 }

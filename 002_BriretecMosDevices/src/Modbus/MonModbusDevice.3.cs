@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Briretec.Common;
-using Briretec.Common.Util;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.Aspects;
@@ -8,11 +7,8 @@ using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.SubDevice;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.ObjectModel.Base;
 using Briretec.Mos.Core.ObjectModel.Collections;
-using Briretec.Mos.Core.ObjectModel.Events;
 using Briretec.Mos.Core.Transactions;
-using Briretec.Mos.Core.Utils.Trace;
 using Briretec.Mos.Devices.Modbus.Addresses;
 using Briretec.Mos.Devices.Metadata;
 

@@ -32,6 +32,16 @@ namespace Briretec.Mos.Devices.Modbus
         public const string DEFAULT_COM_ID = "COM1";
         public const MonModbusSerialTransmissionMode DEFAULT_TRANSMISSION_MODE = MonModbusSerialTransmissionMode.Rtu;
 
+        /// <summary>
+        /// The names of the serial settings, as the keys of the metadata tables in MonDeviceMetadata.
+        /// </summary>
+        public const string PropBaudRate = nameof(BaudRate);
+        public const string PropComId = nameof(ComId);
+        public const string PropParity = nameof(Parity);
+        public const string PropStopBits = nameof(StopBits);
+        public const string PropTransmissionMode = nameof(TransmissionMode);
+        public const string PropSlaveId = nameof(SlaveId);
+
         #endregion
 
         #region Constructors
@@ -92,7 +102,7 @@ namespace Briretec.Mos.Devices.Modbus
         [Category("General")]
         [MonSubCategory("Main")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Operations)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public int BaudRate
         {
             get { return _baudRate; }
@@ -116,7 +126,7 @@ namespace Briretec.Mos.Devices.Modbus
         [Category("General")]
         [MonSubCategory("Main")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Operations)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public MonParity Parity
         {
             get { return _parity; }
@@ -138,7 +148,7 @@ namespace Briretec.Mos.Devices.Modbus
         [Category("General")]
         [MonSubCategory("Main")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Operations)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public int NumberOfDataBits
         {
             get { return _numberOfDataBits; }
@@ -156,7 +166,7 @@ namespace Briretec.Mos.Devices.Modbus
         [Category("General")]
         [MonSubCategory("Main")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Operations)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public MonStopBits StopBits
         {
             get { return _stopBits; }
@@ -178,7 +188,7 @@ namespace Briretec.Mos.Devices.Modbus
         [Category("General")]
         [MonSubCategory("Main")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Operations)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public string ComId
         {
             get { return _comId; }
@@ -197,7 +207,7 @@ namespace Briretec.Mos.Devices.Modbus
         [Category("General")]
         [MonSubCategory("Main")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Operations)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public MonModbusSerialTransmissionMode TransmissionMode
         {
             get { return _transmissionMode; }

@@ -67,7 +67,7 @@ namespace Briretec.Mos.Devices.Modbus
         #endregion
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Modify)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Port")]
         [Category("General")]
         [MonSubCategory("Main")]
@@ -79,7 +79,7 @@ namespace Briretec.Mos.Devices.Modbus
 
         [MonCallerAccess(IsAllowed = true)]
         [MonHostValidation]
-        [MonPermission(MonDevicePermissions.Modify)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Host")]
         [Category("General")]
         [MonSubCategory("Main")]
@@ -90,7 +90,7 @@ namespace Briretec.Mos.Devices.Modbus
         }
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Modify)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Close TCP Socket after Timeout")]
         [Category("General")]
         [MonSubCategory("Main")]
@@ -101,7 +101,7 @@ namespace Briretec.Mos.Devices.Modbus
         }
         
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Modify)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Transport")]
         [MonModbusTcpTransportValidation(FieldName = "Transport")]
         [Category("General")]
@@ -118,7 +118,7 @@ namespace Briretec.Mos.Devices.Modbus
         /// </summary>
         [Newtonsoft.Json.JsonProperty(CONNECTION_TIMEOUT_ALIAS)]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Modify)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Connection Timeout (ms)")]
 		[MonIntGreaterThanValidation(Second = MIN_CONNECTION_TIMEOUT, FieldName = CONNECTION_TIMEOUT_FIELD_NAME)]
 		[MonIntLessThanValidation(Second = MAX_CONNECTION_TIMEOUT, FieldName = CONNECTION_TIMEOUT_FIELD_NAME)]
@@ -131,7 +131,7 @@ namespace Briretec.Mos.Devices.Modbus
         }
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Modify)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Max. Connection Idle (s)")]
 		[MonIntGreaterThanValidation(Second = 60L, FieldName = MAX_CONNECTION_IDLE_INTERVAL_DISPLAY_NAME)]
 		[MonIntLessThanValidation(Second = 86400L, FieldName = MAX_CONNECTION_IDLE_INTERVAL_DISPLAY_NAME)]
@@ -144,7 +144,7 @@ namespace Briretec.Mos.Devices.Modbus
         }
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Modify)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Transaction Threshold")]
 		[MonIntGreaterThanValidation(Second = MIN_TRANSACTION_THRESHOLD, FieldName = TRANSACTION_THRESHOLD_DISPLAY_NAME)]
 		[MonIntLessThanValidation(Second = MAX_TRANSACTION_THRESHOLD, FieldName = TRANSACTION_THRESHOLD_DISPLAY_NAME)]
@@ -203,6 +203,15 @@ namespace Briretec.Mos.Devices.Modbus
 		public const Int32 DEFAULT_TRANSACTION_THRESHOLD = 4;
 
 		public const string TRANSACTION_THRESHOLD_DISPLAY_NAME = "Transaction Threshold";
+
+		/// <summary>
+		/// The names of the TCP settings, as the keys of the metadata tables in MonDeviceMetadata.
+		/// </summary>
+		public const string PropHost = nameof(Host);
+		public const string PropPort = nameof(Port);
+		public const string PropTransport = nameof(Transport);
+		public const string PropCloseTcpSocket = nameof(CloseTcpSocket);
+		public const string PropTransactionThreshold = nameof(TransactionThreshold);
         #endregion
         #region Initialization
         /// <summary>

@@ -3,10 +3,8 @@ using System.Xml.Serialization;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Core.Devices;
-using Briretec.Mos.Core.Diagnostics;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Core.Services;
 using Briretec.Mos.Devices.Properties;
 #pragma warning disable 1591, 693 // Missing XML comment for publicly visible type or member; Type parameter has the same name as the type parameter from outer type
 

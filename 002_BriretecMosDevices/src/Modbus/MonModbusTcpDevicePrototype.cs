@@ -6,7 +6,6 @@ using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Properties;
 // ReSharper disable once RedundantUsingDirective
 
-using Briretec.Mos.Core.Services;
 using Newtonsoft.Json;
 #pragma warning disable 1591, 693 // Missing XML comment for publicly visible type or member; Type parameter has the same name as the type parameter from outer type
 

@@ -210,7 +210,7 @@ namespace Briretec.Mos.Devices.Modbus
         /// Expects exactly 8 bytes; words inside each dword are ordered first, then the two dwords
         /// are ordered.
         /// </summary>
-        public static byte[] SwapDwords([Briretec.Mos.Core.Properties.NotNull] byte[] bytes, bool firstWordLowIn32BitTypes, bool firstDwordLowIn64BitTypes)
+        public static byte[] SwapDwords([NotNull] byte[] bytes, bool firstWordLowIn32BitTypes, bool firstDwordLowIn64BitTypes)
         {
             if (bytes == null || bytes.Length != 8)
             {
@@ -245,7 +245,7 @@ namespace Briretec.Mos.Devices.Modbus
         /// Expects exactly 4 bytes; only whole 2-byte words are moved, bytes inside a word keep
         /// their order.
         /// </summary>
-        public static byte[] SwapWords([Briretec.Mos.Core.Properties.NotNull] byte[] bytes, bool firstWordLowIn32BitDataTypes)
+        public static byte[] SwapWords([NotNull] byte[] bytes, bool firstWordLowIn32BitDataTypes)
         {
             if (bytes == null || bytes.Length != 4)
             {

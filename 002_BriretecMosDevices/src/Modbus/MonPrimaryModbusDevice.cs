@@ -5,14 +5,11 @@ using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Devices.Runtime;
-using Briretec.Mos.Core.Devices.Server;
 using Briretec.Mos.Core.Devices.SubDevice;
-using Briretec.Mos.Core.Extensions;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Permissions;
-using Briretec.Mos.Core.Tags.Definition;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Validation;
 using Briretec.Mos.Devices.Common;
@@ -108,7 +105,7 @@ namespace Briretec.Mos.Devices.Modbus
         /// Gets and sets value of Modbus device <see cref="MonModbusOperationMode"/> mode
         /// </summary>
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.Read)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName(OPERATION_MODE_DISPLAY_NAME)]
         [MonModbusOperationModeValidation(FieldName = OPERATION_MODE_DISPLAY_NAME)]
         [Category("General")]
@@ -142,7 +139,7 @@ namespace Briretec.Mos.Devices.Modbus
         /// Gets or sets a number of retries to do if a device is offline
         /// </summary>
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.Read)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Retries")]
         [MonIntGreaterThanValidation(Second = 0, FieldName = "Retries")]
         [MonIntLessThanValidation(Second = 10, FieldName = "Retries")]
@@ -162,7 +159,7 @@ namespace Briretec.Mos.Devices.Modbus
         /// Gets and sets value of <see cref="MonWriteHandlingType"/> for device
         /// </summary>
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.Read)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Write handling")]
         public MonWriteHandlingType WriteHandling
         {

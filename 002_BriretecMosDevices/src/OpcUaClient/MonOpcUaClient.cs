@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using Briretec.Common;
-using Briretec.Common.Utilities;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.DataAddress;
@@ -17,7 +16,6 @@ using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Validation;
 using Briretec.Mos.Devices.Metadata;
 using Briretec.Mos.Devices.OpcUaClient.Addresses;
-using Briretec.Mos.Devices.OpcUaClient.Requests;
 using Briretec.Mos.Devices.OpcUaClient.Runtime;
 using Briretec.Mos.Devices.OpcUaClient.Validation;
 
@@ -111,7 +109,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
         private int _publishingInterval = DEFAULT_PUBLISHING_INTERVAL;
 
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.Display)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName(PUBLISHING_INTERVAL_DISPLAY_NAME)]
         [Category("Subscription")]
         [MonSubCategory("Parameters")]
@@ -137,7 +135,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
         private int _maxNotificationsPerPublish = DEFAULT_MAX_NOTIFICATIONS_PER_PUBLISH;
 
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.Display)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName(MAX_NOTIFICATIONS_PER_PUBLISH_DISPLAY_NAME)]
         [Category("Subscription")]
         [MonSubCategory("Parameters")]
@@ -164,7 +162,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
         private int _keepAliveCount = DEFAULT_KEEP_ALIVE_COUNT;
 
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.Display)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName(KEEP_ALIVE_COUNT_DISPLAY_NAME)]
         [Category("Subscription")]
         [MonSubCategory("Parameters")]
@@ -187,7 +185,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
         private byte _subscriptionPriority = DEFAULT_SUBSCRIPTION_PRIORITY;
 
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.Display)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName(SUBSCRIPTION_PRIORITY_DISPLAY_NAME)]
         [Category("Subscription")]
         [MonSubCategory("Parameters")]
@@ -206,7 +204,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
         private int _lifeTimeCount = DEFAULT_LIFETIME_COUNT;
 
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.Display)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName(LIFETIME_COUNT_DISPLAY_NAME)]
         [Category("Subscription")]
         [MonSubCategory("Parameters")]
@@ -241,7 +239,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
         private int _sampleInterval = DEFAULT_SAMPLE_INTERVAL;
 
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.Display)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName(SAMPLE_INTERVAL_DISPLAY_NAME)]
         [Category("Subscription")]
         [MonSubCategory("Monitored Items")]
@@ -266,7 +264,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
         private int _queueSize = DEFAULT_QUEUE_SIZE;
 
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.Display)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName(QUEUE_SIZE_DISPLAY_NAME)]
         [Category("Subscription")]
         [MonSubCategory("Monitored Items")]
@@ -286,7 +284,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
         private bool _discardOldest = DEFAULT_DISCARD_OLDEST;
 
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.Display)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName(DISCARD_OLDEST_DISPLAY_NAME)]
         [Category("Subscription")]
         [MonSubCategory("Monitored Items")]
@@ -304,7 +302,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
         private MonOpcUaClientDeadbandType _deadbandType = DEFAULT_DEADBAND_TYPE;
 
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.Display)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName(DEADBAND_TYPE_DISPLAY_NAME)]
         [Category("Subscription")]
         [MonSubCategory("Monitored Items")]
@@ -326,7 +324,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
         private double _deadBandValue = DEFAULT_DEADBAND_VALUE;
 
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.Display)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName(DEADBAND_VALUE_DISPLAY_NAME)]
         [Category("Subscription")]
         [MonSubCategory("Monitored Items")]
@@ -345,7 +343,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
         private MonOpcUaClientDataChangeTrigger _dataChangeTrigger = DEFAULT_DATACHANGE_TRIGGER;
 
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.Display)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName(DATACHANGE_TRIGGER_DISPLAY_NAME)]
         [Category("Subscription")]
         [MonSubCategory("Monitored Items")]
@@ -367,7 +365,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
         /// Unlike the other settings this one is marked with IsAllowed = true on caller access.
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Display)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName(TIMESTAMP_SETTINGS_DISPLAY_NAME)]
         [Category("Subscription")]
         [MonSubCategory("Parameters")]
@@ -392,7 +390,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
         private uint _reapplyingChanges = DEFAULT_REAPPLYING_CHANGES;
 
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.Display)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName(RERAPPLYING_CHANGES_DISPLAY_NAME)]
         [Category("Subscription")]
         [MonSubCategory("Parameters")]
@@ -410,7 +408,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
         /// Should the device use subscription to update OpcUaClient device or should it poll a gateway
         /// </summary>
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.Display)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName(UPDATE_MODE_DISPLAY_NAME)]
         [Category("Subscription")]
         [MonSubCategory("Parameters")]
@@ -437,7 +435,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
         /// <summary>
         /// Only an upper bound of 9999 is added here; any lower bound comes from the base property.
         /// </summary>
-        [MonIntLessThanValidation(FieldName = ITEMS_PER_READ_DISPLAY_NAME, Second = MAX_ITEMS_PER_REQUEST)]
+        [MonIntLessThanValidation(FieldName = IMonCommonCapacityDevice.ItemsPerReadDisplayName, Second = MAX_ITEMS_PER_REQUEST)]
         public override int ItemsPerRequest
         {
             get => base.ItemsPerRequest;
@@ -447,7 +445,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
         /// <summary>
         /// Same upper bound as for reads, so a single write request holds at most 9999 addresses.
         /// </summary>
-        [MonIntLessThanValidation(FieldName = ITEMS_PER_WRITE_DISPLAY_NAME, Second = MAX_ITEMS_PER_REQUEST)]
+        [MonIntLessThanValidation(FieldName = IMonCommonCapacityDevice.ItemsPerWriteDisplayName, Second = MAX_ITEMS_PER_REQUEST)]
         public override int ItemsPerWrite
         {
             get => base.ItemsPerWrite;

@@ -27,7 +27,8 @@ namespace Briretec.Mos.Devices.OpcUaClient
 {
 	[DisplayName("OPC UA Client")]
 	[MonObjectMetadata(typeof (MonDeviceMetadata), "OpcUaPrimaryProperties", "FullOpcUaPropertiesOrder")]
-	public sealed class MonOpcUaClientPrimaryDevice : MonOpcUaClient<IMonDeviceGroup, MonOpcUaClientPrimaryDevicePrototype, IMonRuntimeOpcUaClientPrimaryDevice>, IMonOpcUaClientPrimaryDevice, IMonX509CertificateOwnerInternal
+	public sealed class MonOpcUaClientPrimaryDevice : MonOpcUaClient<IMonDeviceGroup, MonOpcUaClientPrimaryDevicePrototype, IMonRuntimeOpcUaClientPrimaryDevice>, IMonOpcUaClientPrimaryDevice, IMonX509CertificateOwnerInternal,
+		IMonHierarchicalNodeInternal<MonThumbprintId, MonX509Certificate>
 	{
 		public override MonOpcUaClientPrimaryDevicePrototype GetKnownPrototype(MonPrototypeSettings settings)
 		{
@@ -108,8 +109,8 @@ namespace Briretec.Mos.Devices.OpcUaClient
 
 		[MonCallerAccess]
 		[DisplayName("Add trust certificate(s)")]
-		[MonPermission(MonDevicePermissions.Write)]
-		private MonX509Certificate[] AddCertificates([Briretec.Mos.Core.Properties.NotNull] byte[][] rawCertificates, [Briretec.Mos.Core.Properties.NotNull] bool[] trustStates)
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
+		private MonX509Certificate[] AddCertificates([NotNull] byte[][] rawCertificates, [NotNull] bool[] trustStates)
 		{
 			if (rawCertificates == null) throw new ArgumentNullException(nameof(rawCertificates));
 			if (trustStates == null) throw new ArgumentNullException(nameof(trustStates));
@@ -136,7 +137,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 			return result;
 		}
 
-		public MonX509Certificate AddCertificate([Briretec.Mos.Core.Properties.NotNull] X509Certificate2 cert, bool trusted)
+		public MonX509Certificate AddCertificate([NotNull] X509Certificate2 cert, bool trusted)
 		{
 			if (cert == null) throw new ArgumentNullException(nameof(cert));
 
@@ -146,7 +147,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 			return AddCertificates(new [] { cert.RawData }, new [] { trusted }).First();
 		}
 
-		public MonX509Certificate[] AddCertificates([Briretec.Mos.Core.Properties.NotNull] X509Certificate2[] certs, [Briretec.Mos.Core.Properties.NotNull] bool[] trustStates)
+		public MonX509Certificate[] AddCertificates([NotNull] X509Certificate2[] certs, [NotNull] bool[] trustStates)
 		{
 			if (certs == null) throw new ArgumentNullException(nameof(certs));
 			if (trustStates == null) throw new ArgumentNullException(nameof(trustStates));
@@ -168,7 +169,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 
 		[MonCallerAccess]
 		[DisplayName("Delete certificate(s)")]
-		[MonPermission(MonDevicePermissions.Write)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		private void DeleteCertificates(IList<MonThumbprintId> ids, IList<MonObjectStamp> stamps)
 		{
 			// A null collection makes this a no-op rather than throwing.
@@ -187,7 +188,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 
 		[MonCallerAccess]
 		[DisplayName("Delete certificate(s)")]
-		[MonPermission(MonDevicePermissions.Write)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		private void DeleteCertificatesPrivate(int index, int count, MonObjectStamp uid)
 		{
 			_trustedCertificateCollection?.RemoveSpan(index, count, uid);
@@ -208,7 +209,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 
 		[MonCallerAccess]
 		[DisplayName("Clear certificates")]
-		[MonPermission(MonDevicePermissions.Write)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		private void ClearCertificatesPrivate(MonConcurrencyCheck check)
 		{
 			_trustedCertificateCollection.ClearUtils(check);
@@ -293,7 +294,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 		[MonAspectSettings(RelatedProperties = new[] { nameof(ReconnectInterval)})]
 		private int _reconnectInterval = DEFAULT_RECONNECT_INTERVAL;
 
-		public const MonSslVerificationMode DEFAULT_CERTIFICATE_VERIFICATION_MODE = MonSslVerificationMode.CAOnly;
+		public const MonSslVerificationMode DEFAULT_CERTIFICATE_VERIFICATION_MODE = MonSslVerificationMode.CustomCa;
 		[MonAspectSettings(RelatedProperties = new[] { nameof(CertificateVerificationMode)})]
 		private MonSslVerificationMode _certificateVerificationMode = DEFAULT_CERTIFICATE_VERIFICATION_MODE;
 
@@ -348,7 +349,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 		[MonCallerAccess]
 		[MonIntGreaterThanValidation(FieldName = CONNECTION_TIMEOUT_DISPLAY_NAME, Second = MIN_CONNECTION_TIMEOUT)]
 		[MonIntLessThanValidation(FieldName = CONNECTION_TIMEOUT_DISPLAY_NAME, Second = MAX_CONNECTION_TIMEOUT)]
-		[MonPermission(MonDevicePermissions.Write)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName(CONNECTION_TIMEOUT_DISPLAY_NAME)]
 		[Category("General")]
 		[MonSubCategory("Session")]
@@ -361,7 +362,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 		[MonCallerAccess]
 		[MonIntGreaterThanValidation(FieldName = SESSION_TIMEOUT_DISPLAY_NAME, Second = MIN_SESSION_TIMEOUT)]
 		[MonIntLessThanValidation(FieldName = SESSION_TIMEOUT_DISPLAY_NAME, Second = MAX_SESSION_TIMEOUT)]
-		[MonPermission(MonDevicePermissions.Write)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName(SESSION_TIMEOUT_DISPLAY_NAME)]
 		[Category("General")]
 		[MonSubCategory("Session")]
@@ -374,7 +375,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 		[MonCallerAccess]
 		[MonIntGreaterThanValidation(FieldName = CHANNEL_RENEWAL_TIMEOUT_DISPLAY_NAME, Second = MIN_CHANNEL_RENEWAL_TIMEOUT)]
 		[MonIntLessThanValidation(FieldName = CHANNEL_RENEWAL_TIMEOUT_DISPLAY_NAME, Second = MAX_CHANNEL_RENEWAL_TIMEOUT)]
-		[MonPermission(MonDevicePermissions.Write)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName(CHANNEL_RENEWAL_TIMEOUT_DISPLAY_NAME)]
 		[Category("General")]
 		[MonSubCategory("Session")]
@@ -387,7 +388,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 		[MonCallerAccess]
 		[MonIntGreaterThanValidation(FieldName = WATCHDOG_INTERVAL_DISPLAY_NAME, Second = MIN_WATCHDOG_INTERVAL)]
 		[MonIntLessThanValidation(FieldName = WATCHDOG_INTERVAL_DISPLAY_NAME, Second = MAX_WATCHDOG_INTERVAL)]
-		[MonPermission(MonDevicePermissions.Write)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName(WATCHDOG_INTERVAL_DISPLAY_NAME)]
 		[Category("General")]
 		[MonSubCategory("Session")]
@@ -400,7 +401,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 		[MonCallerAccess]
 		[MonIntGreaterThanValidation(FieldName = RECONNECT_INTERVAL_DISPLAY_NAME, Second = MIN_RECONNECT_INTERVAL)]
 		[MonIntLessThanValidation(FieldName = RECONNECT_INTERVAL_DISPLAY_NAME, Second = MAX_RECONNECT_INTERVAL)]
-		[MonPermission(MonDevicePermissions.Write)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName(RECONNECT_INTERVAL_DISPLAY_NAME)]
 		[Category("General")]
 		[MonSubCategory("Session")]
@@ -411,7 +412,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 		}
 
 		[MonCallerAccess]
-		[MonPermission(MonDevicePermissions.Write)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName(AUTHENTICATION_MODE_DISPLAY_NAME)]
 		[Category("Security")]
 		public MonOpcUaClientAuthMode AuthenticationMode
@@ -421,7 +422,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 		}
 
 		[MonCallerAccess]
-		[MonPermission(MonDevicePermissions.Write)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName(USERNAME_DISPLAY_NAME)]
 		[Category("Security")]
 		public string Username
@@ -435,7 +436,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 		/// written through MonXorEncryptJsonConverter when serialized.
 		/// </summary>
 		[MonCallerAccess]
-		[MonPermission(MonDevicePermissions.Write)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonTransactionSettings(Hide = true)]
 		[MonJsonMemberSettings(IgnoreSerializationForClient = true)]
 		[JsonConverter(typeof (MonXorEncryptJsonConverter))]
@@ -448,7 +449,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 		}
 
 		[MonCallerAccess]
-		[MonPermission(MonDevicePermissions.Write)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName(ENDPOINT_URL_DISPLAY_NAME)]
 		[Category("General")]
 		[MonSubCategory("Main")]
@@ -459,7 +460,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 		}
 
 		[MonCallerAccess]
-		[MonPermission(MonDevicePermissions.Write)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName(SECURITY_POLICY_MODE_POLICY_DISPLAY_NAME)]
 		[Category("General")]
 		[MonSubCategory("Main")]
@@ -484,7 +485,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 		}
 
 		[MonCallerAccess]
-		[MonPermission(MonDevicePermissions.Write)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName(SECURITY_POLICY_DISPLAY_NAME)]
 		[Category("General")]
 		[MonSubCategory("Main")]
@@ -499,7 +500,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 		/// transaction records and from JSON sent to clients.
 		/// </summary>
 		[MonCallerAccess(IsAllowed = true)]
-		[MonPermission(MonDevicePermissions.Write)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName(SECURITY_CERTIFICATE_DISPLAY_NAME)]
 		[MonX509BundlePrivateKeyValidation]
 		[MonTransactionSettings(WriteInterceptor = typeof (MonX509BundleHidePrivateKeyInterceptor))]
@@ -512,7 +513,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 		}
 
 		[MonCallerAccess(IsAllowed = true)]
-		[MonPermission(MonDevicePermissions.Write)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonIntLessThanValidation(Second = MAX_REQUEST_TIMEOUT_MS, FieldName = "Request Timeout (ms)")]
 		[DisplayName("Request Timeout (ms)")]
 		[Category("General")]
@@ -545,7 +546,7 @@ namespace Briretec.Mos.Devices.OpcUaClient
 		}
 
 		[MonCallerAccess]
-		[MonPermission(MonDevicePermissions.Write)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName(CERTIFICATE_VERIFICATION_MODE_DISPLAY_NAME)]
 		[Category("Server Certificates")]
 		public MonSslVerificationMode CertificateVerificationMode

@@ -52,9 +52,9 @@ namespace Briretec.Mos.Devices.OpcUaClient {
         }
 
         /// <summary>
-        /// Setting Priority needs edit-configuration permission on the device.
+        /// Setting Priority needs the Update Device permission.
         /// </summary>
-        [MonPermission( MonDevicePermissions.EditConfiguration )]
+        [MonPermission( MonDevicePermissions.UpdateDevice )]
         [MonCallerAccess( IsAllowed = true )]
         [DisplayName(PRIORITY_DISPLAY_NAME)]
         public int Priority { get => _priority; set => _priority = value; }

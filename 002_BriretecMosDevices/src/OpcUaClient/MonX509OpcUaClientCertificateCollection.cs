@@ -11,10 +11,10 @@ namespace Briretec.Mos.Devices.OpcUaClient
     public class MonX509OpcUaClientCertificateCollection : MonOrderedObjectContainer<MonThumbprintId, MonX509Certificate, MonOpcUaClientPrimaryDevice>
     {
         /// <summary>
-        /// Stored as an array, so the order of the items is preserved.
+        /// Stored as a simple list, so the order of the items is preserved.
         /// </summary>
         internal MonX509OpcUaClientCertificateCollection(MonOpcUaClientPrimaryDevice owner, IEnumerable<MonX509Certificate> items) :
-            base(owner, items, MonInternalCollectionKind.Array)
+            base(owner, items, MonInternalCollectionKind.SimpleCollection)
         {
         }
     }

@@ -110,7 +110,7 @@ namespace Briretec.Mos.Devices.S7
 
 		#region Properties
 
-		[MonPermission(MonDevicePermissions.WriteProperties)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess(IsAllowed = true)]
 		[MonHostValidation]
 		[DisplayName("Host")]
@@ -136,7 +136,7 @@ namespace Briretec.Mos.Devices.S7
 
 		#region Properties
 
-		[MonPermission(MonDevicePermissions.WriteProperties)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess(IsAllowed = true)]
 		[DisplayName("Connection Timeout (ms)")]
 		[MonIntGreaterThanValidation(Second = 1000, FieldName = CONNECTION_TIMEOUT_PROPERTY_NAME)]
@@ -198,7 +198,7 @@ namespace Briretec.Mos.Devices.S7
 		/// Only an upper bound of MAX_REQUEST_TIMEOUT is declared here; MIN_REQUEST_TIMEOUT is not
 		/// applied by any attribute in this class.
 		/// </summary>
-		[MonPermission(MonDevicePermissions.WriteProperties)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess(IsAllowed = true)]
 		[MonIntLessThanValidation(Second = MAX_REQUEST_TIMEOUT, FieldName = "Request Timeout (ms)")]
 		public override int RequestTimeout
@@ -218,7 +218,7 @@ namespace Briretec.Mos.Devices.S7
 
 		#region Properties
 
-		[MonPermission(MonDevicePermissions.WriteProperties)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess(IsAllowed = true)]
 		[DisplayName("Port")]
 		[Category("General")]		
@@ -238,7 +238,7 @@ namespace Briretec.Mos.Devices.S7
 
 		#region Properties
 
-		[MonPermission(MonDevicePermissions.WriteProperties)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess(IsAllowed = true)]
 		[DisplayName("Connection Type")]
 		[Category("General")]		
@@ -257,7 +257,7 @@ namespace Briretec.Mos.Devices.S7
 
 		#region Properties
 
-		[MonPermission(MonDevicePermissions.WriteProperties)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess(IsAllowed = true)]
 		[DisplayName("Max. PDU Size")]
 		[Category("General")]		
@@ -276,7 +276,7 @@ namespace Briretec.Mos.Devices.S7
 
 		#region Properties
 
-		[MonPermission(MonDevicePermissions.WriteProperties)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess(IsAllowed = true)]
 		[DisplayName("Slot")]
 		[Category("General")]
@@ -311,7 +311,7 @@ namespace Briretec.Mos.Devices.S7
 
 		#region Properties
 
-		[MonPermission(MonDevicePermissions.WriteProperties)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess(IsAllowed = true)]
 		[MonIntGreaterThanValidation(FieldName = RACK_PROPERTY_NAME, Second = S7300_MIN_RACK, Strict = false)]
 		[MonIntLessThanValidation(FieldName = RACK_PROPERTY_NAME, Second = S7300_MAX_RACK)]
@@ -335,7 +335,7 @@ namespace Briretec.Mos.Devices.S7
 		/// <summary>
 		/// No range check is declared, so any integer is stored; DEFAULT_CODE_PAGE is 20127.
 		/// </summary>
-		[MonPermission(MonDevicePermissions.WriteProperties)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess(IsAllowed = true)]
 		[DisplayName(CODE_PAGE_DISPLAY_NAME)]
 		public int CodePage

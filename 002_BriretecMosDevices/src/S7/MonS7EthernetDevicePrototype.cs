@@ -1,21 +1,14 @@
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Devices;
-using Briretec.Mos.Core.NullReferenceGuard;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.State;
-using Briretec.Mos.Core.State.Templates;
-using Briretec.Mos.Core.Utilities;
-using Briretec.Mos.Devices.S7.Protocol;
-using Briretec.Mos.Devices.S7.State;
-using Briretec.Mos.Devices.S7.State.Templates;
 using Newtonsoft.Json;
 using PostSharp.Patterns.Model;
 
 namespace Briretec.Mos.Devices.S7
 {
-    [OriginalNotifyPropertyChanged]
+    [PostSharp.Patterns.Model.NotifyPropertyChanged]
     public class MonS7EthernetDevicePrototype : MonDevicePrototype<IMonDeviceGroup, MonS7EthernetDevice>,
-        IMonCommonS7Device
+        IMonCommonS7Device, IMonPrimaryDevicePrototype
     {
         /// <summary>
         /// Takes a snapshot of the original device's connection settings. Later changes to that

@@ -26,10 +26,10 @@ namespace Briretec.Mos.Devices.S7 {
 
             // Data block addresses also hash DbNumber, so DB1 and DB2 at the same offset differ.
             if (address is IMonS7DataBlockAddress dbAddress) {
-                return BriretecUtils.GetCustomHashCode<object>(new object[] { address.StartAddress,
+                return BriretecUtils.GetCustomHashCode(new object[] { address.StartAddress,
                     address.DataType, address.NumberOfElements, address.BitIndex, dbAddress.DbNumber});
             } else {
-                return BriretecUtils.GetCustomHashCode<object>(new object[] { address.StartAddress,
+                return BriretecUtils.GetCustomHashCode(new object[] { address.StartAddress,
                     address.DataType, address.NumberOfElements, address.BitIndex});
             }
         }
@@ -101,11 +101,11 @@ namespace Briretec.Mos.Devices.S7 {
         /// </summary>
         public static ushort GetMaxBlockSizeForPlc(MonS7PduSizes plc) {
             switch (plc) {
-                case MonS7PduSizes.Plc200Smart:
+                case MonS7PduSizes.Pdu240:
                     return 240 - 18;
-                case MonS7PduSizes.Plc300_400:
+                case MonS7PduSizes.Pdu480:
                     return 480 - 18;
-                case MonS7PduSizes.Plc1200_1500:
+                case MonS7PduSizes.Pdu960:
                     return 960 - 18;
                 default:
                     // An unknown PDU size throws instead of falling back to a default size.

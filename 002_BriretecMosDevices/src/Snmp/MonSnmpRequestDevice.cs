@@ -4,25 +4,16 @@ using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.SubDevice;
-using Briretec.Mos.Core.Devices.Writes;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.Network;
 using Briretec.Mos.Devices.Metadata;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataAddress;
-using Briretec.Mos.Core.DataValue;
-using Briretec.Mos.Core.Diagnostics.Logging;
-using Briretec.Mos.Core.Diagnostics.Tracing;
-using Briretec.Mos.Core.ExceptionHandling;
-using Briretec.Mos.Core.Globalization;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.References;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Runtime;
-using Briretec.Mos.Core.Scripting.Parser;
-using Briretec.Mos.Core.Scripting.Value;
-using Briretec.Mos.Core.Threading;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Validation;
 using Briretec.Mos.Devices.Snmp.Addresses;
@@ -36,7 +27,7 @@ namespace Briretec.Mos.Devices.Snmp
 	/// </summary>
 	[DisplayName("SNMP")]
 	[MonObjectMetadata(typeof(MonDeviceMetadata), "SnmpProperties", "SnmpPropertiesOrder")]
-    public sealed class MonSnmpRequestDevice : MonCapacityDevice<IMonDeviceGroup, IMonRuntimeSnmpRequestDevice, MonSnmpRequestDevicePrototype, MonSubDeviceCollection<IMonDeviceBase, IMonSubDevice>, IMonSubDevice, MonSnmpRequestDataAddress>, IMonCommonSnmpRequestDevice
+    public sealed class MonSnmpRequestDevice : MonCapacityDevice<IMonDeviceGroup, IMonRuntimeSnmpRequestDevice, MonSnmpRequestDevicePrototype, MonSubDeviceCollection<IMonDeviceBase, IMonSubDevice>, IMonSubDevice, MonSnmpRequestDataAddress>, IMonCommonSnmpRequestDevice, IMonPrimaryDevice
 	{
 		public const string HOST_PROPERTY_NAME = "Host";
 		public const string PORT_PROPERTY_NAME = "Port";
@@ -146,10 +137,10 @@ namespace Briretec.Mos.Devices.Snmp
 		public override Type[] SubDeviceTypes => Array.Empty<Type>();
 
 		/// <summary>
-		/// Only callers holding the Reconfigure permission may change this setting; the same
+		/// Only callers holding the Update Device permission may change this setting; the same
 		/// applies to every setting below that carries the attribute.
 		/// </summary>
-		[MonPermission(MonDevicePermissions.Reconfigure)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess(IsAllowed = true)]
 		[MonHostValidation]
 		[DisplayName("Host")]
@@ -161,7 +152,7 @@ namespace Briretec.Mos.Devices.Snmp
 			set { _host = value; }
 		}
 		
-		[MonPermission(MonDevicePermissions.Reconfigure)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess(IsAllowed = true)]
 		[DisplayName("Port")]
 		[Category("General")]
@@ -176,7 +167,7 @@ namespace Briretec.Mos.Devices.Snmp
 		/// Overridden only to add the upper limit; the value itself is still kept by the base
 		/// class.
 		/// </summary>
-		[MonPermission(MonDevicePermissions.Reconfigure)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess(IsAllowed = true)]
 		[DisplayName("Request Timeout (ms)")]
 		[MonIntLessThanValidation(Second = MAX_REQUEST_TIMEOUT_MS, FieldName = "Request Timeout (ms)")]
@@ -189,7 +180,7 @@ namespace Briretec.Mos.Devices.Snmp
 		/// <summary>
 		/// Blank values are rejected, so an empty community string is never accepted.
 		/// </summary>
-		[MonPermission(MonDevicePermissions.Reconfigure)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess(IsAllowed = true)]
 		[MonBlankValidation]
 		[DisplayName("Community")]
@@ -200,7 +191,7 @@ namespace Briretec.Mos.Devices.Snmp
 			get { return _community; }
 			set { _community = value; }
 		}
-		[MonPermission(MonDevicePermissions.Reconfigure)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess(IsAllowed = true)]
 		[DisplayName("Snmp Version")]
 		[Category("General")]
@@ -211,7 +202,7 @@ namespace Briretec.Mos.Devices.Snmp
 			set { _version = value; }
 		}
 		
-		[MonPermission(MonDevicePermissions.Reconfigure)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess(IsAllowed = true)]
 		[DisplayName("Retries")]
 		[MonIntGreaterThanValidation(Second = MIN_RETRIES_COUNT, FieldName = "Retries")]

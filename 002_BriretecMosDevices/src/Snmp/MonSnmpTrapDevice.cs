@@ -13,18 +13,17 @@ using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Devices.Snmp.Addresses;
-using Briretec.Mos.Devices.Snmp.Primitives;
 
 using Newtonsoft.Json;
 
 namespace Briretec.Mos.Devices.Snmp
 {
 	/// <summary>
-	/// Abstract device type for receiving SNMP traps; it has no sub-device types, and each data
+	/// Device type for receiving SNMP traps; it has no sub-device types, and each data
 	/// address is parsed by its own trap address parser.
 	/// </summary>
 	[DisplayName("SNMP Trap")]
-	public abstract class MonSnmpTrapDevice : MonDeviceBase<IMonDeviceGroup, IMonRuntimeSnmpTrapDevice, MonSnmpTrapDevicePrototype, MonSubDeviceCollection<IMonDeviceBase, IMonSubDevice>, IMonSubDevice, MonSnmpTrapDataAddress>, IMonCommonSnmpTrapDevice
+	public sealed class MonSnmpTrapDevice : MonDeviceBase<IMonDeviceGroup, IMonRuntimeSnmpTrapDevice, MonSnmpTrapDevicePrototype, MonSubDeviceCollection<IMonDeviceBase, IMonSubDevice>, IMonSubDevice, MonSnmpTrapDataAddress>, IMonCommonSnmpTrapDevice, IMonPrimaryDevice
 	{
 		#region Constants
 
@@ -83,6 +82,11 @@ namespace Briretec.Mos.Devices.Snmp
 			get { return 3000; }
 		}
 
+		/// <summary>
+		/// Traps arrive unasked, as with the request device.
+		/// </summary>
+		protected override MonWriteMode DefaultWriteMode => MonWriteMode.UnsolicitedOnly;
+
 		#endregion
 
 		#region Methods
@@ -118,7 +122,7 @@ namespace Briretec.Mos.Devices.Snmp
 		}
 
 		[DisplayName("Host")]
-		[MonPermission(MonDevicePermissions.Read)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess]
 		public string Host
 		{
@@ -129,7 +133,7 @@ namespace Briretec.Mos.Devices.Snmp
 		}
 
 		[DisplayName("Port")]
-		[MonPermission(MonDevicePermissions.Read)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess]
 		public int Port
 		{
@@ -138,7 +142,7 @@ namespace Briretec.Mos.Devices.Snmp
 		}
 
 		[DisplayName("Community")]
-		[MonPermission(MonDevicePermissions.Read)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess]
 		public string Community
 		{

@@ -12,7 +12,7 @@ namespace Briretec.Mos.Devices.Snmp
     [XmlElementTag(PropertyNames.TrapDeviceElementName)]
     [MonJsonTypeName(JsonPropertyNames.TrapDeviceElementName)]
     public class MonSnmpTrapDevicePrototype
-        : MonDevicePrototype<IMonDeviceGroup, MonSnmpTrapDevice>, IMonCommonSnmpTrapDevice
+        : MonDevicePrototype<IMonDeviceGroup, MonSnmpTrapDevice>, IMonCommonSnmpTrapDevice, IMonPrimaryDevicePrototype
     {
         // JSON constructor
         [JsonConstructor]
@@ -56,21 +56,21 @@ namespace Briretec.Mos.Devices.Snmp
         // ReSharper disable once MemberCanBePrivate.Global, HeapView.BoxingAllocation
         [XmlPropertyTag(nameof(Host))]
         [JsonProperty(PropertyName = JsonPropertyNames.HostPropertyName)]
-        [MonPermission(MonTagPermissions.FullWrite)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         public string Host { get; set; }
 
         /// <summary>SNMP port.</summary>
         // ReSharper disable once MemberCanBePrivate.Global
         [XmlPropertyTag(nameof(Port))]
         [JsonProperty(PropertyName = JsonPropertyNames.PortPropertyName)]
-        [MonPermission(MonTagPermissions.FullWrite)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         public int Port { get; set; }
 
         /// <summary>SNMP notification community ID.</summary>
         // ReSharper disable once MemberCanBePrivate.Global
         [XmlPropertyTag(nameof(Community))]
         [JsonProperty(PropertyName = JsonPropertyNames.CommunityPropertyName)]
-        [MonPermission(MonTagPermissions.FullWrite)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         public string Community { get; set; }
     }
 }

@@ -703,7 +703,7 @@ namespace Briretec.Mos.Core.Utils
             return text;
         }
 
-        internal static void SetActiveState(IMonTrackingObject startNode, bool state)
+        internal static void SetActiveState(this IMonTrackingObject startNode, bool state)
         {
             if (startNode == null) throw new ArgumentNullException("startNode");
 

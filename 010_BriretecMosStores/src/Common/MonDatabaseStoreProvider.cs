@@ -153,7 +153,7 @@ namespace Briretec.Mos.Stores.Common
         #region Host
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Advanced)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(HOST_PROPERTY_DISPLAY_NAME)]
         [MonHostValidation(FieldName = HOST_PROPERTY_DISPLAY_NAME)]
         [Category("General")]
@@ -169,7 +169,7 @@ namespace Briretec.Mos.Stores.Common
         #region Port
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Advanced)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(PORT_DISPLAY_NAME)]
         [MonIntGreaterThanValidation(FieldName = PORT_DISPLAY_NAME, Second = 0)]
         [MonIntLessThanValidation(FieldName = PORT_DISPLAY_NAME, Second = ushort.MaxValue)]
@@ -186,7 +186,7 @@ namespace Briretec.Mos.Stores.Common
         #region Database
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Advanced)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(DATABASE_DISPLAY_NAME)]
         [MonBlankValidation(FieldName = DATABASE_DISPLAY_NAME)]
         [MonNotBeginOrEndWithSpaceValidation(FieldName = DATABASE_DISPLAY_NAME)]
@@ -204,7 +204,7 @@ namespace Briretec.Mos.Stores.Common
         #region Use Server UID In Hash Addresses
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Advanced)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(USE_SERVER_UID_IN_HASH_ADDRESSES_DISPLAY_NAME)]
         [Category("Advanced")]
         [MonSubCategory("Metadata")]

@@ -44,7 +44,7 @@ namespace Briretec.Mos.Stores.Common
         {
         }
 
-        [MonPermission(MonDevicePermissions.ModifyConfigurationProperties)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonHostValidation(FieldName = nameof (Host))]
 		[MonCallerAccess(IsAllowed = true)]
         [System.ComponentModel.DisplayName(HostDisplayName)]
@@ -56,7 +56,7 @@ namespace Briretec.Mos.Stores.Common
 			set { _host = value; }
         }
 
-        [MonPermission(MonDevicePermissions.ModifyConfigurationProperties)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonIntGreaterThanValidation(FieldName = nameof (Port), Second=0)]
 		[MonIntLessThanValidation(FieldName = nameof (Port), Second=65535)]
 		[MonCallerAccess(IsAllowed = true)]

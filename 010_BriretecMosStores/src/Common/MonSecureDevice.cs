@@ -55,7 +55,7 @@ namespace Briretec.Mos.Stores.Common
 		/// name constant is reused as the field name so error messages match the label.
 		/// </summary>
 		[MonCallerAccess( IsAllowed = true )]
-		[MonPermission( MonDevicePermissions.ModifyProperty )]
+		[MonPermission( MonDevicePermissions.UpdateDevice )]
 		[DisplayName( UserNameDisplayName )]
 		[MonNotBeginOrEndWithSpaceValidation( FieldName = UserNameDisplayName )]
 		[MonBlankValidation( FieldName = UserNameDisplayName )]
@@ -67,7 +67,7 @@ namespace Briretec.Mos.Stores.Common
 		/// The user name and password stay stored even while this is false.
 		/// </summary>
 		[MonCallerAccess( IsAllowed = true )]
-		[MonPermission( MonDevicePermissions.ModifyProperty )]
+		[MonPermission( MonDevicePermissions.UpdateDevice )]
 		[DisplayName( "Use Credentials" )]
 		[Category( "Security" )]
 		[MonSubCategory( "Credentials" )]
@@ -79,7 +79,7 @@ namespace Briretec.Mos.Stores.Common
 		/// from the value held in _password.
 		/// </summary>
 		[MonCallerAccess( IsAllowed = true )]
-		[MonPermission( MonDevicePermissions.ModifyProperty )]
+		[MonPermission( MonDevicePermissions.UpdateDevice )]
 		[DisplayName( nameof( Password ) )]
 		[MonTransactionSettings( Hide = true )]
 		[MonJsonMemberSettings( IgnoreSerializationForClient = true )]

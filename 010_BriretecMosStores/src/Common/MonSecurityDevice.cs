@@ -3,10 +3,7 @@ using System.ComponentModel;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.DataAddress;
-using Briretec.Mos.Core.DataModel.Action;
 using Briretec.Mos.Core.DataModel.Buffer;
-using Briretec.Mos.Core.DataModel.Value;
-using Briretec.Mos.Core.DataModel.ValueState;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.SubDevice;
@@ -17,7 +14,6 @@ using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.Collections;
 using Briretec.Mos.Core.ObjectModel.References;
 using Briretec.Mos.Core.Permissions;
-using Briretec.Mos.Core.Scripting.Syntax;
 using Briretec.Mos.Core.Security;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Validation;
@@ -124,7 +120,7 @@ namespace Briretec.Mos.Stores.Common
         /// The username.
         /// </value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Use)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Username")]
         [MonBlankValidation(FieldName = "Username")]
         [MonNotBeginOrEndWithSpaceValidation(FieldName = "Username")]
@@ -147,7 +143,7 @@ namespace Briretec.Mos.Stores.Common
         /// <c>true</c> if [use credentials]; otherwise, <c>false</c>.
         /// </value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Use)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Use Credentials")]
         [Category("Security")]
         [MonSubCategory("Credentials")]
@@ -168,7 +164,7 @@ namespace Briretec.Mos.Stores.Common
         /// The password.
         /// </value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Use)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Password")]
         [MonTransactionSettings(Hide = true)]
         [MonJsonMemberSettings(IgnoreSerializationForClient = true)]
@@ -195,7 +191,7 @@ namespace Briretec.Mos.Stores.Common
         /// <c>true</c> if [use SSL]; otherwise, <c>false</c>.
         /// </value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Use)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Use SSL")]
         [Category("Security")]
         [MonSubCategory("SSL")]
@@ -215,7 +211,7 @@ namespace Briretec.Mos.Stores.Common
         /// The server certificate.
         /// </value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Use)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Custom CA Certificate")]
         [Category("Security")]
         [MonSubCategory("SSL")]
@@ -236,7 +232,7 @@ namespace Briretec.Mos.Stores.Common
         /// The ssl verification mode.
         /// </value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Use)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("SSL Verification Mode")]
         [Category("Security")]
         [MonSubCategory("SSL")]

@@ -2,7 +2,6 @@ using System;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Security;
-using Briretec.Mos.Stores.Common.AspectOrientedProgramming.Aspects;
 using Newtonsoft.Json;
 using Briretec.Mos.Core.Json;
 

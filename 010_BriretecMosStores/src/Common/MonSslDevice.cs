@@ -39,7 +39,7 @@ namespace Briretec.Mos.Stores.Common
 		public const bool DefaultUseSsl = false;
 
 		[MonCallerAccess(IsAllowed = true)]
-		[MonPermission(MonDevicePermissions.Modify)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName("Use SSL")]
 		[Category("Security")]
 		[MonSubCategory("SSL")]
@@ -50,7 +50,7 @@ namespace Briretec.Mos.Stores.Common
 		}
 
 		[MonCallerAccess(IsAllowed = true)]
-		[MonPermission(MonDevicePermissions.Modify)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName("Custom CA Certificate")]
 		[Category("Security")]
 		[MonSubCategory("SSL")]
@@ -64,10 +64,10 @@ namespace Briretec.Mos.Stores.Common
 		/// With no verification by default, the server certificate is not checked unless this is
 		/// changed.
 		/// </summary>
-		public const MonSslVerificationMode DefaultSslVerificationMode = MonSslVerificationMode.NoVerification;
+		public const MonSslVerificationMode DefaultSslVerificationMode = MonSslVerificationMode.AcceptAny;
 
 		[MonCallerAccess(IsAllowed = true)]
-		[MonPermission(MonDevicePermissions.Modify)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName("SSL Verification Mode")]
 		[Category("Security")]
 		[MonSubCategory("SSL")]

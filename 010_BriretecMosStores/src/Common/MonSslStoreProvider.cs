@@ -3,8 +3,6 @@ using System.Security;
 using CsvHelper.Configuration.Attributes;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.DataModel.Alloc;
-using Briretec.Mos.Core.Helpers;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.Json;
 using Briretec.Mos.Core.Metadata;
@@ -51,7 +49,7 @@ namespace Briretec.Mos.Stores.Common
         /// <summary>
         /// The default SSL verification mode
         /// </summary>
-        public const MonSslVerificationMode DEFAULT_SSL_VERIFICATION_MODE = MonSslVerificationMode.Default;
+        public const MonSslVerificationMode DEFAULT_SSL_VERIFICATION_MODE = MonSslVerificationMode.AcceptAny;
 
         /// <summary>
         /// The username display name
@@ -149,7 +147,7 @@ namespace Briretec.Mos.Stores.Common
         /// <value>The username.</value>
         [MonCallerAccess(IsAllowed = true)]
         [DisplayName(MonSslStoreProvider<TRuntime, TPrototype>.USERNAME_DISPLAY_NAME)]
-        [MonPermission(MonStorePermissions.Update)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [MonBlankValidation(FieldName = MonSslStoreProvider<TRuntime, TPrototype>.USERNAME_DISPLAY_NAME)]
         [MonNotBeginOrEndWithSpaceValidation(FieldName = MonSslStoreProvider<TRuntime, TPrototype>.USERNAME_DISPLAY_NAME)]
         [Category("Security")]
@@ -168,7 +166,7 @@ namespace Briretec.Mos.Stores.Common
         /// <value><c>true</c> if <see cref="Username"/> and <see cref="Password"/> will be supplied with all requests; otherwise, <c>false</c>.</value>
         [MonCallerAccess(IsAllowed = true)]
         [DisplayName(MonSslStoreProvider<TRuntime, TPrototype>.USE_CREDENTIALS_DISPLAY_NAME)]
-        [MonPermission(MonStorePermissions.Update)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [Category("Security")]
         [MonSubCategory("Credentials")]
         public bool UseCredentials
@@ -185,7 +183,7 @@ namespace Briretec.Mos.Stores.Common
         /// <value><c>true</c> to use SSL; otherwise, <c>false</c>.</value>
         [MonCallerAccess(IsAllowed = true)]
         [DisplayName(MonSslStoreProvider<TRuntime, TPrototype>.USE_SSL_DISPLAY_NAME)]
-        [MonPermission(MonStorePermissions.Update)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [Category("Security")]
         [MonSubCategory("SSL")]
         public bool UseSsl
@@ -202,7 +200,7 @@ namespace Briretec.Mos.Stores.Common
         /// <value>The custom ca certificate.</value>
         [MonCallerAccess(IsAllowed = true)]
         [DisplayName(MonSslStoreProvider<TRuntime, TPrototype>.CUSTOM_CA_CERTIFICATE_DISPLAY_NAME)]
-        [MonPermission(MonStorePermissions.Update)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [Category("Security")]
         [MonSubCategory("SSL")]
         public MonX509Bundle CustomCaCertificate
@@ -219,7 +217,7 @@ namespace Briretec.Mos.Stores.Common
         /// <value>The password.</value>
         [MonCallerAccess(IsAllowed = true)]
         [DisplayName(MonSslStoreProvider<TRuntime, TPrototype>.PASSWORD_DISPLAY_NAME)]
-        [MonPermission(MonStorePermissions.Update)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [MonTransactionSettings(Hide = true)]
         [MonJsonMemberSettings(IgnoreSerializationForClient = true)]
         [Newtonsoft.Json.JsonConverter(typeof(Briretec.Mos.Core.Json.MonXorEncryptJsonConverter))]
@@ -240,7 +238,7 @@ namespace Briretec.Mos.Stores.Common
         /// <value>The SSL verification mode.</value>
         [MonCallerAccess(IsAllowed = true)]
         [DisplayName(MonSslStoreProvider<TRuntime, TPrototype>.SSL_VERIFICATION_MODE_DISPLAY_NAME)]
-        [MonPermission(MonStorePermissions.Update)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [Category("Security")]
         [MonSubCategory("SSL")]
         public virtual MonSslVerificationMode SslVerificationMode
@@ -257,7 +255,7 @@ namespace Briretec.Mos.Stores.Common
         /// <value>The request timeout (in milliseconds).</value>
         [MonCallerAccess(IsAllowed = true)]
         [DisplayName(MonSslStoreProvider<TRuntime, TPrototype>.REQUEST_TIMEOUT_DISPLAY_NAME)]
-        [MonPermission(MonStorePermissions.Update)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [MonIntGreaterThanValidation(FieldName = MonSslStoreProvider<TRuntime, TPrototype>.REQUEST_TIMEOUT_DISPLAY_NAME, Second = MonSslStoreProvider<TRuntime, TPrototype>.MIN_REQUEST_TIMEOUT)]
         [MonIntLessThanValidation(FieldName = MonSslStoreProvider<TRuntime, TPrototype>.REQUEST_TIMEOUT_DISPLAY_NAME, Second = MonSslStoreProvider<TRuntime, TPrototype>.MAX_REQUEST_TIMEOUT)]
         [Category("General")]

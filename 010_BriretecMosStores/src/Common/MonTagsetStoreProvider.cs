@@ -180,7 +180,7 @@ namespace Briretec.Mos.Stores.Common
         /// </summary>
         /// <value><c>true</c> if [add server UID tag]; otherwise, <c>false</c>.</value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Edit)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(ADD_SERVER_UID_TAG_DISPLAY_NAME), Category("Advanced"), MonSubCategory("Metadata")]
         public bool AddServerUidTag
         {
@@ -190,7 +190,7 @@ namespace Briretec.Mos.Stores.Common
             // longer exists.
             get { return _addServerUidTag; }
             // Plain assignment with no check or conversion: any bool is accepted, and setting the
-            // same value again stores it unchanged. Editing needs MonStorePermissions.Edit as
+            // same value again stores it unchanged. Editing needs MonStorePermissions.UpdateStore as
             // declared on the property.
             set { _addServerUidTag = value; }
         }
@@ -201,7 +201,7 @@ namespace Briretec.Mos.Stores.Common
         /// </summary>
         /// <value><c>true</c> if [add store UID tag]; otherwise, <c>false</c>.</value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Edit)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(ADD_STORE_UID_TAG_DISPLAY_NAME), Category("Advanced"), MonSubCategory("Metadata")]
         public bool AddStoreUidTag
         {
@@ -218,7 +218,7 @@ namespace Briretec.Mos.Stores.Common
         /// </summary>
         /// <value><c>true</c> if [add time series UID tag]; otherwise, <c>false</c>.</value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Edit)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(ADD_TIME_SERIES_UID_TAG_DISPLAY_NAME), Category("Advanced"), MonSubCategory("Metadata")]
         public bool AddTimeSeriesUidTag
         {
@@ -234,7 +234,7 @@ namespace Briretec.Mos.Stores.Common
         /// </summary>
         /// <value><c>true</c> if [add time series path tag]; otherwise, <c>false</c>.</value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Edit)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(ADD_TIME_SERIES_PATH_DISPLAY_NAME), Category("Advanced"), MonSubCategory("Metadata")]
         public bool AddTimeSeriesPathTag
         {
@@ -250,7 +250,7 @@ namespace Briretec.Mos.Stores.Common
         /// </summary>
         /// <value><c>true</c> if [add time series comment tag]; otherwise, <c>false</c>.</value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Edit)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(ADD_TIME_SERIES_COMMENT_TAG_DISPLAY_NAME), Category("Advanced"), MonSubCategory("Metadata")]
         public bool AddTimeSeriesCommentTag
         {
@@ -266,7 +266,7 @@ namespace Briretec.Mos.Stores.Common
         /// </summary>
         /// <value><c>true</c> if [auto database creation]; otherwise, <c>false</c>.</value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Edit)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(AUTO_DATABASE_CREATION_DISPLAY_NAME), Category("Advanced"), MonSubCategory("DDL")]
         public bool AutoDatabaseCreation
         {
@@ -286,7 +286,7 @@ namespace Briretec.Mos.Stores.Common
         /// </summary>
         /// <value><c>true</c> if [add hostname tag]; otherwise, <c>false</c>.</value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Edit)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(ADD_HOSTNAME_DISPLAY_NAME), Category("Advanced"), MonSubCategory("Metadata")]
         public bool AddHostnameTag
         {

@@ -1,14 +1,13 @@
+using Briretec.Mos.Core;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Stores;
 using Briretec.Mos.Core.Transactions;
 using System.ComponentModel;
 using Briretec.Mos.Core.Stores.Runtime;
-using Briretec.Mos.Stores.License;
 using Briretec.Mos.Core.Permissions;
 using PostSharp.Aspects;
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.Stores.Runtime.Cache;
 
 namespace Briretec.Mos.Stores.Common
 {
@@ -18,7 +17,7 @@ namespace Briretec.Mos.Stores.Common
     /// permission.
     /// </summary>
     [MonLicenseAspect(MonStoreLicenseFlag.Free,typeof(MonStoreLicenseMessageProvider))]
-    [MonPermissionAspect(MonStorePermissions.CreateTimeSeriesDb)]
+    [MonPermissionAspect(MonStorePermissions.CreateStore)]
     public abstract class MonTimeSeriesDbStoreProvider <TRuntime,TPrototype> : MonDatabaseStoreProvider<TRuntime,TPrototype>,
                                                                                IMonTimeSeriesDbStoreProvider
                                                                                where TRuntime: IMonRuntimeStoreProvider
@@ -77,6 +76,16 @@ namespace Briretec.Mos.Stores.Common
         public const string ADD_TIME_SERIES_COMMENT_TAG_DISPLAY_NAME        = "Add time series comment tag";
         public const string AUTO_DATABASE_CREATION_DISPLAY_NAME             = "Auto database creation";
 
+        protected MonTimeSeriesDbStoreProvider(IMonContext context, MonTextId id, MonInstanceOptions options)
+            : base(context, id, options)
+        {
+        }
+
+        protected MonTimeSeriesDbStoreProvider(MonTextId id, MonObjectStamp stamp)
+            : base(id, stamp)
+        {
+        }
+
 
 
         /// <summary>
@@ -84,27 +93,27 @@ namespace Briretec.Mos.Stores.Common
         /// and aspects.
         /// </summary>
         [MonCallerAccess(IsAllowed=true)]
-        [MonPermission(MonStorePermissions.ReadOrWriteData)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(ADD_SERVER_UID_TAG_DISPLAY_NAME)]
         public bool AddServerUidTag { get => _addServerUidTag;  set => _addServerUidTag = value; }
 
         [MonCallerAccess(IsAllowed=true)]
-        [MonPermission(MonStorePermissions.ReadOrWriteData)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(ADD_STORE_UID_TAG_DISPLAY_NAME)]
         public bool AddStoreUidTag    { get => _addStoreUidTag;    set => _addStoreUidTag  = value; }
 
         [MonCallerAccess(IsAllowed=true)]
-        [MonPermission(MonStorePermissions.ReadOrWriteData)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(ADD_TIME_SERIES_UID_TAG_DISPLAY_NAME)]
         public bool AddTimeSeriesUidTag   { get => _addTimeSeriesUidTag;   set => _addTimeSeriesUidTag  = value; }
 
         [MonCallerAccess(IsAllowed=true)]
-        [MonPermission(MonStorePermissions.ReadOrWriteData)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(ADD_TIME_SERIES_PATH_DISPLAY_NAME)]
         public bool AddTimeSeriesPathTag   { get => _addTimeSeriesPathTag;  set => _addTimeSeriesPathTag = value;   }
 
         [MonCallerAccess(IsAllowed=true)]
-        [MonPermission(MonStorePermissions.ReadOrWriteData)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(ADD_TIME_SERIES_COMMENT_TAG_DISPLAY_NAME)]
         public bool AddTimeSeriesCommentTag   { get => _addTimeSeriesCommentTag;  set => _addTimeSeriesCommentTag = value; }
 
@@ -114,7 +123,7 @@ namespace Briretec.Mos.Stores.Common
         /// same way.
         /// </summary>
         [MonCallerAccess(IsAllowed=true)]
-        [MonPermission(MonStorePermissions.ReadOrWriteData)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(AUTO_DATABASE_CREATION_DISPLAY_NAME)]
         public bool AutoDatabaseCreation   { get => _autoDatabaseCreation;  set => _autoDatabaseCreation = value; }
     }

@@ -24,7 +24,7 @@ namespace Briretec.Mos.Stores.Common
         /// <summary>
         /// Leaves all six options false, since nothing is copied in this constructor.
         /// </summary>
-        protected MonTimeSeriesDbStoreProviderPrototype(MonTextId originalId, IMonObjectPrototype[] childPrototypes) : base(originalId, childPrototypes)
+        protected MonTimeSeriesDbStoreProviderPrototype(MonTextId originalId, IMonObjectPrototype[] childPrototypes) : base(originalId, childPrototypes, null)
         {
         }
 

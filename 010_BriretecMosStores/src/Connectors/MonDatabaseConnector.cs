@@ -5,10 +5,8 @@ using System.Data.Common;
 using Briretec.Common;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.DataModel.Runtime;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Devices.SubDevice;
-using Briretec.Mos.Core.Diagnostics;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.Network;
@@ -19,7 +17,6 @@ using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Validation;
 using Briretec.Mos.Stores.Common;
 using Briretec.Mos.Stores.Metadata;
-using Briretec.Mos.Core.EventLog;
 
 namespace Briretec.Mos.Stores.Connectors
 {
@@ -99,7 +96,7 @@ namespace Briretec.Mos.Stores.Connectors
         }
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.ViewConfigInfo)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Host")]
         [MonHostValidation(FieldName = "Host")]
         [Category("General")]
@@ -111,7 +108,7 @@ namespace Briretec.Mos.Stores.Connectors
         }
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.ViewConfigInfo)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Port")]
         [MonIntGreaterThanValidation(FieldName = "Port", Second = 0)]
         [MonIntLessThanValidation(FieldName = "Port", Second = 65535)]
@@ -124,7 +121,7 @@ namespace Briretec.Mos.Stores.Connectors
         }
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.ViewConfigInfo)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Database")]
         [MonBlankValidation(FieldName = "Database")]
         [MonNotBeginOrEndWithSpaceValidation(FieldName = "Database")]
@@ -138,7 +135,7 @@ namespace Briretec.Mos.Stores.Connectors
         }
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.ViewConfigInfo)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Items per Read")]
         [MonIntLessThanValidation(FieldName = "Items per Read", Second = MAX_ITEM_PER_REQUEST)]
         [Category("General")]
@@ -151,7 +148,7 @@ namespace Briretec.Mos.Stores.Connectors
 
         [MonCallerAccess(IsAllowed = true)]
         [DisplayName(QUERY_TEMPLATE_DISPLAY_NAME)]
-        [MonPermission(MonDevicePermissions.ViewConfigInfo)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonBlankValidation(FieldName = QUERY_TEMPLATE_DISPLAY_NAME)]
         [Category("General")]
         [MonSubCategory("Main")]

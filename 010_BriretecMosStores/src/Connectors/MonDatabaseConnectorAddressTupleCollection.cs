@@ -12,7 +12,7 @@ namespace Briretec.Mos.Stores.Connectors
         /// <summary>
         /// Items are held as strong references, so the collection keeps its tuples alive.
         /// </summary>
-        internal MonDatabaseConnectorAddressTupleCollection(IMonDatabaseConnectorAddress owner, IEnumerable<IMonDatabaseConnectorTagAddressTuple> items) : base(owner, items, MonInternalCollectionKind.MonStrongReference)
+        internal MonDatabaseConnectorAddressTupleCollection(IMonDatabaseConnectorAddress owner, IEnumerable<IMonDatabaseConnectorTagAddressTuple> items) : base(owner, items, MonInternalCollectionKind.SimpleCollection)
         {
         }
     }

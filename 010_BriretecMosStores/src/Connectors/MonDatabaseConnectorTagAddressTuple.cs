@@ -3,13 +3,9 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.Aspects.Further;
 using Briretec.Mos.Core.DataModel;
 using Briretec.Mos.Core.DataModel.Buffer;
-using Briretec.Mos.Core.DataModel.Buffer.SummaryTrackers;
 using Briretec.Mos.Core.Infrastructure;
-using Briretec.Mos.Core.Infrastructure.Configuration;
-using Briretec.Mos.Core.Infrastructure.Json;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.Collections;
 using Briretec.Mos.Core.Permissions;
@@ -18,7 +14,6 @@ using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Validation;
 using Briretec.Mos.Stores.Connectors;
 using Briretec.Mos.Stores.Connectors.Validation;
-using Briretec.Common.Maintenance;
 
 namespace Briretec.Mos.Stores.Connectors
 {
@@ -71,7 +66,7 @@ namespace Briretec.Mos.Stores.Connectors
         /// Reading or writing the key needs tag access permission. It must be non-blank, have no
         /// leading or trailing space and contain none of the listed characters.
         /// </summary>
-        [MonPermission( MonTagPermissions.ACCESS )]
+        [MonPermission( MonTagPermissions.UpdateTag )]
         [MonCallerAccess( IsAllowed = true )]
         [DisplayName( TAG_KEY_DISPLAY_NAME )]
         [MonBlankValidation( FieldName = TAG_KEY_DISPLAY_NAME )]
@@ -86,7 +81,7 @@ namespace Briretec.Mos.Stores.Connectors
         /// TagValue has the same permission and space rules as TagKey, plus its own tag value
         /// validation.
         /// </summary>
-        [MonPermission( MonTagPermissions.ACCESS )]
+        [MonPermission( MonTagPermissions.UpdateTag )]
         [MonCallerAccess( IsAllowed = true )]
         [DisplayName( TAG_VALUE_DISPLAY_NAME )]
         [MonBlankValidation( FieldName = TAG_VALUE_DISPLAY_NAME )]
@@ -98,7 +93,7 @@ namespace Briretec.Mos.Stores.Connectors
             get => _tagValue;
             set => _tagValue = value;
         }
-        [MonPermission( MonTagPermissions.ACCESS )]
+        [MonPermission( MonTagPermissions.UpdateTag )]
         [MonCallerAccess( IsAllowed = true )]
         [DisplayName( TUPLE_TYPE_DISPLAY_NAME )]
         [MonTupleTypeValidation( FieldName = TUPLE_TYPE_DISPLAY_NAME )]

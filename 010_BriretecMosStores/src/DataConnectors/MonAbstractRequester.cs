@@ -96,7 +96,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// </summary>
         public override Type[] SubDeviceTypes => Array.Empty<Type>();
 
-        [MonPermission(MonDevicePermissions.Write), MonCallerAccess(IsAllowed = true)]
+        [MonPermission(MonDevicePermissions.UpdateDevice), MonCallerAccess(IsAllowed = true)]
         [DisplayName("Priority"),
          Category("General"),
          MonSubCategory("Main")]
@@ -107,7 +107,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         }
 
         [DisplayName("Status Usage"), MonCallerAccess(IsAllowed = true),
-         MonPermission(MonDevicePermissions.Write),
+         MonPermission(MonDevicePermissions.UpdateDevice),
          Category("General"),
          MonSubCategory("Mapping")]
         public MonStatusUsage StatusUsage
@@ -117,7 +117,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         }
 
         [DisplayName(STATUS_DISPLAY_NAME), MonCallerAccess(IsAllowed = true),
-         MonPermission(MonDevicePermissions.Write),
+         MonPermission(MonDevicePermissions.UpdateDevice),
          MonBlankValidation(STATUS_DISPLAY_NAME),
          Category("General"),
          MonSubCategory("Mapping")]
@@ -128,7 +128,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         }
 
         [DisplayName("Timestamp Usage"), MonCallerAccess(IsAllowed = true),
-         MonPermission(MonDevicePermissions.Write),
+         MonPermission(MonDevicePermissions.UpdateDevice),
          Category("General"),
          MonSubCategory("Mapping")]
         public MonTimestampUsage TimestampUsage
@@ -138,7 +138,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         }
 
         [DisplayName(TIMESTAMP_DISPLAY_NAME), MonCallerAccess(IsAllowed = true),
-         MonPermission(MonDevicePermissions.Write),
+         MonPermission(MonDevicePermissions.UpdateDevice),
          MonBlankValidation(TIMESTAMP_DISPLAY_NAME),
          Category("General"),
          MonSubCategory("Mapping")]
@@ -149,7 +149,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         }
 
         [DisplayName(TIMESTAMP_TZ_DISPLAY_NAME), MonCallerAccess(IsAllowed = true),
-         MonPermission(MonDevicePermissions.Write),
+         MonPermission(MonDevicePermissions.UpdateDevice),
          MonBlankValidation(TIMESTAMP_TZ_DISPLAY_NAME),
          Category("General"),
          MonSubCategory("Mapping")]
@@ -164,7 +164,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// they are not a string.
         /// </summary>
         [DisplayName(TIMESTAMP_OPTIONS_DISPLAY_NAME), MonCallerAccess(IsAllowed = true),
-         MonPermission(MonDevicePermissions.Write),
+         MonPermission(MonDevicePermissions.UpdateDevice),
          MonTimestampModeValidation(TIMESTAMP_OPTIONS_DISPLAY_NAME),
          Category("General"),
          MonSubCategory("Mapping")]

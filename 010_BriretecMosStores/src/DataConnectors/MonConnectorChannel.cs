@@ -2,13 +2,10 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading;
-using Briretec.Common.Collections;
-using Briretec.Common.Diagnostics;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.Converters;
 using Briretec.Mos.Core.DataAddress;
-using Briretec.Mos.Core.DataModel.Requests;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.SubDevice;
@@ -19,11 +16,7 @@ using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Validation;
-using Briretec.Mos.Stores.Client;
 using Briretec.Mos.Stores.Common;
-using Briretec.Mos.Stores.DataConnectors.Common;
-using Briretec.Mos.Stores.DataConnectors.DataConnector;
-using Briretec.Mos.Stores.ExternalData;
 using Briretec.Mos.Stores.Metadata;
 
 namespace Briretec.Mos.Stores.DataConnectors
@@ -97,7 +90,7 @@ namespace Briretec.Mos.Stores.DataConnectors
 		public abstract MonConnectorType ConnectorType { get; }
 
 		[MonCallerAccess(IsAllowed = true)]
-		[MonPermission(MonDevicePermissions.Writable)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName(DatabaseDisplayName)]
 		[MonBlankValidation(FieldName = DatabaseDisplayName)]
 		[Category("General"), MonSubCategory("Main")]
@@ -108,7 +101,7 @@ namespace Briretec.Mos.Stores.DataConnectors
 		}
 
 		[MonCallerAccess(IsAllowed = true)]
-		[MonPermission(MonDevicePermissions.Writable)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName(ConnectionStringDisplayName)]
 		[Category("General"), MonSubCategory("Main")]
 		public string ConnectionString
@@ -118,7 +111,7 @@ namespace Briretec.Mos.Stores.DataConnectors
 		}
 
 		[MonCallerAccess(IsAllowed = true)]
-		[MonPermission(MonDevicePermissions.Writable)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[DisplayName(ConnectionTimeoutDisplayName)]
 		[MonIntGreaterThanValidation(FieldName = ConnectionTimeoutDisplayName, Second = 10)]
 		[Category("General"), MonSubCategory("Timing")]

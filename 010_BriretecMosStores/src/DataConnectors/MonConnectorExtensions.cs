@@ -2,12 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Net.Http;
 using MoreLinq;
-using Briretec.Common.Runtime.Logging;
-using Briretec.Mos.Core.CommonDefinitions;
-using Briretec.Mos.Core.Devices.Manipulation;
 using Briretec.Mos.Core.Devices.Runtime;
-using Briretec.Mos.Core.Subjects.Runtime;
-using Briretec.Mos.Core.Utilities;
 using Briretec.Mos.Stores.DataConnectors.Addresses;
 using Scriban;
 

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Briretec.Common.Extensions;
 using Briretec.Common.Utils;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
@@ -8,9 +7,6 @@ using Briretec.Mos.Core.Devices.SubDevice;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.ObjectModel.Trackings;
-using Briretec.Mos.Core.ObjectModel.Trackings.PropertyTrackings;
-using Briretec.Mos.Core.ObjectModel.Trackings.TransactionalTrackings;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Transactions;
@@ -45,7 +41,7 @@ namespace Briretec.Mos.Stores.DataConnectors
 
         [DisplayName("Template")]
         [Category("Query Template")]
-        [MonCallerAccess(IsAllowed = true), MonPermission(MonDevicePermissions.Read)]
+        [MonCallerAccess(IsAllowed = true), MonPermission(MonDevicePermissions.UpdateDevice)]
         public string Template
         {
             get => this._queryTemplate;

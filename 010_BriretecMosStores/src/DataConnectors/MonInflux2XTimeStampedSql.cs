@@ -5,6 +5,7 @@ using Briretec.Mos.Core;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Runtime;
+using Briretec.Mos.Core.Devices.SubDevice;
 using Briretec.Mos.Core.Validation;
 using Briretec.Mos.Stores.Common;
 using Briretec.Mos.Stores.DataConnectors.Addresses;

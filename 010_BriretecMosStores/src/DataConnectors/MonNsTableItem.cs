@@ -34,7 +34,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         [MonAspectSettings(RelatedProperties = new[] { nameof(Uri)})]
         private string _uri = DefaultUri;
 
-        protected MonNsTableItem(IMonContext context, MonUidId id, MonInstanceOptions options) : base(context, id, options)
+        internal MonNsTableItem(IMonContext context, MonUidId id, MonInstanceOptions options) : base(context, id, options)
         {
         }
 
@@ -66,7 +66,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// </summary>
         [DisplayName("Prefix")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Modify)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonBlankValidation(nameof(Prefix))]
         [MonNsItemPrefixValidation(nameof(Prefix))]
         public string Prefix
@@ -89,7 +89,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// </summary>
         [DisplayName("URI")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Modify)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonBlankValidation("URI")]
         public string Uri
         {

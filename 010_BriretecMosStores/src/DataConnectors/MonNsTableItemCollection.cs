@@ -13,7 +13,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// </summary>
         /// <param name="owner">The owner of the collection.</param>
         /// <param name="items">The collection of items.</param>
-        public MonNsTableItemCollection(MonRestRequester owner, IEnumerable<IMonNsTableItem> items) : base(owner, items, MonInternalCollectionKind.ByValue)
+        public MonNsTableItemCollection(MonRestRequester owner, IEnumerable<IMonNsTableItem> items) : base(owner, items, MonInternalCollectionKind.SimpleCollection)
         {
         }
     }

@@ -1,4 +1,3 @@
-using Briretec.Mos.Core.Devices.Types;
 using Briretec.Mos.Core.Runtime.History;
 using Briretec.Mos.Stores.DataConnectors.Addresses;
 

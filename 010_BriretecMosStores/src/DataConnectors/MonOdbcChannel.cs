@@ -93,7 +93,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
 		[DisplayName("Setup ODBC")]
-        [MonPermission(MonDevicePermissions.Pull)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         private void SetupDatabaseInternal(
             string startIdentQuote
             , string endIdentQuote
@@ -146,7 +146,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         [DisplayName("Start of Identifier Quote")]
         [Category("Syntax")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Pull)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public string StartIdentQuote
         {
             get => _startIdentQuote;
@@ -156,7 +156,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         [DisplayName("End of Identifier Quote")]
         [Category("Syntax")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Pull)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public string EndIdentQuote
         {
             get => _endIdentQuote;
@@ -166,7 +166,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         [DisplayName("Text Quote")]
         [Category("Syntax")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Pull)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public string TextQuote
         {
             get => _textQuote;
@@ -176,7 +176,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         [DisplayName("Date and Time Format")]
         [Category("Syntax")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Pull)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public string DateTimeFormat
         {
             get => _dateTimeFormat;
@@ -185,7 +185,7 @@ namespace Briretec.Mos.Stores.DataConnectors
 
         [Category("Syntax")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Pull)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public string LimitClauseFormat
         {
             get => _limitClauseFormat;
@@ -195,7 +195,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         [DisplayName("Limit Clause Location")]
         [Category("Syntax")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Pull)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public MonLimitLocation LimitClauseLocation
         {
             get => _limitClauseLocation;

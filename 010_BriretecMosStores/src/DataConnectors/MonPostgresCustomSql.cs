@@ -1,14 +1,12 @@
 using System.ComponentModel;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Devices;
-using Briretec.Mos.Core.Devices.Communications;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.SubDevice;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.References;
 using Briretec.Mos.Stores.DataConnectors.Addresses;
 using Briretec.Mos.Stores.DataConnectors.Runtime;
-using Briretec.Mos.Core.Attributes;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Stores.Metadata;

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Briretec.Mos.Core.Attributes;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.ObjectModel;

@@ -1,5 +1,4 @@
 using System;
-using Briretec.Mos.Core.Devices.Types;
 using Briretec.Mos.Core.Runtime.History;
 using Briretec.Mos.Stores.DataConnectors.Addresses;
 

@@ -148,7 +148,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         }
 
         /// <inheritdoc />
-        public override MonPrototypeMode RuntimePrototyping => MonPrototypeMode.None;
+        public override MonPrototypeMode RuntimePrototyping => MonPrototypeMode.Deep;
 
         protected override MonWriteMode DefaultWriteMode => MonWriteMode.None;
 
@@ -175,7 +175,7 @@ namespace Briretec.Mos.Stores.DataConnectors
 
             // Only shared-header points can be resolved here. Any other type is treated as a
             // caller error rather than returning null.
-            if (point.Type == MonObjectType.UI4F_RestSharedHeader)
+            if (point.Type == MonObjectType.DevicePart)
             {
                 return _restHeaders.GetItemById((MonUidId)point.Id);
             }
@@ -217,7 +217,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// public overload always creates a fresh ID.
         /// </summary>
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.UpdateSetting)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Add Shared Header")]
         internal IMonRestSharedHeader AddHeader(MonUidId id, string header, string text)
         {
@@ -238,7 +238,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// against the state the caller last saw.
         /// </summary>
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.UpdateSetting)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Remove Shared Header(s)")]
         protected void RemoveHeaders(MonUidId[] ids, MonObjectStamp[] stamps)
         {
@@ -261,7 +261,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         }
 
         [MonCallerAccess]
-        [MonPermission(MonDevicePermissions.UpdateSetting)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Remove Shared Header(s)")]
         private void RemoveHeaders(int index, int count, MonObjectStamp uid)
         {
@@ -316,7 +316,7 @@ namespace Briretec.Mos.Stores.DataConnectors
 #pragma warning restore SA1202
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.UpdateSetting)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Operation Mode")]
         [Category("General")]
         [MonSubCategory("Main")]

@@ -10,18 +10,14 @@ namespace Briretec.Mos.Stores.DataConnectors
     using Briretec.Mos.Core.Metadata;
     using Briretec.Mos.Core.Aspects;
     using Briretec.Mos.Core.Devices;
-    using Briretec.Mos.Core.Devices.Metadata;
     using Briretec.Mos.Core.Runtime;
-    using Briretec.Mos.Core.Formulas;
     using Briretec.Mos.Core.DataModel;
     using Briretec.Mos.Core.DataModel.Buffer;
     using Briretec.Mos.Core.ObjectModel;
     using Briretec.Mos.Core.ObjectModel.References;
     using Briretec.Mos.Core.ObjectModel.Collections;
-    using Briretec.Mos.Core.ObjectModel.Converters;
     using Briretec.Mos.Core.Transactions;
     using Briretec.Mos.Core.Infrastructure;
-    using Briretec.Mos.Core.Rules;
     using Briretec.Mos.Core.Permissions;
     using Briretec.Mos.Stores.Metadata;
     using Briretec.Mos.Stores.DataConnectors.Runtime;
@@ -31,8 +27,8 @@ namespace Briretec.Mos.Stores.DataConnectors
     /// Property list and order for the editor come from members of MonConnectorMetadata named by
     /// these strings; renaming those members breaks the lookup.
     /// </summary>
-    [MonObjectMetadata(typeof(MonConnectorMetadata), nameof(RestParameterProperties), nameof(
-        RestParameterPropertiesOrder))]
+    [MonObjectMetadata(typeof(MonConnectorMetadata), nameof(MonConnectorMetadata.RestParameterProperties), nameof(
+        MonConnectorMetadata.RestParameterPropertiesOrder))]
     public class MonRestParameter : MonUidIdObject<MonRestRequester, MonRestRequestParameterRuntime
         , MonRestParameterPrototype>, IMonRestParameter
     {
@@ -42,7 +38,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// <param name="context">MOS Context where the device part will be created.</param>
         /// <param name="id">Unique Id of the device part instance.</param>
         /// <param name="options">Specifies various options for the instance.</param>
-        protected MonRestParameter(IMonContext context, MonUidId id, MonInstanceOptions options)
+        internal MonRestParameter(IMonContext context, MonUidId id, MonInstanceOptions options)
         : base(context, id, options)
         {
         }
@@ -86,7 +82,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// </summary>
         [DisplayName("Name")]
         [MonCallerAccess(IsAllowed = true)]        
-        [MonPermission(MonDevicePermissions.Write)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public string Name
         {
             get
@@ -102,7 +98,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         
         [DisplayName("Value")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Write)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public string Value
         {
             get
@@ -118,7 +114,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         
         [DisplayName("Kind")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Write)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public MonRestParameterKind Kind
         {
             get

@@ -8,7 +8,7 @@ namespace Briretec.Mos.Stores.DataConnectors
     /// </summary>
     public sealed class MonRestParameterCollection : MonOrderedObjectContainer<MonUidId, IMonRestParameter, MonRestRequester>
     {
-        public MonRestParameterCollection(MonRestRequester owner, IEnumerable<IMonRestParameter> items) : base(owner, items, MonInternalCollectionKind.ObjectContainer)
+        public MonRestParameterCollection(MonRestRequester owner, IEnumerable<IMonRestParameter> items) : base(owner, items, MonInternalCollectionKind.SimpleCollection)
         {
         }
     }

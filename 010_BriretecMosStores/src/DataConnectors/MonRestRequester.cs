@@ -140,7 +140,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         }
 
         /// <inheritdoc />
-        public override MonPrototypeMode RuntimePrototyping => MonPrototypeMode.Reset;
+        public override MonPrototypeMode RuntimePrototyping => MonPrototypeMode.Deep;
 
         /// <inheritdoc />
         protected override MonWriteMode DefaultWriteMode => MonWriteMode.Atomic;
@@ -188,7 +188,7 @@ namespace Briretec.Mos.Stores.DataConnectors
                 throw new ArgumentNullException(nameof(point));
             switch (point.Type)
             {
-                case MonObjectType.RestParameter:
+                case MonObjectType.DevicePart:
                 {
                     var restParameter = _restParameters.GetItemById((MonUidId)point.Id);
                     // A parameter lookup that misses falls back to the namespace table, so weak
@@ -213,7 +213,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         [DisplayName("Template")]
         [Category("Body Template")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Configuration)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public string Template
         {
             get => _queryTemplate;
@@ -227,7 +227,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         [Category("General")]
         [MonSubCategory("Main")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Configuration)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public string Endpoint
         {
             get => _endpoint;
@@ -240,7 +240,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         [Category("General")]
         [MonSubCategory("Main")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Configuration)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public MonRestRequestMethod HttpMethod
         {
             get => _httpMethod;
@@ -287,7 +287,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// <param name="value">The value.</param>
         /// <param name="kind">The kind.</param>
         /// <returns>The new parameter.</returns>
-        [MonCallerAccess, MonPermission(MonDevicePermissions.Configuration)]
+        [MonCallerAccess, MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Add REST parameter")]
         internal IMonRestParameter AddParameter(MonUidId id, string name, string value, MonRestParameterKind kind)
         {
@@ -319,7 +319,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// </summary>
         /// <param name="ids">The identifiers.</param>
         /// <param name="stamps">The stamps.</param>
-        [MonCallerAccess, MonPermission(MonDevicePermissions.Configuration)]
+        [MonCallerAccess, MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Remove REST parameter(s)")]
         protected void RemoveParameters(MonUidId[] ids, MonObjectStamp[] stamps)
         {
@@ -345,7 +345,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// <param name="index">The index.</param>
         /// <param name="count">The count.</param>
         /// <param name="uid">The uid.</param>
-        [MonCallerAccess, MonPermission(MonDevicePermissions.Configuration)]
+        [MonCallerAccess, MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Remove REST parameter(s)")]
         private void RemoveParameters(int index, int count, MonObjectStamp uid)
         {
@@ -403,7 +403,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// <param name="prefix">The prefix.</param>
         /// <param name="uri">The name.</param>
         /// <returns>The new nsTableItem.</returns>
-        [MonCallerAccess, MonPermission(MonDevicePermissions.Configuration)]
+        [MonCallerAccess, MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Add namespace item")]
         internal IMonNsTableItem AddNsItem(MonUidId id, string prefix, string uri)
         {
@@ -432,7 +432,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// </summary>
         /// <param name="ids">The identifiers.</param>
         /// <param name="stamps">The stamps.</param>
-        [MonCallerAccess, MonPermission(MonDevicePermissions.Configuration)]
+        [MonCallerAccess, MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Remove namespace item(s)")]
         protected void RemoveNsItems(MonUidId[] ids, MonObjectStamp[] stamps)
         {
@@ -457,7 +457,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// <param name="index">The index.</param>
         /// <param name="count">The count.</param>
         /// <param name="uid">The uid.</param>
-        [MonCallerAccess, MonPermission(MonDevicePermissions.Configuration)]
+        [MonCallerAccess, MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Remove namespace item(s)")]
         private void RemoveNsItems(int index, int count, MonObjectStamp uid)
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Stores.Metadata;
@@ -11,8 +12,8 @@ namespace Briretec.Mos.Stores.DataConnectors
     /// <summary>
     /// Mon rest request prototype.
     /// </summary>
-    [MonObjectMetadata(typeof(MonConnectorMetadata), nameof(RestRequestProperties),
-        nameof(ImplRequestPropertiesOrder))]
+    [MonObjectMetadata(typeof(MonConnectorMetadata), nameof(MonConnectorMetadata.RestRequestProperties),
+        nameof(MonConnectorMetadata.ImplRequestPropertiesOrder))]
     public class MonRestRequesterPrototype : MonAbstractRequesterPrototype<IMonRestChannel, MonRestRequester>,
         IMonRestRequesterPrototype
     {
@@ -54,7 +55,7 @@ namespace Briretec.Mos.Stores.DataConnectors
             MonInstanceOptions options)
         {
             // The new requester is created as a sub-device of the channel that will own it.
-            return owner.CreateSubDevice<MonRestRequester>(newId, options);
+            return ((IMonDeviceBaseInternal)owner).CreateSubDevice<MonRestRequester>(newId, options);
         }
 
         public override MonConnectorType ConnectorType => MonConnectorType.Rest;
@@ -80,20 +81,17 @@ namespace Briretec.Mos.Stores.DataConnectors
 
         public string Template
         {
-            get => Getter<string>();
-            set => Setter(value);
+            get; set;
         }
 
         public string Endpoint
         {
-            get => Getter<string>();
-            set => Setter(value);
+            get; set;
         }
 
         public MonRestRequestMethod HttpMethod
         {
-            get => Getter<MonRestRequestMethod>();
-            set => Setter(value);
+            get; set;
         }
     }
 }

@@ -55,7 +55,7 @@ namespace Briretec.Mos.Stores.DataConnectors
     public sealed class MonRestSharedHeaderCollection : MonOrderedObjectContainer<MonUidId, IMonRestSharedHeader, MonRestChannel>
     {
         public MonRestSharedHeaderCollection(MonRestChannel owner, IEnumerable<IMonRestSharedHeader> items)
-            : base(owner, items, MonInternalCollectionKind.RelationSet)
+            : base(owner, items, MonInternalCollectionKind.SimpleCollection)
         {
         }
     }

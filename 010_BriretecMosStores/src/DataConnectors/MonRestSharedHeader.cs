@@ -37,7 +37,7 @@ namespace Briretec.Mos.Stores.DataConnectors
 
         [DisplayName("Header")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.LocalRead)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public string Header
         {
             get => _header;
@@ -46,7 +46,7 @@ namespace Briretec.Mos.Stores.DataConnectors
 
         [DisplayName("Text")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.LocalRead)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public string Text
         {
             get => _text; 
@@ -70,7 +70,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// Header and Text are assigned through the properties so the tracked setters record them;
         /// null passes straight through and replaces the defaults.
         /// </summary>
-        protected MonRestSharedHeader(IMonContext context, MonUidId id, MonInstanceOptions options, string header, string text)
+        internal MonRestSharedHeader(IMonContext context, MonUidId id, MonInstanceOptions options, string header, string text)
             : base(context, id, options)
         {
             Header = header;

@@ -1,28 +1,19 @@
-using Briretec.Common.Extensions;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.Checking;
 using Briretec.Mos.Core.Common;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.SubDevice;
-using Briretec.Mos.Core.Diagnostics;
-using Briretec.Mos.Core.Diagnostics.Strings;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Operations.Background;
 using Briretec.Mos.Core.Permissions;
-using Briretec.Mos.Core.Scripting;
-using Briretec.Mos.Core.Selection;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Stores.DataConnectors.Addresses;
-using Briretec.Mos.Stores.Diagnostics.Strings;
 using Briretec.Mos.Core.Validation;
 using System.Collections.Concurrent;
 using System.ComponentModel;
 using Briretec.Mos.Stores.Metadata;
-using Briretec.Mos.Core.Serialization;
 using Briretec.Mos.Stores.DataConnectors.Validation;
 
 namespace Briretec.Mos.Stores.DataConnectors
@@ -124,7 +115,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         /// here.
         /// </summary>
         [DisplayName(SCHEMA_DISPLAY_NAME)][Category("General")][MonSubCategory("Main")]
-        [MonCallerAccess(IsAllowed = true)][MonPermission(MonDevicePermissions.Context)]
+        [MonCallerAccess(IsAllowed = true)][MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonSchemaValidation(SCHEMA_DISPLAY_NAME)]
         public string Schema { get => _schema; set => _schema = value; }
 
@@ -132,7 +123,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         [Category("General")]
         [MonSubCategory("Main")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Context)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonBlankValidation(TABLE_NAME_DISPLAY_NAME)]
         public string TableName { get => _tableName; set => _tableName = value; }
 
@@ -143,7 +134,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         [Category("General")]
         [MonSubCategory("Main")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Context)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonIntGreaterThanValidation(Second = 1, FieldName = LIMIT_DISPLAY_NAME)]
         public int Limit { get => _limit; set => _limit = value; }
 
@@ -151,14 +142,14 @@ namespace Briretec.Mos.Stores.DataConnectors
         [Category("General")]
         [MonSubCategory("Main")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Context)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public MonSortOrder SortOrder { get=> _sortOrder; set=>_sortOrder = value; }
 
         [DisplayName("Write Method")]
         [Category("General")]
         [MonSubCategory("Main")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Context)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public MonSqlWriteMethod WriteMethod { get=> _writeMethod; set=>_writeMethod = value; }
 
         #endregion

@@ -1,20 +1,20 @@
 #region Imports
 
 using PostSharp.Patterns.Collections;
-using Briretec.Common.Logging;
 using MoreLinq;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataModel;
 using Briretec.Mos.Core.Devices;
-using Briretec.Mos.Core.Logging;
+using Briretec.Mos.Core.Devices.Runtime;
+using Briretec.Mos.Core.Devices.SubDevice;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Stores.Common;
+using Briretec.Mos.Stores.DataConnectors.Addresses;
 using Newtonsoft.Json.Linq;
 using Briretec.Mos.Stores.Metadata;
-using Strings = Briretec.Mos.Stores.Resources.Strings;
 
 #endregion
 

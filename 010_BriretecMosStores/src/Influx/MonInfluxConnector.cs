@@ -114,7 +114,7 @@ namespace Briretec.Mos.Stores.Influx
         string _retentionPolicy = "autogen";
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.PartiallyTrusted)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Retention Policy")]
         [MonBlankValidation(AllowWhiteSpace = false, FieldName = "Retention Policy")]
         [MonNotBeginOrEndWithSpaceValidation(FieldName = "Retention Policy")]
@@ -131,7 +131,7 @@ namespace Briretec.Mos.Stores.Influx
         string _measurement = "tssamples";
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.PartiallyTrusted)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [DisplayName("Measurement")]
         [MonIllegalCharactersValidation(FieldName = "Measurement")]
         [MonNotBeginOrEndWithSpaceValidation(FieldName = "Measurement")]

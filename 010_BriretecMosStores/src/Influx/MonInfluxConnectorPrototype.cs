@@ -2,12 +2,9 @@ using Briretec.Mos.Core;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Serialization;
 using Briretec.Mos.Stores.Connectors;
 using Briretec.Mos.Stores.Pgsql;
 using Briretec.Mos.Stores.Pgsql.DataAddresses;
-using Briretec.Mos.Stores.Pgsql.DataModel.Query.QueryBuilders;
-using Briretec.Mos.Stores.Security;
 using Newtonsoft.Json;
 
 namespace Briretec.Mos.Stores.Influx
@@ -74,14 +71,14 @@ namespace Briretec.Mos.Stores.Influx
         {
             get => retentionPolicy;
 
-            set => SetProperty(ref retentionPolicy, value);
+            set => retentionPolicy = value;
         }
 
         public string Measurement
         {
             get => measurement;
 
-            set => SetProperty(ref measurement, value);
+            set => measurement = value;
         }
     }
 }

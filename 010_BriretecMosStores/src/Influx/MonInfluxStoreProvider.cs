@@ -104,7 +104,7 @@ namespace Briretec.Mos.Stores.Influx {
         [MonIllegalCharactersValidation(FieldName = "Retention Policy")]
         [DisplayName("Retention Policy")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Modify)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [Category("General")]
         [MonSubCategory("Main")]
         public string RetentionPolicy {
@@ -126,7 +126,7 @@ namespace Briretec.Mos.Stores.Influx {
         [MonBlankValidation(FieldName = "Measurement")]
         [DisplayName("Measurement")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Modify)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [Category("General")]
         [MonSubCategory("Main")]
         public string Measurement {
@@ -140,7 +140,7 @@ namespace Briretec.Mos.Stores.Influx {
 
         [DisplayName("Duration")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Modify)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [MonIntGreaterThanValidation(FieldName = "Duration", Second = MIN_DURATION)]
         public int Duration {
             get {
@@ -153,7 +153,7 @@ namespace Briretec.Mos.Stores.Influx {
 
         [DisplayName("Duration unit")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Modify)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         public MonInfluxRPDurationUnit DurationUnit {
             get {
                 return _durationUnit;
@@ -171,7 +171,7 @@ namespace Briretec.Mos.Stores.Influx {
         [MonIntGreaterThanValidation(FieldName = "Shard duration", Second = MIN_SHARD_DURATION)]
         [DisplayName("Shard duration")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Modify)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         public int ShardDuration {
             get {
                 return _shardDuration;
@@ -183,7 +183,7 @@ namespace Briretec.Mos.Stores.Influx {
 
         [DisplayName("Shard duration unit")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Modify)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         public MonInfluxRPDurationUnit ShardDurationUnit {
             get {
                 return _shardDurationUnit;
@@ -198,7 +198,7 @@ namespace Briretec.Mos.Stores.Influx {
         [MonIntGreaterThanValidation(FieldName = "Replication factor", Second = MIN_REPLICATION_FACTOR)]
         [DisplayName("Replication factor")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Modify)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         public int ReplicationFactor {
             get {
                 return _replicationFactor;
@@ -217,7 +217,7 @@ namespace Briretec.Mos.Stores.Influx {
         /// </summary>
         [DisplayName("Create retention policy")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Modify)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [Category("Advanced")]
         public bool CreateRetentionPolicy {
             get {
@@ -232,7 +232,7 @@ namespace Briretec.Mos.Stores.Influx {
         #region MetaData
         [DisplayName("Use Data Source Status as Tag")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Modify)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [Category("Advanced")]
         [MonSubCategory("Metadata")]
         public bool AddDataSourceStatusTag {

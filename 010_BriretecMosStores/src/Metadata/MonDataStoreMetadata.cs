@@ -1,5 +1,6 @@
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.Security;
+using Briretec.Mos.Stores.Common;
 using System.Collections.Generic;
 
 namespace Briretec.Mos.Stores.Metadata
@@ -15,15 +16,15 @@ namespace Briretec.Mos.Stores.Metadata
     public static class MonDataStoreMetadata
     {
         /// <summary>
-        /// The keys come from nameof, so renaming a MonSecureConsumer member updates them at
+        /// The keys come from nameof, so renaming an IMonSecureDevice member updates them at
         /// compile time. The tables further down use string literals and will silently stop
         /// matching if a property is renamed.
         /// </summary>
         public static readonly Dictionary<string, MonObjectPropertyMetadata> SecureDeviceProperties = new Dictionary<string, MonObjectPropertyMetadata>()
         {
-            { nameof(MonSecureConsumer.UseCredentials), new MonObjectPropertyMetadata(true, MonGuiEditorOptions.None) },
-            { nameof(MonSecureConsumer.Username), new MonObjectPropertyMetadata(true, MonGuiEditorOptions.None) },
-            { nameof(MonSecureConsumer.Password), new MonObjectPropertyMetadata(true, MonGuiEditorOptions.CustomEdit) },
+            { nameof(IMonSecureDevice.UseCredentials), new MonObjectPropertyMetadata(true, MonGuiEditorOptions.None) },
+            { nameof(IMonSecureDevice.Username), new MonObjectPropertyMetadata(true, MonGuiEditorOptions.None) },
+            { nameof(IMonSecureDevice.Password), new MonObjectPropertyMetadata(true, MonGuiEditorOptions.CustomEdit) },
         };
 
         /// <summary>
@@ -33,9 +34,9 @@ namespace Briretec.Mos.Stores.Metadata
         /// </summary>
         public static readonly Dictionary<string, MonObjectPropertyMetadata> SslDeviceProperties = new Dictionary<string, MonObjectPropertyMetadata>()
         {
-            { nameof(MonSslConsumer.UseSsl), new MonObjectPropertyMetadata(true, MonGuiEditorOptions.None) },
-            { nameof(MonSslConsumer.SslVerificationMode), new MonObjectPropertyMetadata(true, MonGuiEditorOptions.None){ CustomItems = MonObjectMetadata.SslThreeOptions } },
-            { nameof(MonSslConsumer.CustomCaCertificate), new MonObjectPropertyMetadata(true, MonGuiEditorOptions.None){ HasRuntime = false } },
+            { nameof(IMonSslDevice.UseSsl), new MonObjectPropertyMetadata(true, MonGuiEditorOptions.None) },
+            { nameof(IMonSslDevice.SslVerificationMode), new MonObjectPropertyMetadata(true, MonGuiEditorOptions.None){ CustomItems = MonObjectMetadata.SslThreeOptions } },
+            { nameof(IMonSslDevice.CustomCaCertificate), new MonObjectPropertyMetadata(true, MonGuiEditorOptions.None){ HasRuntime = false } },
         };
 
         /// <summary>
@@ -44,8 +45,8 @@ namespace Briretec.Mos.Stores.Metadata
         /// </summary>
         public static readonly Dictionary<string, MonObjectPropertyMetadata> EndpointDeviceProperties = new Dictionary<string, MonObjectPropertyMetadata>()
         {
-            { nameof(MonEndpointConsumer.Host), new MonObjectPropertyMetadata(true, MonGuiEditorOptions.None) },
-            { nameof(MonEndpointConsumer.Port), new MonObjectPropertyMetadata(true, MonGuiEditorOptions.None) },
+            { nameof(IMonEndpointDevice.Host), new MonObjectPropertyMetadata(true, MonGuiEditorOptions.None) },
+            { nameof(IMonEndpointDevice.Port), new MonObjectPropertyMetadata(true, MonGuiEditorOptions.None) },
         };
 
         /// <summary>
@@ -170,8 +171,8 @@ namespace Briretec.Mos.Stores.Metadata
         /// </summary>
         public static readonly Dictionary<string, object> SslTwoOptions = new Dictionary<string, object>()
         {
-            { "Accept Any", MonSslVerificationMode.NoValidation },
-            { "Verify By OS", MonSslVerificationMode.OperatingSystemValidation },
+            { "Accept Any", MonSslVerificationMode.AcceptAny },
+            { "Verify By OS", MonSslVerificationMode.VerifyByOs },
         };
 
         /// <summary>

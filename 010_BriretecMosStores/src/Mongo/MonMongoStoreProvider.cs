@@ -217,7 +217,7 @@ namespace Briretec.Mos.Stores.Mongo
         ///     Client connection timeout
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Set)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(CONNECTION_TIMEOUT_DISPLAY_NAME)]
         [MonIntGreaterThanValidation(FieldName = CONNECTION_TIMEOUT_DISPLAY_NAME, Second = MIN_CONNECTION_TIMEOUT)]
         [MonIntLessThanValidation(FieldName = CONNECTION_TIMEOUT_DISPLAY_NAME, Second = MAX_CONNECTION_TIMEOUT)]
@@ -238,7 +238,7 @@ namespace Briretec.Mos.Stores.Mongo
         ///     Client server selection timeout
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Set)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(SERVER_SELECTION_TIMEOUT_DISPLAY_NAME)]
         [MonIntGreaterThanValidation(FieldName = SERVER_SELECTION_TIMEOUT_DISPLAY_NAME, Second = MIN_CONNECTION_TIMEOUT)]
         [MonIntLessThanValidation(FieldName = SERVER_SELECTION_TIMEOUT_DISPLAY_NAME, Second = MAX_CONNECTION_TIMEOUT)]
@@ -256,7 +256,7 @@ namespace Briretec.Mos.Stores.Mongo
         ///     Client max connection idle time
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Set)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(MAX_CONNECTION_IDLE_DISPLAY_NAME)]
         [MonIntGreaterThanValidation(FieldName = MAX_CONNECTION_IDLE_DISPLAY_NAME, Second = MIN_MAX_CONNECTION_IDLE_TIME)]
         [MonIntLessThanValidation(FieldName = MAX_CONNECTION_IDLE_DISPLAY_NAME, Second = MAX_MAX_CONNECTION_IDLE_TIME)]
@@ -277,7 +277,7 @@ namespace Briretec.Mos.Stores.Mongo
         ///     Authentication database
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Set)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(AUTH_DATABASE_DISPLAY_NAME)]
         [MonNotBeginOrEndWithSpaceValidation(FieldName = AUTH_DATABASE_DISPLAY_NAME)]
         [MonIllegalCharactersValidation(FieldName = AUTH_DATABASE_DISPLAY_NAME, IllegalCharacters = "%!@#$%^&*?/><,:;'\\|}]{[~`+=.")]
@@ -299,7 +299,7 @@ namespace Briretec.Mos.Stores.Mongo
         ///     Document TTL in seconds for all documents created
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Set)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(DOCUMENT_TTL_DISPLAY_NAME)]
         [MonIntGreaterThanValidation(FieldName = DOCUMENT_TTL_DISPLAY_NAME, Second = MIN_DOCUMENT_TTL)]
         [System.ComponentModel.Category("Advanced")]
@@ -320,7 +320,7 @@ namespace Briretec.Mos.Stores.Mongo
         ///     Create indexes in the metadata collection
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Set)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(CREATE_METADATA_INDEXES_DISPLAY_NAME)]
         [System.ComponentModel.Category("Advanced")]
         [MonSubCategory("Metadata")]
@@ -341,7 +341,7 @@ namespace Briretec.Mos.Stores.Mongo
         ///     Create indexes in the data collections
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Set)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(CREATE_DATA_INDEXES_DISPLAY_NAME)]
         [System.ComponentModel.Category("Advanced")]
         [MonSubCategory("Metadata")]
@@ -358,7 +358,7 @@ namespace Briretec.Mos.Stores.Mongo
         ///     NoSQL Server type
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Set)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(NOSQL_TYPE_DISPLAY_NAME)]
         [System.ComponentModel.Category("General")]
         [MonSubCategory("Main")]
@@ -378,7 +378,7 @@ namespace Briretec.Mos.Stores.Mongo
         ///     Number of samples per document
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Set)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(SAMPLES_PER_DOCUMENT_DISPLAY_NAME)]
         [MonIntGreaterThanValidation(FieldName = SAMPLES_PER_DOCUMENT_DISPLAY_NAME, Second = MIN_SAMPLES_PER_DOCUMENT)]
         [MonIntLessThanValidation(FieldName = SAMPLES_PER_DOCUMENT_DISPLAY_NAME, Second = MAX_SAMPLES_PER_DOCUMENT)]
@@ -397,7 +397,7 @@ namespace Briretec.Mos.Stores.Mongo
         private int _samplesPerDocument = DEFAULT_SAMPLES_PER_DOCUMENT;
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Set)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(REPLICA_SET_DISPLAY_NAME)]
         [System.ComponentModel.Category("General")]
         [MonSubCategory("Main")]
@@ -416,7 +416,7 @@ namespace Briretec.Mos.Stores.Mongo
         ///     Create a metadata document in the store
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Set)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(CREATE_METADATA_DISPLAY_NAME)]
         [System.ComponentModel.Category("Advanced")]
         [MonSubCategory("Metadata")]

@@ -1,5 +1,4 @@
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Serialization.Json;
 using Briretec.Mos.Core.Stores;
 using Briretec.Mos.Stores.Common;
 using Newtonsoft.Json;

@@ -4,14 +4,12 @@ namespace Briretec.Mos.Stores.MsSql
     using System.ComponentModel;
     using System.ComponentModel.DataAnnotations;
     using System.Linq;
-    using Briretec.Common.CodeContracts;
     using Briretec.Mos.Core;
     using Briretec.Mos.Core.Infrastructure;
     using Briretec.Mos.Core.Metadata;
     using Briretec.Mos.Core.Permissions;
     using Briretec.Mos.Core.Aspects;
     using Briretec.Mos.Core.ObjectModel;
-    using Briretec.Mos.Core.ObjectModel.Validation;
     using Briretec.Mos.Core.Security;
     using Briretec.Mos.Core.Stores;
     using Briretec.Mos.Core.StoreAddresses;
@@ -19,7 +17,6 @@ namespace Briretec.Mos.Stores.MsSql
     using Briretec.Mos.Core.Runtime;
     using Briretec.Mos.Core.TimeSeries;
     using Briretec.Mos.Stores.Common;
-    using Briretec.Mos.Stores.Common.Metadata;
     using Briretec.Mos.Stores.Metadata;
     using Briretec.Mos.Stores.MsSql.TsAddresses;
     using Briretec.Mos.Stores.MsSql.Runtime;
@@ -143,7 +140,7 @@ namespace Briretec.Mos.Stores.MsSql
         /// the value is set.
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Set)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName("SSL Verification Mode")]
         [MonMsSqlDataPerRequestValidation(FieldName = "SSL Verification Mode")]
         public override MonSslVerificationMode SslVerificationMode { get => base.SslVerificationMode; set => base.SslVerificationMode = value; }
@@ -157,7 +154,7 @@ namespace Briretec.Mos.Stores.MsSql
         #region Properties
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Set)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(DATA_SOURCE_DISPLAY_NAME)]
         [Category("General")]
         [MonSubCategory("Main")]

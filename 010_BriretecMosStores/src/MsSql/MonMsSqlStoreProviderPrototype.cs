@@ -4,15 +4,11 @@ namespace Briretec.Mos.Stores.MsSql
     using Briretec.Mos.Core.Metadata;
     using Briretec.Mos.Core.Stores;
     using Briretec.Mos.Core.Transactions;
-    using Briretec.Mos.Core.ObjectModel.Prototyping;
-    using Briretec.Mos.Stores.Common.Metadata;
-    using Briretec.Mos.Stores.Common.DataModel;
     using Briretec.Mos.Stores.StandardSql;
     using Briretec.Mos.Stores.Metadata;
     using System.ComponentModel.DataAnnotations;
     using Briretec.Mos.Core.Infrastructure;
     using Briretec.Mos.Core.Permissions;
-    using Briretec.Common.CodeContracts;
     using Briretec.Mos.Stores.MsSql.Validation;
 
     /// <summary>

@@ -1,12 +1,7 @@
 using System.ComponentModel.DataAnnotations;
-using Briretec.Mos.Aspects;
-using Briretec.Mos.Common;
-using Briretec.Mos.Common.DataTypes;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.Infrastructure;
-using Briretec.Mos.Core.Logging;
-using Briretec.Mos.Core.Metadata.InfoProviders;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.Collections;
 using Briretec.Mos.Core.Permissions;
@@ -18,11 +13,11 @@ using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Validation;
 using Briretec.Mos.Stores.Common;
+using Briretec.Mos.Stores.Common.Addresses;
 using Briretec.Mos.Stores.Common.Validation;
 using Briretec.Mos.Stores.Metadata;
 using Briretec.Mos.Stores.MySql.TsAddresses;
 using Briretec.Mos.Stores.StandardSql;
-using Briretec.Mos.Stores.StandardSql.Query;
 using Newtonsoft.Json;
 
 

@@ -1,16 +1,10 @@
-using Briretec.Mos.Common;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.Events;
-using Briretec.Mos.Core.Logging;
 using Briretec.Mos.Core.Metadata;
-using Briretec.Mos.Core.Metadata.InfoProviders;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.References;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Stores;
 using Briretec.Mos.Core.Transactions;
-using Briretec.Mos.Core.Xml;
 using Briretec.Mos.Stores.StandardSql;
 using Newtonsoft.Json;
 using PostSharp.Aspects;

@@ -247,7 +247,7 @@ namespace Briretec.Mos.Stores.Oracle
         /// </summary>
         /// <value>The maximum number of series per request.</value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.SetRequestSize)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName("Series per Request")]
         [MonIntGreaterThanValidationAttribute(FieldName = "Series per Request", Second = 1)]
         [MonStandardSqlMaxSamplesValidation(MAX_SAMPLES, FieldName = nameof(SeriesPerRequest))]
@@ -273,7 +273,7 @@ namespace Briretec.Mos.Stores.Oracle
         /// </summary>
         /// <value>The maximum number of samples per request.</value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.SetRequestSize)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName("Samples per Request")]
         [MonIntGreaterThanValidationAttribute(FieldName = "Samples per Request", Second = 1)]
         [MonStandardSqlMaxSamplesValidation(MAX_SAMPLES, FieldName = nameof(SamplesPerRequest))]
@@ -299,7 +299,7 @@ namespace Briretec.Mos.Stores.Oracle
         /// </summary>
         /// <value>The data source.</value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.SetRequestSize)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(DATA_SOURCE_DISPLAY_NAME)]
         [Category("General")]
         [MonSubCategory("Main")]
@@ -322,7 +322,7 @@ namespace Briretec.Mos.Stores.Oracle
         /// </summary>
         /// <value>The TNS admin location.</value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.SetRequestSize)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(TNS_ADMIN_LOCATION_DISPLAY_NAME)]
         [Category("General")]
         [MonSubCategory("Main")]
@@ -348,7 +348,7 @@ namespace Briretec.Mos.Stores.Oracle
         /// </summary>
         /// <value>The wallet location.</value>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.SetRequestSize)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(WALLET_LOCATION_DISPLAY_NAME)]
         [Category("Security")]
         [MonSubCategory("Credentials")]

@@ -3,6 +3,7 @@ using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Runtime;
+using Briretec.Mos.Core.Devices.SubDevice;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Validation;
 using Briretec.Mos.Stores.Connectors;
@@ -14,13 +15,11 @@ using Briretec.Mos.Stores.Pgsql.DataAddresses;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.Permissions;
-using Briretec.Mos.Core.Devices.Runtime.Implementation;
-using Briretec.Mos.Core.DataAddress.DataFormat;
 
 namespace Briretec.Mos.Stores.Pgsql
 {
     [DisplayName("Pgsql Connector")]
-    public abstract class MonPgsqlConnector : MonDatabaseConnector<MonPgsqlConnectorPrototype, IMonDatabaseConnectorAddress>, IMonPgsqlConnector
+    public sealed class MonPgsqlConnector : MonDatabaseConnector<MonPgsqlConnectorPrototype, IMonDatabaseConnectorAddress>, IMonPgsqlConnector
     {
         /// <summary>
         /// The value is in milliseconds and is returned through DefaultRequestTimeout.
@@ -70,7 +69,7 @@ namespace Briretec.Mos.Stores.Pgsql
         /// </summary>
         [DisplayName(TIME_COLUMN_DISPLAY_NAME)]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Configure)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonBlankValidation]
         public string TimeColumn
         {
@@ -92,7 +91,7 @@ namespace Briretec.Mos.Stores.Pgsql
         /// </summary>
         [DisplayName("Table Prefix")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Configure)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonIllegalCharactersValidation(FieldName = "Table Prefix")]
         [MonNotBeginOrEndWithSpaceValidation(FieldName = "Table Prefix")]
         [MonBlankValidation(FieldName = "Table Prefix")]
@@ -117,7 +116,7 @@ namespace Briretec.Mos.Stores.Pgsql
         /// </summary>
         [DisplayName("Write buffer size")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Configure)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonIntGreaterThanValidation(FieldName = "Write buffer size", Second = 500)]
         [MonIntLessThanValidation(FieldName = "Write buffer size", Second = 100000)]
         public int WriteBufferSize
@@ -137,7 +136,7 @@ namespace Briretec.Mos.Stores.Pgsql
 
         [DisplayName("Schema")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Configure)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonIllegalCharactersValidation(FieldName = "Schema")]
         [MonNotBeginOrEndWithSpaceValidation(FieldName = "Schema")]
         [MonBlankValidation(FieldName = "Schema")]
@@ -162,7 +161,7 @@ namespace Briretec.Mos.Stores.Pgsql
         /// </summary>
         [DisplayName("Connection Timeout (ms)")]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Configure)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonIntGreaterThanValidation(FieldName = "Connection Timeout (ms)", Second = 1000)]
         [MonIntLessThanValidation(FieldName = "Connection Timeout (ms)", Second = 900000)]
         public int ConnectionTimeout
@@ -182,7 +181,7 @@ namespace Briretec.Mos.Stores.Pgsql
 
         [DisplayName(INSERT_QUERY_TEMPLATE_DISPLAY_NAME)]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Configure)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public string InsertQueryTemplate
         {
             [MonAspect]
@@ -199,7 +198,7 @@ namespace Briretec.Mos.Stores.Pgsql
 
         [DisplayName(HISTORICAL_QUERY_TEMPLATE_DISPLAY_NAME)]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonDevicePermissions.Configure)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         public string HistoricalQueryTemplate
         {
             [MonAspect]
@@ -245,6 +244,7 @@ namespace Briretec.Mos.Stores.Pgsql
 
         protected override int DefaultRequestTimeout => DEFAULT_PGSQL_REQUEST_TIMEOUT;
         protected override int DefaultItemsPerRead => DEFAULT_PGSQL_ITEMS_PER_REQUEST;
+        protected override int DefaultItemsPerWrite => DEFAULT_PGSQL_ITEMS_PER_REQUEST;
         /// <summary>
         /// The historical template is null by default, and this default template is exposed
         /// separately through DefaultQueryTemplate.

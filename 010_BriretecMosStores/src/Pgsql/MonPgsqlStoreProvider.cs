@@ -160,7 +160,7 @@ namespace Briretec.Mos.Stores.Pgsql
         }
 
         [MonCallerAccessAttribute(IsAllowed=true)]
-        [MonPermissionAttribute(MonStorePermissions.ModifyObjectDefinition)]
+        [MonPermissionAttribute(MonStorePermissions.UpdateStore)]
         [DisplayName("Series per Request")]
         [MonIntGreaterThanValidationAttribute(FieldName = "Series per Request", Second = 1)]
         [MonStandardSqlMaxSamplesValidation(MAX_SAMPLES, FieldName = "SeriesPerRequest")]
@@ -177,7 +177,7 @@ namespace Briretec.Mos.Stores.Pgsql
         }
 
         [MonCallerAccessAttribute(IsAllowed=true)]
-        [MonPermissionAttribute(MonStorePermissions.ModifyObjectDefinition)]
+        [MonPermissionAttribute(MonStorePermissions.UpdateStore)]
         [DisplayName("Samples per Request")]
         [MonIntGreaterThanValidationAttribute(FieldName = "Samples per Request", Second = 1)]
         [MonStandardSqlMaxSamplesValidation(MAX_SAMPLES, FieldName="SamplesPerRequest")]
@@ -210,7 +210,7 @@ namespace Briretec.Mos.Stores.Pgsql
         }
 
         [MonCallerAccessAttribute(IsAllowed = true)]
-        [MonPermissionAttribute(MonStorePermissions.ModifyObjectDefinition)]
+        [MonPermissionAttribute(MonStorePermissions.UpdateStore)]
         [DisplayName(WRITE_BUFFER_SIZE_DISPLAY_NAME)]
         [MonIntGreaterThanValidationAttribute(FieldName = WRITE_BUFFER_SIZE_DISPLAY_NAME, Second = MIN_WRITE_BUFFER_SIZE)]
         [MonIntLessThanValidationAttribute(FieldName = WRITE_BUFFER_SIZE_DISPLAY_NAME, Second = MAX_WRITE_BUFFER_SIZE)]

@@ -1,10 +1,7 @@
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Requests.Customs;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Runtime.History;
-using Briretec.Mos.Core.Softwares.References;
-using Briretec.Mos.Core.Softwares.Tags;
 using Briretec.Mos.Core.Stores;
 using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Stores.StandardSql;

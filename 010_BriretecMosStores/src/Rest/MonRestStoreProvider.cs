@@ -18,6 +18,7 @@ using Briretec.Mos.Stores.Common;
 using Briretec.Mos.Stores.Metadata;
 using Briretec.Mos.Stores.Rest.Addresses;
 using Briretec.Mos.Stores.Rest.Runtime;
+using DiffMatchPatch;
 using Newtonsoft.Json;
 
 namespace Briretec.Mos.Stores.Rest
@@ -162,7 +163,7 @@ return message;";
         #region Methods
 
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Change)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName("Update message script")]
         public void UpdateMessageScript(MonCodePatch[] patches)
         {
@@ -215,7 +216,7 @@ return message;";
         /// HTTP URL address. 
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Change)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(URL_DISPLAY_NAME)]
         [Category("General")]
 		[MonSubCategory("Main")]
@@ -232,7 +233,7 @@ return message;";
         /// The value of the header of an HTTP request. 
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Change)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(HTTP_HEADER_DISPLAY_NAME)]
         [Category("General")]
 		[MonSubCategory("Main")]
@@ -248,7 +249,7 @@ return message;";
         /// Specifies the HTTP method. 
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Change)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(HTTP_METHOD_DISPLAY_NAME)]
         [Category("General")]
 		[MonSubCategory("Main")]
@@ -267,7 +268,7 @@ return message;";
         /// A script that is used to create HTTP request messages.
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Change)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(MESSAGE_SCRIPT_DISPLAY_NAME)]
         [Category("Message")]
         public string MessageScript
@@ -282,7 +283,7 @@ return message;";
         /// User Agent header value.
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Change)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(USER_AGENT_DISPLAY_NAME)]
         [Category("General")]
 		[MonSubCategory("Main")]
@@ -302,7 +303,7 @@ return message;";
         /// passed through MonXorEncryptJsonConverter wherever it is serialized.
         /// </summary>
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonStorePermissions.Change)]
+        [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(SECRET_STRING_DISPLAY_NAME)]
         [MonTransactionSettings(Hide = true)]
         [MonJsonMemberSettings(IgnoreSerializationForClient = true)]

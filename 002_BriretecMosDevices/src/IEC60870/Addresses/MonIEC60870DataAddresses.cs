@@ -76,10 +76,10 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses
                     case MonMonitorASDUOption.COT:
                         ioaRes = new MonCOTMonitorAddressPrototype(settings, typeId);
                         break;
-                    case MonMonitorASDUOption.TIMESTAMP:
+                    case MonMonitorASDUOption.Timestamp:
                         ioaRes = new MonTimestampMonitorAddressPrototype(settings, typeId);
                         break;
-                    case MonMonitorASDUOption.QUALITY:
+                    case MonMonitorASDUOption.Quality:
                         ioaRes = new MonQualityMonitorAddressPrototype(settings, typeId);
                         break;
                     case MonMonitorASDUOption.SQ:
@@ -88,7 +88,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses
                     case MonMonitorASDUOption.Transient:
                         ioaRes = new MonTransientMonitorAddressPrototype(settings, typeId);
                         break;
-                    case MonMonitorASDUOption.VALUE:
+                    case MonMonitorASDUOption.Value:
 
                         // The VALUE prototype type follows the ASDU: M_SP gives boolean, M_DP,
                         // M_ST and M_ME_SV give short, M_BO gives dword, M_ME_NV and M_ME_FV give
@@ -379,10 +379,10 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses
 
         public static void ThrowIfPropertyNotSupported(MonControlASDUType asdu, MonControlASDUOption option)
         {
-            // C_BO accepts only the VALUE option. Every other ASDU accepts any option here.
+            // C_BO (a bitstring command, which has no select step) accepts only the Execute option. Every other ASDU accepts any option here.
             if (asdu == MonControlASDUType.C_BO)
             {
-                if (option != MonControlASDUOption.VALUE)
+                if (option != MonControlASDUOption.Execute)
                     throw new NotSupportedException(string.Format(Resources.MonControlASDUProperty_DoesNotSupported, asdu, option));
             }
         }

@@ -73,7 +73,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses
         [MonAspectSettings(RelatedProperties = new[] { nameof(IOA) })]
         private uint _ioa = 1;
 
-        [MonPermission(MonTagPermissions.ReadWrite)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         [MonCallerAccess]
         [MonASDUDataTypeValidation]
         public override MonDataType DataType
@@ -86,7 +86,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses
         [DisplayName(IOA_DISPLAY_NAME)]
         [MonIntLessThanValidation(FieldName = IOA_DISPLAY_NAME, Second = 0x00FFFFFF)]
         [MonIntGreaterThanValidation(FieldName = IOA_DISPLAY_NAME, Second = 0x00000001)]
-        [MonPermission(MonTagPermissions.ReadWrite)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         [MonCallerAccess]
         public uint IOA
         {

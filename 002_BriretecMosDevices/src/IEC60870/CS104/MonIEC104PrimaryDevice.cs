@@ -2,9 +2,6 @@ using Briretec.Common;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.Devices;
-using Briretec.Mos.Core.Devices.Blocks;
-using Briretec.Mos.Core.Devices.Subscribers;
-using Briretec.Mos.Core.Devices.Subscribers.Polling;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.Json;
 using Briretec.Mos.Core.Metadata;
@@ -16,7 +13,6 @@ using Briretec.Mos.Core.Security;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Validation;
 using Briretec.Mos.Devices.Common;
-using Briretec.Mos.Devices.IEC60870.Common;
 using Briretec.Mos.Devices.IEC60870.Runtime;
 using Briretec.Mos.Devices.Metadata;
 using Briretec.Mos.Devices.Modbus;
@@ -144,7 +140,7 @@ namespace Briretec.Mos.Devices.IEC60870.CS104
         /// The default verification mode applies only once UseSsl is turned on; UseSsl itself
         /// defaults to false.
         /// </summary>
-        public const MonSslVerificationMode DEFAULT_SSL_VERIFICATION_MODE = MonSslVerificationMode.Intermediate;
+        public const MonSslVerificationMode DEFAULT_SSL_VERIFICATION_MODE = MonSslVerificationMode.VerifyByOs;
         [MonAspectSettings(RelatedProperties = new[] { nameof(SslVerificationMode) })]
         private MonSslVerificationMode _sslVerificationMode = DEFAULT_SSL_VERIFICATION_MODE;
 
@@ -219,7 +215,7 @@ namespace Briretec.Mos.Devices.IEC60870.CS104
         /// Overridden only to attach the attributes that place this timeout under the "Link"
         /// subcategory with a millisecond label; reads and writes go straight to the base value.
         /// </summary>
-        [MonPermission(MonDevicePermissions.View)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
         [Category("General")]
         [MonSubCategory("Link")]
@@ -234,7 +230,7 @@ namespace Briretec.Mos.Devices.IEC60870.CS104
             return MonRuntimeFactory.CreateInstance<IMonRuntimeIEC104PrimaryDevice, MonIEC104PrimaryDevice>(this);
         }
 
-        [MonPermission(MonDevicePermissions.View)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
         [DisplayName(HOST_DISPLAY_NAME)]
         [MonHostValidation]
@@ -246,7 +242,7 @@ namespace Briretec.Mos.Devices.IEC60870.CS104
             get => _host;
         }
 
-        [MonPermission(MonDevicePermissions.View)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
         [DisplayName(PORT_DISPLAY_NAME)]
         [Category("General")]
@@ -257,7 +253,7 @@ namespace Briretec.Mos.Devices.IEC60870.CS104
             get => _port;
         }
 
-        [MonPermission(MonDevicePermissions.View)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
         [DisplayName(T0_DISPLAY_NAME)]
 		[MonIntGreaterThanValidation(FieldName = nameof(T0), Second = MIN_T)]
@@ -270,7 +266,7 @@ namespace Briretec.Mos.Devices.IEC60870.CS104
             get => _t0;
         }
 
-        [MonPermission(MonDevicePermissions.View)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
         [DisplayName(T1_DISPLAY_NAME)]
 		[MonIntGreaterThanValidation(FieldName = nameof(T1), Second = MIN_T)]
@@ -283,7 +279,7 @@ namespace Briretec.Mos.Devices.IEC60870.CS104
             get => _t1;
         }
 
-        [MonPermission(MonDevicePermissions.View)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
 		[DisplayName(T2_DISPLAY_NAME)]
 		[MonIntGreaterThanValidation(FieldName = nameof(T2), Second = MIN_T)]
@@ -296,7 +292,7 @@ namespace Briretec.Mos.Devices.IEC60870.CS104
             get => _t2;
         }
 
-        [MonPermission(MonDevicePermissions.View)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
         [DisplayName(T3_DISPLAY_NAME)]
 		[MonIntGreaterThanValidation(FieldName = nameof(T3), Second = MIN_T)]
@@ -309,7 +305,7 @@ namespace Briretec.Mos.Devices.IEC60870.CS104
             get => _t3;
         }
 
-        [MonPermission(MonDevicePermissions.View)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
 		[DisplayName(K_DISPLAY_NAME)]
 		[MonIntGreaterThanValidation(FieldName = nameof(K), Second = MIN_K_W)]
@@ -322,7 +318,7 @@ namespace Briretec.Mos.Devices.IEC60870.CS104
             get => _k;
         }
 
-        [MonPermission(MonDevicePermissions.View)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess]
 		[DisplayName(W_DISPLAY_NAME)]
 		[MonIntGreaterThanValidation(FieldName = nameof(W), Second = MIN_K_W)]
@@ -339,7 +335,7 @@ namespace Briretec.Mos.Devices.IEC60870.CS104
         /// These settings allow caller access explicitly, while the connection and link settings
         /// above use the default MonCallerAccess.
         /// </summary>
-        [MonPermission(MonDevicePermissions.View)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess(IsAllowed = true)]
         [DisplayName(USE_SSL_DISPLAY_NAME)]
         [Category("SSL")]
@@ -349,7 +345,7 @@ namespace Briretec.Mos.Devices.IEC60870.CS104
             set => _useSsl = value;
         }
 
-        [MonPermission(MonDevicePermissions.View)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess(IsAllowed = true)]
         [DisplayName(SSL_VERIFICATION_MODE_DISPLAY_NAME)]
         [Category("SSL")]
@@ -359,7 +355,7 @@ namespace Briretec.Mos.Devices.IEC60870.CS104
             set => _sslVerificationMode = value;
         }
 
-        [MonPermission(MonDevicePermissions.View)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess(IsAllowed = true)]
         [DisplayName(CUSTOM_CA_CERTIFICATE_DISPLAY_NAME)]
         [Category("SSL")]
@@ -375,7 +371,7 @@ namespace Briretec.Mos.Devices.IEC60870.CS104
         /// Dropping either attribute changes how the bundle is written and how it is sent to
         /// clients.
         /// </summary>
-        [MonPermission(MonDevicePermissions.View)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess(IsAllowed = true)]
         [DisplayName(CLIENT_CERTIFICATE_DISPLAY_NAME)]
         [MonX509BundlePrivateKeyValidation]
@@ -392,7 +388,7 @@ namespace Briretec.Mos.Devices.IEC60870.CS104
 
         #region Commands
 
-        [MonPermission(MonDevicePermissions.View)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess(IsAllowed = true)]
         [DisplayName(OPERATION_MODE_DISPLAY_NAME)]
         public MonModbusOperationMode OperationMode
@@ -401,7 +397,7 @@ namespace Briretec.Mos.Devices.IEC60870.CS104
             set => _operationMode = value;
         }
 
-        [MonPermission(MonDevicePermissions.View)]
+        [MonPermission(MonDevicePermissions.UpdateDevice)]
         [MonCallerAccess(IsAllowed = true)]
         [DisplayName(WRITE_HANDLING_DISPLAY_NAME)]
         public MonWriteHandlingType WriteHandling

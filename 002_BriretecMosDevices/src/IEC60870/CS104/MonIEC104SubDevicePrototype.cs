@@ -19,7 +19,19 @@ namespace Briretec.Mos.Devices.IEC60870.CS104
         /// <param name="settings">Настройки для создаваемого прототипа.</param>
         public MonIEC104SubDevicePrototype(MonIEC104SubDevice original, MonPrototypeSettings settings) : base(original, settings)
         {
+            // A sub-device shares the link of its channel, so its commands carry the channel's
+            // originator address.
+            if (original.GetParent() is IMonIEC60870PrimaryDevice channel)
+            {
+                OriginatorAddress = channel.OriginatorAddress;
+            }
         }
+
+        /// <summary>
+        /// The originator address of the channel when the prototype was taken; it is not stored.
+        /// </summary>
+        [JsonIgnore]
+        public int OriginatorAddress { get; }
 
         /// <summary>Десериализационный конструктор.</summary>
         /// <param name="originalId">Уникальный текстовый идентификатор объекта, для которого был сделан данный прототип.</param>

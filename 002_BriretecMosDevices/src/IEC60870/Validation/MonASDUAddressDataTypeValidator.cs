@@ -19,7 +19,7 @@ namespace Briretec.Mos.Devices.IEC60870.Validation
         {
             // A new address may take any data type. Once MetaInfo reports it initialized, only the
             // current DataType passes, and any other value throws.
-            if (owner.MetaInfo.IsInitialized && newValue != owner.DataType)
+            if (owner is IMonProvideObjectMetaInfo metaInfoOwner && metaInfoOwner.MetaInfo.IsInitialized && newValue != owner.DataType)
                 throw new InvalidOperationException(Resources.MonASDUDataTypeValidator_ChanginAaddressDataTypeIsNotAllowed);
         }
     }

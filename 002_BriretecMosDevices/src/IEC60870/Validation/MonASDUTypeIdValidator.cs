@@ -17,7 +17,7 @@ namespace Briretec.Mos.Devices.IEC60870.Validation
         {
             // The support check runs only on initialized addresses, so an address still being
             // built may take any ASDU type.
-            if (owner.MetaInfo.IsInitialized)
+            if (owner is IMonProvideObjectMetaInfo metaInfoOwner && metaInfoOwner.MetaInfo.IsInitialized)
                 MonIEC60870DataAddressUtils.ThrowIfPropertyNotSupported(owner, newValue);
         }
     }

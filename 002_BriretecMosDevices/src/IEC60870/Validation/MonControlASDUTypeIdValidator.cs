@@ -16,7 +16,7 @@ namespace Briretec.Mos.Devices.IEC60870.Validation
         {
             // ASDU types are limited by address class only after initialization; before that any
             // value passes.
-            if (owner.MetaInfo.IsInitialized)
+            if (owner is IMonProvideObjectMetaInfo metaInfoOwner && metaInfoOwner.MetaInfo.IsInitialized)
             {
                 // Float addresses accept only C_SE_NV or C_SE_FV.
                 if (owner is Addresses.Control.MonFloatControlAddress)

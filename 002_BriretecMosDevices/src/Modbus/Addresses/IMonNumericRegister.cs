@@ -16,5 +16,7 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
     {
         [BindableProperty(Index = 21001)]
         bool IsMsb { get; set; }
+
+        uint BitIndex { get; set; }
     }
 }

@@ -2,7 +2,6 @@ using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Core.Queries;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Devices.Common;
 using Newtonsoft.Json;

@@ -2,8 +2,6 @@
 using System;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataTypes;
-using Briretec.Mos.Core.GraphSerialization;
-using Briretec.Mos.Core.Messages;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Properties;
 using Briretec.Mos.Core.Tags;

@@ -3,7 +3,6 @@
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataTypes;
-using Briretec.Mos.Core.Messages;
 using Briretec.Mos.Core.ObjectModel;
 
 #endregion

@@ -126,20 +126,20 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
         /// validation before the base value changes.
         /// </summary>
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.Write)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         [DisplayName("Start address")]
         [JsonProperty("SA")]
         [MonModbusStartAddressValidation]
         public override uint StartAddress { get => base.StartAddress; set => base.StartAddress = value; }
 
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.Write)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         [DisplayName("Number of elements")]
         [MonModbusNumberOfElementsValidation]
         public override uint NumberOfElements { get => base.NumberOfElements; set => base.NumberOfElements = value; }
 
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.Write)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         [MonModbusDataTypeValidation]
         public override MonDataType DataType { get => base.DataType; set => base.DataType = value; }
 
@@ -149,7 +149,7 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
         public override bool SupportedHistoryRead => false;
 
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.Write)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         [DisplayName("End of block")]
         public bool EndOfBlock { get { return _endOfBlock; } set { _endOfBlock = value; } }
 

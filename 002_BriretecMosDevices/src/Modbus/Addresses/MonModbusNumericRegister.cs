@@ -1,23 +1,17 @@
-using Briretec.Common.Localization;
+using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataModel.Buffer;
-using Briretec.Mos.Core.DataModel.Values;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Infrastructure;
-using Briretec.Mos.Core.IO.Common;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.References;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Core.Queries;
-using Briretec.Mos.Core.Status;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Validation;
 using Briretec.Mos.Devices.Common;
-using Briretec.Mos.Devices.Common.Context;
-using Briretec.Mos.Devices.Modbus.Sessions;
 using Briretec.Mos.Devices.Modbus.Utils;
 using System;
 using System.ComponentModel;
@@ -69,7 +63,7 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
             return result;
         }
 
-        [MonCallerAccess, MonPermission(MonTagPermissions.Read)]
+        [MonCallerAccess, MonPermission(MonTagPermissions.UpdateTag)]
         [MonReadOnly(true)]
         [DisplayName("Is MSB")]
         public bool IsMsb
@@ -82,7 +76,7 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
         /// Valid values run from zero to HoldingRegisterBitsCount - 1, one per bit of a holding
         /// register.
         /// </summary>
-        [MonCallerAccess, MonPermission(MonTagPermissions.Read)]
+        [MonCallerAccess, MonPermission(MonTagPermissions.UpdateTag)]
         [MonReadOnly(true)]
         [DisplayName("Bit index")]
         [MonBitIndexValidation(MaxBitIndex = MonModbusConstants.HoldingRegisterBitsCount - 1)]

@@ -1,11 +1,8 @@
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.DataAddress;
-using Briretec.Mos.Core.DataModel.Values;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Core.Queries;
-using Briretec.Mos.Core.Tagging;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Validation;
 using Briretec.Mos.Devices.Common;

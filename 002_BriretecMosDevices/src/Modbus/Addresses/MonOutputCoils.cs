@@ -29,9 +29,9 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
         /// Only the start address is set here, to zero; NumberOfElements keeps whatever value the
         /// base constructor leaves.
         /// </summary>
-        protected MonOutputCoils(IMonContext context, MonInstanceOptions options) : base(context, options) { StartAddress = 0;  }
+        public MonOutputCoils(IMonContext context, MonInstanceOptions options) : base(context, options) { StartAddress = 0;  }
         
-        protected MonOutputCoils(IMonContext context, uint startAddress, uint numberOfElements, MonInstanceOptions options) : base(context, options)
+        public MonOutputCoils(IMonContext context, uint startAddress, uint numberOfElements, MonInstanceOptions options) : base(context, options)
         {
             StartAddress = startAddress;
             NumberOfElements = numberOfElements;

@@ -52,9 +52,9 @@ namespace Briretec.Mos.Devices.Modbus.SubDevices
 		}
 
 		/// <summary>
-		/// Changing Priority requires permission to configure this device.
+		/// Changing Priority requires the Update Device permission.
 		/// </summary>
-		[MonPermission(MonDevicePermissions.ConfigureThis)]
+		[MonPermission(MonDevicePermissions.UpdateDevice)]
 		[MonCallerAccess(IsAllowed = true)]
 		[DisplayName("Priority"), Category("General"), MonSubCategory("Main")]
 		public int Priority

@@ -2,7 +2,6 @@ using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Devices.SubDevice;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Ops;
 using Newtonsoft.Json;
 using MonTransactionalAttribute = Briretec.Mos.Core.Transactions.MonTransactionalAttribute;
 

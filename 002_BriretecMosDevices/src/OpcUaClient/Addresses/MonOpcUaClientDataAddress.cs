@@ -96,7 +96,7 @@ namespace Briretec.Mos.Devices.OpcUaClient.Addresses
         public abstract MonOpcUaClientDataAddressSortOrder OpcUaClientDataAddressType { get; }
 
         [MonCallerAccessAttribute]
-        [MonPermissionAttribute(MonTagPermissions.Edit)]
+        [MonPermissionAttribute(MonTagPermissions.UpdateTag)]
         [DisplayName("Namespace Index")]
         public ushort NamespaceIndex
         {

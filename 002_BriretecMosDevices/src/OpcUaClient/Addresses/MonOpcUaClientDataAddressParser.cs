@@ -2,6 +2,7 @@ using System;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.OpcUa;
 using Briretec.Mos.Core.DataAddress;
+using Briretec.Mos.Core.ObjectModel;
 
 namespace Briretec.Mos.Devices.OpcUaClient.Addresses
 {

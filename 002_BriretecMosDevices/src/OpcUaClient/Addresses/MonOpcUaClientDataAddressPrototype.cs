@@ -61,7 +61,7 @@ namespace Briretec.Mos.Devices.OpcUaClient.Addresses
         public ushort NamespaceIndex
         {
             get { return this._namespaceIndex; }
-            [MonCallerAccess(MonTagPermissions.Write)]
+            [MonCallerAccess, MonPermission(MonTagPermissions.UpdateTag)]
             set { this._namespaceIndex = value; }
         }
 

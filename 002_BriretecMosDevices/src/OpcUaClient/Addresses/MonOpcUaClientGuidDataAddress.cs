@@ -62,7 +62,7 @@ namespace Briretec.Mos.Devices.OpcUaClient.Addresses
         /// Provides access to the address of the referenced remote OpcUaClient system object.
         /// </summary>
         [MonModelMember]
-        [MonPermission(MonTagPermissions.Write)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         [MonCallerAccess]
         [DisplayName(ADDRESS_DISPLAY_NAME)]
         [DisplayNameResource(typeof (LocalizationResources), "OpcUaClient_MonGuidTagAddress_Address_DisplayName",
@@ -74,6 +74,23 @@ namespace Briretec.Mos.Devices.OpcUaClient.Addresses
             [MonTransactionRequired]
             [UndoRedoTransactionBehavior(MonTransactionBehaviors.Optional)]
             set { this._address = value; }
+        }
+
+        /// <summary>
+        /// Creates the address with the data type by default; the prototype then sets the type and
+        /// the values it carries.
+        /// </summary>
+        internal MonOpcUaClientGuidDataAddress(IMonContext context, MonInstanceOptions options)
+            : base(context, MonOpcUaClientDataAddressUtils.DefaultDatatype, options)
+        {
+        }
+
+        /// <summary>
+        /// Restores the address from its stored stamp and data type.
+        /// </summary>
+        private MonOpcUaClientGuidDataAddress(MonObjectStamp stamp, MonDataType dataType)
+            : base(stamp, dataType)
+        {
         }
     }
 }

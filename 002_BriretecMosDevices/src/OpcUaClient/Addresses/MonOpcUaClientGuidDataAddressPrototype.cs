@@ -43,7 +43,7 @@ namespace Briretec.Mos.Devices.OpcUaClient.Addresses
         /// all-zero GUID address.
         /// </summary>
         public MonOpcUaClientGuidDataAddressPrototype(MonPrototypeSettings settings)
-            : base(ArrayUtils.Empty<IMonObjectPrototype>(), settings, MonOpcUaClientDataAddressUtils.DefaultDatatype)
+            : base(Array.Empty<IMonObjectPrototype>(), settings, MonOpcUaClientDataAddressUtils.DefaultDatatype)
         {
         }
 
@@ -98,7 +98,7 @@ namespace Briretec.Mos.Devices.OpcUaClient.Addresses
         public Guid Address
         {
             get { return this._address; }
-            [MonCallerAccess(MonTagPermissions.Write)]
+            [MonCallerAccess, MonPermission(MonTagPermissions.UpdateTag)]
             set { this._address = value; }
         }
     }

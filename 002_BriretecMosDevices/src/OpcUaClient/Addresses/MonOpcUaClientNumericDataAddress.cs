@@ -5,7 +5,6 @@ using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Options;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Transactions;
 using System;
@@ -68,7 +67,7 @@ namespace Briretec.Mos.Devices.OpcUaClient.Addresses
         /// Gets or sets the specific node id for the numeric data address.
         /// </summary>
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.ChangeConfiguration)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         [DisplayName(ADDRESS_DISPLAY_NAME)]
         public uint Address
         {
@@ -83,13 +82,13 @@ namespace Briretec.Mos.Devices.OpcUaClient.Addresses
         [MonAspectSettings(RelatedProperties = new[] { nameof(Address) })]
         private uint _address;
 
-        /// <inheritdoc/>
-        protected override void Fill(MonOpcUaClientNumericDataAddressPrototype prot)
+        /// <summary>
+        /// Creates the address with the data type by default; the prototype then sets the type and
+        /// the values it carries.
+        /// </summary>
+        internal MonOpcUaClientNumericDataAddress(IMonContext context, MonInstanceOptions options)
+            : this(context, MonOpcUaClientDataAddressUtils.DefaultDatatype, options)
         {
-            // Base state is copied before the node number so a prototype restores the whole
-            // address, not only Address.
-            base.Fill(prot);
-            Address = prot.Address;
         }
 
         /// <inheritdoc/>

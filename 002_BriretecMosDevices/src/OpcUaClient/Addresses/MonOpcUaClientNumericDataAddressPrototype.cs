@@ -3,7 +3,6 @@ using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Options;
 using Briretec.Mos.Core.Tags;
 using Newtonsoft.Json;
 using System;

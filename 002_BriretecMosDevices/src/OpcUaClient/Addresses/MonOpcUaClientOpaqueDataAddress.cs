@@ -106,7 +106,7 @@ namespace Briretec.Mos.Devices.OpcUaClient.Addresses
     /// Gets or sets Address.
     /// </summary>
     [MonCallerAccess]
-    [MonPermission(MonTagPermissions.Public)]
+    [MonPermission(MonTagPermissions.UpdateTag)]
     [DisplayName(ADDRESS_DISPLAY_NAME)]
     public Byte[] Address
     {
@@ -121,6 +121,15 @@ namespace Briretec.Mos.Devices.OpcUaClient.Addresses
         // without going through the setter.
         this._address = value;
       }
+    }
+
+    /// <summary>
+    /// Creates the address with the data type by default; the prototype then sets the type and
+    /// the values it carries.
+    /// </summary>
+    internal MonOpcUaClientOpaqueDataAddress(IMonContext context, MonInstanceOptions options)
+        : this(context, MonOpcUaClientDataAddressUtils.DefaultDatatype, options, default(PostSharp.Aspects.ConstructorDepth))
+    {
     }
 
     /// <summary>

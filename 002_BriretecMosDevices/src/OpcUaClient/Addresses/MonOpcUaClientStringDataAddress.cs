@@ -40,12 +40,12 @@ namespace Briretec.Mos.Devices.OpcUaClient.Addresses
 		public override MonOpcUaClientDataAddressSortOrder OpcUaClientDataAddressType => MonOpcUaClientDataAddressSortOrder.String;
 
 		/// <summary>
-		/// Setting Address requires WriteDa permission, and the value is rejected if it contains
+		/// Setting Address requires the Update Tag permission, and the value is rejected if it contains
 		/// any character in ADDRESS_ILLEGAL_CHARACTERS, so '@' can never be part of a stored
 		/// address.
 		/// </summary>
 		[MonCallerAccess]
-		[MonPermission(MonTagPermissions.WriteDa)]
+		[MonPermission(MonTagPermissions.UpdateTag)]
 		[MonIllegalCharactersValidation(FieldName = ADDRESS_DISPLAY_NAME, IllegalCharacters = ADDRESS_ILLEGAL_CHARACTERS)]
 		[DisplayName(ADDRESS_DISPLAY_NAME)]
 		public string Address { 
@@ -104,6 +104,15 @@ namespace Briretec.Mos.Devices.OpcUaClient.Addresses
 		#endregion
 
 		#region refer to Object Model
+
+		/// <summary>
+		/// Creates the address with the data type by default; the prototype then sets the type and
+		/// the values it carries.
+		/// </summary>
+		internal MonOpcUaClientStringDataAddress(IMonContext context, MonInstanceOptions options)
+		    : this(context, MonOpcUaClientDataAddressUtils.DefaultDatatype, options)
+		{
+		}
 
 		protected MonOpcUaClientStringDataAddress(IMonContext context, MonDataType dataType, MonInstanceOptions options): base(context, dataType, options)
 		{

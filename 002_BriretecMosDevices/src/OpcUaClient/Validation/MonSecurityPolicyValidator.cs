@@ -6,7 +6,7 @@ namespace Briretec.Mos.Devices.OpcUaClient.Validation
 {
     /// <summary>
     /// Keeps the security policy consistent with the user security mode. The policy must be None
-    /// exactly when the mode is NONE.
+    /// exactly when the mode is None.
     /// </summary>
     public class MonSecurityPolicyValidator : MonPropertyValidator<IMonCommonOpcUaClientPrimaryDevice, MonOpcUaClientSecurityPolicy>
     {
@@ -14,7 +14,7 @@ namespace Briretec.Mos.Devices.OpcUaClient.Validation
         {
             // Compares against the owner's current mode, so the order in which mode and policy are
             // set matters.
-            if (owner.SecurityPolicyMode == MonOpcUaClientUserSecurityPolicyMode.NONE)
+            if (owner.SecurityPolicyMode == MonOpcUaClientSecurityPolicyMode.None)
             {
                 if (newValue != MonOpcUaClientSecurityPolicy.None)
                 {

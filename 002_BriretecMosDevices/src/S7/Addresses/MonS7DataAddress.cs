@@ -72,7 +72,7 @@ namespace Briretec.Mos.Devices.S7.Addresses
         /// Index of the bit (to read boolean values from the data read e.g byte/s read)
         /// </value>
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.Write)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         [MonIntLessThanValidation(Second = 7, Strict = false, FieldName = "Bit index")]
         [DisplayName("Bit index")]
         public uint BitIndex
@@ -90,7 +90,7 @@ namespace Briretec.Mos.Devices.S7.Addresses
         private uint _bitIndex;
 
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.Write)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         [MonS7StartAddressValidation]
         public override uint StartAddress
         {
@@ -100,7 +100,7 @@ namespace Briretec.Mos.Devices.S7.Addresses
         
         [MonS7NumberOfElementsValidation]
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.Write)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         public override uint NumberOfElements
         {
             get { return base.NumberOfElements; }
@@ -114,7 +114,7 @@ namespace Briretec.Mos.Devices.S7.Addresses
         /// The data type.
         /// </value>
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.Write)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         [MonS7DataTypeValidation]
         public override MonDataType DataType
         {

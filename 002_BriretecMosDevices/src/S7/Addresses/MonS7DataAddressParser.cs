@@ -160,13 +160,13 @@ namespace Briretec.Mos.Devices.S7.Addresses
         {
             switch (memoryType)
             {
-                case MonS7MemoryType.INPUT:
+                case MonS7MemoryType.I:
                     return new MonS7InputAddressPrototype(settings);
 
-                case MonS7MemoryType.OUTPUT:
+                case MonS7MemoryType.Q:
                     return new MonS7OutputAddressPrototype(settings);
 
-                case MonS7MemoryType.MEMORY:
+                case MonS7MemoryType.M:
                     return new MonS7MerkerAddressPrototype(settings);
 
                 case MonS7MemoryType.DB:

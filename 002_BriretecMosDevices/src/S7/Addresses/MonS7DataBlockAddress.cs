@@ -1,3 +1,4 @@
+using Briretec.Mos.Core.DataTypes;
 using System.ComponentModel;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
@@ -13,6 +14,22 @@ namespace Briretec.Mos.Devices.S7.Addresses
 {
     public class MonS7DataBlockAddress : MonS7DataAddress, IMonS7DataBlockAddress
     {
+        /// <summary>
+        /// Creates the address in the given context; the prototype then sets the values it carries.
+        /// </summary>
+        internal MonS7DataBlockAddress(IMonContext context, MonInstanceOptions options)
+            : base(context, options)
+        {
+        }
+
+        /// <summary>
+        /// Restores the address from its stored stamp and data type.
+        /// </summary>
+        private MonS7DataBlockAddress(MonObjectStamp stamp, MonDataType dataType)
+            : base(stamp, dataType)
+        {
+        }
+
         public override bool IsReadOnly
         {
             get { return false; }
@@ -20,7 +37,7 @@ namespace Briretec.Mos.Devices.S7.Addresses
 
         [MonIntGreaterThanValidation(FieldName = "DB Number", Second = 1)]
         [DisplayName("DB Number")]
-        [MonCallerAccess, MonPermission(MonTagPermissions.ACCESS_SECURITY_ADMINISTRATION)]
+        [MonCallerAccess, MonPermission(MonTagPermissions.UpdateTag)]
         public ushort DbNumber
         {
             get { return _dbNumber; }

@@ -1,3 +1,4 @@
+using Briretec.Mos.Core.DataTypes;
 using System;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.ObjectModel;
@@ -8,6 +9,22 @@ namespace Briretec.Mos.Devices.S7.Addresses
 {
     public class MonS7InputAddress : MonS7DataAddress
     {
+        /// <summary>
+        /// Creates the address in the given context; the prototype then sets the values it carries.
+        /// </summary>
+        internal MonS7InputAddress(IMonContext context, MonInstanceOptions options)
+            : base(context, options)
+        {
+        }
+
+        /// <summary>
+        /// Restores the address from its stored stamp and data type.
+        /// </summary>
+        private MonS7InputAddress(MonObjectStamp stamp, MonDataType dataType)
+            : base(stamp, dataType)
+        {
+        }
+
         /// <summary>
         /// An input address has no child items, so any child change notification throws.
         /// </summary>

@@ -1,3 +1,4 @@
+using Briretec.Mos.Core.DataTypes;
 namespace Briretec.Mos.Devices.S7.Addresses
 {
     using Briretec.Mos.Core;
@@ -53,6 +54,22 @@ namespace Briretec.Mos.Devices.S7.Addresses
 
     public partial class MonS7MerkerAddress : MonS7DataAddress
     {
+        /// <summary>
+        /// Creates the address in the given context; the prototype then sets the values it carries.
+        /// </summary>
+        internal MonS7MerkerAddress(IMonContext context, MonInstanceOptions options)
+            : base(context, options)
+        {
+        }
+
+        /// <summary>
+        /// Restores the address from its stored stamp and data type.
+        /// </summary>
+        private MonS7MerkerAddress(MonObjectStamp stamp, MonDataType dataType)
+            : base(stamp, dataType)
+        {
+        }
+
          /// <summary>
          /// Returns a prototype that reproduces this marker address.
          /// </summary>

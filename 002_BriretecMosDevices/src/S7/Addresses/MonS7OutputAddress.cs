@@ -1,3 +1,4 @@
+using Briretec.Mos.Core.DataTypes;
 namespace Briretec.Mos.Devices.S7.Addresses
 {
     using Briretec.Mos.Core;
@@ -63,6 +64,22 @@ namespace Briretec.Mos.Devices.S7.Addresses
 
     public partial class MonS7OutputAddress : MonS7DataAddress
     {
+        /// <summary>
+        /// Creates the address in the given context; the prototype then sets the values it carries.
+        /// </summary>
+        internal MonS7OutputAddress(IMonContext context, MonInstanceOptions options)
+            : base(context, options)
+        {
+        }
+
+        /// <summary>
+        /// Restores the address from its stored stamp and data type.
+        /// </summary>
+        private MonS7OutputAddress(MonObjectStamp stamp, MonDataType dataType)
+            : base(stamp, dataType)
+        {
+        }
+
          /// <summary>
          /// Lets an existing output address be turned back into a prototype with the same settings.
          /// </summary>

@@ -56,7 +56,7 @@ namespace Briretec.Mos.Devices.Snmp.Addresses
         #region Properties
 
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.Configuring)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         [MonSnmpOidValidation(FieldName = OID_PROPERTY_NAME)]
         [DisplayName(OID_PROPERTY_NAME)]
         public uint[] Oid
@@ -66,7 +66,7 @@ namespace Briretec.Mos.Devices.Snmp.Addresses
         }
 
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.Configuring)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         [MonSnmpDataTypeValidation]
         public override MonDataType DataType
         {

@@ -27,6 +27,14 @@ namespace Briretec.Mos.Devices.Snmp.Addresses
             }
         }
 
+        /// <summary>
+        /// Creates the address with the String type that a request address takes by default; the
+        /// prototype then sets the type and the values it carries.
+        /// </summary>
+        internal MonSnmpRequestDataAddress(IMonContext context, MonInstanceOptions options) : this(context, MonDataType.String, options)
+        {
+        }
+
         protected MonSnmpRequestDataAddress(IMonContext context, MonDataType dataType, MonInstanceOptions options) : base(context, dataType, options)
         {
         }

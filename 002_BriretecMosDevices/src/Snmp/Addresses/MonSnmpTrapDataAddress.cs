@@ -7,7 +7,6 @@ using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Transactions;
-using JetBrains.Annotations;
 using System.ComponentModel;
 using Newtonsoft.Json;
 
@@ -71,6 +70,14 @@ namespace Briretec.Mos.Devices.Snmp.Addresses
         }
 
         /// <summary>SNMP trap data address constructor.</summary>
+        /// <summary>
+        /// Creates the address with DefaultDataType; the prototype then sets the type and the values
+        /// it carries.
+        /// </summary>
+        internal MonSnmpTrapDataAddress(IMonContext context, MonInstanceOptions options) : this(context, DefaultDataType, options)
+        {
+        }
+
         protected MonSnmpTrapDataAddress([NotNull] IMonContext context, MonDataType dataType, MonInstanceOptions options)
             : base(context, dataType, options)
         {
@@ -84,7 +91,7 @@ namespace Briretec.Mos.Devices.Snmp.Addresses
         [XmlPropertyTag(XmlPropertyNames.TrapVersionName)]
         [JsonProperty(PropertyName = JsonPropertyNames.TrapVersionPropertyName)]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonTagPermissions.RuntimeWrite)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         [DisplayName(VERSION_PROPERTY_NAME)]
         // ReSharper disable once MemberCanBePrivate.Global
         public MonSnmpTrapVersion Version
@@ -96,7 +103,7 @@ namespace Briretec.Mos.Devices.Snmp.Addresses
         [XmlPropertyTag(XmlPropertyNames.TrapVariableIndexName)]
         [JsonProperty(PropertyName = JsonPropertyNames.TrapVariableIndexPropertyName)]
         [MonCallerAccess(IsAllowed = true)]
-        [MonPermission(MonTagPermissions.RuntimeWrite)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         [DisplayName(VARIABLE_INDEX_PROPERTY_NAME)]
         public int VariableIndex
         {

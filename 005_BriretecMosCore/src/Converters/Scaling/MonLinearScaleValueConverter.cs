@@ -148,7 +148,7 @@ namespace Briretec.Mos.Core.Converters.Scaling {
         /// </summary>
         /// <param name="context">The context.</param>
         /// <param name="options">The instance options.</param>
-        public MonLinearScaleValueConverter(IMonContext context, MonInstanceOptions options) : base(context, options) {
+        internal MonLinearScaleValueConverter(IMonContext context, MonInstanceOptions options) : base(context, options) {
         }
 
         /// <summary>

@@ -69,6 +69,15 @@ namespace Briretec.Mos.Core.ObjectModel.Collections
 
         public override int Count => _hasItem ? 1 : 0;
 
+        /// <summary>
+        /// The single item stands at index 0, so list readers (LINQ's First) reach it.
+        /// </summary>
+        public override TItem this[int index]
+        {
+            get => _hasItem && index == 0 ? _item : throw new ArgumentOutOfRangeException(nameof(index));
+            set => throw new NotSupportedException();
+        }
+
         void IMonUniqueObjectCollection<TID, TItem>.AddItem(TItem item) => Add(item);
 
         MonRemoveItemResult IMonUniqueObjectCollection<TID, TItem>.RemoveItem(TItem item) =>

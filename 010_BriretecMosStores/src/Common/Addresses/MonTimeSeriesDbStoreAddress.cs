@@ -9,7 +9,7 @@ namespace Briretec.Mos.Stores.Common.Addresses
 	/// Common base for time series database addresses; it only forwards both construction paths to
 	/// MonStoreAddress.
 	/// </summary>
-	public abstract class MonTimeSeriesDbStoreAddress<TPrototype> : MonStoreAddress<TPrototype>, IMonTimeSeriesDbStoreAddress
+	public abstract partial class MonTimeSeriesDbStoreAddress<TPrototype> : MonStoreAddress<TPrototype>, IMonTimeSeriesDbStoreAddress
 		where TPrototype:IMonTimeSeriesDbStoreAddressPrototype
 	{
 		protected MonTimeSeriesDbStoreAddress(IMonContext context, MonInstanceOptions options)

@@ -1,3 +1,4 @@
+using Briretec.Common.Utils;
 using System.Collections.Generic;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.StoreAddresses;

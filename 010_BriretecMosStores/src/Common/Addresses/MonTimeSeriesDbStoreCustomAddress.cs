@@ -5,6 +5,7 @@ using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Permissions;
+using Briretec.Mos.Core.StoreAddresses;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Validation;
 
@@ -14,7 +15,7 @@ namespace Briretec.Mos.Stores.Common.Addresses
 	/// Custom address whose identity is the Key text: it is the display text and, among addresses
 	/// of the same concrete type, the sort key.
 	/// </summary>
-	public abstract class MonTimeSeriesDbStoreCustomAddress<TPrototype> : MonTimeSeriesDbStoreAddress<TPrototype>, IMonTimeSeriesDbStoreCustomAddress
+	public abstract partial class MonTimeSeriesDbStoreCustomAddress<TPrototype> : MonTimeSeriesDbStoreAddress<TPrototype>, IMonTimeSeriesDbStoreCustomAddress
 		where TPrototype:IMonTimeSeriesDbStoreCustomAddressPrototype
 	{
 		// IMPORTANT: Do not rely on changing this value in any scenario such as DB migration, ...
@@ -35,8 +36,6 @@ namespace Briretec.Mos.Stores.Common.Addresses
 			: base(stamp)
 		{
 		}
-
-		public override string DisplayText => GetDisplayText(Key);
 
 		protected override void ChildItemsChangedCoreHandler(object sender, IMonCollectionChangedArgs<IMonTrackingObject> args)
 		{
@@ -67,7 +66,7 @@ namespace Briretec.Mos.Stores.Common.Addresses
 		public override string SortingString => GetType().Name;
 
 		[MonCallerAccess]
-		[MonPermission(MonTimeSeriesPermissions.AccessTimeSeries)]
+		[MonPermission(MonTimeSeriesPermissions.UpdateTimeSeries)]
 		[DisplayName(KEY_PROPERTY_DISPLAY_NAME)]
 		[MonBlankValidation(FieldName = KEY_PROPERTY_DISPLAY_NAME)]
 		[MonNotBeginOrEndWithSpaceValidation(FieldName = KEY_PROPERTY_DISPLAY_NAME, Mode = MonNotBeginOrEndWithSpaceValidator.ValidationMode.Strict)]

@@ -6,23 +6,9 @@ using Briretec.Mos.Core.StoreAddresses;
 
 namespace Briretec.Mos.Stores.Common.Addresses
 {
-    public abstract class MonTimeSeriesDbStorePathAddressPrototype<TAddress> : MonTimeSeriesDbStoreAddressPrototype<TAddress>, IMonTimeSeriesDbStorePathAddressPrototype
+    public abstract partial class MonTimeSeriesDbStorePathAddressPrototype<TAddress> : MonTimeSeriesDbStoreAddressPrototype<TAddress>, IMonTimeSeriesDbStorePathAddressPrototype
         where TAddress : IMonTimeSeriesDbStorePathAddress
     {
-        protected MonTimeSeriesDbStorePathAddressPrototype(TAddress original, MonPrototypeSettings settings)
-            : base(original, settings)
-        {
-        }
-
-
-
-        protected MonTimeSeriesDbStorePathAddressPrototype(IMonObjectPrototype[] childPrototypes, MonPrototypeSettings settings)
-            : base(childPrototypes, settings)
-        {
-        }
-
-
-
         /// <summary>
         /// Two path prototypes are equal only if the base checks pass and both have exactly the
         /// same runtime type.

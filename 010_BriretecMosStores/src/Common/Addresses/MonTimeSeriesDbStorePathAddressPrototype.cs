@@ -3,10 +3,10 @@ using Briretec.Mos.Core.StoreAddresses;
 
 namespace Briretec.Mos.Stores.Common.Addresses
 {
-	public abstract class MonTimeSeriesDbStorePathAddressPrototype<TAddress>
+	public abstract partial class MonTimeSeriesDbStorePathAddressPrototype<TAddress>
 		: MonTimeSeriesDbStoreAddressPrototype<TAddress>,
 		  IMonTimeSeriesDbStorePathAddressPrototype
-		where TAddress : IMonTimeSeriesDbStoreAddress
+		where TAddress : IMonTimeSeriesDbStorePathAddress
 	{
 		#region .  Construction .
 		protected MonTimeSeriesDbStorePathAddressPrototype(TAddress original, MonPrototypeSettings settings)
@@ -17,17 +17,6 @@ namespace Briretec.Mos.Stores.Common.Addresses
 			: base (childPrototypes, settings)
 		{
 			// Empty
-		}
-		#endregion
-
-		#region .  Overriden members .
-		protected override void EqualsCore(IMonStoreAddressPrototype prot, MonImmutableFalse trigger)
-		{
-			base.EqualsCore (prot, trigger);
-			if (prot.GetType () != GetType ())
-			{
-				trigger.TurnOff ();
-			}
 		}
 		#endregion
 	}

@@ -91,7 +91,7 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
 		/// Gets or sets the row index of the SetAddress.
 		/// </summary>
 		/// <value>By default, an integer indicating the first row of the SetAddress.</value>
-		[MonPermission( MonTagPermissions.Read )]
+		[MonPermission( MonTagPermissions.UpdateTag )]
 		[MonCallerAccess]
 		public int RowIndex
 		{
@@ -105,7 +105,7 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
 		/// node read operation.
 		/// </summary>
 		/// <value>By default, "value".</value>
-		[MonPermission( MonTagPermissions.Read )]
+		[MonPermission( MonTagPermissions.UpdateTag )]
 		[MonCallerAccess]
 		public string FieldName
 		{
@@ -118,7 +118,7 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
 		/// Gets or sets the data set address cursor mode.
 		/// </summary>
 		/// <value>The cursor mode.</value>
-		[MonPermission( MonTagPermissions.Read )]
+		[MonPermission( MonTagPermissions.UpdateTag )]
 		[MonCallerAccess]
 		public MonDataSetAddressCursorMode CursorMode
 		{

@@ -20,12 +20,12 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
                     {
                         switch (o.CursorMode)
                         {
-                            case MonDataSetAddressCursorMode.Undefined:
-                            case MonDataSetAddressCursorMode.Head:
-                            case MonDataSetAddressCursorMode.Tail:
+                            case MonDataSetAddressCursorMode.First:
+                            case MonDataSetAddressCursorMode.Last:
+                            case MonDataSetAddressCursorMode.All:
                                 return true;
-                            case MonDataSetAddressCursorMode.Any:
-                            case MonDataSetAddressCursorMode.Index:
+                            case MonDataSetAddressCursorMode.ByIndex:
+                            case MonDataSetAddressCursorMode.ByIndexOrLast:
                                 return false;
 
                             default:

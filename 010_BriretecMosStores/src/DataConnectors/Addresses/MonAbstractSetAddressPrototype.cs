@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Briretec.Common;
-using Briretec.Common.Core;
-using Briretec.Common.OM;
 using Briretec.Common.Utils;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataTypes;
@@ -40,9 +38,9 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
                 {
                     MonDataSetAddressCursorMode.First => true,
                     MonDataSetAddressCursorMode.Last => true,
-                    MonDataSetAddressCursorMode.MoveTo => true,
-                    MonDataSetAddressCursorMode.Next => false,
-                    MonDataSetAddressCursorMode.Previous => false,
+                    MonDataSetAddressCursorMode.All => true,
+                    MonDataSetAddressCursorMode.ByIndex => false,
+                    MonDataSetAddressCursorMode.ByIndexOrLast => false,
                     _ => throw new ArgumentOutOfRangeException(),
                 })
                 .ShouldFalseWhen((f, s) => string.Equals(f.FieldName, s.FieldName, StringComparison.Ordinal));
@@ -62,10 +60,10 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
             {
                 case MonDataSetAddressCursorMode.First:
                 case MonDataSetAddressCursorMode.Last:
-                case MonDataSetAddressCursorMode.MoveTo:
+                case MonDataSetAddressCursorMode.All:
                     break;
-                case MonDataSetAddressCursorMode.Next:
-                case MonDataSetAddressCursorMode.Previous:
+                case MonDataSetAddressCursorMode.ByIndex:
+                case MonDataSetAddressCursorMode.ByIndexOrLast:
                     objects.Add(RowIndex);
                     break;
                 default:

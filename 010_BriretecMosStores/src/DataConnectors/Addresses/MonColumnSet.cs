@@ -6,7 +6,7 @@ using Briretec.Common.Utils;
 using Briretec.Mos.Core.Utils;
 using MoreLinq;
 using Newtonsoft.Json;
-using NCalc.Domain;
+using NCalc;
 
 namespace Briretec.Mos.Stores.DataConnectors.Addresses
 {
@@ -23,7 +23,7 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
 
         #region Private fields
 
-        private readonly Core.Collections.MonValueCollection<MonColumnInfo> _columns;
+        private readonly Core.Utils.MonValueCollection<MonColumnInfo> _columns;
 
         #endregion
 
@@ -36,7 +36,7 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
                 throw new ArgumentNullException(nameof(columns));
             }
 
-            _columns = new Core.Collections.MonValueCollection<MonColumnInfo>(columns);
+            _columns = new Core.Utils.MonValueCollection<MonColumnInfo>(columns);
         }
 
         #endregion
@@ -63,7 +63,7 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
                     "A duplicate column name has been detected, the column set can't be ambiguous");
             }
 
-            _columns = new Core.Collections.MonValueCollection<MonColumnInfo>(columns);
+            _columns = new Core.Utils.MonValueCollection<MonColumnInfo>(columns);
         }
 
         #endregion

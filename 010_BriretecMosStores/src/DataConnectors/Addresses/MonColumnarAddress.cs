@@ -18,7 +18,7 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
     /// Abstract base class for the columnar connector addresses, implementing IMonColumnarAddress
     /// </summary>
     [MonObjectAspectSettings(
-        PrototypeTypes = new[] { typeof(MonColumnarAddressPrototype) }, RelatedProperties = new[] { "Tag" })]
+        PrototypeTypes = new[] { typeof(MonColumnarAddressPrototype<>) }, RelatedProperties = new[] { "Tag" })]
     [MonContextDependentAspect]
     public abstract class MonColumnarAddress<TPrototype>
         : MonAbstractSetAddress<TPrototype>, IMonColumnarAddress
@@ -93,8 +93,8 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
                 displayText.Append(address.ColumnSet.AsText(options)); displayText.Append('"'); displayText.Append(','); displayText.Append(' ');
             }
             displayText.Append("v"); displayText.Append('='); displayText.Append('"'); displayText.Append(address.FieldName);
-            // The Current cursor mode is the default, so it is left out of the text.
-            if (address.CursorMode != MonDataSetAddressCursorMode.Current)
+            // The First cursor mode is the default, so it is left out of the text.
+            if (address.CursorMode != MonDataSetAddressCursorMode.First)
             {
                 displayText.Append(',');
                 displayText.Append(' ');
@@ -125,7 +125,7 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
         /// Provides access to the columnset on which to query
         ///</summary>
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.GetValue)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         public MonColumnSet ColumnSet
         {
             get {

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Briretec.Mos.Core.Collections;
+using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Core.DataTypes;
 
 namespace Briretec.Mos.Stores.DataConnectors.Addresses
@@ -13,7 +13,7 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
         public static MonValueCollection<string> GetColumnNameCollection(this IMonColumnarAddressPrototype address)
         {
             if (address.ColumnSet is null)
-                return MonValueCollection<string>.Empty;
+                return new MonValueCollection<string>(Array.Empty<string>());
 
             return new MonValueCollection<string>(address.ColumnSet.Columns.Select(x => x.Name));
         }

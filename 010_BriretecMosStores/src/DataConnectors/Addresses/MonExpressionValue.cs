@@ -16,14 +16,14 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
     {
         public MonExpressionValue(object value, MonExpressionValueType type)
         {
-            // Each type accepts only its exact CLR type, so an int passed with Int64 throws
+            // Each type accepts only its exact CLR type, so an int passed with Long throws
             // instead of widening.
             if (type == MonExpressionValueType.String)
             {
                 if (!(value is string))
                     throw new ArgumentException("Value must be a string");
             }
-            else if (type == MonExpressionValueType.Int64)
+            else if (type == MonExpressionValueType.Long)
             {
                 if (!(value is long))
                     throw new ArgumentException("Value must be an int64 number");
@@ -53,7 +53,7 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
 
         protected override void EqualsImpl(MonExpressionNode other, MonImmutableFalse edge)
         {
-            // Type is compared first, so an Int 5 and an Int64 5 are never equal.
+            // Type is compared first, so an Int 5 and a Long 5 are never equal.
             edge.Cast<MonExpressionValue>(this, other)
                 .ShouldFalseWhen(o => (long)(int)o.Type)
                 .ShouldFalseWhen(o => o.Value);
@@ -105,7 +105,7 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
             if (type == MonExpressionValueType.String ||
                 type == MonExpressionValueType.Boolean ||
                 type == MonExpressionValueType.Int ||
-                type == MonExpressionValueType.Int64)
+                type == MonExpressionValueType.Long)
                         {
                 return ValueToLiteral(Value, options);
             }

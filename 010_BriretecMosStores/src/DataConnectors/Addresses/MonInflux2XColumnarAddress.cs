@@ -1,10 +1,9 @@
+using PostSharp.Aspects;
 using Briretec.Common.Utils;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Stores.DataConnectors.External;
-using Briretec.Mos.Stores.DataConnectors.External.Influx.Json.Request;
 
 namespace Briretec.Mos.Stores.DataConnectors.Addresses
 {
@@ -19,7 +18,7 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
         IMonInflux2XColumnarAddress
     {
         #region create
-        protected MonInflux2XColumnarAddress(IMonContext context, MonDataType dataType, MonInstanceOptions options,
+        internal MonInflux2XColumnarAddress(IMonContext context, MonDataType dataType, MonInstanceOptions options,
             ConstructorDepth __depth)
             : base(context, dataType, options)
         { }

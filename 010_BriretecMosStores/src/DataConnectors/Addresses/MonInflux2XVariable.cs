@@ -1,6 +1,4 @@
-using Briretec.Common.OM;
 using Briretec.Mos.Core;
-using Briretec.Mos.Core.Data;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;

@@ -3,7 +3,6 @@ using Briretec.Mos.Core.Properties;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataTypes;
-using Briretec.Mos.Core.Exceptions;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Transactions;
 using Newtonsoft.Json;

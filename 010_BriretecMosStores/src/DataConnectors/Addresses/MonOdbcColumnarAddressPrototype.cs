@@ -3,12 +3,10 @@ using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataModel.Buffer;
 using Briretec.Mos.Core.DataTypes;
-using Briretec.Mos.Core.Encoding;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Runtime.History;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Tags.Runtime;
-using Briretec.Mos.Stores.DataConnectors.HistoryEntries;
 
 
 namespace Briretec.Mos.Stores.DataConnectors.Addresses

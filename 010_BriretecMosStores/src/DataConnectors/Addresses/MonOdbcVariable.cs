@@ -1,10 +1,8 @@
-using Briretec.Common.Utility;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Tools.Logging;
 using Briretec.Mos.Core.Transactions;
 
 namespace Briretec.Mos.Stores.DataConnectors.Addresses

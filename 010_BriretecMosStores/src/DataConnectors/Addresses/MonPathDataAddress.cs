@@ -111,16 +111,16 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
 		#region Public Methods
 		#region IMonDataAddressPrototype Members
 		[MonCallerAccess]
-		[MonPermission(MonTagPermissions.Write)]
+		[MonPermission(MonTagPermissions.UpdateTag)]
 		public string Path { get => _path; set => _path = value; }
 		[MonCallerAccess]
-		[MonPermission(MonTagPermissions.Write)]
+		[MonPermission(MonTagPermissions.UpdateTag)]
 		public string ValuePath { get => _valuePath; set => _valuePath = value; }
 		[MonCallerAccess]
-		[MonPermission(MonTagPermissions.Write)]
+		[MonPermission(MonTagPermissions.UpdateTag)]
 		public string StatusPath { get => _statusPath; set => _statusPath = value; }
 		[MonCallerAccess]
-		[MonPermission(MonTagPermissions.Write)]
+		[MonPermission(MonTagPermissions.UpdateTag)]
 		public string TimestampPath { get => _timestampPath; set => _timestampPath = value; }
 		public sealed override MonConnectorType ConnectorType =>
 			MonConnectorType.Rest;

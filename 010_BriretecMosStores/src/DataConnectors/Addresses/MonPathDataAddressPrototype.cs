@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Common.Validations;
-using Briretec.Common.Enumerations;
 using Briretec.Common.Utils;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataModel;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core;
-using Briretec.Mos.Core.DataModel.Publishing;
 using PostSharp.Patterns.Model;
 
 namespace Briretec.Mos.Stores.DataConnectors.Addresses

@@ -2,7 +2,6 @@ using Briretec.Common.Utils;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.DataAddress;
-using Briretec.Mos.Core.DataModel.Publishing;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Tags;

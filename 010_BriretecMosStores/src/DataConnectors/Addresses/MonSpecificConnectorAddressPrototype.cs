@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Briretec.Common.OM;
 using Briretec.Common.Utils;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataTypes;

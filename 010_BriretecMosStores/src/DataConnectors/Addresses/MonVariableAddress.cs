@@ -33,7 +33,7 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
         public const string DefaultIdent = "variable";
 
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.UpdateSettings)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         public string Ident
         {
             get => _ident;

@@ -6,7 +6,6 @@ using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Tags.Runtime;
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.DataTypes;
-using Briretec.Mos.Core.DataModel.Publishing;
 using Briretec.Mos.Core.Tags;
 using Briretec.Common.Utils;
 using Newtonsoft.Json;

@@ -6,7 +6,6 @@ namespace Briretec.Mos.Stores.DataConnectors.Runtime
     using Briretec.Mos.Core.Transactions;
     using Briretec.Mos.Core.Runtime;
     using Briretec.Mos.Core.Aspects;
-    using Briretec.Mos.Core.Diagnostics;
     
     
     /// <summary>

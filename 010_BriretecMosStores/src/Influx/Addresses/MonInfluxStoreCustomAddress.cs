@@ -14,7 +14,7 @@ namespace Briretec.Mos.Stores.Influx.Addresses
         /// Creates a new instance of the <see cref="MonInfluxStoreCustomAddress"/> class.
         /// </summary>
         /// <param name="context">The context.</param><param name="options">The options.</param>
-        protected MonInfluxStoreCustomAddress(IMonContext context, [CanBeNull] MonInstanceOptions options)
+        internal MonInfluxStoreCustomAddress(IMonContext context, [CanBeNull] MonInstanceOptions options)
             : base(context, options)
         {
         }

@@ -15,7 +15,7 @@ namespace Briretec.Mos.Stores.Influx.DataAddresses
         /// is allowed by the annotation.
         /// </summary>
         internal MonInfluxConnectorAddressTupleCollection(MonInfluxConnectorTagAddress owner, [CanBeNull] IEnumerable<MonInfluxConnectorTagAddressTuple>  items)
-            : base(owner, items, MonInternalCollectionKind.ReferenceCollection)
+            : base(owner, items, MonInternalCollectionKind.SimpleCollection)
         {
         }
     }

@@ -11,7 +11,6 @@ using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Stores.Connectors;
 using Briretec.Mos.Stores.Influx.Validation;
 using Briretec.Mos.Stores.Pgsql.DataAddresses;
-using Briretec.Mos.Stores.Security;
 
 namespace Briretec.Mos.Stores.Influx.DataAddresses
 {
@@ -87,7 +86,7 @@ namespace Briretec.Mos.Stores.Influx.DataAddresses
 
         /// <inheritdoc />
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.Detail)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         [MonInfluxConnectorDataTypeValidation]
         public override MonDataType DataType
         {

@@ -2,7 +2,6 @@ using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Resources;
 using Briretec.Mos.Stores.Common;
 using Briretec.Mos.Stores.Connectors;
 using Briretec.Mos.Stores.Metadata;

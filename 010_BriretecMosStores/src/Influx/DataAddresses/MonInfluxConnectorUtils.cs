@@ -19,7 +19,7 @@ namespace Briretec.Mos.Stores.Influx.DataAddresses
         public static MonInfluxConnectorTagAddressKey GetAddressKey(IMonCommonInfluxConnectorTagAddress address)
         {
             // Builds a key from the address's current tuples. The key constructor throws when the
-            // tuple sequence is null or empty, so an address with no tuples cannot produce a key.
+            // tuple sequence is null; an address with no tuples gives an empty key.
             return new MonInfluxConnectorTagAddressKey(address.GetTagAddressTuple());
         }
 

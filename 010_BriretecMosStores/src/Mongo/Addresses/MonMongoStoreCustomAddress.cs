@@ -14,6 +14,16 @@ namespace Briretec.Mos.Stores.Mongo.Addresses
 {
     public sealed partial class MonMongoStoreCustomAddress : MonMongoStoreAddress<MonMongoStoreCustomAddressPrototype>
     {
+        internal MonMongoStoreCustomAddress(Briretec.Mos.Core.IMonContext context, MonInstanceOptions options)
+            : base(context, options)
+        {
+        }
+
+        private MonMongoStoreCustomAddress(MonObjectStamp stamp)
+            : base(stamp)
+        {
+        }
+
         /// <summary>
         /// Fallback key used until one is assigned; the parameterless prototype starts from the
         /// same value, so both sides agree on the default.
@@ -28,7 +38,7 @@ namespace Briretec.Mos.Stores.Mongo.Addresses
 
         // Property Implementation
         [MonCallerAccess]
-        [MonPermission(MonTimeSeriesPermissions.Xml)]
+        [MonPermission(MonTimeSeriesPermissions.UpdateTimeSeries)]
         [DisplayName(KEY_PROPERTY_DISPLAY_NAME)]
         [MonBlankValidation(FieldName = KEY_PROPERTY_DISPLAY_NAME)]
         [MonNotBeginOrEndWithSpaceValidation(FieldName = KEY_PROPERTY_DISPLAY_NAME, Mode = MonNotBeginOrEndWithSpaceValidator.ValidationMode.EndsWithSpace)]

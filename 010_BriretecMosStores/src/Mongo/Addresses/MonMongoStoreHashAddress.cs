@@ -12,6 +12,16 @@ namespace Briretec.Mos.Stores.Mongo.Addresses
 {
     public sealed partial class MonMongoStoreHashAddress : MonMongoStoreAddress<MonMongoStoreHashAddressPrototype>
     {
+        internal MonMongoStoreHashAddress(Briretec.Mos.Core.IMonContext context, MonInstanceOptions options)
+            : base(context, options)
+        {
+        }
+
+        private MonMongoStoreHashAddress(MonObjectStamp stamp)
+            : base(stamp)
+        {
+        }
+
         /// <summary>
         /// Shown instead of a key because the location is hash-derived, not user-set.
         /// </summary>

@@ -1,6 +1,5 @@
 namespace Briretec.Mos.Stores.MsSql.Validation
 {
-    using Briretec.Common.CodeContracts;
     using Briretec.Mos.Core.Validation;
 
     /// <summary>

@@ -4,7 +4,7 @@ namespace Briretec.Mos.Stores.MsSql.Validation
     using Briretec.Mos.Core.Validation;
 
     /// <summary>
-    /// Allows every SSL verification mode except Custom and Default.
+    /// Allows every SSL verification mode except CustomCa and CertificateThumbprint.
     /// </summary>
     public sealed class MonMsSqlSslVerificationModeValidator
         : MonPropertyValidator<IMonCommonMsSqlStoreProvider, MonSslVerificationMode>
@@ -12,8 +12,8 @@ namespace Briretec.Mos.Stores.MsSql.Validation
         protected override void ValidateTypedValueCore(IMonCommonMsSqlStoreProvider owner, MonSslVerificationMode newValue)
         {
             // An exception here rejects the new value before it is assigned.
-            if (newValue == MonSslVerificationMode.Custom ||
-                newValue == MonSslVerificationMode.Default)
+            if (newValue == MonSslVerificationMode.CustomCa ||
+                newValue == MonSslVerificationMode.CertificateThumbprint)
             {
                 throw new System.ArgumentException("Ssl verification mode is not supported");
             }

@@ -1,15 +1,9 @@
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.Logging;
-using Briretec.Mos.Core.Metadata.Jobs;
-using Briretec.Mos.Core.Metadata.Variables;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.References;
 using Briretec.Mos.Core.Runtime;
-using Briretec.Mos.Core.Serializers;
 using Briretec.Mos.Core.StoreAddresses;
 using Briretec.Mos.Core.TimeSeries;
-using Briretec.Mos.Core.TimeSeries.Metadata.Job;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Validation;
 using Briretec.Mos.Stores.Common.Addresses;
@@ -27,7 +21,7 @@ namespace Briretec.Mos.Stores.MySql.TsAddresses
     : MonTimeSeriesDbStoreCustomAddress<MonMySqlStoreCustomAddressPrototype>,
       IMonMySqlStoreAddress
   {
-    protected MonMySqlStoreCustomAddress(
+    internal MonMySqlStoreCustomAddress(
       IMonContext context,
       MonInstanceOptions options
       )

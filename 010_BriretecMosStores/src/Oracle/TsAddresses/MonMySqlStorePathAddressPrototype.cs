@@ -2,20 +2,13 @@ using System;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
-using Briretec.Mos.Aspects;
-using Briretec.Mos.Common;
-using Briretec.Mos.Common.DataTypes;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.Events;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.Metadata;
-using Briretec.Mos.Core.Metadata.InfoProviders;
-using Briretec.Mos.Core.Metadata.Variables;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.Collections;
 using Briretec.Mos.Core.Permissions;
-using Briretec.Mos.Core.References;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Runtime.History;
 using Briretec.Mos.Core.Stores;
@@ -30,7 +23,6 @@ using Briretec.Mos.Stores.Metadata;
 using Briretec.Mos.Stores.MySql;
 using Briretec.Mos.Stores.MySql.TsAddresses;
 using Briretec.Mos.Stores.StandardSql;
-using Briretec.Mos.Stores.StandardSql.Query;
 using Newtonsoft.Json;
 using PostSharp.Aspects;
 using PostSharp.Aspects.Configuration;
@@ -39,7 +31,7 @@ using PostSharp.Extensibility;
 
 namespace Briretec.Mos.Stores.Oracle.TsAddresses
 {
-  public sealed class MonOracleStorePathAddressPrototype
+  public sealed partial class MonOracleStorePathAddressPrototype
     : MonTimeSeriesDbStorePathAddressPrototype<MonOracleStorePathAddress>,
       IMonOracleAddressPrototype
   {
@@ -51,54 +43,6 @@ namespace Briretec.Mos.Stores.Oracle.TsAddresses
         settings
       )
     {
-    }
-
-
-    internal MonOracleStorePathAddressPrototype(
-      MonOracleStorePathAddress original,
-      MonPrototypeSettings settings
-      )
-      : base(
-        original,
-        settings
-      )
-    {
-    }
-
-
-    [JsonConstructor]
-    private MonOracleStorePathAddressPrototype(
-      IMonObjectPrototype [] childPrototypes,
-      MonPrototypeSettings settings
-      )
-      : base(
-        childPrototypes,
-        settings
-      )
-    {
-    }
-
-
-    /// <summary>
-    /// Builds the address and attaches it to the owning series in one step, so the returned object
-    /// is already the series' store address.
-    /// </summary>
-    protected override MonOracleStorePathAddress CreateObject(
-      MonTimeSeries owner,
-      MonSingleId newId,
-      MonInstanceOptions options
-      )
-    {
-      var newObject = new MonOracleStorePathAddress(
-        owner.Context,
-        options
-      );
-
-      // Registers the new address on the series before it is returned; callers must not set it a
-      // second time.
-      owner.SetStoreAddressCore(newObject);
-
-      return newObject;
     }
   }
 }
@@ -216,7 +160,7 @@ namespace Briretec.Mos.Stores.MySql
     /// class. Values must exceed 1 and stay within MAX_SAMPLES.
     /// </summary>
     [MonCallerAccess( IsAllowed = true )]
-    [MonPermission( MonStorePermissions.Write )]
+    [MonPermission( MonStorePermissions.UpdateStore )]
     [DisplayName( "Series per Request" )]
     [MonIntGreaterThanValidation( FieldName = "Series per Request", Second = 1L )]
     [
@@ -240,7 +184,7 @@ namespace Briretec.Mos.Stores.MySql
     /// needs store write permission.
     /// </summary>
     [MonCallerAccess( IsAllowed = true )]
-    [MonPermission( MonStorePermissions.Write )]
+    [MonPermission( MonStorePermissions.UpdateStore )]
     [DisplayName( "Samples per Request" )]
     [MonIntGreaterThanValidation( FieldName = "Samples per Request", Second = 1L )]
     [

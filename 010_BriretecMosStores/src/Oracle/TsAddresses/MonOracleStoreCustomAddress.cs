@@ -11,6 +11,16 @@ namespace Briretec.Mos.Stores.Oracle.TsAddresses
         : MonTimeSeriesDbStoreCustomAddress<MonOracleStoreCustomAddressPrototype>
         , IMonOracleAddress
     {
+        internal MonOracleStoreCustomAddress(Briretec.Mos.Core.IMonContext context, MonInstanceOptions options)
+            : base(context, options)
+        {
+        }
+
+        private MonOracleStoreCustomAddress(MonObjectStamp stamp)
+            : base(stamp)
+        {
+        }
+
         /// <summary>
         /// Returns an editable copy of this address that can recreate it later.
         /// </summary>

@@ -1,5 +1,6 @@
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.ObjectModel;
+using TimeSeries = Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Stores.Common.Addresses;
 using Newtonsoft.Json;
 using PostSharp.Patterns.Model;

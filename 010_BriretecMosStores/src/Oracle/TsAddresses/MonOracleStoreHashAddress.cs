@@ -10,7 +10,17 @@ namespace Briretec.Mos.Stores.Oracle.TsAddresses
     public sealed partial class MonOracleStoreHashAddress 
         : MonTimeSeriesDbHashAddress<MonOracleStoreHashAddressPrototype>
         , IMonOracleAddress
-    {   
+    {
+        internal MonOracleStoreHashAddress(Briretec.Mos.Core.IMonContext context, MonInstanceOptions options)
+            : base(context, options)
+        {
+        }
+
+        private MonOracleStoreHashAddress(MonObjectStamp stamp)
+            : base(stamp)
+        {
+        }
+   
         /// <summary>
         /// Returns an editable copy of this hash address that can recreate it later.
         /// </summary>

@@ -11,6 +11,16 @@ namespace Briretec.Mos.Stores.Oracle.TsAddresses
         : MonTimeSeriesDbStorePathAddress<MonOracleStorePathAddressPrototype>
         , IMonOracleAddress
     {
+        internal MonOracleStorePathAddress(Briretec.Mos.Core.IMonContext context, MonInstanceOptions options)
+            : base(context, options)
+        {
+        }
+
+        private MonOracleStorePathAddress(MonObjectStamp stamp)
+            : base(stamp)
+        {
+        }
+
         /// <summary>
         /// Returns an editable copy of this path address that can recreate it later.
         /// </summary>

@@ -1,5 +1,6 @@
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.ObjectModel;
+using TimeSeries = Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Stores.Common.Addresses;
 using Newtonsoft.Json;
 using PostSharp.Patterns.Model;
@@ -11,16 +12,10 @@ namespace Briretec.Mos.Stores.Oracle.TsAddresses
     /// series.
     /// </summary>
     [Publish]
-    public sealed class MonOracleStorePathAddressPrototype
+    public sealed partial class MonOracleStorePathAddressPrototype
         : MonTimeSeriesDbStorePathAddressPrototype<MonOracleStorePathAddress>
         , IMonOracleAddressPrototype
     {
-        public MonOracleStorePathAddressPrototype(
-            MonPrototypeSettings settings)
-            : base(settings)
-        {
-        }
-
         /// <summary>
         /// Captures the state of an existing path address through the base class.
         /// </summary>

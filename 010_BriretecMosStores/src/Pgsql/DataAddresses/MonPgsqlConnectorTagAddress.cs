@@ -26,7 +26,7 @@ namespace Briretec.Mos.Stores.Pgsql.DataAddresses
 
 
 
-        protected MonPgsqlConnectorTagAddress(IMonContext context, MonDataType dataType, MonInstanceOptions options)
+        internal MonPgsqlConnectorTagAddress(IMonContext context, MonDataType dataType, MonInstanceOptions options)
             : base(context, dataType, options)
         {
         }
@@ -80,7 +80,7 @@ namespace Briretec.Mos.Stores.Pgsql.DataAddresses
         /// validation aspects; the accessors just pass the value through to the base.
         /// </summary>
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.ReadTag)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         [MonInfluxConnectorDataTypeValidation]
         public override MonDataType DataType
         {

@@ -11,7 +11,7 @@ namespace Briretec.Mos.Stores.Pgsql.DataAddresses
     /// </summary>
     public sealed class MonPgsqlConnectorTagAddressTuple : MonDatabaseConnectorTagAddressTuple<MonPgsqlConnectorTagAddress, MonPgsqlConnectorTagAddressTuplePrototype>, IMonPgsqlConnectorTagAddressTuple, IMonCommonPgsqlConnectorTagAddressTuple
     {
-        private MonPgsqlConnectorTagAddressTuple(IMonContext context, MonUidId id, MonInstanceOptions options)
+        internal MonPgsqlConnectorTagAddressTuple(IMonContext context, MonUidId id, MonInstanceOptions options)
             : base(context, id, options)
         {
         }

@@ -9,6 +9,16 @@ namespace Briretec.Mos.Stores.Pgsql.TsAddresses
 	/// </summary>
 	public sealed class MonPgsqlStoreCustomAddress : MonTimeSeriesDbStoreCustomAddress<MonPgsqlStoreCustomAddressPrototype>, IMonPgsqlStoreAddress
 	{
+		internal MonPgsqlStoreCustomAddress(Briretec.Mos.Core.IMonContext context, MonInstanceOptions options)
+		    : base(context, options)
+		{
+		}
+
+		private MonPgsqlStoreCustomAddress(MonObjectStamp stamp)
+		    : base(stamp)
+		{
+		}
+
 		public override MonPgsqlStoreCustomAddressPrototype GetKnownPrototype(MonPrototypeSettings settings)
 		{
 			// Each call builds a new prototype from the current state of this address.

@@ -6,7 +6,7 @@ using System;
 
 namespace Briretec.Mos.Stores.Pgsql.TsAddresses
 {
-    public sealed class MonPgsqlStorePathAddressPrototype :
+    public sealed partial class MonPgsqlStorePathAddressPrototype :
         MonTimeSeriesDbStorePathAddressPrototype<MonPgsqlStorePathAddress>, IMonPgsqlStoreAddressPrototype
     {
         #region .  Ctors .

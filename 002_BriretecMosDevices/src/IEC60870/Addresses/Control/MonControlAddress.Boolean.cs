@@ -1,3 +1,5 @@
+using Briretec.Mos.Core;
+using Briretec.Common.Utils;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
@@ -21,7 +23,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Control
             return new MonBooleanControlAddressPrototype(this, settings);
         }
 
-        private MonBooleanControlAddress() : base() { }
+        internal MonBooleanControlAddress(IMonContext context, MonInstanceOptions options) : base(context, MonDataType.Boolean, options) { }
         private MonBooleanControlAddress(MonObjectStamp stamp, MonDataType dataType)
             : base(stamp, dataType) { }
     }

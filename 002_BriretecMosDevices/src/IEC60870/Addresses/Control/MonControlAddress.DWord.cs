@@ -1,3 +1,5 @@
+using Briretec.Mos.Core;
+using Briretec.Common.Utils;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
@@ -20,7 +22,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Control
             return new MonDWordControlAddressPrototype(this, settings);
         }
 
-        private MonDWordControlAddress() : base() { }
+        internal MonDWordControlAddress(IMonContext context, MonInstanceOptions options) : base(context, MonDataType.DWord, options) { }
         private MonDWordControlAddress(MonObjectStamp stamp, MonDataType dataType)
             : base(stamp, dataType) { }
     }

@@ -1,3 +1,4 @@
+using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
@@ -19,7 +20,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Control
             return new MonFloatControlAddressPrototype(this, settings);
         }
 
-        private MonFloatControlAddress() : base() { }
+        internal MonFloatControlAddress(IMonContext context, MonInstanceOptions options) : base(context, MonDataType.Float, options) { }
         private MonFloatControlAddress(MonObjectStamp stamp, MonDataType dataType)
             : base(stamp, dataType) { }
     }

@@ -1,3 +1,5 @@
+using Briretec.Mos.Core;
+using Briretec.Common.Utils;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
@@ -20,7 +22,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Control
             return new MonShortControlAddressPrototype(this, settings);
         }
 
-        private MonShortControlAddress() : base() { }
+        internal MonShortControlAddress(IMonContext context, MonInstanceOptions options) : base(context, MonDataType.Int, options) { }
         private MonShortControlAddress(MonObjectStamp stamp, MonDataType dataType)
             : base(stamp, dataType) { }
     }

@@ -6,9 +6,7 @@ using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Devices.IEC60870.Validation;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataAddress;
-using Briretec.Mos.Core.DataModel.RuntimeCopy;
 using Briretec.Mos.Core.DataTypes;
-using Briretec.Mos.Core.Extension;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Transactions;
 
@@ -98,7 +96,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Control
         /// Get and set the IEC 60870 ASDU Type ID
         /// </summary>
         [Briretec.Mos.Core.Transactions.MonCallerAccess]
-        [Briretec.Mos.Core.Infrastructure.MonPermission(Mos.Core.Permissions.MonTagPermissions.ModifyBasicAttribute)]
+        [Briretec.Mos.Core.Infrastructure.MonPermission(Mos.Core.Permissions.MonTagPermissions.UpdateTag)]
         [DisplayName(ASDUTYPE_DISPLAY_NAME)]
         [MonControlASDUTypeIdValidation]
         public MonControlASDUType ASDUType
@@ -133,7 +131,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Control
         /// Get and set the IEC 60870 Option
         /// </summary>
         [Briretec.Mos.Core.Transactions.MonCallerAccess]
-        [Briretec.Mos.Core.Infrastructure.MonPermission(Mos.Core.Permissions.MonTagPermissions.ModifyBasicAttribute)]
+        [Briretec.Mos.Core.Infrastructure.MonPermission(Mos.Core.Permissions.MonTagPermissions.UpdateTag)]
         [DisplayName(PROPERTY_DISPLAY_NAME)]
         [MonControlASDUPropertyValidation]
         public MonControlASDUOption Option
@@ -156,7 +154,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Control
         /// Get and set the IEC 60870 Sub-Option
         /// </summary>
         [Briretec.Mos.Core.Transactions.MonCallerAccess]
-        [Briretec.Mos.Core.Infrastructure.MonPermission(Mos.Core.Permissions.MonTagPermissions.ModifyBasicAttribute)]
+        [Briretec.Mos.Core.Infrastructure.MonPermission(Mos.Core.Permissions.MonTagPermissions.UpdateTag)]
         [DisplayName(SUBPROPERTY_DISPLAY_NAME)]
         [MonControlASDUSubPropertyValidation]
         public MonControlASDUSubOption SubOption
@@ -180,7 +178,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Control
         /// Flag to indicate if Timestamp should be used
         /// </summary>
         [Briretec.Mos.Core.Transactions.MonCallerAccess]
-        [Briretec.Mos.Core.Infrastructure.MonPermission(Mos.Core.Permissions.MonTagPermissions.ModifyBasicAttribute)]
+        [Briretec.Mos.Core.Infrastructure.MonPermission(Mos.Core.Permissions.MonTagPermissions.UpdateTag)]
         [DisplayName(USE_TIMESTAMP_DISPLAY_NAME)]
         public bool UseTimestamp
         {

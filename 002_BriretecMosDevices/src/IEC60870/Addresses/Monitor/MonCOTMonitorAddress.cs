@@ -2,6 +2,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor
 {
 #region Usings
 
+using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
 #endregion
@@ -16,6 +17,15 @@ public sealed class MonCOTMonitorAddress : MonMonitorDataAddress<MonCOTMonitorAd
     {
         // Each call returns a new prototype tied to this address and the given settings.
         return new MonCOTMonitorAddressPrototype(this, settings);
+    }
+
+    /// <summary>
+    /// Creates the address with its data type and ASDU type by default; the prototype then sets
+    /// the values it carries.
+    /// </summary>
+    internal MonCOTMonitorAddress(IMonContext context, MonInstanceOptions options)
+        : base(context, MonDataType.Word, MonMonitorASDUType.M_SP, options)
+    {
     }
 
     //--Protected Constructors--------------------------------------

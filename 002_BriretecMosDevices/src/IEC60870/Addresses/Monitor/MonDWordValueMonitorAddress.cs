@@ -1,3 +1,4 @@
+using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
 
@@ -12,6 +13,15 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor
         public override MonDWordValueMonitorAddressPrototype GetKnownPrototype(MonPrototypeSettings settings)
         {
             return new MonDWordValueMonitorAddressPrototype(this, settings);
+        }
+
+        /// <summary>
+        /// Creates the address with its data type and ASDU type by default; the prototype then sets
+        /// the values it carries.
+        /// </summary>
+        internal MonDWordValueMonitorAddress(IMonContext context, MonInstanceOptions options)
+            : base(context, MonDataType.DWord, MonMonitorASDUType.M_BO, options)
+        {
         }
 
         /// <summary>

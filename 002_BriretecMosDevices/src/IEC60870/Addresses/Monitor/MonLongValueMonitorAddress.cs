@@ -4,6 +4,7 @@ using Briretec.Common.Utils;
 using Briretec.Mos.Compiler;
 #endif
 using Briretec.Mos.Core.Aspects;
+using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Tags;
@@ -29,6 +30,15 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor
         /// Конструктор для создания адреса на основе описания
         /// </summary>
         [JsonConstructor]
+        /// <summary>
+        /// Creates the address with its data type and ASDU type by default; the prototype then sets
+        /// the values it carries.
+        /// </summary>
+        internal MonLongValueMonitorAddress(IMonContext context, MonInstanceOptions options)
+            : base(context, MonDataType.Long, MonMonitorASDUType.M_IT, options)
+        {
+        }
+
         protected MonLongValueMonitorAddress(MonObjectStamp stamp, MonDataType dataType, MonMonitorASDUType typeId) : base(stamp, dataType, typeId)
         {
         }

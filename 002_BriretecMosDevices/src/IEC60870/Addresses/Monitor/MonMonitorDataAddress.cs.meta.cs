@@ -95,7 +95,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor
         /// <inheritdoc />
         #region >>>>>>>>>>> ASPECT >>>>>>>>>>> 
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.Edit)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         #endregion <<<<<<<<<<< ASPECT <<<<<<<<<<<
         [DisplayName(ASDUTYPE_DISPLAY_NAME)]
         [MonASDUTypeIdValidation]
@@ -116,7 +116,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor
         /// <inheritdoc />
         #region >>>>>>>>>>> ASPECT >>>>>>>>>>> 
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.Edit)]
+        [MonPermission(MonTagPermissions.UpdateTag)]
         #endregion <<<<<<<<<<< ASPECT <<<<<<<<<<<
         [DisplayName(READ_MODE_DISPLAY_NAME)]
         [MonASDUReadModeValidation]

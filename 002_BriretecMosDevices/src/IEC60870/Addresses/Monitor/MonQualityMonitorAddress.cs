@@ -2,6 +2,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor
 {
 #region Usings
 
+using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
 #endregion
@@ -16,6 +17,15 @@ public sealed class MonQualityMonitorAddress : MonMonitorDataAddress<MonQualityM
     {
         // Each call returns a new prototype tied to this address and the given settings.
         return new MonQualityMonitorAddressPrototype(this, settings);
+    }
+
+    /// <summary>
+    /// Creates the address with its data type and ASDU type by default; the prototype then sets
+    /// the values it carries.
+    /// </summary>
+    internal MonQualityMonitorAddress(IMonContext context, MonInstanceOptions options)
+        : base(context, MonDataType.Byte, MonMonitorASDUType.M_SP, options)
+    {
     }
 
     //--Protected Constructors--------------------------------------

@@ -1,4 +1,5 @@
 using Briretec.Mos.Core.Aspects;
+using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
 using PostSharp.Extensibility;
@@ -10,6 +11,15 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor
     /// </summary>
     public sealed class MonSQMonitorAddress : MonMonitorDataAddress<MonSQMonitorAddressPrototype>
     {
+        /// <summary>
+        /// Creates the address with its data type and ASDU type by default; the prototype then sets
+        /// the values it carries.
+        /// </summary>
+        internal MonSQMonitorAddress(IMonContext context, MonInstanceOptions options)
+            : base(context, MonDataType.Int, MonMonitorASDUType.M_IT, options)
+        {
+        }
+
         internal MonSQMonitorAddress(MonObjectStamp stamp, MonDataType dataType) : base(stamp, dataType)
         {
         }

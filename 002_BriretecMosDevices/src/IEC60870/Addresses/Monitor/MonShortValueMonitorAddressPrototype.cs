@@ -1,5 +1,4 @@
 using System;
-using Briretec.Common.ComponentModel;
 using Briretec.Common.Utils;
 #if server
 using Briretec.Mos.Compiler;

@@ -2,6 +2,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor
 {
 #region Usings
 
+using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
 #endregion
@@ -16,6 +17,15 @@ public sealed class MonTimestampMonitorAddress : MonMonitorDataAddress<MonTimest
     {
         // Each call builds a separate prototype from this address and the given settings.
         return new MonTimestampMonitorAddressPrototype(this, settings);
+    }
+
+    /// <summary>
+    /// Creates the address with its data type and ASDU type by default; the prototype then sets
+    /// the values it carries.
+    /// </summary>
+    internal MonTimestampMonitorAddress(IMonContext context, MonInstanceOptions options)
+        : base(context, MonDataType.DateTime, MonMonitorASDUType.M_SP, options)
+    {
     }
 
     //--Protected Constructors--------------------------------------

@@ -2,6 +2,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor
 {
 #region Usings
 
+using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
 #endregion
@@ -16,6 +17,15 @@ public sealed class MonTransientMonitorAddress : MonMonitorDataAddress<MonTransi
     {
         // Each call builds a separate prototype from this address and the given settings.
         return new MonTransientMonitorAddressPrototype(this, settings);
+    }
+
+    /// <summary>
+    /// Creates the address with its data type and ASDU type by default; the prototype then sets
+    /// the values it carries.
+    /// </summary>
+    internal MonTransientMonitorAddress(IMonContext context, MonInstanceOptions options)
+        : base(context, MonDataType.Boolean, MonMonitorASDUType.M_ST, options)
+    {
     }
 
     //--Protected Constructors--------------------------------------

@@ -1,10 +1,9 @@
 using System;
 
 using Briretec.Mos.Core;
-using Briretec.Mos.Core.CodeGeneration;
+using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Serialization;
 using Briretec.Mos.Core.Tags;
 using Briretec.Common;
 using Briretec.Common.Utils;

@@ -3,23 +3,17 @@ using System.ComponentModel;
 
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Aspects;
-using Briretec.Mos.Core.Collections.Immutable;
-using Briretec.Mos.Core.Configuration;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataModel.Buffer;
 using Briretec.Mos.Core.DataTypes;
-using Briretec.Mos.Core.Diagnostics;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ObjectModel.References;
 using Briretec.Mos.Core.Permissions;
-using Briretec.Mos.Core.Serialization;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Tags.Runtime;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Common;
-using Briretec.Common.Json;
-using Briretec.Common.Logging;
 using Briretec.Common.Utils;
 
 using Newtonsoft.Json;
@@ -76,10 +70,10 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor
         private bool _spontTransmission = DEFAULT_USE_SPORADIC_TRANSMISSION;
 
         /// <summary>
-        /// Writing the flag requires the Download permission on the tag.
+        /// Writing the flag requires the Update Tag permission.
         /// </summary>
         [MonCallerAccess]
-        [MonPermission(MonTagPermissions.Download), DisplayName("Spontaneous transmission")]
+        [MonPermission(MonTagPermissions.UpdateTag), DisplayName("Spontaneous transmission")]
         public bool SpontTransmission
         {
             get { return _spontTransmission; } set { _spontTransmission = value; }

@@ -1,6 +1,5 @@
 using Briretec.Common.Utils;
 using Briretec.Mos.Core.DataAddress;
-using Briretec.Mos.Core.Models;
 using PostSharp.Extensibility;
 
 namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor

@@ -1,0 +1,23 @@
+using Briretec.Mos.Core.Validation;
+
+namespace Briretec.Mos.Devices.Snmp.Validation
+{
+    public class MonSnmpTrapVersionValidationAttribute : MonPropertyValidationAttribute
+    {
+        public MonSnmpTrapVersionValidationAttribute() : base(typeof(MonSnmpTrapVersionValidator))
+        {
+        }
+
+        /// <summary>
+        /// Each validator created by this attribute receives the attribute's field name, so error
+        /// messages name the right property.
+        /// </summary>
+        public override MonPropertyValidatorBase CreateValidatorInstance()
+        {
+            return new MonSnmpTrapVersionValidator()
+            {
+                FieldName = FieldName
+            };
+        }
+    }
+}

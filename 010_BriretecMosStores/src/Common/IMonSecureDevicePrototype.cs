@@ -1,0 +1,11 @@
+using Briretec.Mos.Core.Devices;
+
+namespace Briretec.Mos.Stores.Common
+{
+    /// <summary>
+    /// The prototype of a secure device.
+    /// </summary>
+    public interface IMonSecureDevicePrototype : IMonCapacityDevicePrototype, IMonCommonSecureDevice
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Briretec.Mos.Stores.Common;
+
+namespace Briretec.Mos.Stores.Connectors
+{
+    /// <summary>
+    /// The prototype of a database connector.
+    /// </summary>
+    public interface IMonDataBaseConnectorPrototype : IMonSecurityDevicePrototype, IMonCommonDatabaseConnector
+    {
+    }
+}

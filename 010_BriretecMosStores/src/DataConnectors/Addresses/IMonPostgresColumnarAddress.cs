@@ -1,0 +1,9 @@
+namespace Briretec.Mos.Stores.DataConnectors.Addresses
+{
+    /// <summary>
+    /// A columnar address of a PostgreSQL connector.
+    /// </summary>
+    public interface IMonPostgresColumnarAddress : IMonColumnarAddress
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using Briretec.Mos.Core.Devices;
+using Briretec.Mos.Core.Devices.SubDevice;
+
+namespace Briretec.Mos.Stores.DataConnectors
+{
+    /// <summary>
+    /// A requester: the sub-device of a connector channel that reads and writes one query or endpoint.
+    /// </summary>
+    public interface IMonAbstractRequester : IMonCapacityDevice, IMonSubDevice, IMonCommonAbstractRequester
+    {
+        /// <summary>
+        /// Requesters of a higher priority are served first.
+        /// </summary>
+        int Priority { get; set; }
+    }
+}

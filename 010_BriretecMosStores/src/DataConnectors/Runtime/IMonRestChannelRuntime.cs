@@ -1,0 +1,11 @@
+using Briretec.Mos.Core.Devices.Runtime;
+
+namespace Briretec.Mos.Stores.DataConnectors.Runtime
+{
+    /// <summary>
+    /// The runtime of a REST channel, made by the runtime factory.
+    /// </summary>
+    public interface IMonRestChannelRuntime : IMonRuntimeDeviceBase
+    {
+    }
+}

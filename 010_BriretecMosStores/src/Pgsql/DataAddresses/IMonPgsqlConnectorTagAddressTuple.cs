@@ -1,0 +1,11 @@
+using Briretec.Mos.Stores.Connectors;
+
+namespace Briretec.Mos.Stores.Pgsql.DataAddresses
+{
+    /// <summary>
+    /// One tag pair of a PostgreSQL connector address.
+    /// </summary>
+    public interface IMonPgsqlConnectorTagAddressTuple : IMonDatabaseConnectorTagAddressTuple, IMonCommonPgsqlConnectorTagAddressTuple
+    {
+    }
+}
