@@ -87,6 +87,23 @@ namespace Briretec.Mos.Tests.License
         }
 
         [Fact]
+        public void RuleThatThrowsCountsAsFailed()
+        {
+            using var manager = new MonLicenseManager();
+            var messages = Collect(manager);
+            MonFeatureRules rules = MonFeatureRules.Parse("Tags = '[Tags] % [Devices] < 5', Priority = 'Type-1'");
+            using var statistics = new MonFeatureStatistics(manager, "modbus", "Modbus Connectivity", true, DateTime.MaxValue, rules);
+
+            statistics.Increment(MonFeatureRules.TagsKey);
+            statistics.CheckAvailability(MonFeatureRules.TagsKey, null);
+
+            Assert.True(statistics.IsStarted);
+            Assert.Equal(2, messages.Count);
+            Assert.StartsWith("Failed to evaluate licensing rule (Feature = modbus, Key = Tags, Rule = [Tags] % [Devices] < 5).", messages[0]);
+            Assert.StartsWith("The demo timer for 'Modbus Connectivity' has been started.", messages[1]);
+        }
+
+        [Fact]
         public void ExpiredTrialStopsTheFeature()
         {
             using var manager = new MonLicenseManager();
