@@ -2,19 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ReactiveUI;
-using Briretec.Mos.Administrator.Resources;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Exceptions;
 using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Stores.Expressions;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Stores.DataConnectors;
 using Briretec.Mos.Stores.DataConnectors.Addresses;
 using Briretec.Mos.Stores.Metadata;
-using Briretec.Mos.Stores.Stores.Ast;
-using Briretec.Mos.Stores.Stores.MonQLs;
-using Briretec.Mos.Stores.Utils;
 
 namespace Briretec.Mos.Administrator.Mvvm.Tags.Addresses.Model
 {

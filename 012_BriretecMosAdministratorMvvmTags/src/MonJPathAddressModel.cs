@@ -16,8 +16,8 @@ namespace Briretec.Mos.Administrator.Mvvm.Tags.Addresses.Model
         }
 
         /// <summary>
-        /// Fixed at JsonPath, so GetAddress on this model always yields a JSON path prototype.
+        /// Fixed at JPath, so GetAddress on this model always yields a JSON path prototype.
         /// </summary>
-        public override MonPathAddressType PathType { get; } = MonPathAddressType.JsonPath;
+        public override MonPathAddressType PathType { get; } = MonPathAddressType.JPath;
     }
 }

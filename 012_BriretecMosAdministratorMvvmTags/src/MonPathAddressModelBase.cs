@@ -1,5 +1,6 @@
 using Briretec.Mos.Core.Aspects;
 using Briretec.Mos.Core.Metadata;
+using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Stores.DataConnectors.Addresses;
 using Briretec.Mos.Stores.Metadata;
 using ReactiveUI;
@@ -50,11 +51,11 @@ namespace Briretec.Mos.Administrator.Mvvm.Tags.Addresses.Model
             IMonPathDataAddressPrototype address;
             switch (PathType)
             {
-                case MonPathAddressType.XmlPath:
-                    address = new MonXmlPathDataAddressPrototype();
+                case MonPathAddressType.XPath:
+                    address = new MonXmlPathDataAddressPrototype(null, MonPrototypeSettings.Deep, DataType);
                     break;
-                case MonPathAddressType.JsonPath:
-                    address = new MonJsonPathDataAddressPrototype();
+                case MonPathAddressType.JPath:
+                    address = new MonJsonPathDataAddressPrototype(null, MonPrototypeSettings.Deep, DataType);
                     break;
                 // Any path type other than XML or JSON has no prototype, so it throws instead of
                 // returning a partly filled address.
@@ -81,7 +82,7 @@ namespace Briretec.Mos.Administrator.Mvvm.Tags.Addresses.Model
         {
             get => _path;
             // Raises a change notification only when the new value differs from the stored one.
-            set => this.RaiseAndSetIfChanged(ref _path, value);
+            set => MonSetterValidation.Set(this, value, () => this.RaiseAndSetIfChanged(ref _path, value));
         }
 
         /// <summary>
@@ -92,7 +93,7 @@ namespace Briretec.Mos.Administrator.Mvvm.Tags.Addresses.Model
         {
             get => _valuePath;
             // Same rule as Path: an unchanged value raises no notification.
-            set => this.RaiseAndSetIfChanged(ref _valuePath, value);
+            set => MonSetterValidation.Set(this, value, () => this.RaiseAndSetIfChanged(ref _valuePath, value));
         }
 
         /// <summary>
@@ -102,7 +103,7 @@ namespace Briretec.Mos.Administrator.Mvvm.Tags.Addresses.Model
         public string StatusPath
         {
             get => _statusPath;
-            set => this.RaiseAndSetIfChanged(ref _statusPath, value);
+            set => MonSetterValidation.Set(this, value, () => this.RaiseAndSetIfChanged(ref _statusPath, value));
         }
 
         /// <summary>
@@ -112,7 +113,7 @@ namespace Briretec.Mos.Administrator.Mvvm.Tags.Addresses.Model
         public string TimestampPath
         {
             get => _timestampPath;
-            set => this.RaiseAndSetIfChanged(ref _timestampPath, value);
+            set => MonSetterValidation.Set(this, value, () => this.RaiseAndSetIfChanged(ref _timestampPath, value));
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using ReactiveUI;
 using Briretec.Mos.Core.Metadata;
+using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Stores.DataConnectors.Addresses;
 using Briretec.Mos.Stores.Metadata;
 
@@ -9,8 +10,8 @@ namespace Briretec.Mos.Administrator.Mvvm.Tags.Addresses.Model
     /// <summary>
     ///     Base Address Model for Connectors that provide a DataAddress
     /// </summary>
-    [MonObjectMetadata(typeof(MonConnectorMetadata), nameof(VariableAddressProperties),
-        nameof(VariableAddressPropertiesOrder))]
+    [MonObjectMetadata(typeof(MonConnectorMetadata), nameof(MonConnectorMetadata.VariableAddressProperties),
+        nameof(MonConnectorMetadata.VariableAddressPropertiesOrder))]
     public class MonVariableAddressModel : MonSpecificConnectorAddressModel, IMonCommonVariableAddress
     {
         public MonVariableAddressModel(IMonVariableAddressPrototype source) : base(source)

@@ -16,8 +16,8 @@ namespace Briretec.Mos.Administrator.Mvvm.Tags.Addresses.Model
         }
 
         /// <summary>
-        /// Fixed at XmlPath, so GetAddress on this model always yields an XML path prototype.
+        /// Fixed at XPath, so GetAddress on this model always yields an XML path prototype.
         /// </summary>
-        public override MonPathAddressType PathType { get; } = MonPathAddressType.XmlPath;
+        public override MonPathAddressType PathType { get; } = MonPathAddressType.XPath;
     }
 }
