@@ -290,7 +290,7 @@ namespace Briretec.Mos.Client
             // Hidden transactions are left out both of the ids sent to the server and of the local
             // comparison.
             var ownTransactions = ChangeTracker.UndoStack.Reverse().Concat(ChangeTracker.RedoStack).Where(x => !x.Settings.Hide).ToArray();
-            var req = new MonGetChangeLogActionRequest(recordId.Value, GetUid(), MonChangeLogRequestMode.DifferenceWithServer,
+            var req = new MonGetChangeLogActionRequest(recordId.Value, GetUid(), MonChangeLogRequestMode.Lightweight,
                 ownTransactions.Select(x => x.Descriptor.TransactionId).ToArray());
             var resp = proxy.GetChangeLog(req);
 
@@ -354,10 +354,10 @@ namespace Briretec.Mos.Client
                 }
                 catch (Exception x)
                 {
-                    // ObsoleteData means the server can no longer supply a difference from the
-                    // stored record. The client logs a warning and falls back to a full reload.
+                    // TransactionWithUidNotFound means the server can no longer supply a difference
+                    // from the stored record. The client logs a warning and falls back to a full reload.
                     // Any other error leaves the client disconnected.
-                    if (x is MonMajorErrorException exception && exception.ErrorType == MonMajorErrorType.ObsoleteData)
+                    if (x is MonMajorErrorException exception && exception.ErrorType == MonMajorErrorType.TransactionWithUidNotFound)
                     {
                         Log(this, x.Message, MonLogEventType.Warning);
 
@@ -497,7 +497,7 @@ namespace Briretec.Mos.Client
             // does not deadlock.
             lock (SyncRoot)
             {
-                response = new MonUpdateDataResponse(MonUpdateDataResult.Success);
+                response = new MonUpdateDataResponse(MonUpdateDataResult.Ok, 0, new int[0], new string[0]);
 
                 // With an empty undo stack, nothing is sent and the default Success response is
                 // returned. The change log is still pulled, so remote changes are merged anyway.
@@ -512,7 +512,7 @@ namespace Briretec.Mos.Client
 
                     request.RunInBackground = RunInBackground;
 
-                    response = proxy.UpdateData(request);
+                    response = proxy.UpdateData(request, null);
                 }
 
                 // The sync runs after the upload, so the server log already contains the
@@ -523,7 +523,7 @@ namespace Briretec.Mos.Client
 
         private async Task<MonUpdateDataResponse> CommitChangesImplementationAsync(IMonServerProxy proxy, CancellationToken cancellationToken)
         {
-            var response = new MonUpdateDataResponse(MonUpdateDataResult.Success);
+            var response = new MonUpdateDataResponse(MonUpdateDataResult.Ok, 0, new int[0], new string[0]);
 
             if (ChangeTracker.UndoStack.Any())
             {
@@ -637,7 +637,7 @@ namespace Briretec.Mos.Client
                 }
                 catch (Exception e)
                 {
-                    if (e is MonMajorErrorException exception && exception.ErrorType == MonMajorErrorType.ObsoleteData)
+                    if (e is MonMajorErrorException exception && exception.ErrorType == MonMajorErrorType.TransactionWithUidNotFound)
                     {
                         Log(this, e.Message, MonLogEventType.Warning);
 
@@ -738,7 +738,7 @@ namespace Briretec.Mos.Client
                 throw new ArgumentNullException(nameof(lastRecordId));
 
             var ownTransactions = ChangeTracker.UndoStack.Reverse().Concat(ChangeTracker.RedoStack).Where(x => !x.Settings.Hide).ToArray();
-            var req = new MonGetChangeLogActionRequest(lastRecordId.Value, GetUid(), MonChangeLogRequestMode.DifferenceWithServer,
+            var req = new MonGetChangeLogActionRequest(lastRecordId.Value, GetUid(), MonChangeLogRequestMode.Lightweight,
                 ownTransactions.Select(x => x.Descriptor.TransactionId).ToArray());
             var resp = await proxy.GetChangeLogAsync(req, cancellation);
 

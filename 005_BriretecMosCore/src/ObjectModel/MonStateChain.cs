@@ -37,7 +37,10 @@ namespace Briretec.Mos.Core.ObjectModel
         /// </summary>
         public MonObjectState Persisted => _items[0].State;
 
-        public bool IsNew => Current == MonObjectState.New;
+        /// <summary>
+        /// Not stored yet: made since the last commit (it may be attached and changed since).
+        /// </summary>
+        public bool IsNew => Persisted == MonObjectState.New;
 
         public bool IsModified => Current == MonObjectState.Modified;
 

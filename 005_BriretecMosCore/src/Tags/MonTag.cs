@@ -184,6 +184,12 @@ namespace Briretec.Mos.Core.Tags
         }
 
         /// <summary>
+        /// The runtime of a tag finds its data address among the child prototypes, so its snapshot
+        /// takes the children too.
+        /// </summary>
+        public override MonPrototypeMode RuntimePrototyping => MonPrototypeMode.Deep;
+
+        /// <summary>
         /// A tag is never required.
         /// </summary>
         public override bool IsRequired

@@ -184,6 +184,12 @@ namespace Briretec.Mos.Core.TimeSeries
         public override bool SupportedHistoryRead => StoreProvider == null || StoreProvider.SupportedHistoryRead;
 
         /// <summary>
+        /// The runtime of a series finds its store address among the child prototypes, so its
+        /// snapshot takes the children too.
+        /// </summary>
+        public override MonPrototypeMode RuntimePrototyping => MonPrototypeMode.Deep;
+
+        /// <summary>
         /// Path changes from the observer interface go to the shared handler.
         /// </summary>
         void IMonPathObserver.PathChanged(bool updateSignal)
