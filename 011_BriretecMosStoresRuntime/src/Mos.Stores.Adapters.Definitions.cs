@@ -38,19 +38,19 @@ namespace Briretec.Mos.Stores.Runtime
             { typeof(IMonRuntimeMySqlStoreProvider), (x) => new MySql.MonRuntimeMySqlStore((Stores.MySql.MonMySqlStoreProvider)x) },
             // Channels
             {typeof(IMonPostgresChannelRuntime), (x) =>new MonPostgresChannelRuntime((Stores.DataConnectors.MonPostgresChannel)x) },
-            {typeof(IMonPostgresTimeSeriesDataSetRuntime), (x) => new MonPostgresTimeSeriesDataSetRuntime((Stores.DataConnectors.MonPostgresTimeSeriesDataSet)x) },
+            {typeof(IMonPostgresTimeSeriesDataSetRuntime), (x) => new MonPostgresTimeStampedRequesterRuntime((Stores.DataConnectors.MonPostgresTimeStampedSql)x) },
             {typeof(IMonPostgresCustomSqlRuntime), (x) => new MonPostgresCustomSqlRuntime((Stores.DataConnectors.MonPostgresCustomSql)x) },
 
             {typeof(IMonInflux2XChannelRuntime), (x) =>new MonInflux2XChannelRuntime((Stores.DataConnectors.MonInflux2XChannel)x) },
-            {typeof(IMonInflux2XTimeSeriesDataSetRuntime), (x) => new MonInflux2XTimeSeriesDataSetRuntime((Stores.DataConnectors.MonInflux2XTimeSeriesDataSet)x) },
+            {typeof(IMonInflux2XTimeSeriesDataSetRuntime), (x) => new MonInflux2XTimeStampedRequesterRuntime((Stores.DataConnectors.MonInflux2XTimeStampedSql)x) },
             {typeof(IMonInflux2XCustomSqlRuntime), (x) => new MonInflux2XCustomSqlRuntime((Stores.DataConnectors.MonInflux2XCustomSql)x) },
 
             {typeof(IMonOdbcChannelRuntime), (x) =>new MonOdbcChannelRuntime((Stores.DataConnectors.MonOdbcChannel)x) },
-            {typeof(IMonOdbcTimeSeriesDataSetRuntime), (x) => new MonOdbcTimeSeriesDataSetRuntime((Stores.DataConnectors.MonOdbcTimeSeriesDataSet)x) },
+            {typeof(IMonOdbcTimeSeriesDataSetRuntime), (x) => new MonOdbcTimeStampedRequesterRuntime((Stores.DataConnectors.MonOdbcTimeStampedSql)x) },
             {typeof(IMonOdbcCustomSqlRuntime), (x) => new MonOdbcCustomSqlRuntime((Stores.DataConnectors.MonOdbcCustomSql)x) },
 
             {typeof(IMonRestChannelRuntime), (x) =>new MonRestChannelRuntime((Stores.DataConnectors.MonRestChannel)x) },
-            {typeof(IMonRestRequestRuntime), (x) => new MonRestRequestRuntime((Stores.DataConnectors.MonRestRequest)x) },
+            {typeof(IMonRestRequestRuntime), (x) => new MonRestRequestRuntime((Stores.DataConnectors.MonRestRequester)x) },
 
         };
     }

@@ -1,3 +1,4 @@
+using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Stores.Common;
 
 namespace Briretec.Mos.Stores.Connectors
@@ -5,7 +6,7 @@ namespace Briretec.Mos.Stores.Connectors
     /// <summary>
     /// The prototype of a database connector.
     /// </summary>
-    public interface IMonDataBaseConnectorPrototype : IMonSecurityDevicePrototype, IMonCommonDatabaseConnector
+    public interface IMonDataBaseConnectorPrototype : IMonSecurityDevicePrototype, IMonCommonDatabaseConnector, IMonPrimaryDevicePrototype
     {
     }
 }

@@ -73,13 +73,13 @@ namespace Briretec.Mos.Stores.Influx {
         /// A constructor used to create an instance when its id and options are known.
         /// </summary>
         /// <param name="id">An object containing core name and namespace of the object. The Id is invariant and may not be changed once assigned.</param>
-        protected MonInfluxStoreProvider(IMonContext context, MonTextId id, MonInstanceOptions options, ConstructorDepth __depth) : base(context, id, options) {
+        protected MonInfluxStoreProvider(IMonContext context, MonTextId id, MonInstanceOptions options) : base(context, id, options) {
         }
 
         /// <summary>
         /// A constructor used to create an instance when its id and stamp are known.
         /// </summary>
-        protected MonInfluxStoreProvider(MonTextId id, MonObjectStamp stamp, ConstructorDepth __depth) : base(id, stamp) {
+        protected MonInfluxStoreProvider(MonTextId id, MonObjectStamp stamp) : base(id, stamp) {
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using Briretec.Common.Utils;
 using Briretec.Mos.Stores.Common;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Stores.Runtime;
@@ -24,9 +25,8 @@ namespace Briretec.Mos.Stores.Runtime.Common
 
         private int      _savedPort;
         /// <summary>
-        /// The saved fields are only read through the protected accessors below; nothing shown here
-        /// assigns them, so they keep their defaults (null, 0, false) until a subclass or other
-        /// code sets them.
+        /// The saved fields hold the server and database in force since the last preparation;
+        /// ValidateStoreProviderCore sets them.
         /// </summary>
         private string?  _savedDatabase;
         private string?  _savedHost;
@@ -65,6 +65,36 @@ namespace Briretec.Mos.Stores.Runtime.Common
             properties.Add(_database);
 
             properties.Add(_useServerUidInHashAddresses);
+        }
+
+        protected override void UpdateSnapshotCore(TStore creator, TPrototype prevPrototype, TPrototype curPrototype)
+        {
+            base.UpdateSnapshotCore(creator, prevPrototype, curPrototype);
+
+            _host.UpdateValue(((IMonCommonDatabasePlugin)curPrototype).Host);
+            _port.UpdateValue(((IMonCommonDatabasePlugin)curPrototype).Port);
+            _database.UpdateValue(((IMonCommonDatabasePlugin)curPrototype).Database);
+            _useServerUidInHashAddresses.UpdateValue(((IMonCommonDatabaseStoreProvider)curPrototype).UseServerUidInHashAddresses);
+        }
+
+        /// <summary>
+        /// Another server or database prepares the series again; the values in force are saved.
+        /// </summary>
+        protected override void ValidateStoreProviderCore(MonImmutableTrue signal, TPrototype prototype)
+        {
+            base.ValidateStoreProviderCore(signal, prototype);
+
+            var plugin = (IMonCommonDatabasePlugin)prototype;
+            var useServerUid = ((IMonCommonDatabaseStoreProvider)prototype).UseServerUidInHashAddresses;
+            if (_savedHost != plugin.Host || _savedPort != plugin.Port || _savedDatabase != plugin.Database ||
+                _savedUseServerUidInHash != useServerUid)
+            {
+                signal.TurnOn();
+                _savedHost = plugin.Host;
+                _savedPort = plugin.Port;
+                _savedDatabase = plugin.Database;
+                _savedUseServerUidInHash = useServerUid;
+            }
         }
 
         protected string? SavedHost => _savedHost;

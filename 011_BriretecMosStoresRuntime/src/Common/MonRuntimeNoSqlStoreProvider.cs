@@ -85,7 +85,7 @@ namespace Briretec.Mos.Stores.Runtime.Common
             // property that requires the UpdatePassword permission to change.
             _password = new MonRuntimeStoreProviderPasswordProperty(
                 this,
-                new Enum[] { MonStorePermissions.UpdatePassword }
+                new Enum[] { MonStorePermissions.UpdateStore }
             );
 
             _useSsl = MonMosUtils.CreateDesigntimePropertyProjection(

@@ -1,3 +1,5 @@
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Stores.Runtime;
 using Briretec.Mos.Core.StoreAddresses;
@@ -48,6 +50,28 @@ namespace Briretec.Mos.Stores.Runtime.Common
             _sslVerificationMode = this.CreateDesignPropertyProjection(MonLambdaUtils.GetPropertyInfo(creator, x => ((IMonCommonSecurityPlugin)x).SslVerificationMode));
 
             _requestTimeout = this.CreateDesignPropertyProjection(MonLambdaUtils.GetPropertyInfo(creator, x => ((IMonCommonRemoteStoreProvider)x).RequestTimeout));
+        }
+
+        /// <summary>
+        /// Checks the certificate of the server by the verification mode and custom CA of the
+        /// current settings.
+        /// </summary>
+        protected bool ServerCertificateValidationCallback(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        {
+            GetKnownState(MonRuntimeStateType.Current, out TPrototype prototype);
+            return MonCertificateUtils.CertificateValidationCallback(prototype.SslVerificationMode, certificate, prototype.CustomCaCertificate);
+        }
+
+        protected override void UpdateSnapshotCore(TStore creator, TPrototype prevPrototype, TPrototype curPrototype)
+        {
+            base.UpdateSnapshotCore(creator, prevPrototype, curPrototype);
+
+            _useCredentials.UpdateValue(curPrototype.UseCredentials);
+            _username.UpdateValue(curPrototype.Username);
+            _password.UpdateValue(curPrototype.Password);
+            _useSsl.UpdateValue(curPrototype.UseSsl);
+            _sslVerificationMode.UpdateValue(curPrototype.SslVerificationMode);
+            _requestTimeout.UpdateValue(curPrototype.RequestTimeout);
         }
 
         protected override void FillProperties(MonRuntimeObjectPropertyCollection properties)

@@ -6,15 +6,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using Briretec.Common.Utils;
 using Briretec.Mos.Core;
-using Briretec.Mos.Core.Events;
-using Briretec.Mos.Core.Logging;
 using Briretec.Mos.Core.Runtime;
-using Briretec.Mos.Core.Runtime.Json;
 using Briretec.Mos.Core.Stores.Runtime;
 using Briretec.Mos.Core.Utils;
-using Briretec.Mos.Core.Utils.Json;
 using Briretec.Mos.Stores.Common.Addresses;
-using Briretec.Mos.Stores.Runtime.Common.Logging;
 using Briretec.Mos.Stores.StandardSql;
 using Newtonsoft.Json.Linq;
 

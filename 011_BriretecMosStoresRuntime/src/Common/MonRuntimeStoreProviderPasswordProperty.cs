@@ -22,6 +22,16 @@ namespace Briretec.Mos.Stores.Runtime.Common
             _runtimeStoreProvider = runtimeStoreProvider;
         }
 
+        /// <summary>
+        /// A password property whose changes need the given permissions.
+        /// </summary>
+        public MonRuntimeStoreProviderPasswordProperty(
+            IMonRuntimeObject runtimeStoreProvider, Enum[] permissions)
+            : this(runtimeStoreProvider)
+        {
+            Permissions = permissions;
+        }
+
         #endregion
 
         #region Overridable methods
@@ -85,6 +95,11 @@ namespace Briretec.Mos.Stores.Runtime.Common
         /// <summary>
         /// Gets whether this entry is required to commit after modification.
         /// </summary>
+        /// <summary>
+        /// The permissions a change of the password needs; null when none are named.
+        /// </summary>
+        public Enum[] Permissions { get; }
+
         public override bool CommitIsRequired
         {
             // A password change takes effect only after a commit.

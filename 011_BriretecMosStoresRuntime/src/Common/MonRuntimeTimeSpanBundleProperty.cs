@@ -1,17 +1,10 @@
 using System;
 using System.Reflection;
 using Briretec.Mos.Core.DataSources;
-using Briretec.Mos.Core.Events;
-using Briretec.Mos.Core.History.Objects;
 using Briretec.Mos.Core.Json;
-using Briretec.Mos.Core.Logging;
-using Briretec.Mos.Core.Objects;
 using Briretec.Mos.Core.Runtime;
-using Briretec.Mos.Core.Runtime.Json;
 using Briretec.Mos.Core.Stores.Runtime;
 using Briretec.Mos.Core.Utils;
-using Briretec.Mos.Core.Utils.Json;
-using Briretec.Mos.Core.Values;
 using Briretec.Mos.Stores.Pgsql.Runtime;
 using Newtonsoft.Json.Linq;
 

@@ -7,7 +7,6 @@ using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Stores.Common;
 using Briretec.Mos.Stores.Common.Addresses;
-using Briretec.Mos.Stores.Common.IO;
 using Briretec.Mos.Stores.Connectors;
 using Briretec.Mos.Stores.Influx.DataAddresses;
 using Briretec.Mos.Stores.Runtime.Influx.Driver.LP;

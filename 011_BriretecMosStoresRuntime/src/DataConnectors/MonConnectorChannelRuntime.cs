@@ -9,7 +9,8 @@ using Briretec.Mos.Stores.Runtime.DataConnectors.Services;
 namespace Briretec.Mos.Stores.Runtime.DataConnectors
 {
     public abstract class MonConnectorChannelRuntime<TObject, TPrototype>
-        : MonRuntimeDeviceBase<TObject, TPrototype, IMonDataAddressPrototype, IMonConnectorChannelObtainer<IMonDataAddressPrototype>, MonDbConnectorDriverBase>
+        : MonRuntimeDeviceBase<TObject, TPrototype, IMonDataAddressPrototype, IMonConnectorChannelObtainer<IMonDataAddressPrototype>, MonDbConnectorDriverBase>,
+        IMonRuntimePrimaryDevice
         where TObject : IMonAbstractConnectorChannel
         where TPrototype : IMonAbstractConnectorChannelPrototype
     {
@@ -26,6 +27,14 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors
             services.Register(new MonConnectorChannelWriteService<TPrototype, IMonDataAddressPrototype>(this));
             services.Register(new MonConnectorChannelDiagnosticService<TPrototype>(this));
             services.Register(new MonConnectorChannelService<TPrototype>(this));
+        }
+
+        /// <summary>
+        /// The licensed feature of the channel's kind of connector.
+        /// </summary>
+        public override string FeatureBase
+        {
+            get { return ((IMonAbstractConnectorChannel) GetCreator()).ConnectorType.GetFeatureBase(); }
         }
     }
 }

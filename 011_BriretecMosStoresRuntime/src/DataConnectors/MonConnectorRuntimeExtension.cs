@@ -8,6 +8,22 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors
     public static class MonConnectorRuntimeExtension
     {
         /// <summary>
+        /// The licensed feature of a kind of connector: REST, InfluxDB or SQL (PostgreSQL, ODBC).
+        /// </summary>
+        public static string GetFeatureBase(this MonConnectorType connectorType)
+        {
+            switch (connectorType)
+            {
+                case MonConnectorType.Rest:
+                    return "rest-conn";
+                case MonConnectorType.Influx2X:
+                    return "influx-conn";
+                default:
+                    return "sql-conn";
+            }
+        }
+
+        /// <summary>
         /// This either throws MonCommunicationException or returns normally, leaving the caller to
         /// handle the original exception.
         /// </summary>
@@ -15,19 +31,8 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors
         {
             switch (connectorType)
             {
-                case MonConnectorType.ModbusTCP:
-                    // For Modbus TCP only a SocketException wrapped as the inner exception counts
-                    // as a network failure; a bare SocketException falls through.
-                    if (exception.InnerException is SocketException)
-                    {
-                        throw new MonCommunicationException(exception.Message, exception, true);
-                    }
-
-                    break;
-                case MonConnectorType.Influx1X:
                 case MonConnectorType.Influx2X:
-                    // For both Influx versions the HTTP exception itself is checked, not its inner
-                    // exception.
+                    // For InfluxDB the HTTP exception itself is checked, not its inner exception.
                     if (exception is HttpRequestException)
                     {
                         throw new MonCommunicationException(exception.Message, exception, true);

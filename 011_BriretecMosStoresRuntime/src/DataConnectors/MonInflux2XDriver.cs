@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Stores.DataConnectors;
+using Briretec.Mos.Stores.DataConnectors.Addresses;
 using Briretec.Mos.Stores.Runtime.DataConnectors.Services;
 
 namespace Briretec.Mos.Stores.Runtime.DataConnectors

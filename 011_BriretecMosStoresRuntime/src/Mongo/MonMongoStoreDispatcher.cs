@@ -1,5 +1,7 @@
+using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Stores.Runtime;
 using Briretec.Mos.Core.TimeSeries.Runtime;
+using Briretec.Mos.Stores.Mongo;
 using Briretec.Mos.Stores.Mongo.Addresses;
 
 namespace Briretec.Mos.Stores.Runtime.Mongo
@@ -12,6 +14,14 @@ namespace Briretec.Mos.Stores.Runtime.Mongo
     {
         public MonMongoStoreDispatcher(MonRuntimeMongoStoreProvider storeProvider, MonRuntimeTimeSeries timeSeries, IMonMongoStoreAddressPrototype storeAddress)
             : base(storeProvider, timeSeries, storeAddress)
-        { }
+        {
+            storeProvider.GetKnownState(MonRuntimeStateType.Current, out MonMongoStoreProviderPrototype prototype);
+            PathInfo = new MonMongoPathInfo(prototype.SamplesPerDocument);
+        }
+
+        /// <summary>
+        /// How the samples of the series are laid out in the documents of its periods.
+        /// </summary>
+        public MonMongoPathInfo PathInfo { get; }
     }
 }

@@ -143,7 +143,7 @@ namespace Briretec.Mos.Stores.Runtime.Mongo {
 
         // Each item is packed into one document per period, keyed by the zero time of its first
         // sample. Item2 must hold at least one point; an empty array throws here.
-        DateTime zeroTime = dispatcher.PathInfo.GetZeroTime(item.Item2[0].Time);
+        DateTime zeroTime = dispatcher.PathInfo.GetZeroTime(item.Item2[0].UtcTime);
 
         FilterDefinition<T> filter = MongoDB.Driver.Builders<T>.Filter.Where(x => dispatcher.MetaInfo.TimeSeriesId == x.tsid && x.tzero == zeroTime);
 
@@ -168,7 +168,7 @@ namespace Briretec.Mos.Stores.Runtime.Mongo {
           // Slot index within the period's sample array, e.g. a point 2.5 steps past zeroTime
           // lands in slot 2. A point before zeroTime or beyond the array length throws on the
           // store below.
-          Int64 pMax = (Int64)(Math.Floor((decimal)(p.Time - zeroTime) / dispatcher.PathInfo.SampleDivisionStep));
+          Int64 pMax = (Int64)(Math.Floor((decimal)(p.UtcTime - zeroTime).Ticks / dispatcher.PathInfo.SampleDivisionStep));
 
           if (d.vmin > p.Value)
             d.vmin = p.Value;
@@ -181,9 +181,9 @@ namespace Briretec.Mos.Stores.Runtime.Mongo {
           // tfirst stays at its default until the first sample is seen, so it records the time of
           // the earliest packed point.
           if (d.tfirst == default)
-            d.tfirst = p.Time;
+            d.tfirst = p.UtcTime;
 
-          d.tlast = p.Time;
+          d.tlast = p.UtcTime;
           d.nsamples += 1;
         }
 
@@ -218,7 +218,7 @@ namespace Briretec.Mos.Stores.Runtime.Mongo {
 
     protected override async Task WriteDataCoreAsync(CancellationToken cancellationToken, MonMongoStoreProviderPrototype prototype, Tuple<MonMongoStoreDispatcher, MonSingleValueDataPoint[]>[] data, int blockIndex) {
       switch (prototype.NoSqlType) {
-        case MonNoSqlType.MongoDB:
+        case MonNoSqlType.MongoDb:
           // For MongoDB, expiry is an absolute expireAt time, DocumentTtl seconds from now, e.g. a
           // value of 3600 expires one hour after the write. It relies on the TTL index created
           // with a zero ExpireAfter.
@@ -227,7 +227,7 @@ namespace Briretec.Mos.Stores.Runtime.Mongo {
           }).ConfigureAwait(false);
 
           break;
-        case MonNoSqlType.CosmosDB:
+        case MonNoSqlType.CosmosDb:
           // For Cosmos DB, expiry is a per-document ttl in seconds rather than an absolute time.
           await WriteGenericData(cancellationToken, prototype, data, () => new MonCosmosTimeSeriesDataDocument(), (updates, builder) => {
             updates.Add(builder.Set(x => x.ttl, prototype.DocumentTtl));
@@ -365,7 +365,7 @@ namespace Briretec.Mos.Stores.Runtime.Mongo {
     private void PrepareTimeSeriesDataCollection(CancellationToken cancellationToken, MonMongoStoreProviderPrototype prototype) {
       if (prototype.CreateDataIndexes) {
         switch (prototype.NoSqlType) {
-          case MonNoSqlType.MongoDB:
+          case MonNoSqlType.MongoDb:
             this.PrepareGenericTimeSeriesCollection<MonMongoDbTimeSeriesDataDocument>(cancellationToken, (indexes, builder) => {
               // A zero ExpireAfter makes each document expire exactly at its own expireAt value.
               CreateIndexModel<MonMongoDbTimeSeriesDataDocument> indexDefinition8 = new CreateIndexModel<MonMongoDbTimeSeriesDataDocument>(builder.Ascending(x => x.expireAt), new CreateIndexOptions() { ExpireAfter = TimeSpan.Zero });
@@ -373,7 +373,7 @@ namespace Briretec.Mos.Stores.Runtime.Mongo {
             });
 
             break;
-          case MonNoSqlType.CosmosDB:
+          case MonNoSqlType.CosmosDb:
             // Cosmos DB expiry comes from the per-document ttl field, so no extra index is added.
             this.PrepareGenericTimeSeriesCollection<MonCosmosTimeSeriesDataDocument>(cancellationToken, null);
 
@@ -389,7 +389,7 @@ namespace Briretec.Mos.Stores.Runtime.Mongo {
     /// client in a preparation or write sees the same values.
     /// </summary>
     private MongoClientSettings GetFrozenConnectionSettings() {
-      var conn = GetKnownState<MonMongoStoreProviderPrototype>();
+      GetKnownState(MonRuntimeStateType.Current, out MonMongoStoreProviderPrototype conn);
       MongoClientSettings settings = new MongoClientSettings {
                                                                Server = new MongoServerAddress(SavedHost, SavedPort),
                                                                ConnectTimeout = TimeSpan.FromMilliseconds(conn.ConnectionTimeout),

@@ -1,6 +1,5 @@
 using Microsoft.Data.SqlClient;
 using Briretec.Mos.Core;
-using Briretec.Mos.Core.Extensions;
 using Briretec.Mos.Core.Stores.Runtime;
 using Briretec.Mos.Core.TimeSeries.Runtime;
 using Briretec.Mos.Stores.MsSql.TsAddresses;

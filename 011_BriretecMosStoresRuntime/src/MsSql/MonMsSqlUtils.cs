@@ -1,4 +1,3 @@
-using Briretec.Mos.Core.Extensions;
 using Briretec.Mos.Core.Security;
 using Briretec.Mos.Stores.Common;
 using Briretec.Mos.Stores.MsSql;

@@ -4,7 +4,6 @@ using MySqlConnector;
 using Briretec.Mos.Stores.MySql;
 using Briretec.Mos.Stores.StandardSql;
 using Briretec.Mos.Core.Annotations;
-using Briretec.Mos.Core.ErrorManagement;
 using Briretec.Mos.Core.Security;
 using Briretec.Mos.Stores.Common;
 using Newtonsoft.Json;

@@ -5,21 +5,15 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Briretec.Mos.Core.Runtime.History;
-using Briretec.Mos.Core.Stores.Runtime.Utils;
 using Briretec.Mos.Core.TimeSeries.Runtime;
 using Briretec.Mos.Core.Utils;
-using Briretec.Mos.Stores.Common.Utils;
 using Briretec.Mos.Stores.MySql;
 using Briretec.Mos.Stores.MySql.TsAddresses;
 using Briretec.Mos.Stores.Runtime.Common;
 using Briretec.Mos.Stores.Runtime.MySql.History.Readers;
 using MySqlConnector;
 using Newtonsoft.Json.Linq;
-using Briretec.Mos.Stores.Runtime.Common.History.Readers;
-using Briretec.Mos.Stores.StandardSql.Utils;
-using Briretec.Mos.Core.Utils.Utils;
 using Briretec.Mos.Core.Stores.Runtime;
-using Briretec.Mos.Core.Stores.Runtime.Writers;
 using Briretec.Common.Utils;
 
 namespace Briretec.Mos.Stores.Runtime.MySql
@@ -33,7 +27,7 @@ namespace Briretec.Mos.Stores.Runtime.MySql
             MonMySqlStoreControllerKey>,
         IMonRuntimeMySqlStoreProvider
     {
-        public const MySqlErrorCode DUPLICATE_NAME_ERROR_CODE = MySqlErrorCode.DupKeyName;
+        public const MySqlErrorCode DUPLICATE_NAME_ERROR_CODE = MySqlErrorCode.DuplicateKeyName;
 
         public MonRuntimeMySqlStore(MonMySqlStoreProvider creator): base(creator)
         {
@@ -239,7 +233,7 @@ namespace Briretec.Mos.Stores.Runtime.MySql
                 }
                 catch (MySqlException mysqlEx)
                 {
-                    if (mysqlEx.ErrorCode != MySqlConnector.MySqlErrorCode.DupKeyName)
+                    if (mysqlEx.ErrorCode != MySqlConnector.MySqlErrorCode.DuplicateKeyName)
                     {
                         throw;
                     }
@@ -266,7 +260,7 @@ namespace Briretec.Mos.Stores.Runtime.MySql
                 }
                 catch (MySqlException mysqlEx)
                 {
-                    if (mysqlEx.ErrorCode != MySqlConnector.MySqlErrorCode.DupKeyName)
+                    if (mysqlEx.ErrorCode != MySqlConnector.MySqlErrorCode.DuplicateKeyName)
                     {
                         throw;
                     }
@@ -292,7 +286,7 @@ namespace Briretec.Mos.Stores.Runtime.MySql
                 }
                 catch (MySqlException mysqlEx)
                 {
-                    if (mysqlEx.ErrorCode != MySqlConnector.MySqlErrorCode.DupKeyName)
+                    if (mysqlEx.ErrorCode != MySqlConnector.MySqlErrorCode.DuplicateKeyName)
                     {
                         throw;
                     }
@@ -319,7 +313,7 @@ namespace Briretec.Mos.Stores.Runtime.MySql
                 }
                 catch (MySqlException mysqlEx)
                 {
-                    if (mysqlEx.ErrorCode != MySqlConnector.MySqlErrorCode.DupKeyName)
+                    if (mysqlEx.ErrorCode != MySqlConnector.MySqlErrorCode.DuplicateKeyName)
                     {
                         throw;
                     }

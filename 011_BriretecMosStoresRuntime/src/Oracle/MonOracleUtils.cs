@@ -1,4 +1,3 @@
-using Briretec.Mos.Core.Expressions;
 using Briretec.Mos.Stores.Oracle;
 using Briretec.Mos.Stores.Oracle.TsAddresses;
 using Oracle.ManagedDataAccess.Client;

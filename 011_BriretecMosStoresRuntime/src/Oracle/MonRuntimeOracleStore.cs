@@ -1,5 +1,4 @@
 using Briretec.Common.Utils;
-using Briretec.Common.Web;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Runtime.History;
 using Briretec.Mos.Core.Stores.Runtime;

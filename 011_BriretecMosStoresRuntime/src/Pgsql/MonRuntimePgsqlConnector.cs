@@ -54,9 +54,7 @@ namespace Briretec.Mos.Stores.Runtime.Pgsql
             // ArgumentOutOfRangeException.
             switch (arg.TupleType)
             {
-                case MonDatabaseConnectorTupleDataType.Nvarchar:
-                    return QuoteLiteral(arg.TagValue);
-                case MonDatabaseConnectorTupleDataType.Nchar:
+                case MonDatabaseConnectorTupleDataType.String:
                     return QuoteLiteral(arg.TagValue);
             }
 

@@ -19,7 +19,6 @@ using Briretec.Mos.Stores.Runtime.Common;
 using Briretec.Mos.Stores.Runtime.Pgsql.History;
 using Briretec.Mos.Stores.StandardSql;
 using Briretec.Mos.Stores.StandardSql.Runtime;
-using Briretec.Mos.Stores.TsAddresses;
 using Npgsql;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -94,7 +93,7 @@ namespace Briretec.Mos.Stores.Runtime.Pgsql
 			base.FillProperties(properties);
 			// Credentials are taken from the connection settings, so this option is not offered
 			// for this store.
-			properties.Remove(nameof(IMonRuntimeStoreProvider.UseCredentials));
+			properties.Remove(nameof(IMonCommonSecurityPlugin.UseCredentials));
 		}
 
 		protected override MonPgsqlStoreController CreateDispatcherCore(MonRuntimeTimeSeries timeSeries,

@@ -18,12 +18,11 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
         IMonInflux2XColumnarAddress
     {
         #region create
-        internal MonInflux2XColumnarAddress(IMonContext context, MonDataType dataType, MonInstanceOptions options,
-            ConstructorDepth __depth)
+        internal MonInflux2XColumnarAddress(IMonContext context, MonDataType dataType, MonInstanceOptions options)
             : base(context, dataType, options)
         { }
 
-        protected MonInflux2XColumnarAddress(MonObjectStamp stamp, MonDataType dataType, ConstructorDepth __depth)
+        protected MonInflux2XColumnarAddress(MonObjectStamp stamp, MonDataType dataType)
             : base(stamp, dataType)
         { }
         #endregion

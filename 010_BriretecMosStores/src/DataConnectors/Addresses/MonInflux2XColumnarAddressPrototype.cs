@@ -28,7 +28,7 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
         {
             // Built with the default data type of the set address, as the other columnar
             // addresses; the prototype's DataType goes to the owner tag.
-            var result = new MonInflux2XColumnarAddress(owner.Context, MonInflux2XColumnarAddress.DefaultDataType, options, default);
+            var result = new MonInflux2XColumnarAddress(owner.Context, MonInflux2XColumnarAddress.DefaultDataType, options);
             owner.SetDataAddressCore(result, DataType);
             return result;
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Annotations;
-using Briretec.Mos.Core.Pools;
 using Briretec.Mos.Core.Runtime.History;
 
 namespace Briretec.Mos.Stores.Runtime.Common.History

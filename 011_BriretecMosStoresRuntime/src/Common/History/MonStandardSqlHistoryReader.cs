@@ -6,14 +6,12 @@ using System.Linq;
 using System.Net.Security;
 using System.Text;
 using System.Threading.Tasks;
-using Briretec.Common.FormattableStrings;
-using Briretec.Common.StringNames;
 using Briretec.Common.Utils;
 using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Core.Runtime.History;
 using Briretec.Mos.Core.TimeSeries.Runtime;
+using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Stores.Common.Addresses;
-using Briretec.Mos.Stores.Runtime.Security;
 using Briretec.Mos.Stores.StandardSql;
 
 namespace Briretec.Mos.Stores.Runtime.Common.History

@@ -2,6 +2,7 @@ using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Runtime.History;
 using Briretec.Mos.Core.TimeSeries.Runtime;
+using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Stores.Common.Addresses;
 using System;
 using System.Collections.Generic;

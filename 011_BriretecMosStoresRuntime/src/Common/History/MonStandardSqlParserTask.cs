@@ -3,6 +3,7 @@ using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Runtime.History;
+using Briretec.Mos.Core.Runtime.TaskDispatcher;
 using Briretec.Mos.Stores.Common.Addresses;
 using System;
 using System.Collections.Generic;

@@ -110,7 +110,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
 		/// </summary>
 		/// <param name="skipWhenTrue">Called when evaluating <typeparamref name="THandle" />'d addresses.</param>
 		/// <returns>A non-null enumeration of addresses.</returns>
-		IEnumerable<(IMonColumnarAddressPrototype, int, THandle)>
+		IEnumerable<(IMonColumnarAddressPrototype Address, int Index, THandle Handle)>
 			MatchAddresses(Func<THandle, bool> skipWhenTrue);
 
 		/// <summary>

@@ -35,7 +35,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
 		///     parameter changes
 		/// </param>
 		/// <returns>A value tuple containing the resulting query and output parameters.</returns>
-		(StringBuilder, IEnumerable<IMonTemplateOutputParameter>) GetOrAddQueryText(
+		(StringBuilder builder, IEnumerable<IMonTemplateOutputParameter> parameters) GetOrAddQueryText(
 			object cacheOrigin,
 			MonQueryOptionsBase options, MonStageInfo stageInfo, bool cacheEntry, bool refreshQuery);
 	}

@@ -68,7 +68,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                     }
                 // The ODBC driver gets no certificate callback, so any certificate checking is
                 // left to the driver itself.
-                case MonConnectorType.ODBC:
+                case MonConnectorType.Odbc:
                     return Task.FromResult<MonDbConnectorDriverBase>(new MonOdbcDriver(Owner));
                 default:
                     throw new ArgumentOutOfRangeException();

@@ -132,9 +132,9 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
 			{
 				var matched = column.ValueType switch
 				{
-					MonExpressionValueType.Integer => reader.TryGetLong(column.Name, out var value) && Convert.ToInt64(column.Value) == value,
-					MonExpressionValueType.TimeStamp => reader.TryGetLong(column.Name, out var value) && Convert.ToInt64(column.Value) == value,
-					MonExpressionValueType.Text => reader.TryGetString(column.Name, out var value) && value.Equals((string)column.Value, StringComparison.Ordinal),
+					MonExpressionValueType.Long => reader.TryGetLong(column.Name, out var value) && Convert.ToInt64(column.Value) == value,
+					MonExpressionValueType.Int => reader.TryGetLong(column.Name, out var value) && Convert.ToInt64(column.Value) == value,
+					MonExpressionValueType.String => reader.TryGetString(column.Name, out var value) && value.Equals((string)column.Value, StringComparison.Ordinal),
 					MonExpressionValueType.Boolean => reader.TryGetBoolean(column.Name, out var value) && (bool)column.Value == value,
 					_ => throw new ArgumentOutOfRangeException(),
 				};
@@ -163,7 +163,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
 					r = dateTime;
 				}
 				// When we don't know
-				else if(options.HasFlag(MonTimestampOptions.FromOADateNumber))
+				else if(options.HasFlag(MonTimestampOptions.OleAutomation))
 				{
 					if(MonMosUtils.IsNumeric(input))
 					{
@@ -175,7 +175,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
 						r = DateTime.FromOADate(number);
 					}
 				}
-				else if(options.HasFlag(MonTimestampOptions.FromUnixMilliseconds))
+				else if(options.HasFlag(MonTimestampOptions.UnixMilliseconds))
 				{
 					if(MonMosUtils.IsNumeric(input))
 					{
@@ -191,7 +191,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
 						r = dateTimeOffset.DateTime;
 					}
 				}
-				else if(options.HasFlag(MonTimestampOptions.FromUnixSeconds))
+				else if(options.HasFlag(MonTimestampOptions.UnixSeconds))
 				{
 					if(MonMosUtils.IsNumeric(input))
 					{
@@ -205,7 +205,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
 						r = dateTimeOffset.DateTime;
 					}
 				}
-				else if(options.HasFlag(MonTimestampOptions.FromRfc339))
+				else if(options.HasFlag(MonTimestampOptions.Rfc3339))
 				{
 					var str = input.ToString();
 
@@ -263,8 +263,8 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
 			// path type throws before any token selection.
 			CurrentStage = pathAddress.PathType switch
 			{
-				MonPathAddressType.Xml => MonDataReaderStage.Xml,
-				MonPathAddressType.Json => MonDataReaderStage.Json,
+				MonPathAddressType.XPath => MonDataReaderStage.Xml,
+				MonPathAddressType.JPath => MonDataReaderStage.Json,
 				_ => throw new ArgumentOutOfRangeException(),
 			};
 
@@ -285,7 +285,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
 		public virtual IEnumerable<(IMonColumnarAddressPrototype Address, int Index, THandle Handle)> MatchAddresses(
 			Func<THandle, bool> skipWhenTrue)
 		{
-			foreach(var (index, (address, handle)) in _source.Index())
+			foreach(var (index, (address, handle)) in MoreEnumerable.Index(_source))
 			{
 				if(skipWhenTrue?.Invoke(handle) == true)
 					continue;
@@ -320,7 +320,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
 			// positions.
 			_resultCache = new MonColumnSetCompareResult[source.Count()];
 
-			foreach(var (index, _) in source.Index())
+			foreach(var (index, _) in MoreEnumerable.Index(source))
 			{
 				_resultCache[index] = new MonColumnSetCompareResult();
 			}

@@ -19,12 +19,9 @@ using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Devices.Runtime;
-using Briretec.Mos.Core.Events;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Stores.DataConnectors;
 using Briretec.Mos.Stores.DataConnectors.Addresses;
-using Briretec.Mos.Stores.DataConnectors.Templates;
-using Briretec.Mos.Stores.Runtime.DataConnectors.Templates;
 
 namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
 {
@@ -473,7 +470,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                 else
                 {
                     // Address の Field が空であり、"_value" と "_field" が存在する。
-                    if (!address.Qualifier.HasFlag(MonConnectorAddressQualifier.Field) && _columns.ContainsKey("_value") && _columns.TryGetValue("_field", out var fieldColumn))
+                    if (!address.Qualifier.HasFlag(MonConnectorAddressQualifier.Tag) && _columns.ContainsKey("_value") && _columns.TryGetValue("_field", out var fieldColumn))
                     {
                         // A grouped _field is constant for the whole table, so comparing it once
                         // against the first record decides Value or Unavailable for all rows.

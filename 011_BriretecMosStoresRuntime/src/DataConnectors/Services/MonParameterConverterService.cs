@@ -79,7 +79,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                     case ICollection<DateTime> value:
                         {
                             var target = new T[value.Count];
-                            foreach (var (index, item) in value.Index())
+                            foreach (var (index, item) in MoreEnumerable.Index(value))
                             {
                                 target[index] = convertTo(timeZone, item);
                             }
@@ -108,7 +108,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
             // this branch.
             if (connectorType == MonConnectorType.Postgres &&
                 qualifier is not null &&
-                qualifier.Value.HasFlag(MonConnectorAddressQualifier.TimestampTz))
+                qualifier.Value.HasFlag(MonConnectorAddressQualifier.Timestamp))
             {
                 return GenericConvertTo(TimeZoneInfo.Utc, input, PostgresConvertToWithoutTimeZone);
             }
@@ -116,7 +116,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
             // Matches only exactly None; a null qualifier or other flags fall through and return
             // the input as is.
             if (connectorType == MonConnectorType.Postgres &&
-                qualifier is MonConnectorAddressQualifier.None)
+                qualifier is MonConnectorAddressQualifier.Unspecified)
             {
                 return GenericConvertTo(TimeZoneInfo.Utc, input, PostgresConvertToTimeZonedTimestamp);
             }
@@ -132,7 +132,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
             // Branch order sets precedence when several flags are set: the Postgres cases, then
             // OLE, seconds, milliseconds, RFC 3339.
             if (connectorType == MonConnectorType.Postgres &&
-                timestampOptions.HasFlag(MonTimestampOptions.WithoutTimeZone))
+                timestampOptions.HasFlag(MonTimestampOptions.Timestamp))
             {
                 return GenericConvertTo(timeZoneService.TimeZone, input, PostgresConvertToWithoutTimeZone);
             }
@@ -148,17 +148,17 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                 return GenericConvertTo(timeZoneService.TimeZone, input, ConvertToOleAutomation);
             }
 
-            if (timestampOptions.HasFlag(MonTimestampOptions.Seconds))
+            if (timestampOptions.HasFlag(MonTimestampOptions.UnixSeconds))
             {
                 return GenericConvertTo(timeZoneService.TimeZone, input, ConvertToSeconds);
             }
 
-            if (timestampOptions.HasFlag(MonTimestampOptions.Milliseconds))
+            if (timestampOptions.HasFlag(MonTimestampOptions.UnixMilliseconds))
             {
                 return GenericConvertTo(timeZoneService.TimeZone, input, ConvertToMilliseconds);
             }
 
-            if (timestampOptions.HasFlag(MonTimestampOptions.StringRfc3339))
+            if (timestampOptions.HasFlag(MonTimestampOptions.Rfc3339))
             {
                 return GenericConvertTo(timeZoneService.TimeZone, input, ConvertToRfc3339);
             }

@@ -12,13 +12,9 @@ using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Services;
 using Briretec.Mos.Core.Runtime.History;
-using Briretec.Mos.Core.Runtime.Schemas;
-using Briretec.Mos.Core.Runtime.Schemas.Distribution;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Stores.DataConnectors;
 using Briretec.Mos.Stores.DataConnectors.Addresses;
-using Briretec.Mos.Stores.DataConnectors.Expressions;
-using Briretec.Mos.Stores.Runtime.DataConnectors.Services.Query;
 using Opc.Ua.Server;
 
 namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services {
@@ -127,10 +123,10 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services {
 								// An unknown status usage throws, and the outer catch turns that
 								// into a failure for the whole group.
 								switch (Prototype.StatusUsage) {
-									case MonStatusUsage.None:
+									case MonStatusUsage.Default:
 										vs = default;
 										break;
-									case MonStatusUsage.Column:
+									case MonStatusUsage.FieldValue:
 										vs = reader.TryGetStatus(Prototype.StatusName, out var vsv) ? vsv.Value : MonMosUtils.InvalidStatus;
 										break;
 									default:

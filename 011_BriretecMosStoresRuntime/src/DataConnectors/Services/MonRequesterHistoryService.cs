@@ -4,7 +4,6 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
   using Briretec.Mos.Core.Devices;
   using Briretec.Mos.Core.Devices.Runtime;
   using Briretec.Mos.Core.Devices.Runtime.Services;
-  using Briretec.Mos.Core.Messages;
   using Briretec.Mos.Core.Runtime;
   using Briretec.Mos.Core.Runtime.History;
   using Briretec.Mos.Core.Utils;

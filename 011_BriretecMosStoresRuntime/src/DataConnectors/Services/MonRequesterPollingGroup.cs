@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Briretec.Common.Extensions;
 using Briretec.Common.Infrastructure.Errors;
 using Briretec.Common.Utils;
 using Briretec.Mos.Core;
@@ -12,12 +11,9 @@ using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Core.Devices.Runtime.PollingGroups;
 using Briretec.Mos.Core.Devices.Runtime.Services;
-using Briretec.Mos.Core.Locations;
-using Briretec.Mos.Core.Prototypes.Decorators;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Stores.Common;
-using Briretec.Mos.Stores.Common.Runtime;
 using Briretec.Mos.Stores.DataConnectors;
 using Briretec.Mos.Stores.DataConnectors.Addresses;
 using MoreLinq;
@@ -290,18 +286,18 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                     {
                         var h = (MonConnectorAddressHandle)info.AddressInfo.Handle;
                         var status = !string.IsNullOrEmpty(address.StatusPath)
-                            ? MonStatusUsage.Enabled
-                            : MonStatusUsage.Disabled;
+                            ? MonStatusUsage.FieldValue
+                            : MonStatusUsage.Default;
 
                         var timestamp = !string.IsNullOrEmpty(address.TimestampPath)
-                            ? MonTimestampUsage.Enabled
-                            : MonTimestampUsage.Disabled;
+                            ? MonTimestampUsage.FieldValue
+                            : MonTimestampUsage.CurrentTime;
 
                         // Path values have no value index or row index, hence -1 for both with
                         // Index cursor mode.
                         ProcessValue(reader, address.ValuePath,
                             (TAddress) address, -1, start, status, address.StatusPath, timestamp, address.TimestampPath, o.TimestampOptions,
-                            timeZoneService.TimeZone, MonDataSetAddressCursorMode.Index, -1, h, info, addressVs);
+                            timeZoneService.TimeZone, MonDataSetAddressCursorMode.ByIndex, -1, h, info, addressVs);
                     }
 
                     
@@ -320,7 +316,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                     // any other address type without a cursor mode is a configuration that this
                     // method refuses with an exception.
                     var cursorMode = (address as IMonAbstractSetAddressPrototype)?.CursorMode ?? (address is IMonPathDataAddressPrototype
-                        ? MonDataSetAddressCursorMode.Index
+                        ? MonDataSetAddressCursorMode.ByIndex
                         : throw new InvalidOperationException($"Unexpected type of address ({address.GetType().FullName})"));
 
                     CompleteProcessValue(info,

@@ -39,7 +39,19 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
 
     public class MonRestRequestIndexedItem : IMonIndexInfoProvider
     {
-        IMonIndexInfo IMonIndexInfoProvider.Index => new MonSimpleIndexInfo(Key);
+        private MonSimpleIndexInfo _index;
+
+        public MonRestRequestIndexedItem(string key, string value, bool isContent)
+        {
+            Key = key;
+            Value = value;
+            IsContent = isContent;
+        }
+
+        /// <summary>
+        /// One storage for the item's life, so the collections find the indices they set.
+        /// </summary>
+        IMonIndexInfo IMonIndexInfoProvider.Index => _index ??= new MonSimpleIndexInfo(Key);
 
         public override string ToString()
         {

@@ -35,7 +35,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
 
                 // Index keeps the declared order. A header repeated by name keeps the later text
                 // but takes the later position too.
-                foreach ((Int32 index, var current) in CyclePrototype.GetHeaders().Index())
+                foreach ((Int32 index, var current) in MoreEnumerable.Index(CyclePrototype.GetHeaders()))
                 {
                     headers[current.Header] = (index, current.Text, MonUriUtils.IsContentHeader(current.Header));
                 }

@@ -62,7 +62,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                     default: throw new ArgumentOutOfRangeException();
                 }
             }
-            else if (address is IMonCommonRestColumnarAddress)
+            else if (address is IMonRestColumnarAddress)
             {
                 _hasCsvCounter += value;
             }

@@ -68,7 +68,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                     headers[key] = (0, index, text, isConten);
                 }
 
-                foreach ((Int32 index, var current) in CyclePrototype.GetHttpHeaders().Index())
+                foreach ((Int32 index, var current) in MoreEnumerable.Index(CyclePrototype.GetHttpHeaders()))
                 {
                     // A requester header with the same name overwrites the channel entry and moves
                     // into zone 1. For example, channel A at 0 and B at 1 with requester B at 0
@@ -84,7 +84,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
             {
                 var query = new Dictionary<String, (Int32 Index, String Text)>();
 
-                foreach ((Int32 index, var current) in CyclePrototype.GetQueryParams().Index())
+                foreach ((Int32 index, var current) in MoreEnumerable.Index(CyclePrototype.GetQueryParams()))
                 {
                     // A duplicate name keeps the last value but sits at the later index.
                     query[current.Name] = (index, current.Value);

@@ -8,7 +8,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
     /// <summary>
     /// Convert function for the Scriban side to a standard .NET function.
     /// </summary>
-    public static T[] ToDotNetArray<T>(this ScriptArray input, Func<object, T> convert)
+    public static T[] ToDotNetArray<T>(this ScriptArray input, Func<object, T> convert = null)
     {
       // A null input gives null rather than an empty array, so callers have to check for null.
       if (input == null) return null;
@@ -28,7 +28,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
     /// <summary>
     /// Convert function for .NET side to a standard Scriban function.
     /// </summary>
-    public static ScriptArray ToScribanArray<T>(this T[] input, Func<T, object> convert)
+    public static ScriptArray ToScribanArray<T>(this T[] input, Func<T, object> convert = null)
     {
       if (input == null) return null;
 

@@ -26,7 +26,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
         }
 
 
-        public MonScribanRestCollection(IEnumerable<(string, string, bool)> collection)
+        public MonScribanRestCollection(IEnumerable<(string name, string value, bool isContent)> collection)
         {
             if (collection is null)
             {
@@ -86,7 +86,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
         /// Hidden from templates so scripts reach items only through Get and Set.
         /// </summary>
         [ScriptMemberIgnore]
-        public IEnumerable<(string, string, bool)> GetItems()
+        public IEnumerable<(string name, string value, bool isContent)> GetItems()
         {
             return _collection.Select(x => (x.Key, x.Value, x.IsContent));
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
-using MoreLinq;
 using Briretec.Common.Infrastructure.Errors;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Utils;

@@ -130,7 +130,7 @@ namespace Briretec.Mos.Stores.Runtime.Influx.History
 
                         // Series belonging to other tag sets in the same grouped reply are skipped
                         // for this item.
-                        if (tags != seriesTags)
+                        if (!tags.Equals(seriesTags))
                         {
                             continue;
                         }

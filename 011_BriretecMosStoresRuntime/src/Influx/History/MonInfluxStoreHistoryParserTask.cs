@@ -61,7 +61,7 @@ namespace Briretec.Mos.Stores.Runtime.Influx.History
         protected override MonRuntimeValueStatus GetStatusCode(MonReadHistoryParameters token,
             IMonInfluxStoreAddressPrototype address, JToken json, int columnIndex)
         {
-            return (MonRuntimeValueStatus) json[columnIndex].Value<int>();
+            return new MonRuntimeValueStatus(json[columnIndex].Value<int>());
         }
     }
 }

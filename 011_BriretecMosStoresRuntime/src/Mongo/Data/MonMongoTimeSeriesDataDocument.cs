@@ -93,6 +93,13 @@ namespace Briretec.Mos.Stores.Runtime.Mongo.Data
     /// <value>The samples.</value>
     public List<MonMongoTimeSeriesSample> samples { get; set; }
 
+    /// <summary>
+    /// Gets or sets the values of the period by slot: slot i holds the value at tzero plus i sample
+    /// steps.
+    /// </summary>
+    /// <value>The values by slot.</value>
+    public double[] vsamples { get; set; }
+
     #endregion
   }
 }

@@ -32,7 +32,7 @@ namespace Briretec.Mos.Stores.Runtime.MsSql.History
         {
             // The provider is cast to the common MS SQL provider type, so a prototype of any other
             // kind fails here with an invalid cast.
-            string connectionString = MonMsSqlUtils.GetConnectionString((IMonCommonMsSqlStoreProvider)proto, applicationName, out SqlCredential credential);
+            var connectionString = MonMsSqlUtils.GetConnectionString((IMonCommonMsSqlStoreProvider)proto, applicationName, out SqlCredential credential);
             var connection = MonMsSqlUtils.CreateConnection(connectionString, credential);
             return connection;
         }

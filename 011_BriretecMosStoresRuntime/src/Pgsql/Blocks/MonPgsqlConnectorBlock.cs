@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Security;
 using System.Threading.Tasks;
-using Briretec.Common.Csv;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Core.Devices.Runtime.PollingGroups;
-using Briretec.Mos.Core.Economy;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Stores.Connectors;
 using Briretec.Mos.Stores.Pgsql;
@@ -89,7 +87,7 @@ namespace Briretec.Mos.Stores.Runtime.Pgsql.Blocks
                 key = reader.GetFieldValue<string>(column);
             }
 
-            if (tupleType == MonDatabaseConnectorTupleDataType.Long)
+            if (tupleType == MonDatabaseConnectorTupleDataType.Number)
             {
                 // A Long key is read as a 32-bit int, so the column must hold a value that Npgsql
                 // can return as int.

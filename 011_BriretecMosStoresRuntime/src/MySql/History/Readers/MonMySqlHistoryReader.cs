@@ -5,7 +5,7 @@ using Briretec.Mos.Core.Runtime.History;
 using Briretec.Mos.Stores.MySql;
 using Briretec.Mos.Stores.StandardSql;
 using System.Collections.Generic;
-using Briretec.Mos.Core.Runtime.Annotations;
+using Briretec.Mos.Core.Annotations;
 using System.Data.Common;
 using Briretec.Mos.Core.TimeSeries.Runtime;
 using Briretec.Mos.Stores.MySql.TsAddresses;
