@@ -1,4 +1,5 @@
 using Briretec.Mos.Core.Devices.Runtime;
+using Briretec.Mos.Devices.IEC60870;
 using Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS101;
 
 namespace Briretec.Mos.Devices.Runtime.IEC60870
@@ -25,5 +26,15 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
         {
             get;
         }
+
+        /// <summary>
+        /// Qualifier of interrogation sent with a general interrogation: station interrogation.
+        /// </summary>
+        public byte GeneralInterrogation => QualifierOfInterrogation.STATION;
+
+        /// <summary>
+        /// Qualifier sent with a counter interrogation: the general counter group.
+        /// </summary>
+        public MonQualifierOfCounterInterrogation CounterInterrogation => MonQualifierOfCounterInterrogation.GeneralGroup;
     }
 }

@@ -38,28 +38,28 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
         {
             return control.ASDUType switch
             {
-                MonControlASDUType.SingleCommand => (control.UseTimestamp
+                MonControlASDUType.C_SC => (control.UseTimestamp
                     ? TypeID.C_SC_TA_1
                     : TypeID.C_SC_NA_1),
-                MonControlASDUType.DoubleCommand => (control.UseTimestamp
+                MonControlASDUType.C_DC => (control.UseTimestamp
                     ? TypeID.C_DC_TA_1
                     : TypeID.C_DC_NA_1),
-                MonControlASDUType.StepCommand => (control.UseTimestamp
+                MonControlASDUType.C_RC => (control.UseTimestamp
                     ? TypeID.C_RC_TA_1
                     : TypeID.C_RC_NA_1),
-                MonControlASDUType.FloatSetpointCommand =>
+                MonControlASDUType.C_SE_NV =>
                     (control.UseTimestamp
                         ? TypeID.C_SE_TA_1
                         : TypeID.C_SE_NA_1),
-                MonControlASDUType.NormalizedSetpointCommand =>
+                MonControlASDUType.C_SE_SV =>
                     (control.UseTimestamp
                         ? TypeID.C_SE_TB_1
                         : TypeID.C_SE_NB_1),
-                MonControlASDUType.ScaledSetpointCommand =>
+                MonControlASDUType.C_SE_FV =>
                     (control.UseTimestamp
                         ? TypeID.C_SE_TC_1
                         : TypeID.C_SE_NC_1),
-                MonControlASDUType.BitStringCommand =>
+                MonControlASDUType.C_BO =>
                     (control.UseTimestamp
                         ? TypeID.C_BO_TA_1
                         : TypeID.C_BO_NA_1),
@@ -73,7 +73,7 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
         {
             // Bitstring commands have no select flag (IsSelector always reports false for them),
             // so there is no select-before-operate form to derive.
-            if (control.ASDUType == MonControlASDUType.BitStringCommand)
+            if (control.ASDUType == MonControlASDUType.C_BO)
             {
                 sbo = null;
                 return false;
@@ -220,20 +220,20 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
         }
 
         /// <summary>
-        /// A higher number ranks higher, so Requested data outranks Interrogated, which outranks
-        /// Spontaneous and so on down to None. For example, Cyclic (3) yields to Spontaneous (4).
-        /// Options not listed throw instead of getting a default rank.
+        /// A higher number ranks higher, in the order the options are declared, from COT (1) up to
+        /// Value (6); each option has its own rank, so the elements of one IOA stay apart. Options
+        /// not listed throw instead of getting a default rank.
         /// </summary>
         public static int GetOptionPriority(this MonMonitorASDUOption option)
         {
             return option switch
             {
-                MonMonitorASDUOption.None => 1,
-                MonMonitorASDUOption.Response => 2,
-                MonMonitorASDUOption.Cyclic => 3,
-                MonMonitorASDUOption.Spontaneous => 4,
-                MonMonitorASDUOption.Interrogated => 5,
-                MonMonitorASDUOption.Requested => 6,
+                MonMonitorASDUOption.COT => 1,
+                MonMonitorASDUOption.Quality => 2,
+                MonMonitorASDUOption.SQ => 3,
+                MonMonitorASDUOption.Timestamp => 4,
+                MonMonitorASDUOption.Transient => 5,
+                MonMonitorASDUOption.Value => 6,
                 _ => throw new ArgumentOutOfRangeException(nameof(option), option, null)
             };
         }

@@ -23,6 +23,8 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
         }
 
         #endregion//constructor
+
+        protected override string GetTimeZoneName(TDevice device) => device.DeviceTimeZone;
     }
 
     #endregion//class

@@ -12,6 +12,7 @@ using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Devices.IEC60870;
 using Briretec.Mos.Devices.IEC60870.Addresses;
 using Briretec.Mos.Devices.IEC60870.Addresses.Control;
+using Briretec.Mos.Devices.IEC60870.Addresses.Monitor;
 using Briretec.Mos.Devices.Runtime.IEC60870.Blocks;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Devices.Runtime.IEC60870.Driver;
@@ -26,15 +27,15 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
             // The interval is counted from creation, so a ByInterval schedule does not fire until
             // one full interval has passed.
             _lastTimestamp = MonDateTimeUtils.UptimeMilliseconds;
-            Start          = new Common.Utils.MonImmutableTrue();
+            Start          = new Briretec.Common.Utils.MonImmutableTrue();
         }
 
         #endregion
 
         #region ==================== Свойства ====================
-        public Common.Utils.MonImmutableTrue Start { get; private set; }
+        public Briretec.Common.Utils.MonImmutableTrue Start { get; private set; }
 
-        private Common.Utils.MonImmutableFalse _runAfterReconnect = new Common.Utils.MonImmutableFalse();
+        private Briretec.Common.Utils.MonImmutableFalse _runAfterReconnect = new Briretec.Common.Utils.MonImmutableFalse();
 
         #endregion
 
@@ -52,11 +53,11 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
 
             // Only DontRun and AfterReconnect are accepted; any other value throws
             // ArgumentOutOfRangeException.
-            if (init != MonIEC60870Initialization.DontRun)
+            if (init != MonIEC60870Initialization.Disabled)
             {
                 switch (init)
                 {
-                case MonIEC60870Initialization.AfterReconnect:
+                case MonIEC60870Initialization.ConnectReconnect:
                     if (_runAfterReconnect.Value) res = true;
                     break;
 
@@ -66,11 +67,11 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
 
             // Only DontRun and ByInterval are accepted; any other value throws
             // ArgumentOutOfRangeException.
-            if (schedule != MonIEC60870Schedule.DontRun)
+            if (schedule != MonIEC60870Schedule.Disabled)
             {
                 switch (schedule)
                 {
-                case MonIEC60870Schedule.ByInterval:
+                case MonIEC60870Schedule.Periodically:
                     // The interval is measured from the last Passed or construction on the uptime
                     // clock, so wall-clock changes do not affect it.
                     if (MonDateTimeUtils.IsTimeTo(_lastTimestamp, interval)) res = true;
@@ -94,7 +95,7 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
         {
             _lastTimestamp = MonDateTimeUtils.UptimeMilliseconds;
             _runAfterReconnect.TurnOff();
-            Start = new Common.Utils.MonImmutableTrue();
+            Start = new Briretec.Common.Utils.MonImmutableTrue();
         }
 
         /// <summary>
@@ -103,7 +104,7 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
         public void Reset()
         {
             Passed();
-            _runAfterReconnect = new Common.Utils.MonImmutableFalse();
+            _runAfterReconnect = new Briretec.Common.Utils.MonImmutableFalse();
         }
         #endregion
 
@@ -252,31 +253,31 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
             [NotNull] MonAwaitExecutionItem awaitingItem,
             CancellationToken cancellationToken)
         {
-            // Writes are dropped without error unless the unit's primary connection is Running;
+            // Writes are dropped without error unless the link is running (STARTDT);
             // the awaiting item is then left to the caller.
-            if (block.Params.Unit.Value.PrimaryConnection.Value.State.Value != MonStandardUnitConnectionState.Running)
+            if (!driver.StartDT)
                 return;
 
-            switch (block.Params.Capability)
+            switch (block.Addresses[0])
             {
-            case MonIO60870AddressCapability.Control:
+            case IMonControlDataAddressPrototype control:
             {
-                switch (((IMonControlDataAddressPrototype) block.Params.Address.Value).ControlType)
+                switch (control.ASDUType)
                 {
-                case MonIEC60870ControlCommandType.SinglePoint:
+                case MonControlASDUType.C_SC:
                 {
                     // The info handle supplies the qualifier byte that closes the information
                     // object.
-                    block.Params.Tag.Value.GetInfoHandle(out MonCS101AddressInfoHandle infoHandle);
+                    var infoHandle = GetInfoHandle(block);
                     // A single-point control is sent as a short floating-point set-point
-                    // (C_SE_NC_1): one IOA byte, four float bytes from BitConverter in host byte
-                    // order, then the COI byte. True becomes 1.0f and false 0.0f, so the object is
-                    // always six bytes.
-                    await SendControlCommandAsync(driver, block.Params.RuntimeDevice, CauseOfTransmission.Activation,
+                    // (C_SE_NC_1): the IOA in the link's IOA size, four float bytes from
+                    // BitConverter in host byte order, then the COI byte. True becomes 1.0f and
+                    // false 0.0f.
+                    await SendControlCommandAsync(driver, CyclePrototype, CauseOfTransmission.Activation,
                         new InformationObject(
-                            new byte[] {(byte) block.Params.Address.Value.InformationObject}.Concat(
+                            GetIOABytes(driver, block.Addresses[0]).Concat(
                                 BitConverter.GetBytes(
-                                    (float) ((bool) block.Tag.RequestedValues[0] ? 1 : 0))).Concat(
+                                    (float) ((bool) block.Values[0] ? 1 : 0))).Concat(
                                 new byte[] {infoHandle.ControlInfo.COI()}).ToArray(), TypeID.C_SE_NC_1), awaitingItem,
                         cancellationToken).ConfigureAwait(false);
                     break;
@@ -284,65 +285,65 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
                 }
                 break;
             }
-            case MonIO60870AddressCapability.Parameter:
+            case IMonMonitorDataAddressPrototype _:
             {
-                block.Params.Tag.Value.GetInfoHandle(out MonCS101AddressInfoHandle infoHandle);
+                var infoHandle = GetInfoHandle(block);
 
-                // Parameters go out as P_ME_NC_1 with the same six-byte layout, but closed by the
+                // Parameters go out as P_ME_NC_1 with the same layout, but closed by the
                 // QPM byte. The branch follows the runtime type of the requested value, and each
                 // branch unboxes to that exact type before widening to float.
-                switch (Type.GetTypeCode(block.Tag.RequestedValues[0].GetType()))
+                switch (Type.GetTypeCode(block.Values[0].GetType()))
                 {
                 case TypeCode.SByte:
-                    await SendControlCommandAsync(driver, block.Params.RuntimeDevice, CauseOfTransmission.Activation,
+                    await SendControlCommandAsync(driver, CyclePrototype, CauseOfTransmission.Activation,
                         new InformationObject(
-                            new byte[] {(byte) block.Params.Address.Value.InformationObject}.Concat(
-                                BitConverter.GetBytes((float) (sbyte) block.Tag.RequestedValues[0])).Concat(
+                            GetIOABytes(driver, block.Addresses[0]).Concat(
+                                BitConverter.GetBytes((float) (sbyte) block.Values[0])).Concat(
                                 new byte[] {infoHandle.ControlInfo.QPM()}).ToArray(), TypeID.P_ME_NC_1), awaitingItem,
                         cancellationToken).ConfigureAwait(false);
                     break;
 
                 case TypeCode.Byte:
-                    await SendControlCommandAsync(driver, block.Params.RuntimeDevice, CauseOfTransmission.Activation,
+                    await SendControlCommandAsync(driver, CyclePrototype, CauseOfTransmission.Activation,
                         new InformationObject(
-                            new byte[] {(byte) block.Params.Address.Value.InformationObject}.Concat(
-                                BitConverter.GetBytes((float) (byte) block.Tag.RequestedValues[0])).Concat(
+                            GetIOABytes(driver, block.Addresses[0]).Concat(
+                                BitConverter.GetBytes((float) (byte) block.Values[0])).Concat(
                                 new byte[] {infoHandle.ControlInfo.QPM()}).ToArray(), TypeID.P_ME_NC_1), awaitingItem,
                         cancellationToken).ConfigureAwait(false);
                     break;
 
                 case TypeCode.Int16:
-                    await SendControlCommandAsync(driver, block.Params.RuntimeDevice, CauseOfTransmission.Activation,
+                    await SendControlCommandAsync(driver, CyclePrototype, CauseOfTransmission.Activation,
                         new InformationObject(
-                            new byte[] {(byte) block.Params.Address.Value.InformationObject}.Concat(
-                                BitConverter.GetBytes((float) (Int16) block.Tag.RequestedValues[0])).Concat(
+                            GetIOABytes(driver, block.Addresses[0]).Concat(
+                                BitConverter.GetBytes((float) (Int16) block.Values[0])).Concat(
                                 new byte[] {infoHandle.ControlInfo.QPM()}).ToArray(), TypeID.P_ME_NC_1), awaitingItem,
                         cancellationToken).ConfigureAwait(false);
                     break;
 
                 case TypeCode.UInt16:
-                    await SendControlCommandAsync(driver, block.Params.RuntimeDevice, CauseOfTransmission.Activation,
+                    await SendControlCommandAsync(driver, CyclePrototype, CauseOfTransmission.Activation,
                         new InformationObject(
-                            new byte[] {(byte) block.Params.Address.Value.InformationObject}.Concat(
-                                BitConverter.GetBytes((float) (UInt16) block.Tag.RequestedValues[0])).Concat(
+                            GetIOABytes(driver, block.Addresses[0]).Concat(
+                                BitConverter.GetBytes((float) (UInt16) block.Values[0])).Concat(
                                 new byte[] {infoHandle.ControlInfo.QPM()}).ToArray(), TypeID.P_ME_NC_1), awaitingItem,
                         cancellationToken).ConfigureAwait(false);
                     break;
 
                 case TypeCode.Int32:
-                    await SendControlCommandAsync(driver, block.Params.RuntimeDevice, CauseOfTransmission.Activation,
+                    await SendControlCommandAsync(driver, CyclePrototype, CauseOfTransmission.Activation,
                         new InformationObject(
-                            new byte[] {(byte) block.Params.Address.Value.InformationObject}.Concat(
-                                BitConverter.GetBytes((float) (Int32) block.Tag.RequestedValues[0])).Concat(
+                            GetIOABytes(driver, block.Addresses[0]).Concat(
+                                BitConverter.GetBytes((float) (Int32) block.Values[0])).Concat(
                                 new byte[] {infoHandle.ControlInfo.QPM()}).ToArray(), TypeID.P_ME_NC_1), awaitingItem,
                         cancellationToken).ConfigureAwait(false);
                     break;
 
                 case TypeCode.UInt32:
-                    await SendControlCommandAsync(driver, block.Params.RuntimeDevice, CauseOfTransmission.Activation,
+                    await SendControlCommandAsync(driver, CyclePrototype, CauseOfTransmission.Activation,
                         new InformationObject(
-                            new byte[] {(byte) block.Params.Address.Value.InformationObject}.Concat(
-                                BitConverter.GetBytes((float) (UInt32) block.Tag.RequestedValues[0])).Concat(
+                            GetIOABytes(driver, block.Addresses[0]).Concat(
+                                BitConverter.GetBytes((float) (UInt32) block.Values[0])).Concat(
                                 new byte[] {infoHandle.ControlInfo.QPM()}).ToArray(), TypeID.P_ME_NC_1), awaitingItem,
                         cancellationToken).ConfigureAwait(false);
                     break;
@@ -350,28 +351,28 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
                 // Casting Int64 or UInt64 to float keeps about seven significant digits, so large
                 // values are rounded: 16777217 is sent as 16777216.
                 case TypeCode.Int64:
-                    await SendControlCommandAsync(driver, block.Params.RuntimeDevice, CauseOfTransmission.Activation,
+                    await SendControlCommandAsync(driver, CyclePrototype, CauseOfTransmission.Activation,
                         new InformationObject(
-                            new byte[] {(byte) block.Params.Address.Value.InformationObject}.Concat(
-                                BitConverter.GetBytes((float) (Int64) block.Tag.RequestedValues[0])).Concat(
+                            GetIOABytes(driver, block.Addresses[0]).Concat(
+                                BitConverter.GetBytes((float) (Int64) block.Values[0])).Concat(
                                 new byte[] {infoHandle.ControlInfo.QPM()}).ToArray(), TypeID.P_ME_NC_1), awaitingItem,
                         cancellationToken).ConfigureAwait(false);
                     break;
 
                 case TypeCode.UInt64:
-                    await SendControlCommandAsync(driver, block.Params.RuntimeDevice, CauseOfTransmission.Activation,
+                    await SendControlCommandAsync(driver, CyclePrototype, CauseOfTransmission.Activation,
                         new InformationObject(
-                            new byte[] {(byte) block.Params.Address.Value.InformationObject}.Concat(
-                                BitConverter.GetBytes((float) (UInt64) block.Tag.RequestedValues[0])).Concat(
+                            GetIOABytes(driver, block.Addresses[0]).Concat(
+                                BitConverter.GetBytes((float) (UInt64) block.Values[0])).Concat(
                                 new byte[] {infoHandle.ControlInfo.QPM()}).ToArray(), TypeID.P_ME_NC_1), awaitingItem,
                         cancellationToken).ConfigureAwait(false);
                     break;
 
                 case TypeCode.Single:
-                    await SendControlCommandAsync(driver, block.Params.RuntimeDevice, CauseOfTransmission.Activation,
+                    await SendControlCommandAsync(driver, CyclePrototype, CauseOfTransmission.Activation,
                         new InformationObject(
-                            new byte[] {(byte) block.Params.Address.Value.InformationObject}.Concat(
-                                BitConverter.GetBytes((float) block.Tag.RequestedValues[0])).Concat(
+                            GetIOABytes(driver, block.Addresses[0]).Concat(
+                                BitConverter.GetBytes((float) block.Values[0])).Concat(
                                 new byte[] {infoHandle.ControlInfo.QPM()}).ToArray(), TypeID.P_ME_NC_1), awaitingItem,
                         cancellationToken).ConfigureAwait(false);
                     break;
@@ -379,20 +380,20 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
                 // Double is narrowed to float the same way, so precision beyond single precision
                 // is lost.
                 case TypeCode.Double:
-                    await SendControlCommandAsync(driver, block.Params.RuntimeDevice, CauseOfTransmission.Activation,
+                    await SendControlCommandAsync(driver, CyclePrototype, CauseOfTransmission.Activation,
                         new InformationObject(
-                            new byte[] {(byte) block.Params.Address.Value.InformationObject}.Concat(
-                                BitConverter.GetBytes((float) (Double) block.Tag.RequestedValues[0])).Concat(
+                            GetIOABytes(driver, block.Addresses[0]).Concat(
+                                BitConverter.GetBytes((float) (Double) block.Values[0])).Concat(
                                 new byte[] {infoHandle.ControlInfo.QPM()}).ToArray(), TypeID.P_ME_NC_1), awaitingItem,
                         cancellationToken).ConfigureAwait(false);
                     break;
 
                 // A Boolean parameter becomes 1.0f or 0.0f.
                 case TypeCode.Boolean:
-                    await SendControlCommandAsync(driver, block.Params.RuntimeDevice, CauseOfTransmission.Activation,
+                    await SendControlCommandAsync(driver, CyclePrototype, CauseOfTransmission.Activation,
                         new InformationObject(
-                            new byte[] {(byte) block.Params.Address.Value.InformationObject}.Concat(
-                                BitConverter.GetBytes((float) ((bool) block.Tag.RequestedValues[0] ? 1 : 0))).Concat(
+                            GetIOABytes(driver, block.Addresses[0]).Concat(
+                                BitConverter.GetBytes((float) ((bool) block.Values[0] ? 1 : 0))).Concat(
                                 new byte[] {infoHandle.ControlInfo.QPM()}).ToArray(), TypeID.P_ME_NC_1), awaitingItem,
                         cancellationToken).ConfigureAwait(false);
                     break;
@@ -411,46 +412,46 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
         {
             switch (block.Command)
             {
-            case MonRuntimeGeneralInterrogationProperty _:
+            case MonRuntimeInterrogationProperty { CommandType: MonCS101SystemCommandType.GeneralInterrogation }:
             {
                 // The pending count rises only when the send reports success, so a failed send
                 // never holds a slot that no completion would release.
-                if (await SendGeneralInterrogationCommandAsync(driver, block.RuntimeDevice, awaitingItem,
+                if (await SendGeneralInterrogationCommandAsync(driver, CyclePrototype, awaitingItem,
                         driver.GeneralInterrogation, cancellationToken).ConfigureAwait(false))
                     _canSendReadCommand++;
                 break;
             }
-            case MonRuntimeCounterInterrogationProperty _:
+            case MonRuntimeInterrogationProperty { CommandType: MonCS101SystemCommandType.CounterInterrogation }:
             {
                 // Same rule as general interrogation: the slot is counted only after a successful
                 // send.
-                if (await SendCounterInterrogationCommandAsync(driver, block.RuntimeDevice, driver.CounterInterrogation,
+                if (await SendCounterInterrogationCommandAsync(driver, CyclePrototype, driver.CounterInterrogation,
                         awaitingItem, cancellationToken).ConfigureAwait(false))
                     _canSendReadCommand++;
                 break;
             }
-            case MonRuntimeTimeSynchronizationProperty _:
+            case MonRuntimeInterrogationProperty { CommandType: MonCS101SystemCommandType.TimeSynchronization }:
             {
-                await SendTimeSyncCommandAsync(driver, block.RuntimeDevice, DateTime.UtcNow, awaitingItem,
+                await SendTimeSyncCommandAsync(driver, CyclePrototype, DateTime.UtcNow, awaitingItem,
                         cancellationToken)
                     .ConfigureAwait(false);
                 break;
             }
-            case MonRuntimeTestCommandProperty _:
+            case MonRuntimeInterrogationProperty { CommandType: MonCS101SystemCommandType.TestProcedure }:
             {
-                await SendTestCommandAsync(driver, block.RuntimeDevice, awaitingItem, cancellationToken)
+                await SendTestCommandAsync(driver, CyclePrototype, awaitingItem, cancellationToken)
                     .ConfigureAwait(false);
                 break;
             }
-            case MonRuntimeFreezeCountersProperty _:
+            case MonRuntimeInterrogationProperty { CommandType: MonCS101SystemCommandType.FreezeCounters }:
             {
                 break;
             }
-            case MonRuntimeFreezeResetCountersProperty _:
+            case MonRuntimeInterrogationProperty { CommandType: MonCS101SystemCommandType.FreezeAndResetCounters }:
             {
                 break;
             }
-            case MonRuntimeResetCountersProperty _:
+            case MonRuntimeInterrogationProperty { CommandType: MonCS101SystemCommandType.ResetCounters }:
             {
                 break;
             }

@@ -262,6 +262,39 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
         }
 
         /// <summary>
+        /// Due once after each connect when the device asks for it on connect, and then every
+        /// interval (seconds) of the device's schedule for this command.
+        /// </summary>
+        public bool ShouldBeRun(IMonIEC60870DevicePrototype device)
+        {
+            MonIEC60870Initialization initialization;
+            MonIEC60870Schedule schedule;
+            int interval;
+            switch (CommandType)
+            {
+                case MonCS101SystemCommandType.GeneralInterrogation:
+                    (initialization, schedule, interval) = (device.GIInitialization, device.GIMode, device.GIInterval);
+                    break;
+                case MonCS101SystemCommandType.CounterInterrogation:
+                    (initialization, schedule, interval) = (device.CIInitialization, device.CIMode, device.CIInterval);
+                    break;
+                case MonCS101SystemCommandType.TimeSynchronization:
+                    (initialization, schedule, interval) = (device.TimeSyncInitialization, device.TimeSyncMode, device.TimeSyncInterval);
+                    break;
+                case MonCS101SystemCommandType.TestProcedure:
+                    (initialization, schedule, interval) = (MonIEC60870Initialization.Disabled, device.TestMode, device.TestInterval);
+                    break;
+                default:
+                    return false;
+            }
+
+            if (!IsInitialized && initialization == MonIEC60870Initialization.ConnectReconnect)
+                return true;
+
+            return schedule == MonIEC60870Schedule.Periodically && MonDateTimeUtils.IsTimeTo(StartingTime, (uint) interval * 1000);
+        }
+
+        /// <summary>
         /// Executed when [save].
         /// </summary>
         public void Save()
@@ -326,13 +359,13 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
                 switch (CommandType)
                 {
                     case MonCS101SystemCommandType.CounterInterrogation:
-                        return MonQualifierOfCounterInterrogation.RQCC1;
+                        return MonQualifierOfCounterInterrogation.GeneralGroup;
                     case MonCS101SystemCommandType.FreezeCounters:
-                        return MonQualifierOfCounterInterrogation.RQCC2;
+                        return MonQualifierOfCounterInterrogation.GeneralGroupWithFreeze;
                     case MonCS101SystemCommandType.FreezeAndResetCounters:
-                        return MonQualifierOfCounterInterrogation.RQCC3;
+                        return MonQualifierOfCounterInterrogation.GeneralGroupWithFreezeAndReset;
                     case MonCS101SystemCommandType.ResetCounters:
-                        return MonQualifierOfCounterInterrogation.RQCC4;
+                        return MonQualifierOfCounterInterrogation.GeneralGroupWithReset;
                     default:
                         throw new ArgumentOutOfRangeException();
                 }

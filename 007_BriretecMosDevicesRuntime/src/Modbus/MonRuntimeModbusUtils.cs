@@ -55,7 +55,7 @@ namespace Briretec.Mos.Devices.Runtime.Modbus
             // Booleans and single bytes live inside one register, so only the first word of data
             // is inspected.
             if (address.DataType == MonDataType.Boolean)
-                decodedRawValue = BitConverter.GetBytes(MonModbusUtils.GetBitState(data, address.BitIndex, modbusProt.ReverseBitOrdering));
+                decodedRawValue = BitConverter.GetBytes(MonModbusUtils.GetBitState(data, (int) address.BitIndex, modbusProt.ReverseBitOrdering));
             else if (address.DataType == MonDataType.Byte)
                 decodedRawValue = address.IsMsb ? new[] {MonEncodingUtils.GetMsb(BitConverter.ToUInt16(data, 0))} : new[] {MonEncodingUtils.GetLsb(BitConverter.ToUInt16(data, 0))};
             else if (address.DataType == MonDataType.ByteArray)
@@ -140,7 +140,7 @@ namespace Briretec.Mos.Devices.Runtime.Modbus
                 if (!prototype.UseBigEndianByteOrder)
                     rawValue = MonEncodingUtils.SwapBytes(rawValue);
 
-                var data = MonModbusUtils.SetBitState(rawValue, address.BitIndex, (bool) value, prototype.ReverseBitOrdering);
+                var data = MonModbusUtils.SetBitState(rawValue, (int) address.BitIndex, (bool) value, prototype.ReverseBitOrdering);
 
                 dataList.Add(BitConverter.ToUInt16(data, 0));
             }

@@ -6,7 +6,7 @@ using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Devices.OpcUaClient;
 using Opc.Ua;
-using Briretec.Mos.Core.Runtime.Annotations;
+using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Core.Security;
 
 namespace Briretec.Mos.Devices.Runtime.OpcUaClient
@@ -41,7 +41,7 @@ namespace Briretec.Mos.Devices.Runtime.OpcUaClient
             _runtimeDevice.CopyChildNodes(out MonRuntimeX509Certificate[] certs);
             switch (proto.CertificateVerificationMode)
             {
-                case MonSslVerificationMode.None:
+                case MonSslVerificationMode.AcceptAny:
                 case MonSslVerificationMode.Full:
                     // On failure this falls through to the final throw instead of returning.
                     if (!MonCertificateUtils.CertificateValidationCallback(proto.CertificateVerificationMode, c))
@@ -49,8 +49,8 @@ namespace Briretec.Mos.Devices.Runtime.OpcUaClient
                         break;
                     }
                     return;
-                case MonSslVerificationMode.ChainOfCertificates:
-                case MonSslVerificationMode.TrustChainOfCertificates:
+                case MonSslVerificationMode.CertificateThumbprint:
+                case MonSslVerificationMode.CustomCa:
                  
                     // The first stored certificate that validates is used, so the order of child
                     // nodes decides which one is taken.

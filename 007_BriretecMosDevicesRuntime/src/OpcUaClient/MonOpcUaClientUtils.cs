@@ -112,7 +112,7 @@ namespace Briretec.Mos.Devices.Runtime.OpcUaClient
             // encrypt-only mode.
             switch (mode)
             {
-                case MonOpcUaClientSecurityPolicyMode.Encrypt:
+                case MonOpcUaClientSecurityPolicyMode.SignAndEncrypt:
                     return MessageSecurityMode.SignAndEncrypt;
                 case MonOpcUaClientSecurityPolicyMode.Sign:
                     return MessageSecurityMode.Sign;

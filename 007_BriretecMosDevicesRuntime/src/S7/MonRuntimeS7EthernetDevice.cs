@@ -9,14 +9,12 @@ using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.OpcUa.Runtime;
 using Briretec.Mos.Core.Runtime;
-using Briretec.Mos.Core.Runtime.DataChanging;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Devices.S7;
 using Briretec.Mos.Devices.S7.Addresses;
 using Briretec.Mos.Devices.Runtime.S7.Dispatchers;
 using Briretec.Mos.Core.Devices.Runtime.Services;
 using Briretec.Mos.Devices.Runtime.S7.Services;
-using Briretec.Common.Collections;
 using Briretec.Mos.Devices.Runtime.Socket;
 using Sharp7;
 
@@ -110,7 +108,8 @@ namespace Briretec.Mos.Devices.Runtime.S7 {
 		    if (error is InvalidOperationException || error is SocketException ||
 				error is TimeoutException || error is IOException || error is FormatException ||
 				error.InnerException is SocketException ||
-				(error as MonS7SpecificException)?.IsCommunicationError() == true)
+				(error as MonS7SpecificException)?.IsCommunicationError() == true ||
+				(error is Sharp7.S7Exception s7 && new MonS7SpecificException(s7.ErrorCode).IsCommunicationError()))
 		        throw new MonCommunicationException(error.Message, error, true);
 		}
 		

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Briretec.Common.Collections;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Services;
@@ -29,15 +28,15 @@ namespace Briretec.Mos.Devices.Runtime.S7 {
 		/// Maps a memory type to the S7 area code that Sharp7 expects. An unknown type throws
 		/// rather than reading the wrong area.
 		/// </summary>
-		public static int GetS7AreaByMemoryType(MonS7MemoryType memoryType) {
+		public static int GetS7AreaByMemoryType(this MonS7MemoryType memoryType) {
 			switch (memoryType) {
-				case MonS7MemoryType.InputMemory:
+				case MonS7MemoryType.I:
 					return 0x81;
-				case MonS7MemoryType.OutputMemory:
+				case MonS7MemoryType.Q:
 					return 0x82;
-				case MonS7MemoryType.Merker:
+				case MonS7MemoryType.M:
 					return 0x83;
-				case MonS7MemoryType.DataBlock:
+				case MonS7MemoryType.DB:
 					return 0x84;
 				default: throw new ArgumentOutOfRangeException(nameof(memoryType), memoryType, null);
 			}

@@ -19,6 +19,8 @@ namespace Briretec.Mos.Devices.Runtime.Snmp
             Port = port;
             Community = community;
             Handlers = handlers;
+            foreach (var handler in handlers)
+                Subscribe(handler, true);
         }
 
         public IMessageHandler[] Handlers { get; set; }
@@ -27,6 +29,24 @@ namespace Briretec.Mos.Devices.Runtime.Snmp
         public string Community { get; set; }
         internal void Unsubscribe()
         {
+            foreach (var handler in Handlers)
+                Subscribe(handler, false);
+        }
+
+        /// <summary>
+        /// Adds (or removes) this bundle's handlers to the trap and inform events of a handler.
+        /// </summary>
+        private void Subscribe(IMessageHandler handler, bool subscribe)
+        {
+            switch (handler)
+            {
+                case TrapV1MessageHandler v1 when subscribe: v1.MessageReceived += OnTrapV1Revieved; break;
+                case TrapV1MessageHandler v1: v1.MessageReceived -= OnTrapV1Revieved; break;
+                case TrapV2MessageHandler v2 when subscribe: v2.MessageReceived += OnTrapV2Revieved; break;
+                case TrapV2MessageHandler v2: v2.MessageReceived -= OnTrapV2Revieved; break;
+                case InformRequestMessageHandler inform when subscribe: inform.MessageReceived += OnInformRequestRevieved; break;
+                case InformRequestMessageHandler inform: inform.MessageReceived -= OnInformRequestRevieved; break;
+            }
         }
         public event EventHandler<TrapV2MessageReceivedEventArgs> TrapV2Revieved;
         public event EventHandler<TrapV1MessageReceivedEventArgs> TrapV1Revieved;

@@ -1,15 +1,11 @@
 using Briretec.Mos.Core.Annotations;
-using Briretec.Mos.Core.Api.Events.EventArguments;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Exceptions;
-using Briretec.Mos.Devices.Alarms;
 using Briretec.Mos.Devices.Runtime.Socket;
 using Briretec.Mos.Devices.Snmp;
-using Briretec.Mos.Devices.Snmp.DataAddresses;
-using Briretec.Mos.Devices.Snmp.Events;
-using Briretec.Mos.Devices.Snmp.Varbinds;
-using Briretec.Common.Threading;
+using Lextm.SharpSnmpLib.Messaging;
 using Lextm.SharpSnmpLib.Pipeline;
+using Lextm.SharpSnmpLib.Security;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -30,6 +26,7 @@ namespace Briretec.Mos.Devices.Runtime.Snmp
         /// </summary>
         private static readonly Dictionary<MonSnmpTrapBundle, uint> _bundels = new Dictionary<MonSnmpTrapBundle, uint>();
         private static readonly Dictionary<int, int> _ports = new Dictionary<int, int>();
+        private static readonly Dictionary<int, MonUdpListener> _listeners = new Dictionary<int, MonUdpListener>();
         private static readonly object _locker = new object();
 
         private static readonly ObjectStore _store = new ObjectStore();
@@ -81,22 +78,46 @@ namespace Briretec.Mos.Devices.Runtime.Snmp
                 return key;
             }
 
-            throw new NotSupportedException();
+            // A new bundle takes the traps its port's listener hands to the handlers.
+            var bundle = new MonSnmpTrapBundle(_listeners[prot.Port], prot.Host, prot.Port, prot.Community, _handlers);
+            _bundels.Add(bundle, 1);
+            _ports[prot.Port]++;
+            return bundle;
         }
 
         private static void ReinitializeEngineIfNewPort(int port)
         {
-            throw new NotSupportedException();
+            if (_ports.ContainsKey(port))
+                return;
+
+            // Each message goes through the pipeline (membership, then the handler for its
+            // version and type); an inform gets its response back.
+            _listeners.Add(port, new MonUdpListener(port, (data, size, sender) =>
+            {
+                var messages = MessageFactory.ParseMessages(data, 0, size, new UserRegistry());
+                return messages.Count == 0 ? null : _pipelineFactory.Process(messages[0], sender)?.ToBytes();
+            }));
+            _ports.Add(port, 0);
         }
 
         internal static void HandleDisconnectedBundle(MonSnmpTrapBundle driver)
         {
-            throw new NotSupportedException();
+            lock (_locker)
+            {
+                RemoveBundleIfNotUse(driver);
+                RemovePortIfNotUse(driver.Port);
+            }
         }
 
         private static void RemovePortIfNotUse(int port)
         {
-            throw new NotSupportedException();
+            // The listener stops with the last bundle on its port.
+            if (_ports.ContainsKey(port) && !_bundels.Keys.Any(x => x.Port == port))
+            {
+                _listeners[port].Dispose();
+                _listeners.Remove(port);
+                _ports.Remove(port);
+            }
         }
 
 

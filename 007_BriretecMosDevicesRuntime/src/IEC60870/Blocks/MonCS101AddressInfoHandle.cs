@@ -9,5 +9,6 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Blocks
     {
         public bool ReadyToRun { get; set; }
         public DateTime ASDUTimestamp { get; set; }
+        public MonCS101ControlInfo ControlInfo { get; set; }
     }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using Briretec.Common.Utils;
 using Briretec.Mos.Core.Devices.Runtime.Blocks;
 using Briretec.Mos.Core.Devices.Runtime.Dispatchers;
+using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Devices.IEC60870;
 using Briretec.Mos.Devices.IEC60870.Addresses;
 

@@ -42,9 +42,9 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Blocks
 
         public override int GetHashCode()
         {
-            return BriretecUtils.GetCustomHashCode(
+            return BriretecUtils.GetCustomHashCode(new object[] {
                 _ioa,
-                _asduType);
+                _asduType });
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ using lib60870;
 using lib60870.CS101;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Dispatchers;
+using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Devices.IEC60870;

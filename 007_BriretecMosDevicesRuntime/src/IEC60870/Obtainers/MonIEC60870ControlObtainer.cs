@@ -1,15 +1,11 @@
 using System.Collections.Generic;
 using Briretec.Common.Utils;
-using Briretec.Mos.Core.Collections.Internal;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Core.Devices.Runtime.PollingGroups;
-using Briretec.Mos.Core.Devices.Runtime.Services.Constraints;
-using Briretec.Mos.Core.Devices.Runtime.Tasks;
-using Briretec.Mos.Core.Tasks;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Devices.IEC60870;
 using Briretec.Mos.Devices.IEC60870.Addresses;

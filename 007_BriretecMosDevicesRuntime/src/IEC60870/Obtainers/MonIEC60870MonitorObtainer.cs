@@ -69,21 +69,21 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Obtainers
 			// is ignored.
 			switch (_asduType)
 			{
-				case MonMonitorASDUType.Measurement32III1:
+				case MonMonitorASDUType.M_ME_FV:
 					return typeId == TypeID.M_ME_NC_1 || typeId == TypeID.M_ME_TC_1 || typeId == TypeID.M_ME_TF_1;
-				case MonMonitorASDUType.Measurement32III:
+				case MonMonitorASDUType.M_ME_SV:
 					return typeId == TypeID.M_ME_NB_1 || typeId == TypeID.M_ME_TB_1 || typeId == TypeID.M_ME_TE_1;
-				case MonMonitorASDUType.SinglePoint:
+				case MonMonitorASDUType.M_SP:
 					return typeId == TypeID.M_SP_NA_1 || typeId == TypeID.M_SP_TA_1 || typeId == TypeID.M_SP_TB_1;
-				case MonMonitorASDUType.DoublePoint:
+				case MonMonitorASDUType.M_DP:
 					return typeId == TypeID.M_DP_NA_1 || typeId == TypeID.M_DP_TA_1 || typeId == TypeID.M_DP_TB_1;
-				case MonMonitorASDUType.Measurement32II:
+				case MonMonitorASDUType.M_ME_NV:
 					return typeId == TypeID.M_ME_NA_1 || typeId == TypeID.M_ME_TA_1 || typeId == TypeID.M_ME_TD_1;
-				case MonMonitorASDUType.Step:
+				case MonMonitorASDUType.M_ST:
 					return typeId == TypeID.M_ST_NA_1 || typeId == TypeID.M_ST_TA_1 || typeId == TypeID.M_ST_TB_1;
-				case MonMonitorASDUType.Integrated:
+				case MonMonitorASDUType.M_IT:
 					return typeId == TypeID.M_IT_NA_1 || typeId == TypeID.M_IT_TA_1 || typeId == TypeID.M_IT_TB_1;
-				case MonMonitorASDUType.Bitmask5:
+				case MonMonitorASDUType.M_BO:
 					return typeId == TypeID.M_BO_NA_1 || typeId == TypeID.M_BO_TA_1 || typeId == TypeID.M_BO_TB_1;
 			}
 
@@ -114,7 +114,7 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Obtainers
 					if (io.Value == null)
 					{
 						IMonMonitorDataAddressPrototype f = a as IMonMonitorDataAddressPrototype;
-						if (f != null && f.ReadMode != MonIEC60870ReadMode.Read)
+						if (f != null && f.ReadMode != MonIEC60870ReadMode.Request)
 						{
 							continue;
 						}
@@ -249,6 +249,22 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Obtainers
 			}
 		}
 
+		/// <summary>
+		/// The ASDUs received for this device's common address whose type this obtainer serves.
+		/// </summary>
+		protected override void GetUnsolicitedValues(TDriver driver, TDevice device, IList<MonAddressValueSetCollection> data)
+		{
+			var tz = Owner.GetService<Core.Devices.Runtime.Services.IMonTimeZoneService>()?.TimeZone ?? TimeZoneInfo.Local;
+			var collection = new MonAddressValueSetKeyedCollection<IMonIOADataAddressPrototype>();
+			foreach (var item in driver.UnsolicitedBuffer)
+			{
+				if (item.CommonAddress == device.CommonAddress && ShouldBeProcessed(item.TypeId))
+					GetValues(collection, tz, item.ArrivalTimeUtc, item.Asdu);
+			}
+
+			data.Add(new MonAddressValueSetCollection(collection));
+		}
+
 		private void GetValues(MonAddressValueSetKeyedCollection<IMonIOADataAddressPrototype> collection,
 			TimeZoneInfo tz, DateTime arrivalTimeUtc, ASDU asdu)
 		{
@@ -349,15 +365,15 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Obtainers
 									// Activate 1, Confirm 2, Cancel 3; any other option throws.
 									switch (option)
 									{
-										case MonControlASDUOption.Activate:
+										case MonControlASDUOption.Execute:
 											rvs = MonRawValueState.FromValue(addr.DataType, true, 1,
 												(MonRuntimeValueStatus) MonValueStatus.Good, now);
 											break;
-										case MonControlASDUOption.Confirm:
+										case MonControlASDUOption.Select:
 											rvs = MonRawValueState.FromValue(addr.DataType, true, 2,
 												(MonRuntimeValueStatus) MonValueStatus.Good, now);
 											break;
-										case MonControlASDUOption.Cancel:
+										case MonControlASDUOption.Deselect:
 											rvs = MonRawValueState.FromValue(addr.DataType, true, 3,
 												(MonRuntimeValueStatus) MonValueStatus.Good, now);
 											break;
@@ -398,8 +414,8 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Obtainers
 								IMonMonitorDataAddressPrototype mon = addr as IMonMonitorDataAddressPrototype;
 								// Only cursory monitor addresses in Read mode are marked as timed
 								// out when a read expires.
-								if (mon != null && mon.ReadMode == MonIEC60870ReadMode.Read &&
-								    mon.Option == MonMonitorASDUOption.Cursory)
+								if (mon != null && mon.ReadMode == MonIEC60870ReadMode.Request &&
+								    mon.Option == MonMonitorASDUOption.Value)
 								{
 									MonRawValueState rvs = MonRawValueState.FromType(addr.DataType,
 										unchecked((MonRuntimeValueStatus) MonValueStatus.TimedOut), now);

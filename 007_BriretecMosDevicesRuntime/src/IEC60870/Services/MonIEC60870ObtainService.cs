@@ -5,8 +5,6 @@ using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Core.Devices.Runtime.PollingGroups;
 using Briretec.Mos.Core.Devices.Runtime.Services;
-using Briretec.Mos.Core.Devices.Runtime.Services.Constraints;
-using Briretec.Mos.Core.Devices.Runtime.Tasks;
 using Briretec.Mos.Devices.IEC60870;
 using Briretec.Mos.Devices.IEC60870.Addresses;
 using Briretec.Mos.Devices.IEC60870.Addresses.Control;
@@ -18,11 +16,7 @@ using System;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Devices;
-using Briretec.Mos.Core.Tasks;
 using Briretec.Mos.Core.Annotations;
-using Briretec.Mos.Core.Collections.Internal;
-using Briretec.Mos.Devices.IEC60870.Extensions.Internal;
-using Briretec.Mos.Devices.IEC60870.Utils;
 using Briretec.Mos.Devices.Runtime.IEC60870.Blocks;
 
 namespace Briretec.Mos.Devices.Runtime.IEC60870.Services
@@ -81,7 +75,7 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Services
             base.AfterAddAddressInterceptor(obtainer, address, newUpdateRate, tag);
 
             if (address is IMonMonitorDataAddressPrototype monitorAddress &&
-                monitorAddress.ReadMode == MonIEC60870ReadMode.On)
+                monitorAddress.ReadMode == MonIEC60870ReadMode.Request)
             {
                 // Several tags can share one IOA, and all of them share a single read entry.
                 // Counter counts those tags.
@@ -105,7 +99,7 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Services
             base.AfterRemoveAddressInterceptor(obtainer, obtainerInfo, address, oldUpdateRate, tag);
 
             if (address is IMonMonitorDataAddressPrototype monitorAddress &&
-                monitorAddress.ReadMode == MonIEC60870ReadMode.On)
+                monitorAddress.ReadMode == MonIEC60870ReadMode.Request)
             {
                 // The IOA is cast to int for the key, so it must fit in a signed int. A
                 // three-octet IOA does.

@@ -38,16 +38,16 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Services
             {
                 // error is assigned on every path because it is an out parameter. Callers should
                 // read it only when the method returns false.
-                case MonSizeOfIOA.OCTET1:
+                case MonSizeOfIOA.OneOctet:
                     error = new ArgumentException(Resources.Error_MonIEC60870RuntimeDevice_IsValidWriteArgs_IOA_is_not_supported_by_the_device_size_of_IOA);
-                    return address.IsValidOneOctetAddress();
+                    return MonIEC60870DataAddressUtils.IsValidOneOctetAddress(address);
                     
-                case MonSizeOfIOA.OCTET2:
+                case MonSizeOfIOA.TwoOctets:
                     error = new ArgumentException(Resources.Error_MonIEC60870RuntimeDevice_IsValidWriteArgs_IOA_is_not_supported_by_the_device_size_of_IOA);
-                    return address.IsValidTwoOctetAddress();
-                case MonSizeOfIOA.OCTET3:
+                    return MonIEC60870DataAddressUtils.IsValidTwoOctetAddress(address);
+                case MonSizeOfIOA.ThreeOctets:
                     error = new ArgumentException(Resources.Error_MonIEC60870RuntimeDevice_IsValidWriteArgs_IOA_is_not_supported_by_the_device_size_of_IOA);
-                    return address.IsValidThreeOctetAddress();
+                    return MonIEC60870DataAddressUtils.IsValidThreeOctetAddress(address);
                 default:
                     // An unknown IOA size throws instead of reporting the address as invalid.
                     throw new ArgumentOutOfRangeException();

@@ -2,7 +2,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Devices.Modbus;
-using Briretec.Mos.Devices.Runtime.Modbus.Addresses;
 using Briretec.Mos.Devices.Runtime.Modbus.Driver;
 
 namespace Briretec.Mos.Devices.Runtime.Modbus.Blocks

@@ -25,7 +25,7 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Dispatchers {
 		protected override void CanBeAttachedCore(MonModbusDataAddressPrototype address, MonImmutableTrue signal)
 			=> signal.TurnOnIf(() => address is MonHoldingRegisterPrototype);
 
-		public override MonModbusAddressType AddressType => MonModbusAddressType.HoldingRegister;
+		public override MonModbusAddressType AddressType => MonModbusAddressType.HoldingRegisters;
 		/// <summary>
 		/// This is the highest Order of the three kinds.
 		/// </summary>

@@ -24,7 +24,7 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Dispatchers {
 		protected override void CanBeAttachedCore(MonModbusDataAddressPrototype address, MonImmutableTrue signal)
 			=> signal.TurnOnIf(() => address is MonInputCoilsPrototype);
 
-		public override MonModbusAddressType AddressType => MonModbusAddressType.InputCoil;
+		public override MonModbusAddressType AddressType => MonModbusAddressType.InputCoils;
 		/// <summary>
 		/// Order 1 is the lowest of the three kinds.
 		/// </summary>

@@ -26,7 +26,7 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Dispatchers {
 		protected override void CanBeAttachedCore(MonModbusDataAddressPrototype address, MonImmutableTrue signal)
 			=> signal.TurnOnIf(() => address is MonInternalRegisterPrototype);
 
-		public override MonModbusAddressType AddressType => MonModbusAddressType.InternalRegister;
+		public override MonModbusAddressType AddressType => MonModbusAddressType.InternalRegisters;
 		/// <summary>
 		/// Order 3 sits between input coils and holding registers.
 		/// </summary>

@@ -2,6 +2,7 @@ using System;
 
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Dispatchers;
+using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 
 using Briretec.Mos.Devices.Modbus;
 using Briretec.Mos.Devices.Modbus.Addresses;

@@ -9,8 +9,6 @@ using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Core.Devices.Runtime.PollingGroups;
 using Briretec.Mos.Devices.Modbus;
 using Briretec.Mos.Devices.Modbus.Addresses;
-using Briretec.Mos.Devices.Modbus.Addresses.Shortcuts;
-using Briretec.Mos.Devices.Runtime.Modbus.Addresses;
 using Briretec.Mos.Devices.Runtime.Modbus.Driver;
 using Briretec.Mos.Devices.Runtime.Modbus.Underlying;
 
@@ -61,22 +59,21 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Dispatchers
 				IPointSource<ushort> wordPointSource = null;
 				IPointSource<bool> boolPointSource = null;
 
-				// The address types are mapped crosswise to the slave tables (Holding reads
-				// InputRegisters, Internal reads HoldingRegisters); changing one side without the
-				// other changes which table is read.
+				// Each address type reads back the slave table whose writes carry it (see
+				// MonModbusSlaveData): internal registers are the slave's InputRegisters table.
 				switch (item1.AddressType)
 				{
-					case MonModbusAddressType.Input:
+					case MonModbusAddressType.InputCoils:
 						boolPointSource = slaveData.CoilInputs;
 						break;
-					case MonModbusAddressType.Discrete:
+					case MonModbusAddressType.OutputCoils:
 						boolPointSource = slaveData.CoilDiscretes;
 						break;
 
-					case MonModbusAddressType.Holding:
+					case MonModbusAddressType.InternalRegisters:
 						wordPointSource = slaveData.InputRegisters;
 						break;
-					case MonModbusAddressType.Internal:
+					case MonModbusAddressType.HoldingRegisters:
 						wordPointSource = slaveData.HoldingRegisters;
 						break;
 					default:

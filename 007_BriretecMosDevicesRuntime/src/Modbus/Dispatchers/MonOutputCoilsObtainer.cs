@@ -32,7 +32,7 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Dispatchers
 		/// Output coils are matched against unsolicited writes tagged Discrete, which read the
 		/// slave's CoilDiscretes table.
 		/// </summary>
-		public override MonModbusAddressType AddressType => MonModbusAddressType.Discrete;
+		public override MonModbusAddressType AddressType => MonModbusAddressType.OutputCoils;
 
 		public override int Order => 0;
 	}

@@ -11,7 +11,7 @@ using Briretec.Mos.Devices.Runtime.Modbus.Driver;
 using Briretec.Mos.Devices.Runtime.Modbus.Underlying;
 using Briretec.Mos.Devices.Runtime.Modbus.Underlying.NModbus2;
 using Briretec.Mos.Devices.Runtime.Socket;
-using static Briretec.Mos.Devices.Runtime.MonRuntimeModbusSerialDevice;
+using static Briretec.Mos.Devices.Runtime.Modbus.MonRuntimeModbusSerialDevice;
 
 namespace Briretec.Mos.Devices.Runtime.Modbus.Services
 {
@@ -62,7 +62,7 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Services
             {
                 // The exception is marked as intended, which separates a deliberate reconnect from
                 // a communication failure.
-                throw new MonCommunicationException(runtime: false) { IsIntent = true };
+                throw new MonCommunicationException(showError: false) { IsIntent = true };
             }
         }
 

@@ -2,8 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 using Briretec.Mos.Core.Devices;
-using Briretec.Mos.Core.Extentions;
-using Briretec.Mos.Core.Runtime.Annotations;
+using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Services;
 using Briretec.Mos.Core.Utils;
@@ -37,7 +36,7 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Services
             switch (channel.OperationMode)
             {
                 case MonModbusOperationMode.Master:
-                    Owner.DiagnosticService.SetCommunicationState(set: true);
+                    Owner.DiagnosticService.SetCommunicationState(state: true);
                     break;
 
                 case MonModbusOperationMode.Slave:
@@ -68,7 +67,7 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Services
             {
                 // The exception is marked as intended, which separates a deliberate reconnect from
                 // a communication failure.
-                throw new MonCommunicationException(runtime: false) { IsIntent = true };
+                throw new MonCommunicationException(showError: false) { IsIntent = true };
             }
         }
 
@@ -96,7 +95,7 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Services
                     // is reached only if neither branch matches.
                     if (proto.Transport == MonNetworkTransportType.TCP)
                     {
-                        var tcpClientAdapter = new MonNModbusTcpClientAdapter(tcpClient: tcpClient);
+                        var tcpClientAdapter = new MonNModbusTcpClientAdapter(connector: tcpClient);
                         var modbusMaster = factory.CreateMaster(tcpClientAdapter);
 
                         // The threshold is applied only when the master's transport is a
@@ -146,7 +145,7 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Services
                                                                             cancellationToken: cancellationToken).ConfigureAwait(false);
 
                     // The UDP client goes through the same adapter that the TCP branch uses.
-                    var udpClientAdapter = new MonNModbusTcpClientAdapter(tcpClient: udpClient);
+                    var udpClientAdapter = new MonNModbusTcpClientAdapter(connector: udpClient);
                     
                     return new MonModbusTcpDriverBundle(master: factory.CreateMaster(udpClientAdapter),
                                            transport: proto.Transport,
@@ -175,7 +174,7 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Services
                 port: prototype.Port,
                 connectionTimeout: prototype.ConnectionTimeout,
                 requestTimeout: prototype.RequestTimeout,
-                transport: prototype.Transport);
+                mode: prototype.Transport);
 
             return Task.FromResult(new MonModbusTcpDriverBundle(master: modbusServer,
                 transport: prototype.Transport,

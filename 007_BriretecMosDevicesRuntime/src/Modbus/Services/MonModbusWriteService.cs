@@ -37,7 +37,7 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Services
         {
             // The area number comes from the address; the bitmask test below compares it with 3,
             // so the mapping must keep that value for the area it means.
-            var area = (int)address.GetAreaByAddress();
+            var area = (int)MonModbusUtils.GetAreaByAddress(address);
             if (address.DataType.IsArray)
             {
                 // Arrays get their own key, built from start address and element count, so each
@@ -64,7 +64,7 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Services
         {
             // Every key type is cast to MonAreaWriteGroupKey here, so all keys from
             // GetWritingBlockKey must derive from it.
-            return ((MonModbusAddressType)((MonAreaWriteGroupKey)key).Area).GetMaxBlockSize(prototype);
+            return MonModbusUtils.GetMaxBlockSize((MonModbusAddressType)((MonAreaWriteGroupKey)key).Area, prototype);
         }
 
         /// <inheritdoc />

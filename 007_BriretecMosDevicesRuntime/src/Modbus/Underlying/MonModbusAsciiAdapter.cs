@@ -6,7 +6,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Briretec.Common.Errors;
-using Briretec.Mos.Core.Runtime.Annotations;
+using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Devices.Runtime.Modbus.Driver;
 using Briretec.Mos.Devices.Runtime.Modbus.Driver.Utility;
 using Briretec.Mos.Devices.Runtime.Properties;

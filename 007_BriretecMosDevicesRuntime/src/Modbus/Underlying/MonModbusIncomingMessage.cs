@@ -1,5 +1,5 @@
 using System;
-using Briretec.Mos.Core.Runtime.Annotations;
+using Briretec.Mos.Core.Annotations;
 
 namespace Briretec.Mos.Devices.Runtime.Modbus.Underlying
 {

@@ -3,7 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Briretec.Common.Errors;
 using Briretec.Common.Utils;
-using Briretec.Mos.Core.Runtime.Annotations;
+using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Devices.Runtime.Modbus.Driver;
 using Briretec.Mos.Devices.Runtime.Modbus.Driver.Message;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Briretec.Common.Errors;
-using Briretec.Mos.Core.Runtime.Annotations;
+using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Devices.Runtime.Modbus.Driver;
 using Briretec.Mos.Devices.Runtime.Modbus.Driver.Extensions;
 using Briretec.Mos.Devices.Runtime.Modbus.Driver.IO;

@@ -1,6 +1,6 @@
 using System;
 using System.Threading;
-using Briretec.Mos.Core.Runtime.Annotations;
+using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Devices.Modbus;
 using Briretec.Mos.Devices.Runtime.Modbus.Driver;
 
@@ -15,10 +15,10 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Underlying
         {
             SlaveId = slaveId;
             Server = server ?? throw new ArgumentNullException(nameof(server));
-            CoilDiscretes = new MonModbusValues<bool>(this, MonModbusAddressType.Holding);
-            CoilInputs = new MonModbusValues<bool>(this, MonModbusAddressType.Bool);
-            HoldingRegisters = new MonModbusValues<ushort>(this, MonModbusAddressType.Binary);
-            InputRegisters = new MonModbusValues<ushort>(this, MonModbusAddressType.Word);
+            CoilDiscretes = new MonModbusValues<bool>(this, MonModbusAddressType.OutputCoils);
+            CoilInputs = new MonModbusValues<bool>(this, MonModbusAddressType.InputCoils);
+            HoldingRegisters = new MonModbusValues<ushort>(this, MonModbusAddressType.HoldingRegisters);
+            InputRegisters = new MonModbusValues<ushort>(this, MonModbusAddressType.InternalRegisters);
         }
 
         public IPointSource<bool> CoilDiscretes { get; private set; }

@@ -9,7 +9,6 @@ using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Core.Devices.Runtime.PollingGroups;
 using Briretec.Mos.Core.Runtime.OpcUa;
 
-using Briretec.Mos.Devices.Runtime.OpcUaClient.Utils;
 using Briretec.Mos.Devices.OpcUaClient;
 using Briretec.Mos.Devices.OpcUaClient.Addresses;
 
@@ -38,7 +37,7 @@ namespace Briretec.Mos.Devices.Runtime.OpcUaClient.Controllers
         {
             // Outside Read update mode values arrive through subscriptions, so polling returns
             // null instead of an empty set.
-            if (@params.Device.UpdateMode != MonOpcUaClientUpdateMode.Read)
+            if (@params.Device.UpdateMode != MonOpcUaClientUpdateMode.Poll)
             {
                 return Task.FromResult<MonAddressValueSetCollection>(null);
             }

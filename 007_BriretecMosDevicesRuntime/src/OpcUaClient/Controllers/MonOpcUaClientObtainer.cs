@@ -15,7 +15,6 @@ using Briretec.Mos.Devices.Runtime.OpcUaClient.Services;
 using Briretec.Mos.Devices.OpcUaClient;
 using Briretec.Mos.Devices.OpcUaClient.Addresses;
 
-using Briretec.Mos.Devices.Runtime.OpcUaClient.Utils;
 
 using MonKeyComparer = Briretec.Mos.Core.Utils.MonKeyComparer<Briretec.Mos.Devices.OpcUaClient.Addresses.IMonOpcUaClientDataAddressPrototype, string>;
 
@@ -79,9 +78,9 @@ namespace Briretec.Mos.Devices.Runtime.OpcUaClient.Controllers
         {
             switch (device.UpdateMode)
             {
-                case MonOpcUaClientUpdateMode.Write:
+                case MonOpcUaClientUpdateMode.Subscription:
                     return MonObtainCapabilities.Write;
-                case MonOpcUaClientUpdateMode.Read:
+                case MonOpcUaClientUpdateMode.Poll:
                     return MonObtainCapabilities.Read;
                 default:
                     // Any update mode other than Write or Read allows both reading and writing.

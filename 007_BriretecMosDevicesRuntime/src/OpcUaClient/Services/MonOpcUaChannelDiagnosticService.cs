@@ -19,7 +19,7 @@ namespace Briretec.Mos.Devices.Runtime.OpcUaClient.Services {
    public class MonOpcUaChannelDiagnosticService : MonOpcUaDiagnosticService<IMonOpcUaClientPrimaryDevicePrototype, MonOpcUaChannelDiagnosticInfo> {
       public MonOpcUaChannelDiagnosticService([NotNull] IMonRuntimeDevice<IMonOpcUaClientPrimaryDevicePrototype> owner) : base(owner) {
          var prop = MonLambdaUtils.GetPropertyInfo(Instance, x => x.LastKeepAliveUtcTime);
-         LastKeepAliveUtcTime = MonMosUtils.CreateDiagnosticPropertyProjection(Owner, Instance, prop);
+         LastKeepAliveUtcTime = MonMosUtils.CreateDiagnosticPropertyProjection<DateTime>(Owner, Instance, prop);
          // Starts at default(DateTime) so the property holds a value before any keep-alive is
          // recorded.
          LastKeepAliveUtcTime.UpdateValue(default(DateTime));

@@ -118,10 +118,10 @@ namespace Briretec.Mos.Devices.Runtime.OpcUaClient.Services
             {
                 var warnMessage =
                     string.Format(Resources.Warn_MonOpcUaClientRuntimeDevice_OpenConnectionHandler_Session_timeout_revised_by_the_OPC_UA_server, expectedSessionTimeout, (ulong) session.SessionTimeout);
-                Owner.Log(warnMessage, Common.Utils.MonLogEventType.Warning);
+                Owner.Log(warnMessage, Briretec.Common.Utils.MonLogEventType.Warning);
             }
 
-            Owner.Log("Session was created successfully", Common.Utils.MonLogEventType.Approve);
+            Owner.Log("Session was created successfully", Briretec.Common.Utils.MonLogEventType.Approve);
 
             // The double cast goes through object because the owner is typed by its interface; it
             // assumes the owner is always the primary device.

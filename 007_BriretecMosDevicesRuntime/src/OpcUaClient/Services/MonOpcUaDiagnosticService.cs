@@ -21,13 +21,13 @@ namespace Briretec.Mos.Devices.Runtime.OpcUaClient.Services {
          // The cast to object lets the property lookup accept the DateTime member as an
          // object-typed expression.
          var prop = MonLambdaUtils.GetPropertyInfo(Instance, x => (object) x.SubscriptionPublishTime);
-         _subscriptionPublishTime = MonMosUtils.CreateDiagnosticPropertyProjection(Owner, Instance, prop);
+         _subscriptionPublishTime = MonMosUtils.CreateDiagnosticPropertyProjection<DateTime>(Owner, Instance, prop);
          // The value starts at default(DateTime) so the property holds a value before the first
          // special action.
          _subscriptionPublishTime.UpdateValue(default(DateTime));
 
          prop = MonLambdaUtils.GetPropertyInfo(Instance, x => (object) x.SubscriptionLastNotificationTime);
-         _subscriptionLastNotificationTime = MonMosUtils.CreateDiagnosticPropertyProjection(Owner, Instance, prop);
+         _subscriptionLastNotificationTime = MonMosUtils.CreateDiagnosticPropertyProjection<DateTime>(Owner, Instance, prop);
          _subscriptionLastNotificationTime.UpdateValue(default(DateTime));
       }
 

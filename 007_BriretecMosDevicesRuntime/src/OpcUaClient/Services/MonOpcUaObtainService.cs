@@ -4,6 +4,7 @@ using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Obtainers;
+using Briretec.Mos.Core.Devices.Runtime.PollingGroups;
 using Briretec.Mos.Core.Devices.Runtime.Services;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Utils;
@@ -86,6 +87,11 @@ namespace Briretec.Mos.Devices.Runtime.OpcUaClient.Services
             // trigger ApplyChangesAsync only within this cycle.
             _itemsModifiedRightNow = new MonImmutableTrue();
             base.BeginCycleCore(channel);
+        }
+
+        protected override IMonBaseObtainer CreateObtainer(uint updateRate, IMonOpcUaClientDataAddressPrototype address, TDevice prototype)
+        {
+            return new Controllers.MonOpcUaClientObtainer<TDevice>(updateRate, new MonAggregatedCount(prototype.ItemsPerRequest), (IMonRuntimeBlockDevice) Owner);
         }
 
         protected override IComparer<IMonBaseObtainer> Comparer => MonDefaultAddressSpaceComparer.Instance;
@@ -346,7 +352,7 @@ namespace Briretec.Mos.Devices.Runtime.OpcUaClient.Services
             var timeout = CyclePrototype.ReapplyingChanges * 1000u;
             var modified = false;
             // Switching to polling deletes the server subscription.
-            if (CyclePrototype.UpdateMode == MonOpcUaClientUpdateMode.Polling && _subscription != null)
+            if (CyclePrototype.UpdateMode == MonOpcUaClientUpdateMode.Poll && _subscription != null)
                 await DisposeSubscriptionAsync(true, @params.CancellationToken).ConfigureAwait(false);
             if (CyclePrototype.UpdateMode == MonOpcUaClientUpdateMode.Subscription)
             {

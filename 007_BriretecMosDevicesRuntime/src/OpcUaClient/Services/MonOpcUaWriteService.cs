@@ -10,7 +10,6 @@ using Briretec.Mos.Core.Devices.Runtime.Services;
 using Briretec.Mos.Core.Runtime.OpcUa;
 using Briretec.Mos.Core.Utils;
 
-using Briretec.Mos.Devices.Runtime.OpcUaClient.Utils;
 using Briretec.Mos.Devices.OpcUaClient;
 using Briretec.Mos.Devices.OpcUaClient.Addresses;
 

@@ -1,5 +1,6 @@
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Devices.S7;
+using Sharp7;
 using System.Threading;
 using System.Threading.Tasks;
 

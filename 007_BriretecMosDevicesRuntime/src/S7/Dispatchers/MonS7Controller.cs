@@ -3,6 +3,7 @@ using System;
 using Briretec.Common.Utils;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Dispatchers;
+using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Core.Devices.Runtime.Blocks;
 using Briretec.Mos.Devices.S7;
 using Briretec.Mos.Devices.S7.Addresses;
@@ -23,7 +24,7 @@ namespace Briretec.Mos.Devices.Runtime.S7.Dispatchers
         /// <summary>
         /// Starts at Size240 until a device reports its own PDU size.
         /// </summary>
-        internal MonS7PduSizes currentMaxPduSize = MonS7PduSizes.Size240;
+        internal MonS7PduSizes currentMaxPduSize = MonS7PduSizes.Pdu240;
 
 		protected MonS7Controller( uint updateRate, IMonRuntimeBlockDevice owner ) : base( updateRate, owner ) { }
 

@@ -21,7 +21,7 @@ namespace Briretec.Mos.Devices.Runtime.S7.Dispatchers
         /// Starts at Small and is only updated by InspectCore, so MaxLength reflects the last
         /// inspected device setting.
         /// </summary>
-        internal MonS7PduSizes currentMaxPduSize = MonS7PduSizes.Small;
+        internal MonS7PduSizes currentMaxPduSize = MonS7PduSizes.Pdu240;
 
         /// <summary>
         /// Creates a obtainer for the S7 protocol.

@@ -4,6 +4,7 @@ using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Services;
 using Briretec.Mos.Devices.S7;
+using Sharp7;
 using Briretec.Mos.Devices.S7.Addresses;
 using System;
 using System.Linq;
@@ -33,7 +34,7 @@ namespace Briretec.Mos.Devices.Runtime.S7.Services
         protected override MonSpanWriteGroupKey GetWritingBlockKey(MonS7EthernetDriverBundle driver,
             MonS7EthernetDevicePrototype device, MonS7DataAddressPrototype address)
         {
-            var area = (int)address.GetS7PrototypeAddressAreaAlias();
+            var area = (int)MonS7Utils.GetS7PrototypeAddressAreaAlias(address);
             if (address is MonS7DataBlockAddressPrototype dbAddress)
             {
                 if (address.DataType.IsArray)
@@ -97,7 +98,7 @@ namespace Briretec.Mos.Devices.Runtime.S7.Services
 
             // All addresses in a block share one area and data block number, since the grouping
             // key includes both, so the first address stands for the rest.
-            var type = block.Addresses[0].GetS7PrototypeAddressAreaAlias();
+            var type = MonS7Utils.GetS7PrototypeAddressAreaAlias(block.Addresses[0]);
             var areaIndex = type.GetS7AreaByMemoryType();
             int dbNumber = 0;
 
@@ -168,8 +169,9 @@ namespace Briretec.Mos.Devices.Runtime.S7.Services
                 // If reaching here, all values were set in the PLC.
                 block.SetResults(MonValueStatus.Ok, DateTime.UtcNow);
             }
-            catch (MonS7SpecificException e)
+            catch (Sharp7.S7Exception s7)
             {
+                var e = new MonS7SpecificException(s7.ErrorCode);
                 // Communication errors propagate unchanged so the caller can treat the connection
                 // as lost; other PLC errors fail just this block with a status.
                 if (e.IsCommunicationError()) throw;

@@ -5,6 +5,7 @@ using Briretec.Common.Utils;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Dispatchers;
+using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Core.Devices.Runtime.Blocks;
 
 using Briretec.Mos.Devices.Snmp;

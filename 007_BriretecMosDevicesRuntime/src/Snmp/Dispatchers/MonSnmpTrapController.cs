@@ -13,6 +13,7 @@ using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Blocks;
 using Briretec.Mos.Core.Devices.Runtime.Dispatchers;
+using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 
 using Briretec.Mos.Devices.Snmp;
 using Briretec.Mos.Devices.Snmp.Addresses;

@@ -3,8 +3,6 @@ using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Services;
 using Briretec.Mos.Core.Exceptions;
-using Briretec.Mos.Core.Helpers;
-using Briretec.Mos.Core.Trace;
 using Briretec.Mos.Devices.Snmp;
 using Briretec.Mos.Devices.Runtime.Socket;
 using System;

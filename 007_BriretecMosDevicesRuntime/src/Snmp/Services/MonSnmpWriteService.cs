@@ -15,7 +15,7 @@ using Briretec.Mos.Devices.Snmp.Addresses;
 using Briretec.Common.Utils;
 using Lextm.SharpSnmpLib;
 using Lextm.SharpSnmpLib.Messaging;
-using Briretec.Mos.Devices.Runtime.Snmp.Block.MonRequestCounter;
+using static Briretec.Mos.Devices.Runtime.Snmp.Block.MonRequestCounter;
 using MoreLinq;
 
 namespace Briretec.Mos.Devices.Runtime.Snmp.Services
@@ -110,7 +110,7 @@ namespace Briretec.Mos.Devices.Runtime.Snmp.Services
                                 // The written value is passed through the read conversion, so the
                                 // block records the value as it would be read back, with its
                                 // resulting status and time.
-                                var rawValue = MonRawValueState.FromValue(address.DataType, isUsedForRead: true, value,
+                                var rawValue = MonRawValueState.FromValue(address.DataType, strict: true, value,
                                     MonValueStatus.Good, DateTime.UtcNow, null);
 
                                 block.SetCorrectedValue(i, rawValue.Value!);

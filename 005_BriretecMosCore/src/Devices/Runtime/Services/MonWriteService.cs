@@ -23,7 +23,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Services
     /// Provides a base class for a write memory driver.
     /// </summary>
     public abstract class MonWriteService<TDriver, TDevice, TGroupKey, TBaseAddress> : MonCycleService<TDevice>, 
-        IMonAsyncJobConsumer, IMonWriteService<TBaseAddress>
+        IMonAsyncJobConsumer, IMonWriteService<TBaseAddress>, IMonCommonActionProducer
         where TDriver : IMonDriverBundle<MonScanBufferItem>
         where TDevice : IMonDevicePrototype
         where TBaseAddress : IMonDataAddressPrototype

@@ -11,6 +11,7 @@ using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Security;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Devices.IEC60870.CS104;
+using Briretec.Mos.Devices.Runtime.IEC60870.Connections;
 using Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS101;
 using Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS104;
 using Briretec.Mos.Devices.Runtime.IEC60870.Services;

@@ -1,6 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
-using Briretec.Mos.Core.Runtime.Annotations;
+using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Devices.Runtime.Modbus.Underlying;
 using Briretec.Mos.Devices.Runtime.Socket;
 

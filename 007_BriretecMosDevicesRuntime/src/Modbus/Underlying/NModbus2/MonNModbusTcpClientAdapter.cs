@@ -1,4 +1,4 @@
-using Briretec.Mos.Core.Runtime.Annotations;
+using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Devices.Runtime.Modbus.Driver.IO;
 using Briretec.Mos.Devices.Runtime.Socket;
 using System.Collections.Generic;

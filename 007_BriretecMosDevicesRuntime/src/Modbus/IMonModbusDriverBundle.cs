@@ -1,0 +1,20 @@
+using Briretec.Mos.Core.Devices.Runtime;
+
+namespace Briretec.Mos.Devices.Runtime.Modbus
+{
+    /// <summary>
+    /// The Modbus driver of a channel: the master it polls with, or the server it answers with.
+    /// </summary>
+    public interface IMonModbusDriverBundle : IMonDriverBundle<MonModbusScanItem>
+    {
+        Driver.IModbusMaster Master { get; }
+
+        int RequestTimeout { get; }
+
+        int Retries { get; }
+
+        bool IsServer { get; }
+
+        Underlying.MonModbusServer Server { get; }
+    }
+}

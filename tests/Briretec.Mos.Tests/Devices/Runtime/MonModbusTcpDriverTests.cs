@@ -1,0 +1,81 @@
+using System.IO;
+using Briretec.Mos.Core.Devices;
+using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Devices.Modbus;
+using Briretec.Mos.Devices.Modbus.Addresses;
+using Xunit;
+
+namespace Briretec.Mos.Tests.Devices.Runtime
+{
+    /// <summary>
+    /// The Modbus TCP driver as master against Debian's pymodbus server on this machine.
+    /// </summary>
+    public class MonModbusTcpDriverTests
+    {
+        private const string Python = "/usr/bin/python3";
+
+        /// <summary>
+        /// A pymodbus 3.0 TCP server on 127.0.0.1:port whose holding registers 0, 1, 2... hold the
+        /// given values.
+        /// </summary>
+        private const string Server = @"
+import sys, asyncio
+from pymodbus.datastore import ModbusSequentialDataBlock, ModbusSlaveContext, ModbusServerContext
+from pymodbus.server import StartAsyncTcpServer
+values = [int(v) for v in sys.argv[2:]]
+store = ModbusSlaveContext(hr=ModbusSequentialDataBlock(0, values + [0] * 100), zero_mode=True)
+asyncio.run(StartAsyncTcpServer(context=ModbusServerContext(slaves=store, single=True), address=('127.0.0.1', int(sys.argv[1]))))
+";
+
+        [Fact]
+        public void TheMasterReadsHoldingRegistersFromTheSlave()
+        {
+            // 400002: the holding register at protocol address 2.
+            RunAgainstSlave(run => Assert.Equal((ushort) 4321, run.WaitForGoodValue()), "400002");
+        }
+
+        [Fact]
+        public void AWrittenByteKeepsTheOtherHalfOfItsRegister()
+        {
+            // The low byte of register 2 (0x10E1) is written; the register is read back whole.
+            RunAgainstSlave(run =>
+            {
+                run.WaitForGoodValue(0);
+                Assert.True(run.Tag(0).WriteValue((byte) 0x55).Status.IsGood());
+                run.WaitFor(1, s => s.Status.IsGood() && (ushort) s.ActualValue == 0x1055);
+            }, "400002@LSB", "400002");
+        }
+
+        private static void RunAgainstSlave(System.Action<MonDeviceRuntimeRun> test, params string[] addresses)
+        {
+            var port = MonDeviceRuntimeRun.FreeTcpPort();
+            var script = Path.Combine(Path.GetTempPath(), $"mos-modbus-{port}.py");
+            File.WriteAllText(script, Server);
+            var server = MonDeviceRuntimeRun.StartProgram(Python, script, port.ToString(), "11", "22", "4321");
+            Assert.True(server != null, "Debian's python3-pymodbus is not installed (apt-get install python3-pymodbus).");
+            try
+            {
+                var parser = new MonModbusDataAddressParser();
+                using var run = new MonDeviceRuntimeRun(context =>
+                {
+                    var device = context.DeviceManager.CreateDevice<MonModbusTcpDevice>(new MonTextId("PLC"));
+                    device.Host = "127.0.0.1";
+                    device.Port = port;
+                    device.Transport = MonNetworkTransportType.TCP;
+                    device.OperationMode = MonModbusOperationMode.Master;
+                    device.SlaveId = 1;
+                    // Registers with the high byte first, as Modbus sends them.
+                    device.UseBigEndianByteOrder = true;
+                    return device;
+                }, System.Array.ConvertAll(addresses, a => (Briretec.Mos.Core.DataAddress.IMonDataAddressPrototype) parser.Parse(a, MonPrototypeSettings.Lite)));
+
+                test(run);
+            }
+            finally
+            {
+                MonDeviceRuntimeRun.Stop(server);
+                File.Delete(script);
+            }
+        }
+    }
+}
