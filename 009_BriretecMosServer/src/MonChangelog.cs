@@ -10,7 +10,6 @@ using Briretec.Mos.Core.Json;
 using Briretec.Mos.Core.ObjectModel.Collections;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
-using Briretec.Mos.Core.ObjectModel.Collections.Meta;
 using Briretec.Mos.Server.Properties;
 using Newtonsoft.Json;
 
@@ -216,7 +215,7 @@ namespace Briretec.Mos.Server
     {
         #region IMonIndexInfoProvider
 
-        IMonIndexInfo IMonIndexInfoProvider.Index { get; }
+        IMonIndexInfo IMonIndexInfoProvider.Index { get; } = new MonHybridIndexInfo(1);
 
         #endregion
 

@@ -343,7 +343,7 @@ namespace Briretec.Mos.Server
             {
                 Log(this, "GetData", MonLogEventType.Detail);
                 return new MonGetDataResponse(
-                    _sqliteMiddleware.GetConfiguration(ClientConfigReserializer).Zip().ToArray(), Changelog.LastRecordId,
+                    MonFileUtils.Zip(_sqliteMiddleware.GetConfiguration(ClientConfigReserializer)).ToArray(), Changelog.LastRecordId,
                     GetUid());
             }
         }
@@ -362,7 +362,7 @@ namespace Briretec.Mos.Server
         {
             var transactionNumber = 0;
             var anyApplied = false;
-            reporter?.SetCurrentStage(MonProgressReportStage.UpdateContext);
+            reporter?.SetCurrentStage(MonProgressReportStage.PROJCONFIG_UPDATE);
             // This loop runs before any transaction executes, so one descriptor carrying the
             // server's own UID rejects the whole batch and nothing is applied.
             foreach (var transaction in args.Descriptors)
@@ -428,7 +428,7 @@ namespace Briretec.Mos.Server
             }
 
             return new MonUpdateDataResponse(
-                errorIndices.Count <= 0 ? MonUpdateDataResult.Success : MonUpdateDataResult.Rejected,
+                errorIndices.Count <= 0 ? MonUpdateDataResult.Ok : MonUpdateDataResult.Bad,
                 transactionNumber,
                 errorIndices.ToArray(),
                 errorMessages.ToArray());
@@ -448,7 +448,7 @@ namespace Briretec.Mos.Server
                     // Any exception that escapes, including one from commit or save, rolls back
                     // every pending change, and the whole request is reported as a Fault.
                     ChangeTracker.UndoAllInternal(writeToChangelog: true);
-                    return new MonUpdateDataResponse(MonUpdateDataResult.Fault, request.Descriptors.Length, new [] {0}, new [] {e.Message});
+                    return new MonUpdateDataResponse(MonUpdateDataResult.Fail, request.Descriptors.Length, new [] {0}, new [] {e.Message});
                 }
             }
         }
@@ -533,7 +533,7 @@ namespace Briretec.Mos.Server
             {
                 using (var configuration = _sqliteMiddleware.GetConfiguration())
                 {
-                    using (var compressed = configuration.Zip())
+                    using (var compressed = MonFileUtils.Zip(configuration))
                     {
                         return new MonDownloadConfigResponse(compressed.ToArray());
                     }
@@ -596,7 +596,7 @@ namespace Briretec.Mos.Server
                     MemoryStream decompressed;
                     try
                     {
-                        decompressed = new MemoryStream(request.Data).Unzip();
+                        decompressed = MonFileUtils.Unzip(new MemoryStream(request.Data));
                     }
                     catch (Exception e)
                     {
@@ -731,8 +731,8 @@ namespace Briretec.Mos.Server
                 }
 
                 var responseBytes =
-                    _sqliteMiddleware.GetConfiguration(ClientConfigReserializer)
-                        .Zip().ToArray();
+                    MonFileUtils.Zip(_sqliteMiddleware.GetConfiguration(ClientConfigReserializer))
+                        .ToArray();
 
                 return new MonUploadConfigResponse(Changelog.LastRecordId, responseBytes);
             }
@@ -797,7 +797,7 @@ namespace Briretec.Mos.Server
 
                 var timer = MonLogUtils.ShowDetails ? Stopwatch.StartNew() : null;
 
-                @params.Reporter?.SetCurrentStage(MonProgressReportStage.SaveData);
+                @params.Reporter?.SetCurrentStage(MonProgressReportStage.DATAFILE_SAVE);
                 var decomposed = MonJsonDataComposer.Server.DecomposeOnlyWithChanges(
                     this,
                     ChangeTracker.AffectedObjects.Cast<IMonTrackingObject>(),
@@ -1538,29 +1538,29 @@ namespace Briretec.Mos.Server
             EventLogItem[] arrayToCopy;
             switch (request.Mode)
             {
-                case MonEventLogRequestMode.LastEvents:
+                case MonEventLogRequestMode.Last:
                     count = Math.Min(MAX_EVENT_LOG_COUNT_IN_RESPONSE, log.Length);
                     arrayToCopy = new EventLogItem[count];
-                    // LastEvents takes the newest entries. With 250 logged items and a cap of 100,
+                    // Last takes the newest entries. With 250 logged items and a cap of 100,
                     // it copies items 150 to 249.
                     Array.Copy(log, log.Length - count, arrayToCopy, 0, count);
                     return new MonEventLogResponse(arrayToCopy);
-                case MonEventLogRequestMode.From:
+                case MonEventLogRequestMode.First:
                     count = Math.Min(MAX_EVENT_LOG_COUNT_IN_RESPONSE, log.Length);
                     arrayToCopy = new EventLogItem[count];
-                    // From takes the oldest entries, up to the cap, starting at the front of the
+                    // First takes the oldest entries, up to the cap, starting at the front of the
                     // queue.
                     Array.Copy(log, arrayToCopy, count);
                     return new MonEventLogResponse(arrayToCopy);
-                case MonEventLogRequestMode.To:
+                case MonEventLogRequestMode.EarlyThan:
                     // The comparisons are strict, so an item stamped exactly at
-                    // request.UtcDateTime is in neither the To result nor the After result.
+                    // request.UtcDateTime is in neither the EarlyThan result nor the LaterThan result.
                     var logHistory = log.Where(x => x.UtcDateTime < request.UtcDateTime).ToArray();
                     count = Math.Min(MAX_EVENT_LOG_COUNT_IN_RESPONSE, logHistory.Length);
                     arrayToCopy = new EventLogItem[count];
                     Array.Copy(logHistory, logHistory.Length - count, arrayToCopy, 0, count);
                     return new MonEventLogResponse(arrayToCopy);
-                case MonEventLogRequestMode.After:
+                case MonEventLogRequestMode.LaterThan:
                     var logAfter = log.Where(x => x.UtcDateTime > request.UtcDateTime).ToArray();
                     count = Math.Min(MAX_EVENT_LOG_COUNT_IN_RESPONSE, logAfter.Length);
                     arrayToCopy = new EventLogItem[count];

@@ -2,15 +2,12 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Controllers;
 using Microsoft.AspNetCore.Mvc.Filters;
-using Briretec.Common.Measurement.Runtime;
 using Briretec.Common.Utils;
-using Briretec.Mos.Common.Runtime;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Common.Runtime;
 using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.DataSources.Runtime;
 using Briretec.Mos.Core.Errors;
-using Briretec.Mos.Core.History;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
@@ -23,7 +20,6 @@ using Briretec.Mos.Core.ServerManagement;
 using Briretec.Mos.Core.ServerManagement.Runtime;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Tags.Runtime;
-using Briretec.Mos.Core.Time;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.License;
@@ -115,7 +111,7 @@ namespace Briretec.Mos.Server.Controllers
         [RequestSizeLimit(SMALL_DATA_MAX_BODY_SIZE)]
         public IActionResult Test([FromServices] MonServer server)
         {
-            server.Test();
+            ((IMonServerProxy)server).Test();
 
             return Ok();
         }
@@ -123,7 +119,7 @@ namespace Briretec.Mos.Server.Controllers
         [Microsoft.AspNetCore.Mvc.HttpPost]
         [ActionName("geteventlog")]
         [RequestSizeLimit(SMALL_DATA_MAX_BODY_SIZE)]
-        [MonPermission(MonGeneralPermissions.Client)]
+        [MonPermission(MonGeneralPermissions.ConnectOrSync)]
         public IActionResult GetEventLog([FromBody] MonEventLogRequest request, [FromServices] MonServer server)
         {
             if (request == null)
@@ -131,7 +127,7 @@ namespace Briretec.Mos.Server.Controllers
 
             try
             {
-                var response = server.GetEventLog(request);
+                var response = ((IMonServerProxy)server).GetEventLog(request);
 
                 return new ContentResult
                 {
@@ -149,7 +145,7 @@ namespace Briretec.Mos.Server.Controllers
         [Microsoft.AspNetCore.Mvc.HttpPost]
         [ActionName("getruntimeinfo")]
         [RequestSizeLimit(MEDIUM_DATA_MAX_BODY_SIZE)]
-        [MonPermission(MonGeneralPermissions.Client)]
+        [MonPermission(MonGeneralPermissions.ConnectOrSync)]
         public IActionResult GetRuntimeInfo([FromBody] MonGetRuntimeInfoRequest request, [FromServices] MonServer server)
         {
             if (request == null)
@@ -157,7 +153,7 @@ namespace Briretec.Mos.Server.Controllers
 
             try
             {
-                var response = server.GetRuntimeInfo(request);
+                var response = ((IMonServerProxy)server).GetRuntimeInfo(request);
 
                 return new ContentResult
                 {
@@ -220,10 +216,10 @@ namespace Briretec.Mos.Server.Controllers
                     {
                         if (server.RuntimeContext.TryFindObject(path, out IMonRuntimeValueContainer dataSource))
                         {
-                            MonLocalClientAccessResult hasPathAccess = MonLocalClientAccessResult.Allowed;
+                            MonLocalClientAccessResult hasPathAccess = MonLocalClientAccessResult.Accept;
 
                             if (dataSource is IMonRuntimeLocalClientAccessObject accessObject)
-                                hasPathAccess = accessObject.HasClientAccess(user, MonClientAccessPermissions.Read);
+                                hasPathAccess = accessObject.HasClientAccess(user, MonClientAccessPermissions.ReadValue);
 
                             if (hasPathAccess == MonLocalClientAccessResult.Denied || !user.HasReadValueAccess(dataSource.Category))
                             {
@@ -231,7 +227,7 @@ namespace Briretec.Mos.Server.Controllers
                                 continue;
                             }
 
-                            if (!dataSource.AccessRights.HasFlag(MonTagAccessRights.Readable))
+                            if (!dataSource.AccessRights.HasFlag(MonTagAccessRights.Read))
                             {
                                 results.Add(new MonReadValueResult(MonValueStatus.Bad_NotReadable));
                                 continue;
@@ -286,10 +282,10 @@ namespace Briretec.Mos.Server.Controllers
 
                     if (server.RuntimeContext?.TryFindObject(path, out MonRuntimeTag tag) == true)
                     {
-                        MonLocalClientAccessResult hasPathAccess = MonLocalClientAccessResult.Allowed;
+                        MonLocalClientAccessResult hasPathAccess = MonLocalClientAccessResult.Accept;
 
                         if (tag is IMonRuntimeLocalClientAccessObject accessObject)
-                            hasPathAccess = accessObject.HasClientAccess(user, MonClientAccessPermissions.Write);
+                            hasPathAccess = accessObject.HasClientAccess(user, MonClientAccessPermissions.WriteValue);
 
                         if (hasPathAccess == MonLocalClientAccessResult.Denied || !user.HasWriteValueAccess(tag.Category))
                         {
@@ -336,7 +332,7 @@ namespace Briretec.Mos.Server.Controllers
         [Microsoft.AspNetCore.Mvc.HttpPost]
         [ActionName("getstatus")]
         [RequestSizeLimit(SMALL_DATA_MAX_BODY_SIZE)]
-        [MonPermission(MonGeneralPermissions.Client)]
+        [MonPermission(MonGeneralPermissions.ConnectOrSync)]
         public IActionResult GetStatus([FromServices] MonServer server)
         {
             try
@@ -395,7 +391,7 @@ namespace Briretec.Mos.Server.Controllers
         [Microsoft.AspNetCore.Mvc.HttpPost]
         [ActionName("getsysteminfo")]
         [RequestSizeLimit(SMALL_DATA_MAX_BODY_SIZE)]
-        [MonPermission(MonGeneralPermissions.Client)]
+        [MonPermission(MonGeneralPermissions.ConnectOrSync)]
         public IActionResult GetSystemInfo()
         {
             try
@@ -500,11 +496,11 @@ namespace Briretec.Mos.Server.Controllers
                 if (server.OpenSession(parameters.User))
                 {
                     if (server.ChangeTracker.UndoStack.Any())
-                        throw new MonMajorErrorException(Resources.Error_ServerHasUncommittedChangesTryAgainLater, MonMajorErrorType.Busy);
+                        throw new MonMajorErrorException(Resources.Error_ServerHasUncommittedChangesTryAgainLater, MonMajorErrorType.HasUncommittedChanges);
                 }
                 else
                 {
-                    throw new MonMajorErrorException(Resources.Error_ServerHasUncommittedChangesTryAgainLater, MonMajorErrorType.Busy);
+                    throw new MonMajorErrorException(Resources.Error_ServerHasUncommittedChangesTryAgainLater, MonMajorErrorType.HasUncommittedChanges);
                 }
 
                 return invoke(parameters, cancellationToken);
@@ -526,7 +522,7 @@ namespace Briretec.Mos.Server.Controllers
                 var info = new MonTaskRunParameters(server, user, request, server)
                 {
                     Hint = hint,
-                    Reporter = new MonProgressReporter(MonProgressReportStage.Measuring)
+                    Reporter = new MonProgressReporter(MonProgressReportStage.BEGIN_ACTION)
                 };
 
                 try
@@ -557,11 +553,11 @@ namespace Briretec.Mos.Server.Controllers
                 Hint = hint,
                 Parameter = server,
                 Request = request,
-                Reporter = new MonProgressReporter(MonProgressReportStage.Measuring)
+                Reporter = new MonProgressReporter(MonProgressReportStage.BEGIN_ACTION)
             };
 
             if (!_backgroundQueue.Enqueue(task))
-                return BadRequest(MonMajorErrorType.StorageBusy.ToString());
+                return BadRequest(MonMajorErrorType.TaskQueueIsFull.ToString());
 
             for (int iteration = 0; iteration < FIRST_CHECK_TIME_ATTEMPT; iteration++)
             {
@@ -594,7 +590,7 @@ namespace Briretec.Mos.Server.Controllers
         [Microsoft.AspNetCore.Mvc.HttpPost]
         [ActionName("getdata")]
         [RequestSizeLimit(SMALL_DATA_MAX_BODY_SIZE)]
-        [MonPermission(MonGeneralPermissions.Client)]
+        [MonPermission(MonGeneralPermissions.ConnectOrSync)]
         public async Task<IActionResult> GetData([FromServices] MonServer server, CancellationToken cancellationToken)
         {
             return await ActionUtils(server, null as MonLongActionRequest, (i, c) => i.Proxy.GetData(), ControllerContext.ActionDescriptor.ActionName, cancellationToken);
@@ -603,7 +599,7 @@ namespace Briretec.Mos.Server.Controllers
         [Microsoft.AspNetCore.Mvc.HttpPost]
         [ActionName("getchangelog")]
         [RequestSizeLimit(BIG_DATA_MAX_BODY_SIZE)]
-        [MonPermission(MonGeneralPermissions.Client)]
+        [MonPermission(MonGeneralPermissions.ConnectOrSync)]
         public async Task<IActionResult> GetChangeLog([FromBody] MonGetChangeLogActionRequest request, [FromServices] MonServer server, CancellationToken cancellationToken)
         {
             return await ActionUtils(server, request, (i, c) => i.Proxy.GetChangeLog((MonGetChangeLogActionRequest)i.Request), ControllerContext.ActionDescriptor.ActionName, cancellationToken);
@@ -612,7 +608,7 @@ namespace Briretec.Mos.Server.Controllers
         [Microsoft.AspNetCore.Mvc.HttpPost]
         [ActionName("uploadlicense")]
         [RequestSizeLimit(SMALL_DATA_MAX_BODY_SIZE)]
-        [MonPermission(MonGeneralPermissions.Server)]
+        [MonPermission(MonGeneralPermissions.UploadLicense)]
         public async Task<IActionResult> UploadLicense([FromBody] MonUploadLicenseRequest request, [FromServices] MonServer server, CancellationToken cancellationToken)
         {
             return await ActionUtils(server, request, (i, c) => i.Proxy.UploadLicense((MonUploadLicenseRequest)i.Request), ControllerContext.ActionDescriptor.ActionName, cancellationToken);
@@ -621,7 +617,7 @@ namespace Briretec.Mos.Server.Controllers
         [Microsoft.AspNetCore.Mvc.HttpPost]
         [ActionName("getconfig")]
         [RequestSizeLimit(SMALL_DATA_MAX_BODY_SIZE)]
-        [MonPermission(MonGeneralPermissions.Configuration)]
+        [MonPermission(MonGeneralPermissions.UploadConfig)]
         public async Task<IActionResult> GetConfig([FromBody] MonDownloadConfigRequest request, [FromServices] MonServer server, CancellationToken cancellationToken)
         {
             return await ActionUtils(server, request, (i, c) => i.Proxy.GetConfig((MonDownloadConfigRequest)i.Request), ControllerContext.ActionDescriptor.ActionName, cancellationToken);
@@ -630,7 +626,7 @@ namespace Briretec.Mos.Server.Controllers
         [Microsoft.AspNetCore.Mvc.HttpPost]
         [ActionName("uploadconfig")]
         [RequestSizeLimit(BIG_DATA_MAX_BODY_SIZE)]
-        [MonPermission(MonGeneralPermissions.UploadConfiguration)]
+        [MonPermission(MonGeneralPermissions.DownloadConfig)]
         public async Task<IActionResult> UploadConfig([FromBody] MonUploadConfigRequest request, [FromServices] MonServer server, CancellationToken cancellationToken)
         {
             return await ActionUtils(server, request, (i, c) => i.Proxy.UploadConfig((MonUploadConfigRequest)i.Request, i.Reporter), ControllerContext.ActionDescriptor.ActionName, cancellationToken);
@@ -639,7 +635,7 @@ namespace Briretec.Mos.Server.Controllers
         [Microsoft.AspNetCore.Mvc.HttpPost]
         [ActionName("restart")]
         [RequestSizeLimit(SMALL_DATA_MAX_BODY_SIZE)]
-        [MonPermission(MonGeneralPermissions.Control)]
+        [MonPermission(MonGeneralPermissions.Restart)]
         public async Task<IActionResult> Restart([FromServices] MonServer server, CancellationToken cancellationToken)
         {
             return await ActionUtils(server, null as MonLongActionRequest, (i, c) => { i.Proxy.Restart(i.Reporter); return null; }, ControllerContext.ActionDescriptor.ActionName, cancellationToken);

@@ -243,7 +243,7 @@ namespace Briretec.Mos.Server.Data
 
         /// <summary>
         /// The base client rights come from the role's old DataAccessPermissions; the cast throws
-        /// if that key is missing. Subscribe and QuoteRead are always granted, whatever the old
+        /// if that key is missing. Browsing and ReadDiagnostic are always granted, whatever the old
         /// flags.
         /// </summary>
         private MonClientAccessPermissions GetBaseClientAccess(JToken role)
@@ -254,27 +254,27 @@ namespace Briretec.Mos.Server.Data
 
             if (permissions.HasFlag(MonDataAccessPermissionsObsolete.Read))
             {
-                outputPermissions = outputPermissions.Add(MonClientAccessPermissions.Read);
+                outputPermissions |= MonClientAccessPermissions.ReadValue;
             }
 
             if (permissions.HasFlag(MonDataAccessPermissionsObsolete.Write))
             {
-                outputPermissions = outputPermissions.Add(MonClientAccessPermissions.Write);
+                outputPermissions |= MonClientAccessPermissions.WriteValue;
             }
 
-            if (permissions.HasFlag(MonDataAccessPermissionsObsolete.Invoke))
+            if (permissions.HasFlag(MonDataAccessPermissionsObsolete.Browsing))
             {
-                outputPermissions = outputPermissions.Add(MonClientAccessPermissions.Invoke);
+                outputPermissions |= MonClientAccessPermissions.Execute;
             }
 
-            outputPermissions = outputPermissions.Add(MonClientAccessPermissions.Subscribe);
+            outputPermissions |= MonClientAccessPermissions.Browsing;
 
-            if (permissions.HasFlag(MonDataAccessPermissionsObsolete.QuoteWrite))
+            if (permissions.HasFlag(MonDataAccessPermissionsObsolete.WriteDiagnostics))
             {
-                outputPermissions = outputPermissions.Add(MonClientAccessPermissions.QuoteWrite);
+                outputPermissions |= MonClientAccessPermissions.WriteDiagnostic;
             }
 
-            outputPermissions = outputPermissions.Add(MonClientAccessPermissions.QuoteRead);
+            outputPermissions |= MonClientAccessPermissions.ReadDiagnostic;
 
             return outputPermissions;
         }
@@ -394,21 +394,21 @@ namespace Briretec.Mos.Server.Data
                 // Int64 from JSON would make this unboxing cast throw.
                 var flagsValue = (MonGeneralPermissions)((JValue)property.Value).Value;
 
-                if (!flagsValue.HasFlag(MonGeneralPermissions.ConfigureBriretec))
+                if (!flagsValue.HasFlag(MonGeneralPermissions.UpdateSettings))
                 {
-                    flagsValue |= MonGeneralPermissions.ConfigureBriretec;
+                    flagsValue |= MonGeneralPermissions.UpdateSettings;
                     property.Value = new JValue(flagsValue);
                 }
 
-                if (!flagsValue.HasFlag(MonGeneralPermissions.RemoteControl))
+                if (!flagsValue.HasFlag(MonGeneralPermissions.ConnectOrSync))
                 {
-                    flagsValue |= MonGeneralPermissions.RemoteControl;
+                    flagsValue |= MonGeneralPermissions.ConnectOrSync;
                     property.Value = new JValue(flagsValue);
                 }
 
-                if (!flagsValue.HasFlag(MonGeneralPermissions.RestartTheService))
+                if (!flagsValue.HasFlag(MonGeneralPermissions.Restart))
                 {
-                    flagsValue |= MonGeneralPermissions.RestartTheService;
+                    flagsValue |= MonGeneralPermissions.Restart;
                     property.Value = new JValue(flagsValue);
                 }
             }
@@ -492,11 +492,11 @@ namespace Briretec.Mos.Server.Data
             // здесь ищем в Tags и в папках целочисленные типы данных
             var tagsProp = jobj.Children<JProperty>()
                 .First(x => x.Name == @"Tags");
-            tagsProp.DepthFirstAction(x => x.Children().ToArray(), lazyInt);
+            MonTreeUtils.DepthFirstAction<JToken>(MonTreeTraversalOrder.PreOrder, tagsProp, x => x.Children().ToArray(), lazyInt);
 
             var tagGroupsProp = jobj.Children<JProperty>()
                 .First(x => x.Name == @"TagGroups");
-            tagGroupsProp.DepthFirstAction(x => x.Children().ToArray(), lazyInt);
+            MonTreeUtils.DepthFirstAction<JToken>(MonTreeTraversalOrder.PreOrder, tagGroupsProp, x => x.Children().ToArray(), lazyInt);
         }
 
         private void UpdateToVersion1dot4(JObject jobj)
@@ -690,11 +690,11 @@ namespace Briretec.Mos.Server.Data
                     // A missing area permission counts as None, which yields only the base rights.
                     var securityPermissions = ((JValue)securityRole[@"SecurityPermissions"])?.ToObject<MonSecurityPermissions>() ?? MonSecurityPermissions.None;
 
-                    // Static-property access here needs both read and export rights; one alone is
+                    // Static-property access here needs both role and user update rights; one alone is
                     // not enough.
-                    if (securityPermissions.HasFlag(MonSecurityPermissions.ReadSecurityConfiguration) && securityPermissions.HasFlag(MonSecurityPermissions.ExportSecurityObjects))
+                    if (securityPermissions.HasFlag(MonSecurityPermissions.UpdateRole) && securityPermissions.HasFlag(MonSecurityPermissions.UpdateUser))
                     {
-                        securityClientAccess = securityClientAccess.Add(MonClientAccessPermissions.AccessToStaticProperties);
+                        securityClientAccess |= MonClientAccessPermissions.ReadSetting;
                     }
 
                     var securityClientJavaValue = new JValue((long)securityClientAccess);
@@ -711,14 +711,14 @@ namespace Briretec.Mos.Server.Data
                     var deviceClientAccess = this.GetBaseClientAccess(securityRole);
                     var devicePermissions = ((JValue)securityRole[@"DevicePermissions"])?.ToObject<MonDevicePermissions>() ?? MonDevicePermissions.None;
 
-                    if (devicePermissions.HasFlag(MonDevicePermissions.ReadDeviceConfiguration))
+                    if (devicePermissions.HasFlag(MonDevicePermissions.UpdateDevice))
                     {
-                        deviceClientAccess = deviceClientAccess.Add(MonClientAccessPermissions.AccessToStaticProperties);
+                        deviceClientAccess |= MonClientAccessPermissions.ReadSetting;
                     }
 
-                    if (devicePermissions.HasFlag(MonDevicePermissions.ChangeDeviceState))
+                    if (devicePermissions.HasFlag(MonDevicePermissions.RunCommandObsolete))
                     {
-                        deviceClientAccess = deviceClientAccess.Add(MonClientAccessPermissions.StateMachineControl);
+                        deviceClientAccess |= MonClientAccessPermissions.Execute;
                     }
 
                     var deviceClientJavaValue = new JValue((long)deviceClientAccess);
@@ -735,9 +735,9 @@ namespace Briretec.Mos.Server.Data
                     var tagClientAccess = this.GetBaseClientAccess(securityRole);
                     var tagPermissions = ((JValue)securityRole[@"TagPermissions"])?.ToObject<MonTagPermissions>() ?? MonTagPermissions.None;
 
-                    if (tagPermissions.HasFlag(MonTagPermissions.ReadTagConfiguration))
+                    if (tagPermissions.HasFlag(MonTagPermissions.UpdateTag))
                     {
-                        tagClientAccess = tagClientAccess.Add(MonClientAccessPermissions.AccessToStaticProperties);
+                        tagClientAccess |= MonClientAccessPermissions.ReadSetting;
                     }
 
                     var tagClientJavaValue = new JValue((long)tagClientAccess);
@@ -754,9 +754,9 @@ namespace Briretec.Mos.Server.Data
                     var tmClientAccess = this.GetBaseClientAccess(securityRole);
                     var tmPermissions = ((JValue)securityRole[@"TimeSeriesPermissions"])?.ToObject<MonTimeSeriesPermissions>() ?? MonTimeSeriesPermissions.None;
 
-                    if (tmPermissions.HasFlag(MonTimeSeriesPermissions.ReadTimeSeriesConfiguration))
+                    if (tmPermissions.HasFlag(MonTimeSeriesPermissions.UpdateTimeSeries))
                     {
-                        tmClientAccess = tmClientAccess.Add(MonClientAccessPermissions.AccessToStaticProperties);
+                        tmClientAccess |= MonClientAccessPermissions.ReadSetting;
                     }
 
                     var tmClientJavaValue = new JValue((long)tmClientAccess);
@@ -773,9 +773,9 @@ namespace Briretec.Mos.Server.Data
                     var storeClientAccess = this.GetBaseClientAccess(securityRole);
                     var storePermissions = ((JValue)securityRole[@"StorePermissions"])?.ToObject<MonStorePermissions>() ?? MonStorePermissions.None;
 
-                    if (storePermissions.HasFlag(MonStorePermissions.ReadStoreConfiguration))
+                    if (storePermissions.HasFlag(MonStorePermissions.UpdateStore))
                     {
-                        storeClientAccess = storeClientAccess.Add(MonClientAccessPermissions.AccessToStaticProperties);
+                        storeClientAccess |= MonClientAccessPermissions.ReadSetting;
                     }
 
                     var storeClientJavaValue = new JValue((long)storeClientAccess);
@@ -792,16 +792,16 @@ namespace Briretec.Mos.Server.Data
                     var scriptClientAccess = this.GetBaseClientAccess(securityRole);
                     var scriptPermissions = ((JValue)securityRole[@"ScriptPermissions"])?.ToObject<MonScriptPermissions>() ?? MonScriptPermissions.None;
 
-                    // Static-property access for scripts needs both configuration and source read
+                    // Static-property access for scripts needs both module and expression update
                     // rights.
-                    if (scriptPermissions.HasFlag(MonScriptPermissions.ReadScriptConfiguration) && scriptPermissions.HasFlag(MonScriptPermissions.ReadScriptSources))
+                    if (scriptPermissions.HasFlag(MonScriptPermissions.UpdateModule) && scriptPermissions.HasFlag(MonScriptPermissions.UpdateExpression))
                     {
-                        scriptClientAccess = scriptClientAccess.Add(MonClientAccessPermissions.AccessToStaticProperties);
+                        scriptClientAccess |= MonClientAccessPermissions.ReadSetting;
                     }
 
-                    if (scriptPermissions.HasFlag(MonScriptPermissions.ExecuteScript))
+                    if (scriptPermissions.HasFlag(MonScriptPermissions.ExecuteExpressionObsolete))
                     {
-                        scriptClientAccess = scriptClientAccess.Add(MonClientAccessPermissions.StateMachineControl);
+                        scriptClientAccess |= MonClientAccessPermissions.Execute;
                     }
 
                     var scriptClientJavaValue = new JValue((long)scriptClientAccess);
@@ -894,9 +894,9 @@ namespace Briretec.Mos.Server.Data
         {
             var signal = new MonYieldSignal();
 
-            var treeElement = MonJsonUtils.ToJContainer<JObject>(MonSQLiteMiddleware.LoadSections(workingDirectory, MonBufferType.Managers));
+            var treeElement = MonJsonUtils.ToJContainer<JObject>(MonSQLiteMiddleware.LoadSections(workingDirectory, MonBufferType.Defaults));
 
-            foreach (var jToken in MonJsonDataComposer.YieldSectionSlots((JArray)treeElement[MonBufferType.Managers.ToString()], signal))
+            foreach (var jToken in MonJsonDataComposer.YieldSectionSlots((JArray)treeElement[MonBufferType.Defaults.ToString()], signal))
             {
                 var managerObj = (JObject) jToken;
 
@@ -1172,7 +1172,7 @@ namespace Briretec.Mos.Server.Data
 
             if (updateNeeded)
             {
-                _reporter?.SetCurrentStage(MonProgressReportStage.Update);
+                _reporter?.SetCurrentStage(MonProgressReportStage.DATAFILE_MIGRATION);
             }
             
             // Each gate uses "<=" on the version just below the step's target, so a file at 1.2

@@ -62,7 +62,7 @@ namespace Briretec.Mos.Server.Data
         {
             var serverManager = new MonServerManagerInfo()
             {
-                WebApiAccess = MonWebApiAccessMode.AllowAll,
+                WebApiAccess = MonWebApiAccessMode.Allow,
             };
 
             return serverManager;
@@ -120,7 +120,7 @@ namespace Briretec.Mos.Server.Data
                 Certificates = Array.Empty<MonX509Certificate>(),
                 ServerCertificate = null,
                 AutoAddClientCertificate = true,
-                ClientCertificateVerificationMode = MonSslVerificationMode.VerifyAll,
+                ClientCertificateVerificationMode = MonSslVerificationMode.CertificateThumbprint,
                 MaxNotificationQueueSize = 100,
                 MaxMessageQueueSize = 100,
                 MaxNotificationsPerPublish = 65535,

@@ -8,7 +8,6 @@ using System.Security;
 using System.Text;
 using System.Threading;
 using Microsoft.Data.Sqlite;
-using Briretec.Common.Infrastructure.Contract;
 using Briretec.Common.Infrastructure.Errors;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataModel;
@@ -162,47 +161,58 @@ namespace Briretec.Mos.Server.Data
                 throw new ArgumentNullException(nameof(subject));
             switch (subject.ObjectType)
             {
-                case MonObjectType.Device:
-                case MonObjectType.Channel:
-                case MonObjectType.Tag:
-                case MonObjectType.AccessDevice:
-                case MonObjectType.OutputDevice:
-                case MonObjectType.ToneDevice:
-                case MonObjectType.UpsDevice:
+                // The managers are the heads of the object tree, looked up in this buffer on load.
+                case MonObjectType.ServerManager:
+                case MonObjectType.SecurityManager:
+                case MonObjectType.DeviceManager:
+                case MonObjectType.TagsManager:
+                case MonObjectType.OpcUaManager:
+                case MonObjectType.ScriptManager:
+                case MonObjectType.StoreManager:
+                case MonObjectType.TimeSeriesManager:
+                case MonObjectType.OpcUaSecurityPolicy:
+                case MonObjectType.OpcUaEndpoint:
+                case MonObjectType.OpcUaPlanItem:
+                case MonObjectType.OpcUaAlias:
+                case MonObjectType.Certificate:
                     return MonBufferType.Defaults;
 
                 case MonObjectType.Role:
                 case MonObjectType.User:
-                case MonObjectType.AccessPoint:
+                case MonObjectType.UserRole:
+                case MonObjectType.ClientRight:
                     return MonBufferType.Security;
 
-                case MonObjectType.ChannelTag:
-                case MonObjectType.DeviceTag:
-                case MonObjectType.ScriptTag:
-                case MonObjectType.StoreTag:
+                case MonObjectType.TagGroup:
+                case MonObjectType.Tag:
+                case MonObjectType.ValueConverter:
                     return MonBufferType.Tags;
 
-                case MonObjectType.UdpDevice:
-                case MonObjectType.TcpDevice:
-                case MonObjectType.HttpDevice:
+                case MonObjectType.DeviceGroup:
+                case MonObjectType.Device:
+                case MonObjectType.DevicePart:
+                case MonObjectType.DataAddress:
+                case MonObjectType.DataAddressPart:
                     return MonBufferType.Devices;
 
                 case MonObjectType.TimeSeries:
-                case MonObjectType.TimePoint:
-                case MonObjectType.LinkedList:
+                case MonObjectType.TimeSeriesGroup:
                     return MonBufferType.TimeSeries;
 
-                case MonObjectType.Store:
+                case MonObjectType.StoreProvider:
+                case MonObjectType.StoreAddress:
                     return MonBufferType.Stores;
 
-                case MonObjectType.CheckboxScript:
-                case MonObjectType.LuaScript:
-                case MonObjectType.IKvmScript:
+                case MonObjectType.Module:
+                case MonObjectType.IncludedModule:
+                case MonObjectType.ExpressionGroup:
+                case MonObjectType.Expression:
+                case MonObjectType.ExpressionTrigger:
+                case MonObjectType.MonMethodInputArgument:
+                case MonObjectType.MonMethodOutputArgument:
                     return MonBufferType.Scripts;
 
-                case MonObjectType.DashboardPage:
-                case MonObjectType.AdvancedDashboard:
-                case MonObjectType.ConcentratorDashboard:
+                case MonObjectType.ReferenceInfo:
                     return MonBufferType.Other;
             }
             throw new ArgumentOutOfRangeException();
@@ -1072,7 +1082,7 @@ WHERE ""attribute_name"" = ""{1}""",
                             // Only section 0 of the security table is read and written back. The
                             // admin user is expected to be in that section.
                             mw.LoadSingleOrMultipleSections(list, connection, tableName, 0);
-                            var rootObj = list.FirstOrDefault().ToJContainer<JObject>();
+                            var rootObj = MonJsonUtils.ToJContainer<JObject>(list.FirstOrDefault());
 
                             if (rootObj == null)
                                 throw new InvalidOperationException("User's list is empty");

@@ -161,7 +161,7 @@ namespace Briretec.Mos.Server.Files
                         // handle section
                         if (processedLine.StartsWith(SectionPrefix))
                         {
-                            var currentSection = MonStringUtils.GetStringInBetween(SectionPrefix, SectionPostfix, StringComparision, processedLine, includeStart: false, includeEnd: false);
+                            var currentSection = MonStringUtils.GetStringInBetween(SectionPrefix, SectionPostfix, StringComparision, processedLine, includeBegin: false, includeEnd: false);
                             // "[]" or "[  ]" keeps the previous section and does not reset it to
                             // General.
                             if (!string.IsNullOrWhiteSpace(currentSection))

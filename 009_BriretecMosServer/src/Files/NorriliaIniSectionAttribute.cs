@@ -6,12 +6,12 @@ namespace Briretec.Mos.Server.Files
     /// Only properties can carry this attribute; classes and fields are rejected.
     /// </summary>
     [AttributeUsage(AttributeTargets.Property)]
-    public class NorriliaIniSectionAttribute : Attribute
+    public class MonIniSectionAttribute : Attribute
     {
         /// <summary>
         /// Name is stored as given, with no null or empty check.
         /// </summary>
-        public NorriliaIniSectionAttribute(string name)
+        public MonIniSectionAttribute(string name)
         {
             Name = name;
         }

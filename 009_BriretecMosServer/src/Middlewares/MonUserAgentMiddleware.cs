@@ -50,7 +50,7 @@ namespace Briretec.Mos.Server.Middlewares
             else
             {
                 context.Response.StatusCode = (int)System.Net.HttpStatusCode.UpgradeRequired;
-                var responseString = MonMajorErrorType.ErrorServerStatusBadClientVersion + ":" + _serverVersion;
+                var responseString = MonMajorErrorType.NotSupportedClientVersion + ":" + _serverVersion;
 
                 await context.Response.WriteAsync(responseString);
             }

@@ -1,0 +1,151 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Briretec.Mos.Client;
+using Briretec.Mos.Core;
+using Briretec.Mos.Core.Errors;
+using Briretec.Mos.Core.Infrastructure;
+using Briretec.Mos.Core.Interaction;
+using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Core.Tags;
+using Briretec.Mos.Core.Transactions;
+using Briretec.Mos.Core.Utils;
+using Briretec.Mos.Tests.Server;
+using Xunit;
+
+namespace Briretec.Mos.Tests.Client
+{
+    /// <summary>
+    /// The client library against a server started on a temporary folder: it connects with the
+    /// administrator's login and loads the server's data, and the changes it makes on its context
+    /// reach the server with updatedata.
+    /// </summary>
+    [Collection(MonServerCollection.Name)]
+    public class MonClientTests : IDisposable
+    {
+        private readonly MonServerFolder _server = new MonServerFolder();
+
+        public MonClientTests()
+        {
+            _server.Start();
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+        }
+
+        [Fact]
+        public void ConnectingLoadsTheServerData()
+        {
+            var client = CreateClient("");
+            try
+            {
+                client.Connect();
+
+                Assert.True(client.IsConnected);
+                Assert.NotEqual(Guid.Empty, client.GetServerUid());
+                Assert.Equal("admin", Assert.Single(client.SecurityManager.Users).ID.ToString());
+                Assert.Empty(client.TagManager.Tags);
+            }
+            finally
+            {
+                client.Dispose();
+            }
+        }
+
+        [Fact]
+        public void WrongPasswordIsRefused()
+        {
+            var client = CreateClient("wrong");
+            try
+            {
+                var error = Assert.Throws<MonMajorErrorException>(() => client.Connect());
+
+                Assert.Equal(MonMajorErrorType.BadCredentials, error.ErrorType);
+                Assert.False(client.IsConnected);
+                Assert.Null(client.TagManager);
+            }
+            finally
+            {
+                client.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ChangeSentWithUpdateDataIsLoadedByASecondClient()
+        {
+            var first = CreateClient("");
+            var second = CreateClient("");
+            try
+            {
+                first.Connect();
+                Call(first.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("Boiler"));
+                Set(first.TagManager.Tags.Single(), nameof(MonTag.Comment), "boiler room");
+
+                var response = first.Synchronize();
+
+                Assert.Equal(MonUpdateDataResult.Ok, response.Result);
+                second.Connect();
+                var tag = Assert.Single(second.TagManager.Tags);
+                Assert.Equal("Boiler", tag.ID.ToString());
+                Assert.Equal("boiler room", tag.Comment);
+                Assert.Equal(first.TagManager.Tags.Single().Stamp, tag.Stamp);
+            }
+            finally
+            {
+                first.Dispose();
+                second.Dispose();
+            }
+        }
+
+        [Fact]
+        public void SynchronizeBringsInTheChangesOfAnotherClient()
+        {
+            var first = CreateClient("");
+            var second = CreateClient("");
+            try
+            {
+                first.Connect();
+                second.Connect();
+                Call(first.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("Boiler"));
+                first.Synchronize();
+
+                second.Synchronize();
+
+                Assert.Equal("Boiler", Assert.Single(second.TagManager.Tags).ID.ToString());
+                Assert.Equal(0, second.ChangeTracker.UndoStackCount);
+            }
+            finally
+            {
+                first.Dispose();
+                second.Dispose();
+            }
+        }
+
+        private MonClient CreateClient(string password)
+        {
+            return new MonClient { Host = "127.0.0.1", Port = (ushort)_server.Port, UserName = "admin", Password = password };
+        }
+
+        /// <summary>
+        /// Calls a method open to callers on an object of the client's context, recorded as a
+        /// transaction of the client.
+        /// </summary>
+        private static void Call(IMonSummaryTrackingObject target, string method, params object[] arguments)
+        {
+            var info = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+                .Single(m => m.Name == method && m.GetParameters().Length == arguments.Length && m.GetCustomAttribute<MonCallerAccessAttribute>() != null);
+            var callerInfo = new MonMethodCallerInfo(MonMethodSignature.Generate(info), arguments, method);
+            MonMosUtils.ExecuteTransaction(target.Context, new MonTransactionDescriptor(target, callerInfo), null);
+        }
+
+        /// <summary>
+        /// Sets a property of an object of the client's context, recorded as a transaction of the client.
+        /// </summary>
+        private static void Set(IMonSummaryTrackingObject target, string property, object value)
+        {
+            MonMosUtils.ExecuteTransaction(target.Context, new MonTransactionDescriptor(target, new MonPropertyCallerInfo(property, value, property)), null);
+        }
+    }
+}
