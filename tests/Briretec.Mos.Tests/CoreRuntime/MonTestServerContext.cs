@@ -40,9 +40,12 @@ namespace Briretec.Mos.Tests.CoreRuntime
         static MonTestServerContext()
         {
             // As the server does when it starts: the JSON binder, then the runtime resolvers of the
-            // loaded Briretec assemblies (this part's is loaded by naming one of its types).
+            // loaded Briretec assemblies (the runtime parts are loaded by naming one of their types),
+            // once for all tests of this process.
             MonJsonTypeBinder.CreateOrNothing();
             _ = typeof(Briretec.Mos.Core.Runtime.MeldeNorRuntimeInstanceResolver).Assembly;
+            _ = typeof(Briretec.Mos.Devices.Runtime.MonRuntimeDeviceInstanceResolver).Assembly;
+            _ = typeof(Briretec.Mos.Stores.Runtime.MonRuntimeStoresInstanceResolver).Assembly;
             typeof(MonRuntimeContext).Assembly.GetType("Briretec.Mos.Core.Runtime.MonRuntimeFactory")
                 .GetMethod("Initialize", BindingFlags.Public | BindingFlags.Static)
                 .Invoke(null, null);

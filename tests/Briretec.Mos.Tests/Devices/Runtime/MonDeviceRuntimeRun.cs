@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.Devices;
@@ -22,15 +21,6 @@ namespace Briretec.Mos.Tests.Devices.Runtime
     /// </summary>
     internal sealed class MonDeviceRuntimeRun : IDisposable
     {
-        static MonDeviceRuntimeRun()
-        {
-            // The server loads the runtime assemblies before it asks the factory for resolvers.
-            _ = typeof(Briretec.Mos.Devices.Runtime.MonRuntimeDeviceInstanceResolver).Assembly;
-            typeof(MonRuntimeContext).Assembly.GetType("Briretec.Mos.Core.Runtime.MonRuntimeFactory")
-                .GetMethod("Initialize", BindingFlags.Public | BindingFlags.Static)
-                .Invoke(null, null);
-        }
-
         private readonly MonTestServerContext _context;
         private readonly MonRuntimeTag[] _tags;
 

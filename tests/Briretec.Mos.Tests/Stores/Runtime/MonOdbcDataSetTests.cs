@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.Reflection;
 using System.Threading;
 using Briretec.Mos.Core.Common;
 using Briretec.Mos.Core.DataSources;
@@ -25,15 +24,6 @@ namespace Briretec.Mos.Tests.Stores.Runtime
     [Collection(MonStoreServers.Name)]
     public class MonOdbcDataSetTests
     {
-        static MonOdbcDataSetTests()
-        {
-            _ = typeof(Briretec.Mos.Stores.Runtime.MonRuntimeStoresInstanceResolver).Assembly;
-            _ = typeof(MonTestServerContext);
-            typeof(MonRuntimeContext).Assembly.GetType("Briretec.Mos.Core.Runtime.MonRuntimeFactory")
-                .GetMethod("Initialize", BindingFlags.Public | BindingFlags.Static)
-                .Invoke(null, null);
-        }
-
         [Fact]
         public void DataSetReadsTheNewestRowOfItsTableThroughOdbc()
         {

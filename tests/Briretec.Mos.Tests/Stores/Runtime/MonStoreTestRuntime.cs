@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.DataTypes;
@@ -27,16 +26,6 @@ namespace Briretec.Mos.Tests.Stores.Runtime
     /// </summary>
     internal sealed class MonStoreTestRuntime : IDisposable
     {
-        static MonStoreTestRuntime()
-        {
-            // As the server does: the runtime assemblies are loaded, then the factory takes the
-            // resolvers of all of them (this part's is loaded by naming one of its types).
-            _ = typeof(Briretec.Mos.Stores.Runtime.MonRuntimeStoresInstanceResolver).Assembly;
-            typeof(MonRuntimeContext).Assembly.GetType("Briretec.Mos.Core.Runtime.MonRuntimeFactory")
-                .GetMethod("Initialize", BindingFlags.Public | BindingFlags.Static)
-                .Invoke(null, null);
-        }
-
         private MonStoreTestRuntime(MonTestServerContext context, MonRuntimeTag tag, MonRuntimeTimeSeries series, IMonRuntimeStoreProvider store)
         {
             Context = context;
