@@ -54,9 +54,10 @@ namespace Briretec.Mos.Core.Scripts
 			_module = module;
 		}
 
+		// The stored data leaves out the ID of a stamp-ID object: it is the stamp of the module.
 		[JsonConstructor]
 		private MonLinkedModule(MonStampId id, MonObjectStamp stamp, MonModule module)
-			: base(id, stamp)
+			: base(id ?? MonStampId.CreateFrom(module), stamp)
 		{
 			_module = module;
 		}

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Briretec.Mos.Core.DataModel.Composer;
 using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Core.Scripts;
 using Briretec.Mos.Core.Security;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Utils;
@@ -39,6 +41,25 @@ namespace Briretec.Mos.Tests.Core
             loaded.Set(tag, nameof(MonTag.Comment), "pump");
             loaded.ChangeTracker.CommitChanges();
             Assert.Equal("pump", (string)loaded.Saved[tag.Stamp]["Comment"]);
+        }
+
+        [Fact]
+        public void AModuleIncludedInAnExpressionIsReadBackAsItsLink()
+        {
+            // A link's ID is its module's stamp, which the data leaves out.
+            var uid = Guid.NewGuid();
+            var context = MonTestContext.CreateDefault(uid);
+            context.Call(context.ScriptManager, nameof(MonScriptManager.CreateModule), new MonTextId("M1"));
+            context.Call(context.ScriptManager, nameof(MonScriptManager.CreateExpression), new MonTextId("E1"));
+            var module = context.ScriptManager.Modules.Single();
+            context.Call(context.ScriptManager.Expressions.Single(), "Include",
+                (IList<MonTextId>)new[] { module.ID }, (IList<MonObjectStamp>)new[] { module.Stamp });
+
+            var loaded = MonTestContext.Load(uid, uid, MonTestContext.ToSlots(MonJsonDataComposer.Server.DecomposeAll(context)));
+
+            var link = Assert.Single(Assert.Single(loaded.ScriptManager.Expressions).Modules);
+            Assert.Same(Assert.Single(loaded.ScriptManager.Modules), link.Module);
+            Assert.Equal(module.Stamp, link.ID.Stamp);
         }
     }
 }
