@@ -1,15 +1,12 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Briretec.Mos.Client;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Errors;
-using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Tags;
-using Briretec.Mos.Core.Transactions;
-using Briretec.Mos.Core.Utils;
+using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Server;
 using Xunit;
 
@@ -80,8 +77,8 @@ namespace Briretec.Mos.Tests.Client
             try
             {
                 first.Connect();
-                Call(first.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("Boiler"));
-                Set(first.TagManager.Tags.Single(), nameof(MonTag.Comment), "boiler room");
+                MonTestContext.Call(first.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("Boiler"));
+                MonTestContext.Set(first.TagManager.Tags.Single(), nameof(MonTag.Comment), "boiler room");
 
                 var response = first.Synchronize();
 
@@ -108,7 +105,7 @@ namespace Briretec.Mos.Tests.Client
             {
                 first.Connect();
                 second.Connect();
-                Call(first.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("Boiler"));
+                MonTestContext.Call(first.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("Boiler"));
                 first.Synchronize();
 
                 second.Synchronize();
@@ -126,26 +123,6 @@ namespace Briretec.Mos.Tests.Client
         private MonClient CreateClient(string password)
         {
             return new MonClient { Host = "127.0.0.1", Port = (ushort)_server.Port, UserName = "admin", Password = password };
-        }
-
-        /// <summary>
-        /// Calls a method open to callers on an object of the client's context, recorded as a
-        /// transaction of the client.
-        /// </summary>
-        private static void Call(IMonSummaryTrackingObject target, string method, params object[] arguments)
-        {
-            var info = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-                .Single(m => m.Name == method && m.GetParameters().Length == arguments.Length && m.GetCustomAttribute<MonCallerAccessAttribute>() != null);
-            var callerInfo = new MonMethodCallerInfo(MonMethodSignature.Generate(info), arguments, method);
-            MonMosUtils.ExecuteTransaction(target.Context, new MonTransactionDescriptor(target, callerInfo), null);
-        }
-
-        /// <summary>
-        /// Sets a property of an object of the client's context, recorded as a transaction of the client.
-        /// </summary>
-        private static void Set(IMonSummaryTrackingObject target, string property, object value)
-        {
-            MonMosUtils.ExecuteTransaction(target.Context, new MonTransactionDescriptor(target, new MonPropertyCallerInfo(property, value, property)), null);
         }
     }
 }

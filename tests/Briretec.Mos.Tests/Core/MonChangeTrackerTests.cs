@@ -17,9 +17,9 @@ namespace Briretec.Mos.Tests.Core
         public void RecordedChangeCommitsAndUndoes()
         {
             var context = MonTestContext.CreateDefault(Guid.NewGuid());
-            context.Call(context.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("T1"));
+            MonTestContext.Call(context.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("T1"));
             var tag = context.TagManager.Tags.Single();
-            context.Set(tag, nameof(MonTag.Comment), "boiler");
+            MonTestContext.Set(tag, nameof(MonTag.Comment), "boiler");
 
             context.ChangeTracker.UndoAll();
             Assert.Empty(context.TagManager.Tags);
@@ -31,7 +31,7 @@ namespace Briretec.Mos.Tests.Core
             Assert.Equal(MonObjectState.Added, tag.State.Current);
             Assert.Equal(0, context.ChangeTracker.UndoStackCount);
 
-            context.Set(tag, nameof(MonTag.Comment), "pump");
+            MonTestContext.Set(tag, nameof(MonTag.Comment), "pump");
             Assert.True(tag.State.IsModified);
             context.ChangeTracker.UndoLast();
             Assert.Equal("boiler", tag.Comment);

@@ -23,9 +23,9 @@ namespace Briretec.Mos.Tests.Core
         {
             var uid = Guid.NewGuid();
             var context = MonTestContext.CreateDefault(uid);
-            context.Call(context.TagManager, nameof(MonTagManager.CreateGroup), new MonTextId("G1"));
-            context.Call(context.TagManager.Groups.Single(), nameof(MonTagGroup.CreateTag), new MonTextId("T1"));
-            context.Set(context.TagManager.Groups.Single().Tags.Single(), nameof(MonTag.Comment), "boiler");
+            MonTestContext.Call(context.TagManager, nameof(MonTagManager.CreateGroup), new MonTextId("G1"));
+            MonTestContext.Call(context.TagManager.Groups.Single(), nameof(MonTagGroup.CreateTag), new MonTextId("T1"));
+            MonTestContext.Set(context.TagManager.Groups.Single().Tags.Single(), nameof(MonTag.Comment), "boiler");
 
             var slots = MonTestContext.ToSlots(MonJsonDataComposer.Server.DecomposeAll(context));
             var loaded = MonTestContext.Load(uid, uid, slots);
@@ -38,7 +38,7 @@ namespace Briretec.Mos.Tests.Core
             Assert.Equal(MonUser.SuperUserId, Assert.Single(loaded.SecurityManager.Users).ID);
 
             // Objects read back are tracked like the others: a change to them is recorded.
-            loaded.Set(tag, nameof(MonTag.Comment), "pump");
+            MonTestContext.Set(tag, nameof(MonTag.Comment), "pump");
             loaded.ChangeTracker.CommitChanges();
             Assert.Equal("pump", (string)loaded.Saved[tag.Stamp]["Comment"]);
         }
@@ -49,10 +49,10 @@ namespace Briretec.Mos.Tests.Core
             // A link's ID is its module's stamp, which the data leaves out.
             var uid = Guid.NewGuid();
             var context = MonTestContext.CreateDefault(uid);
-            context.Call(context.ScriptManager, nameof(MonScriptManager.CreateModule), new MonTextId("M1"));
-            context.Call(context.ScriptManager, nameof(MonScriptManager.CreateExpression), new MonTextId("E1"));
+            MonTestContext.Call(context.ScriptManager, nameof(MonScriptManager.CreateModule), new MonTextId("M1"));
+            MonTestContext.Call(context.ScriptManager, nameof(MonScriptManager.CreateExpression), new MonTextId("E1"));
             var module = context.ScriptManager.Modules.Single();
-            context.Call(context.ScriptManager.Expressions.Single(), "Include",
+            MonTestContext.Call(context.ScriptManager.Expressions.Single(), "Include",
                 (IList<MonTextId>)new[] { module.ID }, (IList<MonObjectStamp>)new[] { module.Stamp });
 
             var loaded = MonTestContext.Load(uid, uid, MonTestContext.ToSlots(MonJsonDataComposer.Server.DecomposeAll(context)));

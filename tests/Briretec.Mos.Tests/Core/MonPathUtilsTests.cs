@@ -17,9 +17,9 @@ namespace Briretec.Mos.Tests.Core
         public void PathsFindTheSameObjectAgain()
         {
             var context = MonTestContext.CreateDefault(Guid.NewGuid());
-            context.Call(context.TagManager, nameof(MonTagManager.CreateGroup), new MonTextId("G1"));
+            MonTestContext.Call(context.TagManager, nameof(MonTagManager.CreateGroup), new MonTextId("G1"));
             var group = Assert.Single(context.TagManager.Groups);
-            context.Call(group, nameof(MonTagGroup.CreateTag), new MonTextId("T1"));
+            MonTestContext.Call(group, nameof(MonTagGroup.CreateTag), new MonTextId("T1"));
             var tag = Assert.Single(group.Tags);
 
             Assert.Same(tag, MonPathUtils.FindIdenticalObject(tag.GetObjectPath(), context));

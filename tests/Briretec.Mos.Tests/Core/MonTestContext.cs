@@ -71,22 +71,24 @@ namespace Briretec.Mos.Tests.Core
         public override Guid GetServerUid() => _serverUid;
 
         /// <summary>
-        /// Calls a method open to callers as a recorded transaction, as a client records one.
+        /// Calls a method open to callers on an object of a context as a recorded transaction of
+        /// that context, as a client records one.
         /// </summary>
-        public void Call(IMonSummaryTrackingObject target, string method, params object[] arguments)
+        public static void Call(IMonSummaryTrackingObject target, string method, params object[] arguments)
         {
             var info = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
                 .Single(m => m.Name == method && m.GetParameters().Length == arguments.Length && m.GetCustomAttribute<MonCallerAccessAttribute>() != null);
             var callerInfo = new MonMethodCallerInfo(MonMethodSignature.Generate(info), arguments, method);
-            MonMosUtils.ExecuteTransaction(this, new MonTransactionDescriptor(target, callerInfo), null);
+            MonMosUtils.ExecuteTransaction(target.Context, new MonTransactionDescriptor(target, callerInfo), null);
         }
 
         /// <summary>
-        /// Sets a property as a recorded transaction, as a client records one.
+        /// Sets a property of an object of a context as a recorded transaction of that context, as
+        /// a client records one.
         /// </summary>
-        public void Set(IMonSummaryTrackingObject target, string property, object value)
+        public static void Set(IMonSummaryTrackingObject target, string property, object value)
         {
-            MonMosUtils.ExecuteTransaction(this, new MonTransactionDescriptor(target, new MonPropertyCallerInfo(property, value, property)), null);
+            MonMosUtils.ExecuteTransaction(target.Context, new MonTransactionDescriptor(target, new MonPropertyCallerInfo(property, value, property)), null);
         }
 
         public static Dictionary<MonObjectStamp, JObject> ToSlots(MonDecompositionResult<IMonTrackingObject, Stream> decomposed)
@@ -98,7 +100,7 @@ namespace Briretec.Mos.Tests.Core
             });
         }
 
-        public static MonTestContext CreateDefault(Guid uid) => CreateFrom(uid, uid, context => CreateDefaultTree(uid, context));
+        public static MonTestContext CreateDefault(Guid uid) => CreateFrom(uid, uid, context => CreateDefaultTree(uid, context, new MonOpcUaManagerInfo()));
 
         /// <summary>
         /// A context whose managers are read from the slots of a decomposed context.
@@ -117,7 +119,11 @@ namespace Briretec.Mos.Tests.Core
             return context;
         }
 
-        private static IMonObjectTreeInfo CreateDefaultTree(Guid uid, IMonContext context)
+        /// <summary>
+        /// The default objects the server starts with (the administrator, its roles, the OPC UA
+        /// security policies) in empty managers, with the given OPC UA settings.
+        /// </summary>
+        internal static IMonObjectTreeInfo CreateDefaultTree(Guid uid, IMonContext context, MonOpcUaManagerInfo opcUa)
         {
             var adminRole = MonRole.CreateAdminRole(uid);
             var adminUserRole = MonUserRole.CreateSuperUserRole(uid, adminRole);
@@ -125,21 +131,19 @@ namespace Briretec.Mos.Tests.Core
             var policies = MonOpcUaSecurityPolicy.CreateDefaultPolicies(uid);
             foreach (var item in new IMonTrackingObjectInternal[] { adminRole, adminUserRole, admin }.Concat(policies))
                 item.SetContext(context);
+            opcUa.NoneSecurityPolicy = policies[0];
+            opcUa.Basic128Rsa15SecurityPolicy = policies[1];
+            opcUa.Basic256SecurityPolicy = policies[2];
+            opcUa.Basic256Sha256SecurityPolicy = policies[3];
+            opcUa.Certificates = Array.Empty<MonX509Certificate>();
+            opcUa.Aliases = Array.Empty<MonOpcUaAlias>();
 
             return new MonObjectTreeInfo(
                 new MonServerManagerInfo(),
                 new MonSecurityManagerInfo { Roles = new[] { adminRole }, Users = new[] { admin } },
                 new MonDeviceManagerInfo { Devices = Array.Empty<IMonPrimaryDevice>(), Groups = Array.Empty<MonDeviceGroup>() },
                 new MonTagManagerInfo { Groups = Array.Empty<MonTagGroup>(), Tags = Array.Empty<MonTag>() },
-                new MonOpcUaManagerInfo
-                {
-                    NoneSecurityPolicy = policies[0],
-                    Basic128Rsa15SecurityPolicy = policies[1],
-                    Basic256SecurityPolicy = policies[2],
-                    Basic256Sha256SecurityPolicy = policies[3],
-                    Certificates = Array.Empty<MonX509Certificate>(),
-                    Aliases = Array.Empty<MonOpcUaAlias>(),
-                },
+                opcUa,
                 new MonScriptManagerInfo { Expressions = Array.Empty<MonExpression>(), Groups = Array.Empty<MonExpressionGroup>(), Modules = Array.Empty<MonModule>() },
                 new MonStoreManagerInfo { StoreProviders = Array.Empty<IMonStoreProvider>() },
                 new MonTimeSeriesManagerInfo { Groups = Array.Empty<IMonTimeSeriesGroup>(), TimeSeries = Array.Empty<MonTimeSeries>() });

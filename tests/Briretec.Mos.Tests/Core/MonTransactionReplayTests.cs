@@ -25,9 +25,9 @@ namespace Briretec.Mos.Tests.Core
             var data = MonTestContext.ToSlots(MonJsonDataComposer.Server.DecomposeAll(server));
             var client = MonTestContext.Load(Guid.NewGuid(), serverUid, data);
 
-            client.Call(client.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("T1"));
+            MonTestContext.Call(client.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("T1"));
             var clientTag = client.TagManager.Tags.Single();
-            client.Set(clientTag, nameof(MonTag.Comment), "boiler");
+            MonTestContext.Set(clientTag, nameof(MonTag.Comment), "boiler");
 
             var request = new MonUpdateDataRequest(client.ChangeTracker.UndoStack.Reverse().Select(x => x.Descriptor).ToArray());
             var json = JsonConvert.SerializeObject(request, MonJsonUtils.CreateDefaultSettings());

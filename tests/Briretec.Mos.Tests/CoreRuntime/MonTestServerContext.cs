@@ -1,25 +1,18 @@
 using System;
 using System.Collections.Concurrent;
-using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using Briretec.Common.Utils;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.DataModel;
-using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Infrastructure;
-using Briretec.Mos.Core.Json;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.OpcUa;
 using Briretec.Mos.Core.Runtime;
-using Briretec.Mos.Core.Scripts;
-using Briretec.Mos.Core.Security;
 using Briretec.Mos.Core.Security.Runtime;
-using Briretec.Mos.Core.Stores;
-using Briretec.Mos.Core.Tags;
-using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
+using Briretec.Mos.Tests.Core;
 
 namespace Briretec.Mos.Tests.CoreRuntime
 {
@@ -39,10 +32,10 @@ namespace Briretec.Mos.Tests.CoreRuntime
 
         static MonTestServerContext()
         {
-            // As the server does when it starts: the JSON binder, then the runtime resolvers of the
-            // loaded Briretec assemblies (the runtime parts are loaded by naming one of their types),
-            // once for all tests of this process.
-            MonJsonTypeBinder.CreateOrNothing();
+            // As the server does when it starts (after the JSON binder, set up for the whole test
+            // assembly by MonTestContext): the runtime resolvers of the loaded Briretec assemblies
+            // (the runtime parts are loaded by naming one of their types), once for all tests of
+            // this process.
             _ = typeof(Briretec.Mos.Core.Runtime.MeldeNorRuntimeInstanceResolver).Assembly;
             _ = typeof(Briretec.Mos.Devices.Runtime.MonRuntimeDeviceInstanceResolver).Assembly;
             _ = typeof(Briretec.Mos.Stores.Runtime.MonRuntimeStoresInstanceResolver).Assembly;
@@ -167,56 +160,38 @@ namespace Briretec.Mos.Tests.CoreRuntime
             }
         }
 
+        /// <summary>
+        /// The default objects, with the OPC UA server listening on its TCP endpoint.
+        /// </summary>
         private IMonObjectTreeInfo CreateDefaultTree()
         {
-            var adminRole = MonRole.CreateAdminRole(_uid);
-            var adminUserRole = MonUserRole.CreateSuperUserRole(_uid, adminRole);
-            var admin = MonUser.CreateAdmin(_uid, adminUserRole);
-            var policies = MonOpcUaSecurityPolicy.CreateDefaultPolicies(_uid);
-            foreach (var item in new IMonTrackingObjectInternal[] { adminRole, adminUserRole, admin }.Concat(policies))
-                item.SetContext(this);
-
-            return new MonObjectTreeInfo(
-                new MonServerManagerInfo(),
-                new MonSecurityManagerInfo { Roles = new[] { adminRole }, Users = new[] { admin } },
-                new MonDeviceManagerInfo { Devices = Array.Empty<IMonPrimaryDevice>(), Groups = Array.Empty<MonDeviceGroup>() },
-                new MonTagManagerInfo { Groups = Array.Empty<MonTagGroup>(), Tags = Array.Empty<MonTag>() },
-                new MonOpcUaManagerInfo
-                {
-                    IsTcpEnabled = true,
-                    TcpPort = MonOpcUaManager.DEFAULT_TCP_UA_PORT,
-                    AllowAnonymousLogin = true,
-                    AllowAnonymousServerObjectsAccess = true,
-                    NoneSecurityPolicy = policies[0],
-                    Basic128Rsa15SecurityPolicy = policies[1],
-                    Basic256SecurityPolicy = policies[2],
-                    Basic256Sha256SecurityPolicy = policies[3],
-                    Certificates = Array.Empty<MonX509Certificate>(),
-                    Aliases = Array.Empty<MonOpcUaAlias>(),
-                    MaxSessionCount = 10,
-                    MinSessionTimeout = 10000,
-                    MaxSessionTimeout = 3600000,
-                    OperationTimeout = 10000,
-                    MaxNotificationQueueSize = 100,
-                    MaxNotificationsPerPublish = 100,
-                    MaxMessageQueueSize = 100,
-                    MaxSubscriptionCount = 10,
-                    MinPublishingInterval = 50,
-                    MaxPublishingInterval = 3600000,
-                    MinSubscriptionLifetime = 10000,
-                    MaxSubscriptionLifetime = 3600000,
-                    MaxBrowseContinuationPoints = 10,
-                    ChannelLifetime = 600000,
-                    SecurityTokenLifetime = 3600000,
-                    MaxStringLength = 65535,
-                    MaxByteStringLength = 65535,
-                    MaxArrayLength = 65535,
-                    MaxMessageSize = 4194304,
-                    MaxBufferSize = 65535,
-                },
-                new MonScriptManagerInfo { Expressions = Array.Empty<MonExpression>(), Groups = Array.Empty<MonExpressionGroup>(), Modules = Array.Empty<MonModule>() },
-                new MonStoreManagerInfo { StoreProviders = Array.Empty<IMonStoreProvider>() },
-                new MonTimeSeriesManagerInfo { Groups = Array.Empty<IMonTimeSeriesGroup>(), TimeSeries = Array.Empty<MonTimeSeries>() });
+            return MonTestContext.CreateDefaultTree(_uid, this, new MonOpcUaManagerInfo
+            {
+                IsTcpEnabled = true,
+                TcpPort = MonOpcUaManager.DEFAULT_TCP_UA_PORT,
+                AllowAnonymousLogin = true,
+                AllowAnonymousServerObjectsAccess = true,
+                MaxSessionCount = 10,
+                MinSessionTimeout = 10000,
+                MaxSessionTimeout = 3600000,
+                OperationTimeout = 10000,
+                MaxNotificationQueueSize = 100,
+                MaxNotificationsPerPublish = 100,
+                MaxMessageQueueSize = 100,
+                MaxSubscriptionCount = 10,
+                MinPublishingInterval = 50,
+                MaxPublishingInterval = 3600000,
+                MinSubscriptionLifetime = 10000,
+                MaxSubscriptionLifetime = 3600000,
+                MaxBrowseContinuationPoints = 10,
+                ChannelLifetime = 600000,
+                SecurityTokenLifetime = 3600000,
+                MaxStringLength = 65535,
+                MaxByteStringLength = 65535,
+                MaxArrayLength = 65535,
+                MaxMessageSize = 4194304,
+                MaxBufferSize = 65535,
+            });
         }
 
         private sealed class MonTestDispatcherSettings : IMonDispatcherSettings

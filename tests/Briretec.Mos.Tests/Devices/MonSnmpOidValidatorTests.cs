@@ -18,20 +18,13 @@ namespace Briretec.Mos.Tests.Devices
         }
 
         [Fact]
-        public void EmptyOidIsRefused()
-        {
-            var validator = new MonSnmpOidValidationAttribute { FieldName = "OID" }.CreateValidatorInstance();
-
-            var error = Assert.Throws<ArgumentException>(() => validator.ValidateValue(_address, Array.Empty<uint>()));
-            Assert.Contains("OID", error.Message);
-        }
-
-        [Fact]
-        public void MissingOidAndAFirstNumberAboveTwoAreRefused()
+        public void MissingOrEmptyOidAndAFirstNumberAboveTwoAreRefused()
         {
             var validator = new MonSnmpOidValidationAttribute { FieldName = "OID" }.CreateValidatorInstance();
 
             validator.ValidateValue(_address, new uint[] { 2, 5 });
+            var error = Assert.Throws<ArgumentException>(() => validator.ValidateValue(_address, Array.Empty<uint>()));
+            Assert.Contains("OID", error.Message);
             Assert.ThrowsAny<ArgumentException>(() => validator.ValidateValue(_address, null));
             Assert.Throws<ArgumentException>(() => validator.ValidateValue(_address, new uint[] { 3, 1 }));
         }

@@ -26,10 +26,10 @@ namespace Briretec.Mos.Tests.Stores
         private static (MonPgsqlStoreProvider Store, MonTimeSeries Series) CreateStoreAndSeries()
         {
             var context = MonTestContext.CreateDefault(Guid.NewGuid());
-            context.Call(context.StoreManager, nameof(MonStoreManager.CreateStoreProvider), new MonTextId("PG"),
+            MonTestContext.Call(context.StoreManager, nameof(MonStoreManager.CreateStoreProvider), new MonTextId("PG"),
                 MonReflectionUtils.GetShortQualifiedName(typeof(MonPgsqlStoreProvider)));
             var store = Assert.IsType<MonPgsqlStoreProvider>(Assert.Single(context.StoreManager.StoreProviders));
-            context.Call(context.TimeSeriesManager, nameof(MonTimeSeriesManager.CreateSeries), new MonTextId("TS1"));
+            MonTestContext.Call(context.TimeSeriesManager, nameof(MonTimeSeriesManager.CreateSeries), new MonTextId("TS1"));
             return (store, Assert.Single(context.TimeSeriesManager.TimeSeries));
         }
 

@@ -22,7 +22,7 @@ namespace Briretec.Mos.Tests.Core.CsvAction
         private static MonTestContext CreateContext()
         {
             var context = MonTestContext.CreateDefault(Guid.NewGuid());
-            context.Call(context.SecurityManager, nameof(MonSecurityManager.CreateRole), new MonTextId("Operator"));
+            MonTestContext.Call(context.SecurityManager, nameof(MonSecurityManager.CreateRole), new MonTextId("Operator"));
             return context;
         }
 
@@ -30,7 +30,7 @@ namespace Briretec.Mos.Tests.Core.CsvAction
             $"\"{group}\",\"{tag}\",\"\",\"{device}\",\"\",\"{permissions}\",\"{updateRate}\",\"Read\",\"{converter}\",\"{comment}\",\"StatusValue\",\"None\",\"DOUBLE\",\"True\"\r\n";
 
         private static void Import(MonTestContext context, string text) =>
-            context.Call(context.TagManager, nameof(MonTagManager.ImportCsv), text, new MonTagsCsvImportArgs());
+            MonTestContext.Call(context.TagManager, nameof(MonTagManager.ImportCsv), text, new MonTagsCsvImportArgs());
 
         [Fact]
         public void ImportedTagsExportAsTheyCame()

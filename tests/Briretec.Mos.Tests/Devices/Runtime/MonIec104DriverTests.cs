@@ -19,40 +19,6 @@ namespace Briretec.Mos.Tests.Devices.Runtime
     public class MonIec104DriverTests
     {
         [Fact]
-        public async Task TheGeneralInterrogationAfterConnectGivesAFloatPoint()
-        {
-            var port = MonDeviceRuntimeRun.FreeTcpPort();
-            using var stop = new CancellationTokenSource();
-            // Common address 1, IOA of 3 octets; no spontaneous changes, so the value comes from the
-            // interrogation the device sends when it connects.
-            var station = new Station(new StationImage(), 1, new ApplicationLayerParameters(), new APCIParameters());
-            var running = station.RunAsync(new IPEndPoint(IPAddress.Loopback, port), 0, stop.Token);
-            try
-            {
-                var address = new MonIEC60870DataAddressParser().Parse("M_ME_FV.300.VALUE", MonPrototypeSettings.Lite);
-                using var run = new MonDeviceRuntimeRun(context =>
-                {
-                    var device = context.DeviceManager.CreateDevice<MonIEC104PrimaryDevice>(new MonTextId("RTU"));
-                    device.Host = "127.0.0.1";
-                    device.Port = (ushort) port;
-                    device.CommonAddress = 1;
-                    device.SizeOfIOA = MonSizeOfIOA.ThreeOctets;
-                    device.SizeOfCA = MonSizeOfCA.TwoOctets;
-                    device.SizeOfCOT = MonSizeOfCOT.TwoOctets;
-                    device.GIInitialization = MonIEC60870Initialization.ConnectReconnect;
-                    return device;
-                }, address);
-
-                Assert.Equal(12.5f, run.WaitForGoodValue());
-            }
-            finally
-            {
-                stop.Cancel();
-                await running;
-            }
-        }
-
-        [Fact]
         public async Task ACommandReachesItsThreeOctetAddress()
         {
             var port = MonDeviceRuntimeRun.FreeTcpPort();
@@ -73,6 +39,8 @@ namespace Briretec.Mos.Tests.Devices.Runtime
                     return device;
                 }, parser.Parse("C_SC.1300.EXECUTE", MonPrototypeSettings.Lite), parser.Parse("M_ME_FV.300.VALUE", MonPrototypeSettings.Lite));
 
+                // No spontaneous changes before the command: the value comes from the
+                // interrogation the device sends when it connects.
                 Assert.Equal(12.5f, run.WaitForGoodValue(1));
                 Assert.True(run.Tag(0).WriteValue(true).Status.IsGood());
                 run.WaitFor(1, s => s.Status.IsGood() && (float) s.ActualValue == 1f);

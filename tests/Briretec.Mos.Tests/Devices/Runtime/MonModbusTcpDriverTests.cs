@@ -28,13 +28,6 @@ asyncio.run(StartAsyncTcpServer(context=ModbusServerContext(slaves=store, single
 ";
 
         [Fact]
-        public void TheMasterReadsHoldingRegistersFromTheSlave()
-        {
-            // 400002: the holding register at protocol address 2.
-            RunAgainstSlave(run => Assert.Equal((ushort) 4321, run.WaitForGoodValue()), "400002");
-        }
-
-        [Fact]
         public void AWrittenByteKeepsTheOtherHalfOfItsRegister()
         {
             // The low byte of register 2 (0x10E1) is written; the register is read back whole.
