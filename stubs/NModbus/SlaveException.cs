@@ -12,17 +12,8 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Driver
     {
         private readonly SlaveExceptionResponse _response;
 
-        public SlaveException()
-        {
-        }
-
         public SlaveException(string message)
             : base(message)
-        {
-        }
-
-        public SlaveException(string message, Exception innerException)
-            : base(message, innerException)
         {
         }
 
@@ -36,10 +27,6 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Driver
         /// The exception code of the slave's answer, 0 when the exception was built from a text.
         /// </summary>
         public byte SlaveExceptionCode => _response?.SlaveExceptionCode ?? 0;
-
-        public byte FunctionCode => _response?.FunctionCode ?? 0;
-
-        public byte SlaveAddress => _response?.SlaveAddress ?? 0;
 
         public string SlaveExceptionMessage => _response != null ? _response.ToString() : Message;
     }

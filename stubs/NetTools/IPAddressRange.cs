@@ -98,20 +98,6 @@ namespace NetTools
 			return new IPAddressRange(ParseAddress(text));
 		}
 
-		public static bool TryParse(string ipRangeString, out IPAddressRange ipRange)
-		{
-			try
-			{
-				ipRange = Parse(ipRangeString);
-				return true;
-			}
-			catch (Exception e) when (e is FormatException || e is ArgumentException)
-			{
-				ipRange = null;
-				return false;
-			}
-		}
-
 		/// <summary>Tells whether the address lies in this range (IPv4-mapped IPv6 addresses count as IPv4).</summary>
 		public bool Contains(IPAddress ipAddress)
 		{
@@ -130,20 +116,6 @@ namespace NetTools
 
 			var bytes = ipAddress.GetAddressBytes();
 			return Compare(Begin.GetAddressBytes(), bytes) <= 0 && Compare(bytes, End.GetAddressBytes()) <= 0;
-		}
-
-		/// <summary>Tells whether the other range lies wholly in this range.</summary>
-		public bool Contains(IPAddressRange range)
-		{
-			if (range == null)
-				throw new ArgumentNullException(nameof(range));
-
-			return Contains(range.Begin) && Contains(range.End);
-		}
-
-		public override string ToString()
-		{
-			return Equals(Begin, End) ? Begin.ToString() : Begin + "-" + End;
 		}
 
 		private static IPAddress ParseAddress(string text)

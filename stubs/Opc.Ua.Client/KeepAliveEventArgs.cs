@@ -18,7 +18,5 @@ namespace Opc.Ua.Client
         public ServerState CurrentState { get; }
 
         public DateTime CurrentTime { get; }
-
-        public bool CancelKeepAlive { get; set; }
     }
 }

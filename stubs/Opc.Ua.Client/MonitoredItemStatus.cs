@@ -1,5 +1,5 @@
 // Plain in-process stand-in for the OPC UA client library: what the server made of a monitored item
-// (its id, error and revised settings).
+// (its id and error).
 namespace Opc.Ua.Client
 {
     public class MonitoredItemStatus
@@ -15,10 +15,6 @@ namespace Opc.Ua.Client
         /// <summary>The client handle sent with the create request; 0 before one was sent.</summary>
         public uint ClientHandle { get; private set; }
 
-        public double SamplingInterval { get; private set; }
-
-        public uint QueueSize { get; private set; }
-
         internal void SetCreateResult(MonitoredItemCreateRequest request, MonitoredItemCreateResult result)
         {
             ClientHandle = request.RequestedParameters.ClientHandle;
@@ -32,8 +28,6 @@ namespace Opc.Ua.Client
 
             Id = result.MonitoredItemId;
             Error = null;
-            SamplingInterval = result.RevisedSamplingInterval;
-            QueueSize = result.RevisedQueueSize;
         }
 
         internal void SetModifyResult(MonitoredItemModifyRequest request, MonitoredItemModifyResult result)
@@ -46,13 +40,6 @@ namespace Opc.Ua.Client
 
             Error = null;
             ClientHandle = request.RequestedParameters.ClientHandle;
-            SamplingInterval = result.RevisedSamplingInterval;
-            QueueSize = result.RevisedQueueSize;
-        }
-
-        internal void SetError(ServiceResult error)
-        {
-            Error = error;
         }
 
         internal void SetDeleted()

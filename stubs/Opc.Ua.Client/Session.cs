@@ -76,19 +76,7 @@ namespace Opc.Ua.Client
         /// <summary>True when no keep-alive succeeded within the keep-alive interval (plus a guard band).</summary>
         public bool KeepAliveStopped => (DateTime.UtcNow - LastKeepAliveTime).TotalMilliseconds > _keepAliveInterval + KeepAliveGuardBand;
 
-        public bool Connected => !_disposed && _server != null && _server.IsRunning;
-
         public bool Disposed => _disposed;
-
-        public IEnumerable<Subscription> Subscriptions
-        {
-            get { lock (_lock) { return _subscriptions.ToArray(); } }
-        }
-
-        public int SubscriptionCount
-        {
-            get { lock (_lock) { return _subscriptions.Count; } }
-        }
 
         #region Create, reconnect, close
 
@@ -237,17 +225,6 @@ namespace Opc.Ua.Client
                 subscription.Session = this;
                 return true;
             }
-        }
-
-        /// <summary>Deletes the subscription on the server and removes it from the session.</summary>
-        public async Task<bool> RemoveSubscriptionAsync(Subscription subscription)
-        {
-            if (subscription.Created)
-            {
-                await subscription.DeleteAsync(false).ConfigureAwait(false);
-            }
-
-            return DetachSubscription(subscription);
         }
 
         internal bool DetachSubscription(Subscription subscription)

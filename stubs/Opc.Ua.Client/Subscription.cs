@@ -16,10 +16,7 @@ namespace Opc.Ua.Client
         private readonly List<MonitoredItem> _deletedItems = new List<MonitoredItem>();
         private DateTime _lastNotificationTime;
         private DateTime _publishTime;
-        private NotificationMessage _lastNotification;
         private bool _disposed;
-
-        public string DisplayName { get; set; }
 
         /// <summary>Milliseconds.</summary>
         public int PublishingInterval { get; set; }
@@ -58,11 +55,6 @@ namespace Opc.Ua.Client
             get { lock (_lock) { return _items.ToArray(); } }
         }
 
-        public uint MonitoredItemCount
-        {
-            get { lock (_lock) { return (uint)_items.Count; } }
-        }
-
         /// <summary>True while items wait to be created, modified or deleted on the server.</summary>
         public bool ChangesPending
         {
@@ -85,11 +77,6 @@ namespace Opc.Ua.Client
         public DateTime PublishTime
         {
             get { lock (_lock) { return _publishTime; } }
-        }
-
-        public NotificationMessage LastNotification
-        {
-            get { lock (_lock) { return _lastNotification; } }
         }
 
         public void AddItem(MonitoredItem monitoredItem)
@@ -264,14 +251,7 @@ namespace Opc.Ua.Client
             {
                 ItemToMonitor = new ReadValueId { NodeId = x.StartNodeId, AttributeId = x.AttributeId, IndexRange = x.IndexRange },
                 MonitoringMode = x.MonitoringMode,
-                RequestedParameters = new MonitoringParameters
-                {
-                    ClientHandle = x.ClientHandle,
-                    SamplingInterval = x.SamplingInterval,
-                    Filter = x.Filter == null ? null : new ExtensionObject(x.Filter),
-                    QueueSize = x.QueueSize,
-                    DiscardOldest = x.DiscardOldest
-                }
+                RequestedParameters = CreateParameters(x)
             }).ToList();
 
             var results = await session.InvokeAsync((server, header) =>
@@ -306,14 +286,7 @@ namespace Opc.Ua.Client
             var requests = items.Select(x => new MonitoredItemModifyRequest
             {
                 MonitoredItemId = x.Status.Id,
-                RequestedParameters = new MonitoringParameters
-                {
-                    ClientHandle = x.ClientHandle,
-                    SamplingInterval = x.SamplingInterval,
-                    Filter = x.Filter == null ? null : new ExtensionObject(x.Filter),
-                    QueueSize = x.QueueSize,
-                    DiscardOldest = x.DiscardOldest
-                }
+                RequestedParameters = CreateParameters(x)
             }).ToList();
 
             var results = await session.InvokeAsync((server, header) =>
@@ -360,6 +333,15 @@ namespace Opc.Ua.Client
             }
         }
 
+        private static MonitoringParameters CreateParameters(MonitoredItem item) => new MonitoringParameters
+        {
+            ClientHandle = item.ClientHandle,
+            SamplingInterval = item.SamplingInterval,
+            Filter = item.Filter == null ? null : new ExtensionObject(item.Filter),
+            QueueSize = item.QueueSize,
+            DiscardOldest = item.DiscardOldest
+        };
+
         /// <summary>Takes a message the server published: stores the item values and the notification times.</summary>
         internal void SaveMessage(NotificationMessage message)
         {
@@ -367,7 +349,6 @@ namespace Opc.Ua.Client
             {
                 _lastNotificationTime = DateTime.UtcNow;
                 _publishTime = message.PublishTime;
-                _lastNotification = message;
 
                 foreach (var data in message.NotificationData)
                 {

@@ -13,7 +13,5 @@ namespace Opc.Ua
 
         /// <summary>A NodeClass mask; 0 means all classes.</summary>
         public uint NodeClassMask { get; set; }
-
-        public bool Processed { get; set; }
     }
 }

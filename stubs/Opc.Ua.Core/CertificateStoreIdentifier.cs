@@ -4,8 +4,5 @@ namespace Opc.Ua
 {
     public class CertificateStoreIdentifier
     {
-        public string StoreType { get; set; }
-
-        public string StorePath { get; set; }
     }
 }

@@ -13,9 +13,6 @@ namespace Opc.Ua
         public virtual void Update(CertificateTrustList issuerStore, CertificateTrustList trustedStore,
             CertificateStoreIdentifier rejectedCertificateStore)
         {
-            IssuerStore = issuerStore;
-            TrustedStore = trustedStore;
-            RejectedStore = rejectedCertificateStore;
         }
 
         internal void Update(SecurityConfiguration configuration)
@@ -56,11 +53,5 @@ namespace Opc.Ua
                 throw new ServiceResultException(StatusCodes.BadCertificateTimeInvalid);
             }
         }
-
-        protected CertificateTrustList IssuerStore { get; private set; }
-
-        protected CertificateTrustList TrustedStore { get; private set; }
-
-        protected CertificateStoreIdentifier RejectedStore { get; private set; }
     }
 }

@@ -16,7 +16,5 @@ namespace Opc.Ua
         public EndpointDescription Description { get; }
 
         public EndpointConfiguration Configuration { get; }
-
-        public Uri EndpointUrl => new Uri(Description.EndpointUrl);
     }
 }

@@ -11,17 +11,14 @@ namespace Opc.Ua
     {
         private readonly Uri _discoveryUrl;
 
-        private DiscoveryClient(Uri discoveryUrl, EndpointConfiguration configuration)
+        private DiscoveryClient(Uri discoveryUrl)
         {
             _discoveryUrl = discoveryUrl ?? throw new ArgumentNullException(nameof(discoveryUrl));
-            EndpointConfiguration = configuration ?? EndpointConfiguration.Create();
         }
-
-        public EndpointConfiguration EndpointConfiguration { get; }
 
         public static DiscoveryClient Create(Uri discoveryUrl, EndpointConfiguration configuration)
         {
-            return new DiscoveryClient(discoveryUrl, configuration);
+            return new DiscoveryClient(discoveryUrl);
         }
 
         /// <summary>The server's endpoints, limited to the transport profiles given (all when none are).</summary>

@@ -18,7 +18,6 @@ namespace Opc.Ua
         /// <summary>Takes the locale and the text (formatted with its arguments) of the translation.</summary>
         public LocalizedText(TranslationInfo translationInfo)
         {
-            TranslationInfo = translationInfo;
             Locale = translationInfo?.Locale;
             Text = translationInfo?.Args == null || translationInfo.Args.Length == 0
                 ? translationInfo?.Text
@@ -28,8 +27,6 @@ namespace Opc.Ua
         public string Locale { get; }
 
         public string Text { get; }
-
-        public TranslationInfo TranslationInfo { get; }
 
         public static implicit operator LocalizedText(string text) => text == null ? null : new LocalizedText(text);
 

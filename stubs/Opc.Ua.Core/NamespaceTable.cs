@@ -11,19 +11,6 @@ namespace Opc.Ua
         private readonly List<string> _uris = new List<string> { OpcUaNamespaceUri };
         private readonly object _sync = new object();
 
-        public int Count
-        {
-            get { lock (_sync) { return _uris.Count; } }
-        }
-
-        public int GetIndex(string uri)
-        {
-            lock (_sync)
-            {
-                return _uris.IndexOf(uri);
-            }
-        }
-
         public ushort GetIndexOrAppend(string uri)
         {
             lock (_sync)
@@ -37,22 +24,6 @@ namespace Opc.Ua
                 }
 
                 return (ushort)index;
-            }
-        }
-
-        public string GetString(uint index)
-        {
-            lock (_sync)
-            {
-                return index < _uris.Count ? _uris[(int)index] : null;
-            }
-        }
-
-        public string[] ToArray()
-        {
-            lock (_sync)
-            {
-                return _uris.ToArray();
             }
         }
     }

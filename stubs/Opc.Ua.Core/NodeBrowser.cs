@@ -19,13 +19,10 @@ namespace Opc.Ua
             IEnumerable<IReference> additionalReferences,
             bool internalOnly)
         {
-            SystemContext = context;
-            View = view;
             ReferenceType = referenceType;
             IncludeSubtypes = includeSubtypes;
             BrowseDirection = browseDirection;
             BrowseName = browseName;
-            InternalOnly = internalOnly;
 
             if (additionalReferences != null && !internalOnly)
             {
@@ -39,10 +36,6 @@ namespace Opc.Ua
             }
         }
 
-        public ISystemContext SystemContext { get; }
-
-        public ViewDescription View { get; }
-
         public NodeId ReferenceType { get; }
 
         public bool IncludeSubtypes { get; }
@@ -50,8 +43,6 @@ namespace Opc.Ua
         public BrowseDirection BrowseDirection { get; }
 
         public QualifiedName BrowseName { get; }
-
-        public bool InternalOnly { get; }
 
         /// <summary>True when a reference of the type and direction belongs to this browse.</summary>
         public bool IsRequired(NodeId referenceType, bool isInverse)

@@ -76,49 +76,6 @@ namespace Opc.Ua
 
         public static bool IsNull(NodeId nodeId) => nodeId == null || nodeId.IsNullNodeId;
 
-        public static implicit operator NodeId(uint value) => new NodeId(value);
-
-        /// <summary>Parses the OPC UA text form, e.g. "i=85", "ns=2;s=Tags.Pump", "ns=1;g=...", "ns=1;b=...".</summary>
-        public static NodeId Parse(string text)
-        {
-            if (string.IsNullOrEmpty(text))
-            {
-                return Null;
-            }
-
-            ushort ns = 0;
-            var rest = text;
-
-            if (rest.StartsWith("ns=", StringComparison.Ordinal))
-            {
-                var semicolon = rest.IndexOf(';');
-
-                if (semicolon < 0)
-                {
-                    throw new ServiceResultException(StatusCodes.BadNodeIdInvalid, "Invalid NodeId: " + text);
-                }
-
-                ns = ushort.Parse(rest.Substring(3, semicolon - 3), CultureInfo.InvariantCulture);
-                rest = rest.Substring(semicolon + 1);
-            }
-
-            if (rest.Length < 2 || rest[1] != '=')
-            {
-                throw new ServiceResultException(StatusCodes.BadNodeIdInvalid, "Invalid NodeId: " + text);
-            }
-
-            var value = rest.Substring(2);
-
-            switch (rest[0])
-            {
-                case 'i': return new NodeId(uint.Parse(value, CultureInfo.InvariantCulture), ns);
-                case 's': return new NodeId(value, ns);
-                case 'g': return new NodeId(Guid.Parse(value), ns);
-                case 'b': return new NodeId(Convert.FromBase64String(value), ns);
-                default: throw new ServiceResultException(StatusCodes.BadNodeIdInvalid, "Invalid NodeId: " + text);
-            }
-        }
-
         public override string ToString()
         {
             string id;

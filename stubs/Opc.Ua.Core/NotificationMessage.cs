@@ -10,7 +10,5 @@ namespace Opc.Ua
 
         /// <summary>Each entry holds a DataChangeNotification.</summary>
         public ExtensionObjectCollection NotificationData { get; set; } = new ExtensionObjectCollection();
-
-        public bool IsEmpty => NotificationData == null || NotificationData.Count == 0;
     }
 }

@@ -57,10 +57,6 @@ namespace Opc.Ua
 
         public static bool IsBad(ServiceResult status) => status != null && StatusCode.IsBad(status.StatusCode);
 
-        public static bool IsNotGood(ServiceResult status) => !IsGood(status);
-
-        public static bool IsNotBad(ServiceResult status) => !IsBad(status);
-
         public static implicit operator ServiceResult(StatusCode code) => new ServiceResult(code);
 
         public static implicit operator ServiceResult(uint code) => new ServiceResult(code);

@@ -35,8 +35,6 @@ namespace Opc.Ua
 
         public static implicit operator StatusCode(uint code) => new StatusCode(code);
 
-        public static explicit operator uint(StatusCode code) => code.Code;
-
         public static bool operator ==(StatusCode a, StatusCode b) => a.Code == b.Code;
 
         public static bool operator !=(StatusCode a, StatusCode b) => a.Code != b.Code;

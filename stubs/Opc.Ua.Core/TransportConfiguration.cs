@@ -3,8 +3,5 @@ namespace Opc.Ua
 {
     public class TransportConfiguration
     {
-        public string UriScheme { get; set; }
-
-        public string TypeName { get; set; }
     }
 }

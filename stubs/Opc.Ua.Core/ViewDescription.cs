@@ -4,7 +4,5 @@ namespace Opc.Ua
     public class ViewDescription
     {
         public NodeId ViewId { get; set; }
-
-        public static bool IsDefault(ViewDescription view) => view == null || NodeId.IsNull(view.ViewId);
     }
 }

@@ -33,10 +33,9 @@ namespace Opc.Ua.Server
         private long _index;
         private bool _finished;
 
-        public AggregateCalculator(NodeId aggregateId, Kind kind, DateTime startTime, DateTime endTime, double processingInterval,
+        public AggregateCalculator(Kind kind, DateTime startTime, DateTime endTime, double processingInterval,
             AggregateConfiguration configuration)
         {
-            AggregateId = aggregateId;
             _kind = kind;
             _start = startTime;
             _end = endTime;
@@ -45,8 +44,6 @@ namespace Opc.Ua.Server
             _interval = processingInterval;
             _configuration = configuration;
         }
-
-        public NodeId AggregateId { get; }
 
         public bool QueueRawValue(DataValue value)
         {

@@ -46,7 +46,7 @@ namespace Opc.Ua.Server
                 default: return null;
             }
 
-            return new AggregateCalculator(aggregateId, kind, startTime, endTime, processingInterval,
+            return new AggregateCalculator(kind, startTime, endTime, processingInterval,
                 configuration ?? GetDefaultConfiguration(null));
         }
     }

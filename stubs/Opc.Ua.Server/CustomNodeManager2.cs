@@ -118,14 +118,12 @@ namespace Opc.Ua.Server
             {
                 if (PredefinedNodes.TryGetValue(nodeId, out var node))
                 {
-                    return new NodeHandle { NodeId = nodeId, Node = node, Validated = true };
+                    return new NodeHandle { Node = node };
                 }
             }
 
             return null;
         }
-
-        internal NodeHandle FindHandle(ServerSystemContext context, NodeId nodeId) => GetManagerHandle(context, nodeId, null);
 
         /// <summary>Registers the node and, through this same method, each of its children.</summary>
         protected virtual void AddPredefinedNode(ISystemContext context, NodeState node)
@@ -685,7 +683,7 @@ namespace Opc.Ua.Server
                     var queueSize = Math.Min(parameters.QueueSize, MaxQueueSize);
 
                     errors[i] = ValidateMonitoringFilter(systemContext, handle, item.AttributeId, samplingInterval, queueSize,
-                        parameters.Filter, out var filterToUse, out var range, out var filterResult);
+                        parameters.Filter, out var filterToUse, out _, out var filterResult);
 
                     filterResults[i] = filterResult;
 
@@ -694,8 +692,8 @@ namespace Opc.Ua.Server
                         continue;
                     }
 
-                    item.Modify(item.DiagnosticsMasks, timestampsToReturn, parameters.ClientHandle, filterToUse, filterToUse, range,
-                        samplingInterval, queueSize, parameters.DiscardOldest);
+                    item.Modify(item.DiagnosticsMasks, timestampsToReturn, parameters.ClientHandle, filterToUse, samplingInterval,
+                        queueSize, parameters.DiscardOldest);
 
                     modified.Add(item);
                 }

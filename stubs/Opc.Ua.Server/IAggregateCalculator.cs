@@ -4,8 +4,6 @@ namespace Opc.Ua.Server
 {
     public interface IAggregateCalculator
     {
-        NodeId AggregateId { get; }
-
         /// <summary>Queues a raw value (in the time order of the read); false when it lies outside the read.</summary>
         bool QueueRawValue(DataValue value);
 

@@ -5,8 +5,6 @@ namespace Opc.Ua.Server
     {
         event SessionEventHandler SessionCreated;
 
-        event SessionEventHandler SessionActivated;
-
         event SessionEventHandler SessionClosing;
 
         event ImpersonateEventHandler ImpersonateUser;

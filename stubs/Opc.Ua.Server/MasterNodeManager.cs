@@ -31,8 +31,6 @@ namespace Opc.Ua.Server
             }
         }
 
-        public IList<INodeManager> NodeManagers => _nodeManagers.Cast<INodeManager>().ToList();
-
         /// <summary>Creates each manager's address space, then links the references between managers.</summary>
         internal void Startup()
         {

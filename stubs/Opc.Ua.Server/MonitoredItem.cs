@@ -36,12 +36,9 @@ namespace Opc.Ua.Server
             bool discardOldest,
             double sourceSamplingInterval)
         {
-            Server = server;
             NodeManager = nodeManager;
             ManagerHandle = managerHandle;
-            SubscriptionId = subscriptionId;
             Id = id;
-            NodeId = itemToMonitor?.NodeId;
             AttributeId = itemToMonitor?.AttributeId ?? Attributes.Value;
             IndexRange = NumericRange.Parse(itemToMonitor?.IndexRange);
             DataEncoding = itemToMonitor?.DataEncoding;
@@ -49,16 +46,11 @@ namespace Opc.Ua.Server
             TimestampsToReturn = timestampsToReturn;
             MonitoringMode = monitoringMode;
             ClientHandle = clientHandle;
-            OriginalFilter = originalFilter;
             Filter = filterToUse;
-            Range = range;
             SamplingInterval = samplingInterval;
             QueueSize = Math.Max(1u, queueSize);
             DiscardOldest = discardOldest;
-            SourceSamplingInterval = sourceSamplingInterval;
         }
-
-        protected IServerInternal Server { get; }
 
         public uint Id { get; }
 
@@ -67,10 +59,6 @@ namespace Opc.Ua.Server
         public INodeManager NodeManager { get; }
 
         public object ManagerHandle { get; }
-
-        public uint SubscriptionId { get; }
-
-        public NodeId NodeId { get; }
 
         public uint AttributeId { get; }
 
@@ -84,19 +72,13 @@ namespace Opc.Ua.Server
 
         public MonitoringMode MonitoringMode { get; private set; }
 
-        public MonitoringFilter OriginalFilter { get; private set; }
-
         public MonitoringFilter Filter { get; private set; }
-
-        public Range Range { get; private set; }
 
         public double SamplingInterval { get; private set; }
 
         public uint QueueSize { get; private set; }
 
         public bool DiscardOldest { get; private set; }
-
-        public double SourceSamplingInterval { get; }
 
         /// <summary>The subscription the item belongs to; null until the subscription takes it.</summary>
         public ISubscription SubscriptionCallback { get; set; }
@@ -218,23 +200,15 @@ namespace Opc.Ua.Server
             }
         }
 
-        internal bool HasNotifications
-        {
-            get { lock (_lock) { return _queue.Count > 0; } }
-        }
-
         internal void Modify(DiagnosticsMasks diagnosticsMasks, TimestampsToReturn timestampsToReturn, uint clientHandle,
-            MonitoringFilter originalFilter, MonitoringFilter filterToUse, Range range, double samplingInterval,
-            uint queueSize, bool discardOldest)
+            MonitoringFilter filterToUse, double samplingInterval, uint queueSize, bool discardOldest)
         {
             lock (_lock)
             {
                 DiagnosticsMasks = diagnosticsMasks;
                 TimestampsToReturn = timestampsToReturn;
                 ClientHandle = clientHandle;
-                OriginalFilter = originalFilter;
                 Filter = filterToUse;
-                Range = range;
                 SamplingInterval = samplingInterval;
                 QueueSize = Math.Max(1u, queueSize);
                 DiscardOldest = discardOldest;
@@ -242,20 +216,6 @@ namespace Opc.Ua.Server
                 while (_queue.Count > QueueSize)
                 {
                     _queue.Dequeue();
-                }
-            }
-        }
-
-        internal void SetMonitoringMode(MonitoringMode monitoringMode)
-        {
-            lock (_lock)
-            {
-                MonitoringMode = monitoringMode;
-
-                if (monitoringMode == MonitoringMode.Disabled)
-                {
-                    _queue.Clear();
-                    _lastValue = null;
                 }
             }
         }
@@ -293,16 +253,6 @@ namespace Opc.Ua.Server
             }
 
             double deadband = filter.DeadbandValue;
-
-            if (deadbandType == DeadbandType.Percent)
-            {
-                if (Range == null)
-                {
-                    return !Utils.IsEqual(last, value);
-                }
-
-                deadband = deadband / 100.0 * Math.Abs(Range.High - Range.Low);
-            }
 
             if (last is IList lastList && value is IList list && !(last is string))
             {

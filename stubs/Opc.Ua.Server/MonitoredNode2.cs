@@ -12,11 +12,8 @@ namespace Opc.Ua.Server
 
         public MonitoredNode2(CustomNodeManager2 nodeManager, NodeState node)
         {
-            NodeManager = nodeManager ?? throw new ArgumentNullException(nameof(nodeManager));
             _node = node ?? throw new ArgumentNullException(nameof(node));
         }
-
-        public CustomNodeManager2 NodeManager { get; }
 
         /// <summary>The node whose changes are reported; a new instance takes over the listening.</summary>
         public NodeState Node

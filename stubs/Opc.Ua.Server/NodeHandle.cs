@@ -4,11 +4,7 @@ namespace Opc.Ua.Server
 {
     public class NodeHandle
     {
-        public NodeId NodeId { get; set; }
-
         public NodeState Node { get; set; }
-
-        public bool Validated { get; set; }
 
         /// <summary>The position of the node in the request.</summary>
         public int Index { get; set; }

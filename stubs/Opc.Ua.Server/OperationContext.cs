@@ -10,7 +10,6 @@ namespace Opc.Ua.Server
         {
             RequestType = requestType;
             Session = session;
-            RequestHandle = requestHeader?.RequestHandle ?? 0;
             OperationDeadline = requestHeader != null && requestHeader.TimeoutHint > 0
                 ? DateTime.UtcNow.AddMilliseconds(requestHeader.TimeoutHint)
                 : DateTime.MaxValue;
@@ -21,8 +20,6 @@ namespace Opc.Ua.Server
         public IUserIdentity UserIdentity => Session?.EffectiveIdentity;
 
         public RequestType RequestType { get; }
-
-        public uint RequestHandle { get; }
 
         /// <summary>UTC time by which the client stops waiting; DateTime.MaxValue when it set no timeout.</summary>
         public DateTime OperationDeadline { get; }

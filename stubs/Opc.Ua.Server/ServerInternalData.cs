@@ -19,7 +19,6 @@ namespace Opc.Ua.Server
 
         public ServerInternalData(ApplicationConfiguration configuration, ServerProperties properties)
         {
-            Configuration = configuration;
             ServerProperties = properties;
             _configuration = configuration.ServerConfiguration ?? new ServerConfiguration();
 
@@ -34,8 +33,6 @@ namespace Opc.Ua.Server
             AggregateManager = new AggregateManager(this);
             State = ServerState.Suspended;
         }
-
-        public ApplicationConfiguration Configuration { get; }
 
         public ServerProperties ServerProperties { get; }
 

@@ -19,8 +19,6 @@ namespace Opc.Ua.Server
 
         public event SessionEventHandler SessionCreated;
 
-        public event SessionEventHandler SessionActivated;
-
         public event SessionEventHandler SessionClosing;
 
         public event ImpersonateEventHandler ImpersonateUser;
@@ -79,7 +77,7 @@ namespace Opc.Ua.Server
                     "The endpoint does not accept " + tokenType + " user tokens.");
             }
 
-            var args = new ImpersonateEventArgs(identityToken, policy, session.EndpointDescription);
+            var args = new ImpersonateEventArgs(identityToken, policy);
 
             try
             {
@@ -94,16 +92,9 @@ namespace Opc.Ua.Server
                 throw new ServiceResultException(StatusCodes.BadIdentityTokenRejected, e);
             }
 
-            if (ServiceResult.IsBad(args.IdentityValidationError))
-            {
-                throw new ServiceResultException(args.IdentityValidationError);
-            }
-
-            session.Identity = args.Identity ?? new UserIdentity(identityToken);
+            session.Identity = new UserIdentity(identityToken);
             session.Activated = true;
             session.Touch();
-
-            SessionActivated?.Invoke(session, SessionEventReason.Activated);
         }
 
         /// <summary>The operation context of a request, or the error the session's state calls for.</summary>

@@ -51,13 +51,6 @@ namespace Sharp7
         }
 
         /// <summary>
-        /// The PDU length the PLC granted in setup communication; 0 before.
-        /// </summary>
-        public int PduSizeNegotiated => _pduLength;
-
-        public bool Connected => _pduLength > 0;
-
-        /// <summary>
         /// Opens the ISO connection to the CPU at rack and slot over the connected channel and
         /// negotiates the PDU size. The host is the one the channel was opened to.
         /// </summary>
@@ -107,8 +100,8 @@ namespace Sharp7
         }
 
         /// <summary>
-        /// Reads amount elements of wordLen from area (DB number dbNumber for the DB area) starting
-        /// at byte start into buffer.
+        /// Reads amount bytes (wordLen S7WLByte) from area (DB number dbNumber for the DB area)
+        /// starting at byte start into buffer.
         /// </summary>
         public async Task ReadAreaAsync(int area, int dbNumber, int start, int amount, int wordLen, byte[] buffer, CancellationToken cancellationToken)
         {
@@ -150,8 +143,8 @@ namespace Sharp7
         }
 
         /// <summary>
-        /// Writes amount elements of wordLen from buffer to area (DB number dbNumber for the DB area)
-        /// starting at byte start.
+        /// Writes amount bytes (wordLen S7WLByte) from buffer to area (DB number dbNumber for the DB
+        /// area) starting at byte start.
         /// </summary>
         public async Task WriteAreaAsync(int area, int dbNumber, int start, int amount, int wordLen, byte[] buffer, CancellationToken cancellationToken)
         {
@@ -190,16 +183,6 @@ namespace Sharp7
             switch (error)
             {
                 case 0: return "OK";
-                case 0x00000001: return "TCP : Error creating the socket";
-                case 0x00000002: return "TCP : Connection timed out";
-                case 0x00000003: return "TCP : Connection error";
-                case 0x00000004: return "TCP : Data receive timeout";
-                case 0x00000005: return "TCP : Error receiving data";
-                case 0x00000006: return "TCP : Data send timeout";
-                case 0x00000007: return "TCP : Error sending data";
-                case 0x00000008: return "TCP : Connection reset by the peer";
-                case 0x00000009: return "CLI : Client not connected";
-                case 0x00002751: return "TCP : Unreachable host";
                 case ERR_ISO_CONNECT: return "ISO : Connection error";
                 case ERR_ISO_INVALID_PDU: return "ISO : Invalid PDU received";
                 case ERR_ISO_INVALID_DATA_SIZE: return "ISO : Invalid buffer passed to send/receive";
@@ -222,30 +205,12 @@ namespace Sharp7
             if (_pduLength == 0)
                 throw new S7Exception(ERR_CLI_NOT_CONNECTED);
 
-            int elementSize;
-            switch (wordLen)
-            {
-                case S7Consts.S7WLByte:
-                case S7Consts.S7WLChar:
-                    elementSize = 1;
-                    break;
-                case S7Consts.S7WLWord:
-                case S7Consts.S7WLInt:
-                    elementSize = 2;
-                    break;
-                case S7Consts.S7WLDWord:
-                case S7Consts.S7WLDInt:
-                case S7Consts.S7WLReal:
-                    elementSize = 4;
-                    break;
-                default:
-                    throw new S7Exception(ERR_CLI_INVALID_WORD_LEN);
-            }
+            if (wordLen != S7Consts.S7WLByte)
+                throw new S7Exception(ERR_CLI_INVALID_WORD_LEN);
 
-            var size = amount * elementSize;
-            if (amount < 1 || buffer == null || buffer.Length < size)
+            if (amount < 1 || buffer == null || buffer.Length < amount)
                 throw new S7Exception(ERR_CLI_INVALID_PARAMS);
-            return size;
+            return amount;
         }
 
         private static void CheckReturnCode(byte returnCode)

@@ -34,8 +34,6 @@ namespace Lextm.SharpSnmpLib
 
         public IPAddress ToIPAddress() => new IPAddress(_raw);
 
-        public byte[] GetRaw() => (byte[])_raw.Clone();
-
         public byte[] ToBytes() => Ber.Tlv((int)TypeCode, _raw);
 
         public override string ToString() => ToIPAddress().ToString();

@@ -25,8 +25,6 @@ namespace Lextm.SharpSnmpLib
 
         public SnmpType TypeCode => SnmpType.OctetString;
 
-        public byte[] GetRaw() => (byte[])_raw.Clone();
-
         public byte[] ToBytes() => Ber.Tlv((int)TypeCode, _raw);
 
         public string ToHexString() => string.Concat(_raw.Select(b => b.ToString("X2")));

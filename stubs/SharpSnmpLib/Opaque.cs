@@ -16,8 +16,6 @@ namespace Lextm.SharpSnmpLib
 
         public SnmpType TypeCode => SnmpType.Opaque;
 
-        public byte[] GetRaw() => (byte[])_raw.Clone();
-
         public byte[] ToBytes() => Ber.Tlv((int)TypeCode, _raw);
     }
 }

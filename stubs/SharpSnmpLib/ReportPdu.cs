@@ -1,7 +1,5 @@
 // Small working replacement for Lextm.SharpSnmpLib (no registry serves it), written for this
 // project from its callers in part 007 (Snmp).
-using System.Collections.Generic;
-
 namespace Lextm.SharpSnmpLib
 {
     /// <summary>
@@ -9,11 +7,6 @@ namespace Lextm.SharpSnmpLib
     /// </summary>
     public sealed class ReportPdu : PduBase
     {
-        public ReportPdu(int requestId, int errorStatus, int errorIndex, IList<Variable> variables)
-            : base(requestId, errorStatus, errorIndex, variables)
-        {
-        }
-
         internal ReportPdu(byte[] content)
             : base(content)
         {

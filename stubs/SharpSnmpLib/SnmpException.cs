@@ -6,17 +6,8 @@ namespace Lextm.SharpSnmpLib
 {
     public class SnmpException : Exception
     {
-        public SnmpException()
-        {
-        }
-
         public SnmpException(string message)
             : base(message)
-        {
-        }
-
-        public SnmpException(string message, Exception inner)
-            : base(message, inner)
         {
         }
     }

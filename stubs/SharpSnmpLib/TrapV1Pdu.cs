@@ -10,16 +10,6 @@ namespace Lextm.SharpSnmpLib
     /// </summary>
     public sealed class TrapV1Pdu : ISnmpPdu
     {
-        public TrapV1Pdu(ObjectIdentifier enterprise, IP agent, Integer32 generic, Integer32 specific, TimeTicks timestamp, IList<Variable> variables)
-        {
-            Enterprise = enterprise;
-            AgentAddress = agent;
-            Generic = generic;
-            Specific = specific;
-            TimeStamp = timestamp;
-            Variables = variables;
-        }
-
         internal TrapV1Pdu(byte[] content)
         {
             var items = DataFactory.ReadAll(content);

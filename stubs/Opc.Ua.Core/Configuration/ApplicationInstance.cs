@@ -7,10 +7,6 @@ namespace Opc.Ua.Configuration
 {
     public class ApplicationInstance
     {
-        public string ApplicationName { get; set; }
-
-        public ApplicationType ApplicationType { get; set; }
-
         public ApplicationConfiguration ApplicationConfiguration { get; set; }
 
         /// <summary>The server started by Start.</summary>
@@ -37,12 +33,6 @@ namespace Opc.Ua.Configuration
             {
                 return Task.FromException(e);
             }
-        }
-
-        public void Stop()
-        {
-            Server?.Stop();
-            Server = null;
         }
     }
 }

@@ -6,7 +6,7 @@ using PostSharp.Extensibility;
 namespace PostSharp.Aspects
 {
 	/// <summary>Base class of all aspects.</summary>
-	public abstract class Aspect : MulticastAttribute, IAspect
+	public abstract class Aspect : MulticastAttribute
 	{
 	}
 }

@@ -6,25 +6,5 @@ namespace PostSharp.Aspects
 	/// <summary>Depth of a constructor in a chain of constructors of one instance.</summary>
 	public struct ConstructorDepth
 	{
-		private readonly int _value;
-
-		public ConstructorDepth(int value)
-		{
-			_value = value;
-		}
-
-		public static readonly ConstructorDepth Zero = new ConstructorDepth(0);
-
-		public ConstructorDepth Increment()
-		{
-			return new ConstructorDepth(_value + 1);
-		}
-
-		public bool IsZero => _value == 0;
-
-		public override string ToString()
-		{
-			return _value.ToString();
-		}
 	}
 }

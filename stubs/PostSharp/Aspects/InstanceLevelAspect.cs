@@ -8,16 +8,5 @@ namespace PostSharp.Aspects
 	{
 		/// <summary>The object this copy of the aspect belongs to.</summary>
 		public object Instance { get; set; }
-
-		public virtual object CreateInstance(AdviceArgs adviceArgs)
-		{
-			var copy = (InstanceLevelAspect)MemberwiseClone();
-			copy.Instance = adviceArgs?.Instance;
-			return copy;
-		}
-
-		public virtual void RuntimeInitializeInstance()
-		{
-		}
 	}
 }

@@ -18,8 +18,6 @@ namespace PostSharp.Aspects
 
 		public LocationInfo Location => Binding.LocationInfo;
 
-		public string LocationName => Binding.LocationInfo.Name;
-
 		public Arguments Index { get; set; } = Arguments.Empty;
 
 		/// <summary>The value read, or the value about to be written.</summary>
@@ -38,16 +36,6 @@ namespace PostSharp.Aspects
 			var instance = Instance;
 			Binding.SetValue(ref instance, Index, value);
 			Instance = instance;
-		}
-
-		public void ProceedGetValue()
-		{
-			Value = GetCurrentValue();
-		}
-
-		public void ProceedSetValue()
-		{
-			SetNewValue(Value);
 		}
 	}
 }

@@ -6,14 +6,6 @@ namespace PostSharp.Aspects
 	/// <summary>Aspect that intercepts reading and writing a field or property.</summary>
 	public abstract class LocationInterceptionAspect : LocationLevelAspect
 	{
-		public virtual void OnGetValue(LocationInterceptionArgs args)
-		{
-			args.ProceedGetValue();
-		}
-
-		public virtual void OnSetValue(LocationInterceptionArgs args)
-		{
-			args.ProceedSetValue();
-		}
+		public abstract void OnSetValue(LocationInterceptionArgs args);
 	}
 }

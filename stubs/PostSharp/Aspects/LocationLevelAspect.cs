@@ -13,10 +13,6 @@ namespace PostSharp.Aspects
 			return true;
 		}
 
-		public virtual void CompileTimeInitialize(LocationInfo targetLocation, AspectInfo aspectInfo)
-		{
-		}
-
 		public virtual void RuntimeInitialize(LocationInfo locationInfo)
 		{
 		}

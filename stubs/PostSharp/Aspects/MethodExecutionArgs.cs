@@ -18,12 +18,8 @@ namespace PostSharp.Aspects
 
 		public Arguments Arguments { get; }
 
-		public object ReturnValue { get; set; }
-
-		/// <summary>The exception thrown by the method, in OnException and OnExit.</summary>
+		/// <summary>The exception thrown by the method, in OnExit.</summary>
 		public Exception Exception { get; set; }
-
-		public FlowBehavior FlowBehavior { get; set; }
 
 		/// <summary>A value the advices of one call hand from OnEntry to OnExit.</summary>
 		public object MethodExecutionTag { get; set; }

@@ -13,10 +13,6 @@ namespace PostSharp.Aspects
 			return true;
 		}
 
-		public virtual void CompileTimeInitialize(MethodBase method, AspectInfo aspectInfo)
-		{
-		}
-
 		public virtual void RuntimeInitialize(MethodBase method)
 		{
 		}

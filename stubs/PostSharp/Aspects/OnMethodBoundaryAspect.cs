@@ -10,14 +10,6 @@ namespace PostSharp.Aspects
 		{
 		}
 
-		public virtual void OnSuccess(MethodExecutionArgs args)
-		{
-		}
-
-		public virtual void OnException(MethodExecutionArgs args)
-		{
-		}
-
 		public virtual void OnExit(MethodExecutionArgs args)
 		{
 		}

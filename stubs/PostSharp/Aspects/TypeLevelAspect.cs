@@ -16,9 +16,5 @@ namespace PostSharp.Aspects
 		public virtual void CompileTimeInitialize(Type type, AspectInfo aspectInfo)
 		{
 		}
-
-		public virtual void RuntimeInitialize(Type type)
-		{
-		}
 	}
 }

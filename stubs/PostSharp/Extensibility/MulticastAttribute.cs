@@ -9,15 +9,5 @@ namespace PostSharp.Extensibility
 	[AttributeUsage(AttributeTargets.All, AllowMultiple = true, Inherited = false)]
 	public abstract class MulticastAttribute : Attribute
 	{
-		/// <summary>Removes the attribute from the elements it would otherwise apply to.</summary>
-		public bool AttributeExclude { get; set; }
-
-		public MulticastTargets AttributeTargetElements { get; set; }
-
-		public string AttributeTargetMembers { get; set; }
-
-		public string AttributeTargetTypes { get; set; }
-
-		public int AttributePriority { get; set; }
 	}
 }

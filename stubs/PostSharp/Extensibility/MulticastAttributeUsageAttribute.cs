@@ -9,19 +9,11 @@ namespace PostSharp.Extensibility
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = true)]
 	public sealed class MulticastAttributeUsageAttribute : Attribute
 	{
-		public MulticastAttributeUsageAttribute()
-		{
-		}
-
 		public MulticastAttributeUsageAttribute(MulticastTargets validOn)
 		{
 			ValidOn = validOn;
 		}
 
-		public MulticastTargets ValidOn { get; set; }
-
-		public bool AllowMultiple { get; set; }
-
-		public bool Inheritance { get; set; }
+		public MulticastTargets ValidOn { get; }
 	}
 }

@@ -38,23 +38,5 @@ namespace PostSharp.Reflection
 		public bool IsStatic => FieldInfo != null
 			? FieldInfo.IsStatic
 			: (PropertyInfo.GetGetMethod(true) ?? PropertyInfo.GetSetMethod(true)).IsStatic;
-
-		public object GetValue(object instance)
-		{
-			return FieldInfo != null ? FieldInfo.GetValue(instance) : PropertyInfo.GetValue(instance);
-		}
-
-		public void SetValue(object instance, object value)
-		{
-			if (FieldInfo != null)
-				FieldInfo.SetValue(instance, value);
-			else
-				PropertyInfo.SetValue(instance, value);
-		}
-
-		public override string ToString()
-		{
-			return DeclaringType?.FullName + "." + Name;
-		}
 	}
 }

@@ -1,6 +1,5 @@
 // Small working replacement for Lextm.SharpSnmpLib (no registry serves it), written for this
 // project from its callers in part 007 (Snmp).
-using System;
 using System.Net;
 
 namespace Lextm.SharpSnmpLib.Messaging
@@ -10,17 +9,8 @@ namespace Lextm.SharpSnmpLib.Messaging
     /// </summary>
     public class ErrorException : OperationException
     {
-        public ErrorException()
-        {
-        }
-
         public ErrorException(string message)
             : base(message)
-        {
-        }
-
-        public ErrorException(string message, Exception inner)
-            : base(message, inner)
         {
         }
 

@@ -19,9 +19,5 @@ namespace Lextm.SharpSnmpLib.Messaging
             : base(version, community, pdu)
         {
         }
-
-        public int RequestId => Pdu().RequestId.ToInt32();
-
-        public IList<Variable> Variables => Pdu().Variables;
     }
 }

@@ -10,11 +10,6 @@ namespace Lextm.SharpSnmpLib.Messaging
     /// </summary>
     public sealed class InformRequestMessage : CommunityMessage
     {
-        public InformRequestMessage(int requestId, VersionCode version, OctetString community, IList<Variable> variables)
-            : base(version, community, new InformRequestPdu(requestId, 0, 0, variables))
-        {
-        }
-
         internal InformRequestMessage(VersionCode version, OctetString community, InformRequestPdu pdu)
             : base(version, community, pdu)
         {

@@ -1,6 +1,5 @@
 // Small working replacement for Lextm.SharpSnmpLib (no registry serves it), written for this
 // project from its callers in part 007 (Snmp).
-using System;
 using System.Net;
 using Lextm.SharpSnmpLib;
 
@@ -11,17 +10,8 @@ namespace Lextm.SharpSnmpLib.Messaging
     /// </summary>
     public class OperationException : SnmpException
     {
-        public OperationException()
-        {
-        }
-
         public OperationException(string message)
             : base(message)
-        {
-        }
-
-        public OperationException(string message, Exception inner)
-            : base(message, inner)
         {
         }
 

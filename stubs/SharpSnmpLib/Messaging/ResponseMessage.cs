@@ -20,12 +20,6 @@ namespace Lextm.SharpSnmpLib.Messaging
         {
         }
 
-        public int RequestId => Pdu().RequestId.ToInt32();
-
         public ErrorCode ErrorStatus => (ErrorCode)Pdu().ErrorStatus.ToInt32();
-
-        public int ErrorIndex => Pdu().ErrorIndex.ToInt32();
-
-        public IList<Variable> Variables => Pdu().Variables;
     }
 }

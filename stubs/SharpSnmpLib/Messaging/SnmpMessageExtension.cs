@@ -13,7 +13,5 @@ namespace Lextm.SharpSnmpLib.Messaging
         /// The request id that pairs a request with its response.
         /// </summary>
         public static int MessageId(this ISnmpMessage message) => message.Pdu().RequestId.ToInt32();
-
-        public static int RequestId(this ISnmpMessage message) => message.Pdu().RequestId.ToInt32();
     }
 }

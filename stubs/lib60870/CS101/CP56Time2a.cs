@@ -12,10 +12,6 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS101
     {
         private readonly byte[] _encoded = new byte[7];
 
-        public CP56Time2a()
-        {
-        }
-
         public CP56Time2a(DateTime time)
         {
             Milliseconds = time.Second * 1000 + time.Millisecond;
@@ -53,18 +49,6 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS101
 
         public int Year => _encoded[6] & 0x7F;
 
-        public bool Invalid
-        {
-            get => (_encoded[2] & 0x80) != 0;
-            set => _encoded[2] = (byte)(value ? _encoded[2] | 0x80 : _encoded[2] & 0x7F);
-        }
-
-        public bool SummerTime
-        {
-            get => (_encoded[3] & 0x80) != 0;
-            set => _encoded[3] = (byte)(value ? _encoded[3] | 0x80 : _encoded[3] & 0x7F);
-        }
-
         /// <summary>
         /// The time with the two-digit year counted from startYear (2000 reads year 24 as 2024).
         /// </summary>
@@ -75,10 +59,6 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS101
             return new DateTime(startYear + Year, month, day, Hour, Minute, 0).AddMilliseconds(Milliseconds);
         }
 
-        public DateTime GetDateTime() => GetDateTime(2000);
-
         public byte[] GetEncodedValue() => (byte[])_encoded.Clone();
-
-        public override string ToString() => GetDateTime().ToString("yyyy-MM-dd HH:mm:ss.fff");
     }
 }

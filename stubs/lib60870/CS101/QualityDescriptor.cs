@@ -18,22 +18,14 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS101
 
         public byte EncodedValue { get; set; }
 
-        public bool Overflow { get => Get(0x01); set => Set(0x01, value); }
-
-        public bool Blocked { get => Get(0x10); set => Set(0x10, value); }
-
         public bool Substituted { get => Get(0x20); set => Set(0x20, value); }
 
         public bool NonTopical { get => Get(0x40); set => Set(0x40, value); }
 
         public bool Invalid { get => Get(0x80); set => Set(0x80, value); }
 
-        public static QualityDescriptor VALID() => new QualityDescriptor();
-
         private bool Get(byte bit) => (EncodedValue & bit) != 0;
 
         private void Set(byte bit, bool value) => EncodedValue = (byte)(value ? EncodedValue | bit : EncodedValue & ~bit);
-
-        public override string ToString() => $"QDS 0x{EncodedValue:X2}";
     }
 }

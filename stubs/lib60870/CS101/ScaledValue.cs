@@ -13,9 +13,5 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS101
         }
 
         public short ShortValue { get; set; }
-
-        public int Value => ShortValue;
-
-        public override string ToString() => ShortValue.ToString();
     }
 }

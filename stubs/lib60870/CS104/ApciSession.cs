@@ -239,11 +239,9 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS104
                 switch (control)
                 {
                     case TESTFR_ACT:
-                        Statistics.TestFrActReceived();
                         SendU(TESTFR_CON);
                         break;
                     case TESTFR_CON:
-                        Statistics.TestFrConReceived();
                         _pendingUTime = -1;
                         break;
                     case STARTDT_ACT:

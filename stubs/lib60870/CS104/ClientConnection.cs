@@ -41,10 +41,6 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS104
 
         public bool IsActive => _session.DataTransferActive;
 
-        public bool IsClosed => _session.IsClosed;
-
-        public ConnectionStatistics Statistics => _session.Statistics;
-
         public void SetASDUHandler(ASDUHandler handler, object parameter)
         {
             _asduHandler = handler;
@@ -88,7 +84,5 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS104
         }
 
         public ApplicationLayerParameters GetApplicationLayerParameters() => _alParameters;
-
-        public void Close() => _session.Close(null);
     }
 }

@@ -9,7 +9,6 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Threading.Tasks;
 using Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS101;
-using Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS104.InformationObjects;
 
 namespace Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS104
 {
@@ -38,8 +37,6 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS104
             _apciParameters = apciParameters?.Clone() ?? new APCIParameters();
             _alParameters = alParameters?.Clone() ?? new ApplicationLayerParameters();
         }
-
-        public APCIParameters Parameters => _apciParameters;
 
         /// <summary>
         /// The TCP connection is up.
@@ -143,11 +140,6 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS104
         public void SendStopDT() => Session.SendU(ApciSession.STOPDT_ACT);
 
         /// <summary>
-        /// Sends TESTFR act; the link closes when no TESTFR con comes within t1.
-        /// </summary>
-        public void SendTestFR() => Session.SendU(ApciSession.TESTFR_ACT);
-
-        /// <summary>
         /// Queues the ASDU; it goes out while fewer than k sent I-frames are unacknowledged.
         /// </summary>
         public override void SendASDU(ASDU asdu)
@@ -159,48 +151,11 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS104
 
         public override ApplicationLayerParameters GetApplicationLayerParameters() => _alParameters;
 
-        public void SendInterrogationCommand(CauseOfTransmission cot, int ca, byte qoi)
-        {
-            SendObject(cot, ca, new InterrogationCommand(0, qoi));
-        }
-
-        public void SendCounterInterrogationCommand(CauseOfTransmission cot, int ca, byte qcc)
-        {
-            SendObject(cot, ca, new CounterInterrogationCommand(0, qcc));
-        }
-
-        public void SendReadCommand(int ca, int ioa)
-        {
-            SendObject(CauseOfTransmission.Request, ca, new ReadCommand(ioa));
-        }
-
-        public void SendClockSyncCommand(int ca, CP56Time2a time)
-        {
-            SendObject(CauseOfTransmission.Activation, ca, new ClockSynchronizationCommand(0, time));
-        }
-
-        public void SendTestCommandWithCP56Time2a(int ca, ushort tsc, CP56Time2a time)
-        {
-            SendObject(CauseOfTransmission.Activation, ca, new TestCommandWithCP56Time2a(tsc, time));
-        }
-
-        public void SendControlCommand(CauseOfTransmission cot, int ca, InformationObject command)
-        {
-            SendObject(cot, ca, command);
-        }
-
         public ConnectionStatistics GetStatistics() => _session?.Statistics ?? new ConnectionStatistics();
 
         public void Close()
         {
             _session?.Close(null);
-        }
-
-        private void SendObject(CauseOfTransmission cot, int ca, InformationObject io)
-        {
-            var asdu = new ASDU(_alParameters, cot, false, false, (byte)_alParameters.OA, ca, false);
-            asdu.AddInformationObject(io);
-            SendASDU(asdu);
         }
 
         private ApciSession Session => IsConnected ? _session : throw new ConnectionException("Not connected.");

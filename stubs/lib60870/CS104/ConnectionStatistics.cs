@@ -9,31 +9,13 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS104
     {
         private int _sentMsgCounter;
         private int _rcvdMsgCounter;
-        private int _rcvdTestFrActCounter;
-        private int _rcvdTestFrConCounter;
 
         public int SentMsgCounter => _sentMsgCounter;
 
         public int RcvdMsgCounter => _rcvdMsgCounter;
 
-        public int RcvdTestFrActCounter => _rcvdTestFrActCounter;
-
-        public int RcvdTestFrConCounter => _rcvdTestFrConCounter;
-
         internal void Sent() => System.Threading.Interlocked.Increment(ref _sentMsgCounter);
 
         internal void Received() => System.Threading.Interlocked.Increment(ref _rcvdMsgCounter);
-
-        internal void TestFrActReceived() => System.Threading.Interlocked.Increment(ref _rcvdTestFrActCounter);
-
-        internal void TestFrConReceived() => System.Threading.Interlocked.Increment(ref _rcvdTestFrConCounter);
-
-        public void Reset()
-        {
-            _sentMsgCounter = 0;
-            _rcvdMsgCounter = 0;
-            _rcvdTestFrActCounter = 0;
-            _rcvdTestFrConCounter = 0;
-        }
     }
 }

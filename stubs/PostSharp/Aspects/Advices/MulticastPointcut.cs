@@ -1,15 +1,11 @@
 // Stand-in for PostSharp (not served by any registry here): declares only the types and members
 // the project names, so its files compile. Nothing is woven; aspects run only where code calls them.
 
-using PostSharp.Extensibility;
-
 namespace PostSharp.Aspects.Advices
 {
-	/// <summary>Selects the targets of an advice by name and kind.</summary>
+	/// <summary>Selects the targets of an advice by name.</summary>
 	public sealed class MulticastPointcut : Pointcut
 	{
 		public string MemberName { get; set; }
-
-		public MulticastTargets Targets { get; set; }
 	}
 }

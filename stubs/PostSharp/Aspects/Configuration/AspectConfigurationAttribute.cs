@@ -9,6 +9,5 @@ namespace PostSharp.Aspects.Configuration
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly, AllowMultiple = false)]
 	public abstract class AspectConfigurationAttribute : Attribute
 	{
-		public Type SerializerType { get; set; }
 	}
 }
