@@ -247,17 +247,16 @@ namespace Briretec.Mos.Core
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        private event EventHandler<IMonCollectionChangedArgs<IMonTrackingObject>> ChildItemsChanged;
-
+        /// <summary>
+        /// A new set of managers is told through PropertyChanged (FillManagers), not as child item
+        /// changes; and nothing refers to a context, so it raises no reference changes.
+        /// </summary>
         event EventHandler<IMonCollectionChangedArgs<IMonTrackingObject>> IMonHierarchicalNode<IMonTrackingObject>.ChildItemsChanged
         {
-            add => ChildItemsChanged += value;
-            remove => ChildItemsChanged -= value;
+            add { }
+            remove { }
         }
 
-        /// <summary>
-        /// Nothing refers to a context, so it raises no reference changes.
-        /// </summary>
         event EventHandler<IMonCollectionChangedArgs<IMonPropertyReferenceInfo>> IMonHierarchicalNode<IMonPropertyReferenceInfo>.ChildItemsChanged
         {
             add { }

@@ -8,9 +8,5 @@ namespace Briretec.Mos.Core.Aspects
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = false, Inherited = true)]
 	public sealed class MonInstanceAttribute : Attribute
 	{
-		/// <summary>
-		/// The versions whose stored instances this class reads, as a version pattern ("1.*.*.*").
-		/// </summary>
-		public string CompatibleVersions { get; set; }
 	}
 }

@@ -190,7 +190,7 @@ public sealed class MonDeviceManager : MonManagerBase<MonRuntimeManager<MonDevic
         {
             // Copies a single group through the batch copy and returns its only result. The
             // prototype settings are Deep, so the group's contents are copied too.
-            return MonPathUtils.Recreate<MonDeviceGroup, MonTextId>(this, new[] { id }, new[] { groupPath },this.Context, MonPrototypeSettings.Deep)[0];
+            return this.Recreate<MonDeviceGroup, MonTextId>(new[] { id }, new[] { groupPath },this.Context, MonPrototypeSettings.Deep)[0];
         }
 
         /// <summary>
@@ -205,7 +205,7 @@ public sealed class MonDeviceManager : MonManagerBase<MonRuntimeManager<MonDevic
         {
             // newIds and groupPaths are paired by index: the group at each path is copied under
             // the id at the same position.
-            return MonPathUtils.Recreate<MonDeviceGroup, MonTextId>(this, newIds, groupPaths, this.Context, MonPrototypeSettings.Deep);
+            return this.Recreate<MonDeviceGroup, MonTextId>(newIds, groupPaths, this.Context, MonPrototypeSettings.Deep);
         }
         
         [MonCallerAccess]
@@ -308,7 +308,7 @@ public sealed class MonDeviceManager : MonManagerBase<MonRuntimeManager<MonDevic
         {
             // Each device path is paired with the id at the same index, and devices are
             // deep-copied like groups.
-            return MonPathUtils.Recreate<IMonPrimaryDevice, MonTextId>(this, deviceIds, devicePaths, this.Context, MonPrototypeSettings.Deep);
+            return this.Recreate<IMonPrimaryDevice, MonTextId>(deviceIds, devicePaths, this.Context, MonPrototypeSettings.Deep);
         }
 
 

@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Briretec.Common.Infrastructure.Errors;
+using Briretec.Common.Notification.Logging;
+using Briretec.Mos.Core.Events;
 using Briretec.Mos.Core.Properties;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;

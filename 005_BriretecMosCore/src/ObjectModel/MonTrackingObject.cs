@@ -642,7 +642,7 @@ namespace Briretec.Mos.Core.ObjectModel
 
         bool IMonTrackingObjectInternal.IsLocal => false;
 
-        long IMonTrackingObjectInternal.Generation => _generation;
+        long IMonTrackingObjectInternal.Generation => -1;
 
         #endregion
 
@@ -694,7 +694,6 @@ namespace Briretec.Mos.Core.ObjectModel
         #region fileds
 
         private readonly MonStateChain _state;
-        private long _generation = -1;
         private IMonContext _context;
         private TParent _parent;
 

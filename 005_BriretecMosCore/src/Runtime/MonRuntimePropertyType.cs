@@ -25,12 +25,10 @@ namespace Briretec.Mos.Core.Runtime {
         // Names under which part 011 (stores runtime) asks for the live state.
         Compiled = Current,
         Running = Current,
-        Applied = Current,
         Created = Current,
         Design = Current,
         // Names under which part 007 (devices runtime) asks for the live state.
-        Commissioned = Current,
-        Source = Current
+        Commissioned = Current
     }
 
     public enum MonRuntimeStructureChangedMode {

@@ -38,12 +38,6 @@ namespace Briretec.Mos.Core.Security
             _role = role;
         }
 
-        private MonUserRole(MonStampId id, MonObjectStamp stamp, MonRole role)
-            : base(id, stamp)
-        {
-            _role = role;
-        }
-
         protected override void ChildItemsChangedCoreHandler
             (object sender, IMonCollectionChangedArgs<IMonTrackingObject> args)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Briretec.Mos.Core.Archive;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Properties;
 using Briretec.Mos.Core.Transactions;

@@ -43,14 +43,6 @@ namespace Briretec.Mos.Core.Utils
 
         public bool IsReadOnly => false;
 
-        /// <summary>
-        /// The position in the underlying list of view element index.
-        /// </summary>
-        public int GetUnderlyingIndex(int index)
-        {
-            return _indexes[index];
-        }
-
         public int IndexOf(T item)
         {
             var comparer = EqualityComparer<T>.Default;

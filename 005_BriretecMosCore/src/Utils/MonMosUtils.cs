@@ -87,34 +87,6 @@ namespace Briretec.Mos.Core.Utils
         /// </summary>
         public const int MaxInt32 = int.MaxValue;
 
-        /// <summary>
-        /// Creates the operation that records a change of the owner's collection and adds it to the
-        /// current transaction. Returns null when nothing is to be recorded: while the owner is
-        /// still being loaded, or when no transaction is open (undo, redo and replays).
-        /// </summary>
-        public static TOperation AddOperationHelper<TOperation>(IMonSummaryTrackingObject owner, Func<TOperation> construct)
-            where TOperation : class, IMonOperationBase
-        {
-            if (owner == null)
-                throw new ArgumentNullException(nameof(owner));
-            if (construct == null)
-                throw new ArgumentNullException(nameof(construct));
-
-            if (!owner.MetaInfo.IsInitialized)
-                return null;
-
-            var tracker = owner.Context?.ChangeTracker;
-            if (tracker == null || tracker.CurrentMode != MonChangeTrackerMode.Tracking)
-                return null;
-
-            var operation = construct();
-            var transaction = tracker.CurrentTransaction;
-            transaction.AddOperation(operation);
-            transaction.Reporter?.UpdateOperationCount();
-
-            return operation;
-        }
-
         #region GetMonObjectClass/GetMonObjectType
 
         public static Type GetMonObjectClass(MonObjectType objectType)

@@ -52,17 +52,6 @@ namespace Briretec.Mos.Core.Utils
             }
         }
 
-        public bool Unregister(TService service)
-        {
-            lock (_sync)
-            {
-                var list = new List<TService>(_services);
-                var removed = list.Remove(service);
-                _services = list.ToArray();
-                return removed;
-            }
-        }
-
         public void Iterate<T>(Action<T> action)
         {
             if (action == null)
@@ -106,8 +95,6 @@ namespace Briretec.Mos.Core.Utils
                 await action(service, state, cancellationToken).ConfigureAwait(false);
             }
         }
-
-        public int Count => _services.Length;
 
         public IEnumerator<TService> GetEnumerator()
         {

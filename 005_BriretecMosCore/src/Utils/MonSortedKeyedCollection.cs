@@ -38,8 +38,6 @@ namespace Briretec.Mos.Core.Utils
 
         public int Count => _items.Count;
 
-        public IComparer<TKey> Comparer => _comparer;
-
         /// <summary>
         /// Adds the item at its sorted place; an item whose key is already present is rejected.
         /// </summary>

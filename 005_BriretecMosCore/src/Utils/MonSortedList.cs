@@ -44,14 +44,7 @@ namespace Briretec.Mos.Core.Utils
             return _items.Remove(item);
         }
 
-        public void Clear()
-        {
-            _items.Clear();
-        }
-
         public int Count => _items.Count;
-
-        public T this[int index] => _items[index];
 
         public IEnumerator<T> GetEnumerator()
         {

@@ -17,14 +17,7 @@ namespace Briretec.Mos.Core.Utils
         public static void DepthFirstAction<T>(MonTreeTraversalOrder order, T start,
             Func<T, IEnumerable<T>> getChildren, Action<T> action)
         {
-            if (start == null)
-                throw new ArgumentNullException(nameof(start));
-            if (getChildren == null)
-                throw new ArgumentNullException(nameof(getChildren));
-            if (action == null)
-                throw new ArgumentNullException(nameof(action));
-
-            Visit(order, start, getChildren, action);
+            DepthFirstAction(order, start, getChildren, action, null);
         }
 
         /// <summary>
@@ -34,12 +27,6 @@ namespace Briretec.Mos.Core.Utils
         public static void DepthFirstAction<T>(MonTreeTraversalOrder order, T start,
             Func<T, IEnumerable<T>> getChildren, Action<T> action, Func<T, bool> skip)
         {
-            if (skip == null)
-            {
-                DepthFirstAction(order, start, getChildren, action);
-                return;
-            }
-
             if (start == null)
                 throw new ArgumentNullException(nameof(start));
             if (getChildren == null)
@@ -52,7 +39,7 @@ namespace Briretec.Mos.Core.Utils
 
         private static void Visit<T>(MonTreeTraversalOrder order, T node, Func<T, IEnumerable<T>> getChildren, Action<T> action, Func<T, bool> skip)
         {
-            if (skip(node))
+            if (skip != null && skip(node))
                 return;
 
             if (order == MonTreeTraversalOrder.PreOrder)
@@ -63,22 +50,6 @@ namespace Briretec.Mos.Core.Utils
             {
                 if (child != null)
                     Visit(order, child, getChildren, action, skip);
-            }
-
-            if (order == MonTreeTraversalOrder.PostOrder)
-                action(node);
-        }
-
-        private static void Visit<T>(MonTreeTraversalOrder order, T node, Func<T, IEnumerable<T>> getChildren, Action<T> action)
-        {
-            if (order == MonTreeTraversalOrder.PreOrder)
-                action(node);
-
-            var children = getChildren(node)?.ToArray() ?? Array.Empty<T>();
-            foreach (var child in children)
-            {
-                if (child != null)
-                    Visit(order, child, getChildren, action);
             }
 
             if (order == MonTreeTraversalOrder.PostOrder)

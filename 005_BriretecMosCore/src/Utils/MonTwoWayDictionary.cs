@@ -41,17 +41,10 @@ namespace Briretec.Mos.Core.Utils
             return _byFirst.TryGetValue(first, out second);
         }
 
-        public bool ContainsKey(TFirst first)
-        {
-            return _byFirst.ContainsKey(first);
-        }
-
         public bool ContainsKey(TSecond second)
         {
             return _bySecond.ContainsKey(second);
         }
-
-        public int Count => _byFirst.Count;
 
         public IEnumerator<KeyValuePair<TFirst, TSecond>> GetEnumerator()
         {

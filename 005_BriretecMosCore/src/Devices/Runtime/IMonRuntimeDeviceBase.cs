@@ -95,11 +95,6 @@ namespace Briretec.Mos.Core.Devices.Runtime
         MonFinalValueState WriteSingleTag(MonRuntimeTag tag, object value);
 
         /// <summary>
-        /// The channel this device communicates through (the device itself for a channel).
-        /// </summary>
-        IMonRuntimePrimaryDevice GetPrimaryDevice();
-
-        /// <summary>
         /// Counts a good or a bad response of the device in its diagnostics.
         /// </summary>
         void IncreaseGoodResponses();

@@ -26,7 +26,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Briretec.Mos.Core.DataSources;
-using Briretec.Mos.Core.Metadata;
 using Briretec.Mos.Core.Properties;
 
 namespace Briretec.Mos.Core.Devices.Runtime
@@ -496,36 +495,6 @@ namespace Briretec.Mos.Core.Devices.Runtime
         public MonGetChannelService Gcs => this.Services.GetService<MonGetChannelService>();
 
         public MonRuntimeStatisticProperty<long> MaxPollingDurationRSP => DiagnosticService.MaxPollingDurationRSP;
-
-        public MonRuntimeStatisticProperty<T> CreateDiagnosticPropertyProjection<T>(object target, PropertyInfo propertyInfo)
-        {
-            return MonMosUtils.CreateDiagnosticPropertyProjection<T>(this, target, propertyInfo);
-        }
-
-        public MonRuntimeSimpleDesignProperty CreateDesignPropertyProjection(PropertyInfo propertyInfo, MonObjectPropertyMetadata metadata)
-        {
-            return MonMosUtils.CreateDesignPropertyProjection(this, propertyInfo, metadata);
-        }
-
-        /// <summary>
-        /// The channel this device communicates through: the device itself for a channel,
-        /// otherwise the nearest channel above it.
-        /// </summary>
-        public IMonRuntimePrimaryDevice GetPrimaryDevice()
-        {
-            IMonRuntimeHierarchy node = this;
-            while (node != null)
-            {
-                if (node is IMonRuntimePrimaryDevice primaryDevice)
-                {
-                    return primaryDevice;
-                }
-
-                node = (node as IMonRuntimeObject)?.Parent;
-            }
-
-            throw new InvalidOperationException($"The device {GetId(MonRuntimeStateType.Current)} has no primary device");
-        }
 
         public void IncreaseGoodResponses()
         {

@@ -27,14 +27,8 @@ namespace Briretec.Mos.Core.Devices.Runtime
                     handlers),
                 completeCallback)
         {
-            Device = device;
             Args = args;
         }
-
-        /// <summary>
-        /// The device that read the values.
-        /// </summary>
-        public IMonRuntimeDeviceBase Device { get; }
 
         /// <summary>
         /// The address and the values read for it.

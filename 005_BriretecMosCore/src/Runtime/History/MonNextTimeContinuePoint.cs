@@ -14,7 +14,5 @@ namespace Briretec.Mos.Core.Runtime.History
                 : lastChance ? MonReadHistoryStage.Right : MonReadHistoryStage.Data)
         {
         }
-
-        public bool LastChance => NextStage == MonReadHistoryStage.Right;
     }
 }

@@ -21,8 +21,6 @@ namespace Briretec.Mos.Core.Stores.Runtime
         private readonly List<(TDispatcher Dispatcher, IList<MonSingleValueDataPoint> Points, bool FromBacklog)> _pulled =
             new List<(TDispatcher, IList<MonSingleValueDataPoint>, bool)>();
 
-        public int Count => _items.Count;
-
         public void Add(TDispatcher dispatcher)
         {
             if (dispatcher == null) throw new ArgumentNullException(nameof(dispatcher));

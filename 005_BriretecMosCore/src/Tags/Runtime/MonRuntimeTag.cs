@@ -319,7 +319,7 @@ namespace Briretec.Mos.Core.Tags.Runtime
             lock (_stateLock)
             {
                 var last = _state;
-                changed = !Equals(last.Status, state.Status) || !MonValueEquals(last.ActualValue, state.ActualValue) ||
+                changed = !Equals(last.Status, state.Status) || !MonMosUtils.IsEqualValues(last.ActualValue, state.ActualValue) ||
                           Current?.ChangeTrigger == MonChangeTrigger.StatusValueTimestamp && last.UtcTime != state.UtcTime;
                 _state = state;
             }
@@ -330,16 +330,6 @@ namespace Briretec.Mos.Core.Tags.Runtime
             }
 
             return changed;
-        }
-
-        private static bool MonValueEquals(object a, object b)
-        {
-            if (a is Array arrayA && b is Array arrayB)
-            {
-                return arrayA.Length == arrayB.Length && arrayA.Cast<object>().SequenceEqual(arrayB.Cast<object>());
-            }
-
-            return Equals(a, b);
         }
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Dispatchers
         /// <summary>
         /// The comparer used to order the keys
         /// </summary>
-        [Briretec.Mos.Core.Annotations.NotNull]
+        [Briretec.Mos.License.Properties.NotNull]
         protected abstract IComparer<TAddressKey> KeyComparer { get; }
 
         /// <summary>

@@ -244,43 +244,12 @@ namespace Briretec.Mos.Core.Devices.Runtime.Obtainers
         }
 
         /// <summary>
-        /// Creates a state from a value by a round trip through the bytes of the data type, so the
-        /// stored value has the form the data type itself produces. A failed conversion gives the
-        /// default value with BadTypeMismatch.
-        /// </summary>
-        public static MonRawValueState CreateFromValue([NotNull] MonDataType dataType, object value, MonRuntimeValueStatus status, DateTime utcTime, Exception error = null)
-        {
-            if (dataType == null)
-            {
-                throw new ArgumentNullException(nameof(dataType));
-            }
-
-            byte[] bytes;
-            try
-            {
-                bytes = dataType.GetBytes(value);
-            }
-            catch (Exception ex)
-            {
-                // Only GetBytes failures land here; CreateFromBytes handles its own.
-                return new MonRawValueState(dataType.GetDefaultValue(), status, MonValueStatus.BadTypeMismatch, utcTime, ex) { DataType = dataType };
-            }
-
-            return CreateFromBytes(dataType, bytes, status, utcTime, error);
-        }
-
-        /// <summary>
         /// Used when a read produced no data; the value is the type's default and the status tells
         /// why.
         /// </summary>
         public static MonRawValueState CreateWithoutValue([NotNull] MonDataType dataType, MonRuntimeValueStatus status, DateTime utcTime, Exception error = null, bool keepActualValue = false)
         {
-            if (dataType == null)
-            {
-                throw new ArgumentNullException(nameof(dataType));
-            }
-
-            return new MonRawValueState(dataType.GetDefaultValue(), status, status, utcTime, error) { KeepActualValue = keepActualValue, DataType = dataType };
+            return Fallback(dataType, status, utcTime, error, keepActualValue);
         }
 
         /// <summary>

@@ -1,6 +1,10 @@
 using Briretec.Common;
+using Briretec.Common.Helpers;
 using Briretec.Mos.Core.DataModel;
 using Briretec.Mos.Core.Scripts.Runtime.Jint;
+using Briretec.Mos.Core.Scripts.Utils;
+using Briretec.Mos.Core.Service;
+using Briretec.Mos.Core.Services;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.License;
 using PostSharp.Constraints;
