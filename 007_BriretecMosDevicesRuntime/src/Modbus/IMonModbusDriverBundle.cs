@@ -9,10 +9,6 @@ namespace Briretec.Mos.Devices.Runtime.Modbus
     {
         Driver.IModbusMaster Master { get; }
 
-        int RequestTimeout { get; }
-
-        int Retries { get; }
-
         bool IsServer { get; }
 
         Underlying.MonModbusServer Server { get; }

@@ -10,10 +10,6 @@ namespace Briretec.Mos.Devices.Runtime.Socket
     /// </summary>
     public interface IMonBackgroundStream : IDisposable
     {
-        void BeginRead(byte[] buffer, int offset, int count, AsyncCallback callback, object state);
-
-        int EndRead(IAsyncResult asyncResult);
-
         Task<int> ReadAsync(byte[] buffer, int offset, int count, CancellationToken cancellationToken);
 
         Task WriteAsync(byte[] buffer, int offset, int count, CancellationToken cancellationToken);

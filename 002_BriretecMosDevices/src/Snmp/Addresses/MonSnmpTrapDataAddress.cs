@@ -69,7 +69,6 @@ namespace Briretec.Mos.Devices.Snmp.Addresses
             return variableCompare != 0 ? variableCompare : compare;
         }
 
-        /// <summary>SNMP trap data address constructor.</summary>
         /// <summary>
         /// Creates the address with DefaultDataType; the prototype then sets the type and the values
         /// it carries.
@@ -78,6 +77,7 @@ namespace Briretec.Mos.Devices.Snmp.Addresses
         {
         }
 
+        /// <summary>SNMP trap data address constructor.</summary>
         protected MonSnmpTrapDataAddress([NotNull] IMonContext context, MonDataType dataType, MonInstanceOptions options)
             : base(context, dataType, options)
         {

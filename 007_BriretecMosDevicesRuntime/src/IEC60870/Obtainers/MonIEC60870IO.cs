@@ -176,50 +176,6 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Obtainers
                     monObject.Time = measurementTime.Timestamp.GetDateTime(2000);
                 }
             }
-            // Command echoes (single, double, step, set-point and bitstring commands) carry the
-            // commanded value with the select flag and, for the first three, the qualifier.
-            else if (asdu.TypeId == TypeID.C_SC_NA_1 || asdu.TypeId == TypeID.C_SC_TA_1)
-            {
-                SingleCommand command = (SingleCommand)element;
-                (monObject.IsControl, monObject.IsSelect, monObject.Value, monObject.QU) = (true, command.Select, command.State, command.QU);
-                monObject.Time = (element as SingleCommandWithCP56Time2a)?.Timestamp.GetDateTime(2000);
-            }
-            else if (asdu.TypeId == TypeID.C_DC_NA_1 || asdu.TypeId == TypeID.C_DC_TA_1)
-            {
-                DoubleCommand command = (DoubleCommand)element;
-                (monObject.IsControl, monObject.IsSelect, monObject.Value, monObject.QU) = (true, command.Select, command.State, command.QU);
-                monObject.Time = (element as DoubleCommandWithCP56Time2a)?.Timestamp.GetDateTime(2000);
-            }
-            else if (asdu.TypeId == TypeID.C_RC_NA_1 || asdu.TypeId == TypeID.C_RC_TA_1)
-            {
-                StepCommand command = (StepCommand)element;
-                (monObject.IsControl, monObject.IsSelect, monObject.Value, monObject.QU) = (true, command.Select, (int)command.State, command.QU);
-                monObject.Time = (element as StepCommandWithCP56Time2a)?.Timestamp.GetDateTime(2000);
-            }
-            else if (asdu.TypeId == TypeID.C_SE_NA_1 || asdu.TypeId == TypeID.C_SE_TA_1)
-            {
-                SetpointCommandNormalized command = (SetpointCommandNormalized)element;
-                (monObject.IsControl, monObject.IsSelect, monObject.Value) = (true, command.QOS.Select, command.NormalizedValue);
-                monObject.Time = (element as SetpointCommandNormalizedWithCP56Time2a)?.Timestamp.GetDateTime(2000);
-            }
-            else if (asdu.TypeId == TypeID.C_SE_NB_1 || asdu.TypeId == TypeID.C_SE_TB_1)
-            {
-                SetpointCommandScaled command = (SetpointCommandScaled)element;
-                (monObject.IsControl, monObject.IsSelect, monObject.Value) = (true, command.QOS.Select, command.ScaledValue.ShortValue);
-                monObject.Time = (element as SetpointCommandScaledWithCP56Time2a)?.Timestamp.GetDateTime(2000);
-            }
-            else if (asdu.TypeId == TypeID.C_SE_NC_1 || asdu.TypeId == TypeID.C_SE_TC_1)
-            {
-                SetpointCommandShort command = (SetpointCommandShort)element;
-                (monObject.IsControl, monObject.IsSelect, monObject.Value) = (true, command.QOS.Select, command.Value);
-                monObject.Time = (element as SetpointCommandShortWithCP56Time2a)?.Timestamp.GetDateTime(2000);
-            }
-            else if (asdu.TypeId == TypeID.C_BO_NA_1 || asdu.TypeId == TypeID.C_BO_TA_1)
-            {
-                Bitstring32Command command = (Bitstring32Command)element;
-                (monObject.IsControl, monObject.Value) = (true, command.Value);
-                monObject.Time = (element as Bitstring32CommandWithCP56Time2a)?.Timestamp.GetDateTime(2000);
-            }
             else if (asdu.TypeId != TypeID.C_RD_NA_1)
             {
                 return null;
@@ -248,11 +204,5 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Obtainers
         public int SequenceNumber { get; private set; }
 
         public bool IsNegative { get; private set; }
-
-        public bool IsControl { get; private set; }
-
-        public bool IsSelect { get; private set; }
-
-        public int QU { get; private set; }
     }
 }
