@@ -93,13 +93,13 @@ namespace Briretec.Mos.Stores.Runtime.Common
         }
 
         /// <summary>
-        /// Gets whether this entry is required to commit after modification.
-        /// </summary>
-        /// <summary>
         /// The permissions a change of the password needs; null when none are named.
         /// </summary>
         public Enum[] Permissions { get; }
 
+        /// <summary>
+        /// Gets whether this entry is required to commit after modification.
+        /// </summary>
         public override bool CommitIsRequired
         {
             // A password change takes effect only after a commit.

@@ -23,7 +23,7 @@ namespace Briretec.Mos.Stores.Runtime.Common
             // The user agent carries the major.minor version of this assembly, e.g. 3.1 for 3.1.0.0.
             var version = typeof(MonRuntimeTagsetStore<TStore, TPrototype, TController, TAddress, TControllerKey>).Assembly.GetName().Version;
             UserAgentHeader = string.Format(USER_AGENT_FORMAT, version.ToString(2));
-            ServerUidBase64 = Org.BouncyCastle.Utilities.Encoders.Base64.ToBase64String(Context.GetServerUid().ToByteArray());
+            ServerUidBase64 = System.Convert.ToBase64String(Context.GetServerUid().ToByteArray());
 
             _addServerUidTag = this.CreateDesignPropertyProjection(MonLambdaUtils.GetPropertyInfo(creator, x => ((IMonCommonTagsetStoreProvider)x).AddServerUidTag));
             _addStoreUidTag = this.CreateDesignPropertyProjection(MonLambdaUtils.GetPropertyInfo(creator, x => ((IMonCommonTagsetStoreProvider)x).AddStoreUidTag));

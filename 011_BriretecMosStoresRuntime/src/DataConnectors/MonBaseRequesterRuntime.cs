@@ -60,7 +60,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors
         /// </summary>
         public override string FeatureBase
         {
-            get { return ((IMonAbstractRequester) GetCreator()).ConnectorType.GetFeatureBase(); }
+            get { return ((IMonAbstractRequester) GetCreator()).ConnectorType.ToLicenseFeature(); }
         }
 
         public override MonHistorianCapabilities HistorianCapabilities

@@ -34,7 +34,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors
         /// </summary>
         public override string FeatureBase
         {
-            get { return ((IMonAbstractConnectorChannel) GetCreator()).ConnectorType.GetFeatureBase(); }
+            get { return ((IMonAbstractConnectorChannel) GetCreator()).ConnectorType.ToLicenseFeature(); }
         }
     }
 }

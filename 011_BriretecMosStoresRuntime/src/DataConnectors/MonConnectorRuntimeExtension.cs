@@ -8,22 +8,6 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors
     public static class MonConnectorRuntimeExtension
     {
         /// <summary>
-        /// The licensed feature of a kind of connector: REST, InfluxDB or SQL (PostgreSQL, ODBC).
-        /// </summary>
-        public static string GetFeatureBase(this MonConnectorType connectorType)
-        {
-            switch (connectorType)
-            {
-                case MonConnectorType.Rest:
-                    return "rest-conn";
-                case MonConnectorType.Influx2X:
-                    return "influx-conn";
-                default:
-                    return "sql-conn";
-            }
-        }
-
-        /// <summary>
         /// This either throws MonCommunicationException or returns normally, leaving the caller to
         /// handle the original exception.
         /// </summary>

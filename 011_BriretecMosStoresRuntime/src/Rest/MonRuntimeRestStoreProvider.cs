@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Net.Security;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -96,7 +94,7 @@ namespace Briretec.Mos.Stores.Runtime.Rest
             {
                 if (prototype.UseSsl)
                 {
-                    handler.SslOptions.RemoteCertificateValidationCallback = CertificateValidation;
+                    handler.SslOptions.RemoteCertificateValidationCallback = ServerCertificateValidationCallback;
                 }
 
                 using (var client = new HttpClient(handler) { Timeout = TimeSpan.FromMilliseconds(prototype.RequestTimeout) })
@@ -173,16 +171,6 @@ namespace Briretec.Mos.Stores.Runtime.Rest
                 request.Content.Headers.Remove(name);
                 request.Content.Headers.TryAddWithoutValidation(name, value);
             }
-        }
-
-        /// <summary>
-        /// Validation reads the current prototype at call time, so the verification mode and
-        /// custom CA in force at connection time are the ones applied.
-        /// </summary>
-        private bool CertificateValidation(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
-        {
-            GetKnownState(MonRuntimeStateType.Current, out MonRestStoreProviderPrototype prototype);
-            return MonCertificateUtils.CertificateValidationCallback(prototype.SslVerificationMode, certificate, prototype.CustomCaCertificate);
         }
     }
 }

@@ -14,21 +14,12 @@ namespace Briretec.Mos.Stores.Common.Addresses
 	{
 		#region .  Construction .
 		/// <summary>
-		/// Finishes the construction of a new address, as the instance aspect does after a
-		/// constructor: from now on its settings are validated as they change. An address read
-		/// from a stamp has no context yet and is finished when its data is loaded.
+		/// What the instance aspect did after a constructor is done by the constructor of the
+		/// tracking object already (a new address is marked initialized there, one read from a
+		/// stamp when its data is loaded), so nothing is left to do here.
 		/// </summary>
 		protected void OnInstanceConstructed()
 		{
-			if (Context == null)
-				return;
-
-			var metaInfo = ((IMonProvideObjectMetaInfo)this).MetaInfo;
-			if (metaInfo.IsInitialized)
-				return;
-
-			((IMonTrackingObjectInternal)this).Initialized(MonInitializationOrigin.NewInstance);
-			metaInfo.IsInitialized = true;
 		}
 		#endregion
 	}

@@ -1,42 +1,26 @@
-using System;
 using Briretec.Common.Utils;
+using Briretec.Mos.Core.Runtime;
 
 namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
 {
     /// <summary>
-    /// Base of the aggregates that batch the writes of a requester: a count of address groups,
-    /// compared first by type and count, then by what the subclass adds.
+    /// Base of the aggregates that batch the writes of a requester: Core's aggregate of a count of
+    /// address groups, compared first by type and count, then by what the subclass adds.
     /// </summary>
-    public abstract class MonRequesterAggregateBase : IEquatable<MonRequesterAggregateBase>
+    public abstract class MonRequesterAggregateBase : MonCommonAggregatedGroupBase
     {
-        protected MonRequesterAggregateBase(int count)
+        protected MonRequesterAggregateBase(int count) : base(count)
         {
-            Count = count;
         }
-
-        public int Count { get; }
 
         protected abstract void EqualsImpl(MonImmutableFalse edge, MonRequesterAggregateBase other);
 
-        public bool Equals(MonRequesterAggregateBase other)
+        /// <summary>
+        /// Equals has already found the other aggregate of this type.
+        /// </summary>
+        protected sealed override void EqualsImpl(MonImmutableFalse edge, MonCommonAggregatedGroupBase other)
         {
-            if (other is null) return false;
-            if (ReferenceEquals(this, other)) return true;
-            if (other.GetType() != GetType() || other.Count != Count) return false;
-
-            var edge = new MonImmutableFalse();
-            EqualsImpl(edge, other);
-            return edge.Value;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return Equals(obj as MonRequesterAggregateBase);
-        }
-
-        public override int GetHashCode()
-        {
-            return Count;
+            EqualsImpl(edge, (MonRequesterAggregateBase)other);
         }
     }
 }

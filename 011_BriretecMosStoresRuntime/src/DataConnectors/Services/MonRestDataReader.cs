@@ -68,7 +68,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
             var queryParameters = parameters.Where(x => !x.IsHeader).Select(x => (x.Name, Convert.ToString(x.Value, CultureInfo.InvariantCulture)));
             var url = MonUriUtils.BuildUri(_channel.Host, _channel.Port, _channel.UseSsl, _prototype.Endpoint, queryParameters);
 
-            using (var request = new HttpRequestMessage(GetMethod(_prototype.HttpMethod), url))
+            using (var request = new HttpRequestMessage(_prototype.HttpMethod.ToHttpMethod(), url))
             {
                 if (_prototype.HttpMethod == MonRestRequestMethod.Post || _prototype.HttpMethod == MonRestRequestMethod.Put)
                 {
@@ -344,23 +344,6 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
             }
 
             return rows;
-        }
-
-        private static HttpMethod GetMethod(MonRestRequestMethod method)
-        {
-            switch (method)
-            {
-                case MonRestRequestMethod.Get:
-                    return HttpMethod.Get;
-                case MonRestRequestMethod.Post:
-                    return HttpMethod.Post;
-                case MonRestRequestMethod.Put:
-                    return HttpMethod.Put;
-                case MonRestRequestMethod.Delete:
-                    return HttpMethod.Delete;
-                default:
-                    throw new ArgumentOutOfRangeException(nameof(method), method, null);
-            }
         }
     }
 }
