@@ -23,9 +23,4 @@ namespace Briretec.Common.Utils
         Approve,
         Success
     }
-
-    /// <summary>
-    /// Handles an event written through <see cref="MonLogUtils.AddEventToLog"/>.
-    /// </summary>
-    public delegate void EventLogHandler(EventLogItem e);
 }

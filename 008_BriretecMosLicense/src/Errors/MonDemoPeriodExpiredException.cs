@@ -12,9 +12,6 @@ namespace Briretec.Mos.License.Errors
       public MonDemoPeriodExpiredException(string featureFullName)
          : base(string.Format(Resources.Error_MonDemoTimeExceededException_DemoPeriodForHasExpired, featureFullName))
       {
-         FeatureFullName = featureFullName;
       }
-
-      public string FeatureFullName { get; }
    }
 }

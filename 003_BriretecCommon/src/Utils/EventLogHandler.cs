@@ -1,0 +1,7 @@
+namespace Briretec.Common.Utils
+{
+    /// <summary>
+    /// Handles an event written through <see cref="MonLogUtils.AddEventToLog"/>.
+    /// </summary>
+    public delegate void EventLogHandler(EventLogItem e);
+}
