@@ -46,9 +46,10 @@ namespace Briretec.Mos.Core.Security
             _role = role;
         }
 
+        // The stored data leaves out the ID of a stamp-ID object: it is the stamp of the role.
         [Newtonsoft.Json.JsonConstructor]
         private MonLocalClientAccessInfo(MonStampId id, MonObjectStamp stamp, MonRole role)
-            : base(id, stamp)
+            : base(id ?? MonStampId.CreateFrom(role), stamp)
         {
             _role = role;
         }

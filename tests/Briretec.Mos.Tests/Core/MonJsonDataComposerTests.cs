@@ -44,9 +44,10 @@ namespace Briretec.Mos.Tests.Core
         }
 
         [Fact]
-        public void AModuleIncludedInAnExpressionIsReadBackAsItsLink()
+        public void LinksNamedByTheStampOfWhatTheyLinkAreReadBack()
         {
-            // A link's ID is its module's stamp, which the data leaves out.
+            // A link's ID is the stamp of the object it links, which the data leaves out: a module
+            // included in an expression, a role's permission on a tag.
             var uid = Guid.NewGuid();
             var context = MonTestContext.CreateDefault(uid);
             MonTestContext.Call(context.ScriptManager, nameof(MonScriptManager.CreateModule), new MonTextId("M1"));
@@ -54,12 +55,20 @@ namespace Briretec.Mos.Tests.Core
             var module = context.ScriptManager.Modules.Single();
             MonTestContext.Call(context.ScriptManager.Expressions.Single(), "Include",
                 (IList<MonTextId>)new[] { module.ID }, (IList<MonObjectStamp>)new[] { module.Stamp });
+            MonTestContext.Call(context.SecurityManager, nameof(MonSecurityManager.CreateRole), new MonTextId("R1"));
+            MonTestContext.Call(context.TagManager, nameof(MonTagManager.CreateGroup), new MonTextId("G1"));
+            MonTestContext.Call(context.TagManager.Groups.Single(), nameof(MonTagGroup.CreateTag), new MonTextId("T1"));
+            var role = context.SecurityManager.Roles.Single(x => x.ID.Text == "R1");
+            MonTestContext.Call(context.TagManager.Groups.Single().Tags.Single(), nameof(MonTag.CreatePermission), role);
 
             var loaded = MonTestContext.Load(uid, uid, MonTestContext.ToSlots(MonJsonDataComposer.Server.DecomposeAll(context)));
 
             var link = Assert.Single(Assert.Single(loaded.ScriptManager.Expressions).Modules);
             Assert.Same(Assert.Single(loaded.ScriptManager.Modules), link.Module);
             Assert.Equal(module.Stamp, link.ID.Stamp);
+            var permission = Assert.Single(Assert.Single(Assert.Single(loaded.TagManager.Groups).Tags).LocalPermissions);
+            Assert.Same(loaded.SecurityManager.Roles.Single(x => x.ID.Text == "R1"), permission.Role);
+            Assert.Equal(role.Stamp, permission.ID.Stamp);
         }
     }
 }

@@ -27,10 +27,6 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor
         }
 
         /// <summary>
-        /// Конструктор для создания адреса на основе описания
-        /// </summary>
-        [JsonConstructor]
-        /// <summary>
         /// Creates the address with its data type and ASDU type by default; the prototype then sets
         /// the values it carries.
         /// </summary>
@@ -39,6 +35,10 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor
         {
         }
 
+        /// <summary>
+        /// Конструктор для создания адреса на основе описания
+        /// </summary>
+        [JsonConstructor]
         protected MonLongValueMonitorAddress(MonObjectStamp stamp, MonDataType dataType, MonMonitorASDUType typeId) : base(stamp, dataType, typeId)
         {
         }
