@@ -104,12 +104,15 @@ namespace Briretec.Mos.Core.Infrastructure
 
 		public static bool TryGetMethod(Type objectType, MonMethodSignature methodId, out MethodInfo method)
 		{
-			foreach (var methodInfo in objectType.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+			for (var type = objectType; type != null; type = type.BaseType)
 			{
-				if (methodId == Generate(methodInfo))
+				foreach (var methodInfo in type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
 				{
-					method = methodInfo;
-					return true;
+					if (methodId == Generate(methodInfo))
+					{
+						method = methodInfo;
+						return true;
+					}
 				}
 			}
 

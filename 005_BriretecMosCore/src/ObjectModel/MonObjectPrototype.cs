@@ -11,7 +11,7 @@ using Newtonsoft.Json;
 namespace Briretec.Mos.Core.ObjectModel
 {
     [MonObjectMetadata(typeof(MonObjectMetadata), "ObjectPrototypeGeneric3Properties")]
-    public abstract class MonObjectPrototype<TOwner, TObject, TID> : IMonObjectPrototypeInternal where TOwner : IMonTrackingObject, IMonContextDependent where TObject : IMonTrackingObject, IMonUniqueObject<TID> where TID : MonIdBase {
+    public abstract class MonObjectPrototype<TOwner, TObject, TID> : IMonObjectPrototypeInternal, IMonValidationMetaProvider where TOwner : IMonTrackingObject, IMonContextDependent where TObject : IMonTrackingObject, IMonUniqueObject<TID> where TID : MonIdBase {
         public const string ORIGINAL_ID_ALIAS = "OID";
         private readonly bool _ignoreValidation;
         protected abstract TObject CreateObject(TOwner owner, TID newId, MonInstanceOptions options);
