@@ -284,11 +284,9 @@ namespace Briretec.Mos.Core.OpcUa
         {
             base.StateChangingCore(e);
 
-            // Only Modified states caused by an undo (a failed change rolled back) or a forced change
-            // mark the server for restart. Ordinary edits and other sources leave the restart token
-            // as it is.
+            // Modified states caused by a proper update or a forced change mark the server for restart.
             if (e.Next.State == MonObjectState.Modified &&
-                   (e.Source == MonStateChangedSource.Undo ||
+                   (e.Source == MonStateChangedSource.New ||
                     e.Source == MonStateChangedSource.Forced))
             {
                 GenerateRestartToken();

@@ -70,7 +70,8 @@ namespace Briretec.Mos.Core.Runtime
 
             switch (e.Next.State)
             {
-                case MonObjectState.Modified:
+                // A commit folds a change of a kept object into Unchanged (MonStateChain.CommitState).
+                case MonObjectState.Unchanged:
                 {
                     _mustUpdate = true;
                     break;

@@ -4,6 +4,7 @@ using Briretec.Mos.Client;
 using Briretec.Mos.Core;
 using Briretec.Mos.Core.Errors;
 using Briretec.Mos.Core.Interaction;
+using Briretec.Mos.Core.OpcUa;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Tests.Core;
@@ -117,6 +118,29 @@ namespace Briretec.Mos.Tests.Client
             {
                 first.Dispose();
                 second.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ChangedOpcUaTcpPortTakesEffectWithoutRestart()
+        {
+            var client = CreateClient("");
+            try
+            {
+                client.Connect();
+                var port = (ushort)MonServerFolder.GetFreePort();
+                MonTestContext.Set(client.OpcUaManager, nameof(MonOpcUaManager.TcpPort), port);
+
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+
+                var connection = new MonConnectionData { Host = client.Host, Port = client.Port, Username = client.UserName, Password = client.Password };
+                var status = MonServerProxy.GetStatus(connection, client.ClientVersion, client.SocketHandler);
+                Assert.EndsWith(":" + port, status.UaTcpUrl);
+                Assert.True(status.UaTcpIsRunning);
+            }
+            finally
+            {
+                client.Dispose();
             }
         }
 

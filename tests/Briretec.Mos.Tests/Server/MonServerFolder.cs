@@ -268,7 +268,7 @@ namespace Briretec.Mos.Tests.Server
             }
         }
 
-        private static int GetFreePort()
+        internal static int GetFreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
