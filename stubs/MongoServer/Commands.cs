@@ -1,0 +1,135 @@
+// Stand-in MongoDB server for runs of this project (a small server written for it, no MongoDB code):
+// the wire protocol and the commands the MongoDB store sends, over documents held in memory.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MongoDB.Bson;
+
+namespace MongoServer
+{
+    /// <summary>
+    /// The commands, over collections held in memory by "database.collection": hello (isMaster),
+    /// ping, createIndexes, update with replacement documents (upserts too) and find; filters match
+    /// fields by equality. Any other command fails as MongoDB fails an unknown one.
+    /// </summary>
+    public sealed class Commands
+    {
+        private readonly Dictionary<string, List<BsonDocument>> _collections = new Dictionary<string, List<BsonDocument>>();
+        private readonly Dictionary<string, HashSet<string>> _indexes = new Dictionary<string, HashSet<string>>();
+        private int _connectionId;
+
+        public BsonDocument Run(string database, BsonDocument command)
+        {
+            var name = command.GetElement(0).Name;
+            lock (_collections)
+            {
+                switch (name)
+                {
+                    case "hello":
+                    case "isMaster":
+                    case "ismaster":
+                        return new BsonDocument
+                        {
+                            { "helloOk", true },
+                            { name == "hello" ? "isWritablePrimary" : "ismaster", true },
+                            { "maxBsonObjectSize", 16 * 1024 * 1024 },
+                            { "maxMessageSizeBytes", 48000000 },
+                            { "maxWriteBatchSize", 100000 },
+                            { "localTime", DateTime.UtcNow },
+                            { "connectionId", ++_connectionId },
+                            { "minWireVersion", 0 },
+                            { "maxWireVersion", 17 },
+                            { "readOnly", false },
+                            { "ok", 1.0 }
+                        };
+                    case "ping":
+                        return new BsonDocument("ok", 1.0);
+                    case "createIndexes":
+                        return CreateIndexes(database + "." + command[0].AsString, command["indexes"].AsBsonArray);
+                    case "update":
+                        return Update(Collection(database + "." + command[0].AsString), command["updates"].AsBsonArray);
+                    case "find":
+                        var ns = database + "." + command[0].AsString;
+                        var filter = command.GetValue("filter", new BsonDocument()).AsBsonDocument;
+                        return new BsonDocument
+                        {
+                            { "cursor", new BsonDocument { { "firstBatch", new BsonArray(Collection(ns).Where(x => Matches(x, filter))) }, { "id", 0L }, { "ns", ns } } },
+                            { "ok", 1.0 }
+                        };
+                    default:
+                        return new BsonDocument { { "ok", 0.0 }, { "errmsg", $"no such command: '{name}'" }, { "code", 59 }, { "codeName", "CommandNotFound" } };
+                }
+            }
+        }
+
+        private List<BsonDocument> Collection(string ns)
+        {
+            if (!_collections.TryGetValue(ns, out var documents))
+                _collections[ns] = documents = new List<BsonDocument>();
+            return documents;
+        }
+
+        private BsonDocument CreateIndexes(string ns, BsonArray indexes)
+        {
+            var created = !_collections.ContainsKey(ns);
+            Collection(ns);
+            if (!_indexes.TryGetValue(ns, out var names))
+                _indexes[ns] = names = new HashSet<string> { "_id_" };
+            var before = names.Count;
+            foreach (var index in indexes)
+                names.Add(index["name"].AsString);
+            return new BsonDocument
+            {
+                { "numIndexesBefore", before },
+                { "numIndexesAfter", names.Count },
+                { "createdCollectionAutomatically", created },
+                { "ok", 1.0 }
+            };
+        }
+
+        /// <summary>
+        /// Each statement replaces the first document its filter matches, keeping its _id; with
+        /// upsert and no match, the replacement is inserted with the filter's _id or a new one.
+        /// </summary>
+        private static BsonDocument Update(List<BsonDocument> documents, BsonArray updates)
+        {
+            int matched = 0, modified = 0;
+            var upserted = new BsonArray();
+            for (var i = 0; i < updates.Count; i++)
+            {
+                var update = updates[i].AsBsonDocument;
+                var replacement = update["u"].AsBsonDocument;
+                if (replacement.Names.Any(x => x.StartsWith("$")))
+                    return new BsonDocument { { "ok", 0.0 }, { "errmsg", "only replacement documents are served" }, { "code", 9 }, { "codeName", "FailedToParse" } };
+
+                var filter = update["q"].AsBsonDocument;
+                var index = documents.FindIndex(x => Matches(x, filter));
+                if (index >= 0)
+                {
+                    var document = new BsonDocument("_id", documents[index]["_id"]).Merge(replacement);
+                    matched++;
+                    if (!document.Equals(documents[index]))
+                        modified++;
+                    documents[index] = document;
+                }
+                else if (update.GetValue("upsert", false).ToBoolean())
+                {
+                    var id = replacement.GetValue("_id", filter.GetValue("_id", ObjectId.GenerateNewId()));
+                    documents.Add(new BsonDocument("_id", id).Merge(replacement));
+                    upserted.Add(new BsonDocument { { "index", i }, { "_id", id } });
+                }
+            }
+
+            var result = new BsonDocument { { "n", matched + upserted.Count }, { "nModified", modified } };
+            if (upserted.Count > 0)
+                result["upserted"] = upserted;
+            result["ok"] = 1.0;
+            return result;
+        }
+
+        private static bool Matches(BsonDocument document, BsonDocument filter)
+        {
+            return filter.All(x => document.TryGetValue(x.Name, out var value) && value.Equals(x.Value));
+        }
+    }
+}

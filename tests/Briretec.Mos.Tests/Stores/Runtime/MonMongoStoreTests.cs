@@ -1,0 +1,86 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Threading.Tasks;
+using Briretec.Mos.Client;
+using Briretec.Mos.Core.Interaction;
+using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Core.Scripts;
+using Briretec.Mos.Core.Stores;
+using Briretec.Mos.Core.TimeSeries;
+using Briretec.Mos.Core.Utils;
+using Briretec.Mos.Stores.Common;
+using Briretec.Mos.Stores.Mongo;
+using Briretec.Mos.Tests.Core;
+using Briretec.Mos.Tests.Devices.Runtime;
+using Briretec.Mos.Tests.Server;
+using MongoDB.Bson;
+using MongoDB.Driver;
+using MongoServer;
+using Xunit;
+
+namespace Briretec.Mos.Tests.Stores.Runtime
+{
+    /// <summary>
+    /// The MongoDB store of a started server against the stand-in MongoDB server of
+    /// stubs/MongoServer, run in this process on 127.0.0.1: a client sets up the store and a series
+    /// of an expression, and the series' documents are read back from the stand-in.
+    /// </summary>
+    [Collection(MonServerCollection.Name)]
+    public class MonMongoStoreTests
+    {
+        [Fact]
+        public async Task MongoStoreWritesTheSamplesOfAnExpression()
+        {
+            var port = MonDeviceRuntimeRun.FreeTcpPort();
+            using var stop = new CancellationTokenSource();
+            var running = new WireServer(new Commands()).RunAsync(new IPEndPoint(IPAddress.Loopback, port), stop.Token);
+            using var server = new MonServerFolder();
+            var client = new MonClient { Host = "127.0.0.1", Port = (ushort) server.Port, UserName = "admin", Password = "" };
+            try
+            {
+                server.Start();
+                client.Connect();
+                MonTestContext.Call(client.StoreManager, nameof(MonStoreManager.CreateStoreProvider), new MonTextId("Mongo"),
+                    MonReflectionUtils.GetShortQualifiedName(typeof(MonMongoStoreProvider)));
+                var store = (MonMongoStoreProvider) client.StoreManager.StoreProviders.Single();
+                MonTestContext.Set(store, nameof(MonMongoStoreProvider.Host), "127.0.0.1");
+                MonTestContext.Set(store, nameof(MonMongoStoreProvider.Port), port);
+                MonTestContext.Set(store, nameof(MonMongoStoreProvider.Database), "mos");
+                MonTestContext.Call(client.ScriptManager, nameof(MonScriptManager.CreateExpression), new MonTextId("E1"));
+                var expression = client.ScriptManager.Expressions.Single();
+                MonTestContext.Set(expression, nameof(MonExpression.Code), "return 42.5;");
+                MonTestContext.Call(expression, nameof(MonExpression.AddPeriodicTrigger), new MonTextId("Tick"), 200u);
+                MonTestContext.Call(client.TimeSeriesManager, nameof(MonTimeSeriesManager.CreateSeries), new MonTextId("S1"));
+                var series = client.TimeSeriesManager.TimeSeries.Single();
+                MonTestContext.Set(series, nameof(MonTimeSeries.DataSource), expression);
+                MonTestContext.Set(series, nameof(MonTimeSeries.StoreProvider), store);
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+
+                // The series' metadata document names it; its data documents hold the samples by
+                // second of their period.
+                var database = new MongoClient($"mongodb://127.0.0.1:{port}").GetDatabase("mos");
+                var deadline = DateTime.UtcNow.AddSeconds(30);
+                BsonDocument data = null;
+                while (data == null && DateTime.UtcNow < deadline)
+                {
+                    data = database.GetCollection<BsonDocument>("tsdata").Find(FilterDefinition<BsonDocument>.Empty).ToList()
+                        .FirstOrDefault(x => x["vsamples"].AsBsonArray.Contains(42.5));
+                    Thread.Sleep(200);
+                }
+                Assert.NotNull(data);
+                var meta = database.GetCollection<BsonDocument>("tsmeta").Find(new BsonDocument("_id", data["tsid"])).Single();
+                Assert.Equal("S1", meta["tspath"].AsString);
+                var slot = (int) (data["tlast"].ToUniversalTime() - data["tzero"].ToUniversalTime()).TotalSeconds;
+                Assert.Equal(42.5, data["vsamples"][slot].AsDouble);
+            }
+            finally
+            {
+                client.Dispose();
+                stop.Cancel();
+                await running;
+            }
+        }
+    }
+}
