@@ -96,7 +96,7 @@ namespace Briretec.Mos.Core.GroupActions
             {
                 try
                 {
-                    item.ExecutionQueueSize = preparedSettings.Settings.ExecutionQueueSize;
+                    SetProperty(item, nameof(item.ExecutionQueueSize), preparedSettings.Settings.ExecutionQueueSize);
                 }
                 catch
                 {

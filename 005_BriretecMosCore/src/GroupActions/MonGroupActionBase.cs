@@ -4,6 +4,7 @@ using System.Linq;
 using Briretec.Mos.Core.Errors;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
 
 namespace Briretec.Mos.Core.GroupActions
@@ -21,6 +22,15 @@ namespace Briretec.Mos.Core.GroupActions
     {
         public virtual void ModifyItem(TItem item, TPreparedSettings preparedSettings)
         {
+        }
+
+        /// <summary>
+        /// Sets a property as the replay of a property update does, so the change is recorded in
+        /// the open transaction; nothing weaves the setters.
+        /// </summary>
+        protected static void SetProperty(IMonTrackingObject subject, string propertyName, object value)
+        {
+            new MonPropertyCallerInfo(propertyName, value, propertyName).Call(subject);
         }
 
         /// <summary>
@@ -48,7 +58,7 @@ namespace Briretec.Mos.Core.GroupActions
             if (!settings.Settings.ApplyToSubgroups)
             {
                 // Without subgroups, every node but the target itself is excluded from the walk.
-                excludePredicate = (TNode n) => ReferenceEquals(target, n);
+                excludePredicate = (TNode n) => !ReferenceEquals(target, n);
             }
 
             MonTreeUtils.DepthFirstAction(

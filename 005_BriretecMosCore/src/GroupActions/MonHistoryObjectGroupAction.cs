@@ -23,7 +23,7 @@ namespace Briretec.Mos.Core.GroupActions
             {
                 try
                 {
-                    item.HistoryAccessRights = preparedSettings.Settings.HistoryAccessRights;
+                    SetProperty(item, nameof(item.HistoryAccessRights), preparedSettings.Settings.HistoryAccessRights);
                 }
                 catch
                 {

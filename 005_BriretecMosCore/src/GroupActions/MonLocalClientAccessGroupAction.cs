@@ -50,11 +50,11 @@ namespace Briretec.Mos.Core.GroupActions
                             MonLocalClientAccessInfo? info = item.Collection?.GetItemById(MonStampId.CreateFrom(role));
                             if (info == null)
                             {
-                                item.CreatePermission(role).Permissions = prototype.Permissions;
+                                SetProperty(item.CreatePermission(role), nameof(MonLocalClientAccessInfo.Permissions), prototype.Permissions);
                             }
                             else
                             {
-                                info.Permissions = prototype.Permissions;
+                                SetProperty(info, nameof(MonLocalClientAccessInfo.Permissions), prototype.Permissions);
                             }
                         }
                     }

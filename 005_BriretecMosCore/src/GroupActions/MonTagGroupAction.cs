@@ -17,7 +17,7 @@ namespace Briretec.Mos.Core.GroupActions
                 try
                 {
                     // The device was resolved once in Prepare; if no path was given it stays null.
-                    tag.Device = preparedSettings.Device;
+                    SetProperty(tag, nameof(tag.Device), preparedSettings.Device);
                 }
                 catch
                 {
@@ -29,7 +29,7 @@ namespace Briretec.Mos.Core.GroupActions
             {
                 try
                 {
-                    tag.UpdateRate = preparedSettings.Settings.UpdateRate;
+                    SetProperty(tag, nameof(tag.UpdateRate), preparedSettings.Settings.UpdateRate);
                 }
                 catch
                 {
@@ -41,7 +41,7 @@ namespace Briretec.Mos.Core.GroupActions
             {
                 try
                 {
-                    tag.AccessRights = preparedSettings.Settings.AccessRights;
+                    SetProperty(tag, nameof(tag.AccessRights), preparedSettings.Settings.AccessRights);
                 }
                 catch
                 {
@@ -73,7 +73,7 @@ namespace Briretec.Mos.Core.GroupActions
             {
                 try
                 {
-                    tag.ChangeTrigger = preparedSettings.Settings.ChangeTrigger;
+                    SetProperty(tag, nameof(tag.ChangeTrigger), preparedSettings.Settings.ChangeTrigger);
                 }
                 catch
                 {

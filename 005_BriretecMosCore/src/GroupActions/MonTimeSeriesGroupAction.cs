@@ -25,7 +25,7 @@ namespace Briretec.Mos.Core.GroupActions {
                         ?.GetPrototype(MonPrototypeSettings.Deep) as IMonStoreAddressPrototype;
                     // StoreProvider may be null if the path was empty or no identical object was
                     // found; it is still assigned.
-                    series.StoreProvider = preparedSettings.StoreProvider;
+                    SetProperty(series, nameof(series.StoreProvider), preparedSettings.StoreProvider);
 
                     // The address is reset only when asked and no prototype could be taken from
                     // the old address.
@@ -37,42 +37,42 @@ namespace Briretec.Mos.Core.GroupActions {
 
             if (preparedSettings.Settings.ModifyDeadband) {
                 try {
-                    series.Deadband = preparedSettings.Settings.Deadband;
+                    SetProperty(series, nameof(series.Deadband), preparedSettings.Settings.Deadband);
                 }
                 catch { }
             }
 
             if (preparedSettings.Settings.ModifyDeadbandMode) {
                 try {
-                    series.DeadbandMode = preparedSettings.Settings.DeadbandMode;
+                    SetProperty(series, nameof(series.DeadbandMode), preparedSettings.Settings.DeadbandMode);
                 }
                 catch { }
             }
 
             if (preparedSettings.Settings.ModifySamplingMode) {
                 try {
-                    series.SamplingMode = preparedSettings.Settings.SamplingMode;
+                    SetProperty(series, nameof(series.SamplingMode), preparedSettings.Settings.SamplingMode);
                 }
                 catch { }
             }
 
             if (preparedSettings.Settings.ModifyRepeatLastSample) {
                 try {
-                    series.RepeatLastSample = preparedSettings.Settings.RepeatLastSample;
+                    SetProperty(series, nameof(series.RepeatLastSample), preparedSettings.Settings.RepeatLastSample);
                 }
                 catch { }
             }
 
             if (preparedSettings.Settings.ModifyRepeatLastSampleFactor) {
                 try {
-                    series.RepeatLastSampleFactor = preparedSettings.Settings.RepeatLastSampleFactor;
+                    SetProperty(series, nameof(series.RepeatLastSampleFactor), preparedSettings.Settings.RepeatLastSampleFactor);
                 }
                 catch { }
             }
 
             if (preparedSettings.Settings.ModifySamplingDeltaFactor) {
                 try {
-                    series.SamplingDeltaFactor = preparedSettings.Settings.SamplingDeltaFactor;
+                    SetProperty(series, nameof(series.SamplingDeltaFactor), preparedSettings.Settings.SamplingDeltaFactor);
                 }
                 catch { }
             }

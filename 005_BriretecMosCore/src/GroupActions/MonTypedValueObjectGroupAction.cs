@@ -22,7 +22,7 @@ namespace Briretec.Mos.Core.GroupActions
             {
                 try
                 {
-                    item.DataType = preparedSettings.Settings.DataType;
+                    SetProperty(item, nameof(item.DataType), preparedSettings.Settings.DataType);
                 }
                 catch
                 {
@@ -32,7 +32,7 @@ namespace Briretec.Mos.Core.GroupActions
 
             if (preparedSettings.Settings.ModifyIsStrict)
             {
-                item.IsStrict = preparedSettings.Settings.IsStrict;
+                SetProperty(item, nameof(item.IsStrict), preparedSettings.Settings.IsStrict);
             }
         }
     }

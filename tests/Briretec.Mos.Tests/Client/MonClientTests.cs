@@ -1,11 +1,16 @@
 using System;
 using System.Linq;
+using System.Threading;
 using Briretec.Mos.Client;
 using Briretec.Mos.Core;
+using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Errors;
+using Briretec.Mos.Core.GroupActions;
 using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Core.Scripts;
 using Briretec.Mos.Core.Tags;
+using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Server;
 using Xunit;
@@ -116,6 +121,70 @@ namespace Briretec.Mos.Tests.Client
             finally
             {
                 first.Dispose();
+                second.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// A tag group action over the subgroups and an expression group action on the expressions
+        /// of the script manager alone reach the server: a second client loads what they changed,
+        /// and the runtime runs the expression by its added trigger with its added module.
+        /// </summary>
+        [Fact]
+        public void GroupActionsAreSavedAndRun()
+        {
+            var first = CreateClient("");
+            try
+            {
+                first.Connect();
+                MonTestContext.Call(first.TagManager, nameof(MonTagManager.CreateGroup), new MonTextId("Hall"));
+                MonTestContext.Call(first.TagManager.Groups.Single(), nameof(MonTagGroup.CreateTag), new MonTextId("Boiler"));
+                MonTestContext.Call(first.ScriptManager, nameof(MonScriptManager.CreateModule), new MonTextId("Lib"));
+                MonTestContext.Set(first.ScriptManager.Modules.Single(), nameof(MonModule.Code), "function twice(x) { return x * 2; }");
+                MonTestContext.Call(first.ScriptManager, nameof(MonScriptManager.CreateExpression), new MonTextId("Answer"));
+                MonTestContext.Set(first.ScriptManager.Expressions.Single(), nameof(MonExpression.DataType), MonDataType.Double);
+                MonTestContext.Set(first.ScriptManager.Expressions.Single(), nameof(MonExpression.Code), "return twice(21);");
+                // Saved first, so the group actions change objects the server already has.
+                first.Synchronize();
+
+                var tagAction = new MonTagGroupActionSettings { ModifyUpdateRate = true, UpdateRate = 3000, ApplyToSubgroups = true };
+                MonTestContext.Call(first.TagManager, "PerformActionPrivate", tagAction,
+                    first.TagManager.GetHierarchyConcurrencyChecks<MonTextId, IMonTagGroup, MonTextId, MonTag>(true));
+                var expressionAction = new MonExpressionGroupActionSettings
+                {
+                    ModifyTriggers = true,
+                    Triggers = new IMonGroupActionExpressionTrigger[] { new MonGroupActionPeriodicTrigger { ID = new MonTextId("Tick"), Interval = 100 } },
+                    ModifyModules = true,
+                    ModuleIds = new[] { new MonTextId("Lib") }
+                };
+                MonTestContext.Call(first.ScriptManager, "PerformActionPrivate", expressionAction,
+                    first.ScriptManager.GetHierarchyConcurrencyChecks<MonTextId, IMonExpressionGroup, MonTextId, MonExpression>(false));
+
+                Assert.Equal(MonUpdateDataResult.Ok, first.Synchronize().Result);
+            }
+            finally
+            {
+                first.Dispose();
+            }
+
+            var second = CreateClient("");
+            try
+            {
+                second.Connect();
+                Assert.Equal(3000u, second.TagManager.Groups.Single().Tags.Single().UpdateRate);
+                var expression = second.ScriptManager.Expressions.Single();
+                Assert.Equal("Tick", Assert.Single(expression.Triggers).ID.ToString());
+                Assert.Equal("Lib", Assert.Single(expression.Modules).Module.ID.ToString());
+
+                var connection = new MonConnectionData { Host = "127.0.0.1", Port = (ushort)_server.Port, Username = "admin", Password = "" };
+                var request = new MonReadValueRequest(new[] { expression.GetObjectWeakPath() });
+                object value = null;
+                for (var deadline = DateTime.UtcNow.AddSeconds(10); !Equals(value, 42.0) && DateTime.UtcNow < deadline; Thread.Sleep(100))
+                    value = MonServerProxy.ReadValue(request, connection, second.ClientVersion, second.SocketHandler).Values.Single().ActualValue;
+                Assert.Equal(42.0, value);
+            }
+            finally
+            {
                 second.Dispose();
             }
         }
