@@ -2,10 +2,13 @@ using System;
 using System.Linq;
 using Briretec.Mos.Client;
 using Briretec.Mos.Core;
+using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Errors;
 using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Tags;
+using Briretec.Mos.Core.Utils;
+using Briretec.Mos.Devices.IEC60870.CS104;
 using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Server;
 using Xunit;
@@ -117,6 +120,48 @@ namespace Briretec.Mos.Tests.Client
             {
                 first.Dispose();
                 second.Dispose();
+            }
+        }
+
+        [Fact]
+        public void SubDeviceCreatedByAClientIsLoadedByASecondClientAndAfterARestart()
+        {
+            var first = CreateClient("");
+            try
+            {
+                first.Connect();
+                MonTestContext.Call(first.DeviceManager, nameof(MonDeviceManager.CreateDevice), new MonTextId("RTU"), MonReflectionUtils.GetShortQualifiedName(typeof(MonIEC104PrimaryDevice)));
+                var rtu = first.DeviceManager.Devices.Single();
+                MonTestContext.Call(rtu, nameof(MonIEC104PrimaryDevice.CreateSubDevice), new MonTextId("Station2"), MonReflectionUtils.GetShortQualifiedName(typeof(MonIEC104SubDevice)));
+                MonTestContext.Call(first.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("Breaker"));
+                MonTestContext.Set(first.TagManager.Tags.Single(), nameof(MonTag.Device), rtu.SubDevices.Single());
+
+                Assert.Equal(MonUpdateDataResult.Ok, first.Synchronize().Result);
+            }
+            finally
+            {
+                first.Dispose();
+            }
+
+            foreach (var restart in new[] { false, true })
+            {
+                if (restart)
+                {
+                    _server.Stop();
+                    _server.Start();
+                }
+                var second = CreateClient("");
+                try
+                {
+                    second.Connect();
+                    var subDevice = Assert.IsType<MonIEC104SubDevice>(Assert.Single(Assert.Single(second.DeviceManager.Devices).SubDevices));
+                    Assert.Equal("Station2", subDevice.ID.ToString());
+                    Assert.Same(subDevice, Assert.Single(second.TagManager.Tags).Device);
+                }
+                finally
+                {
+                    second.Dispose();
+                }
             }
         }
 

@@ -19,6 +19,8 @@ using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
+using Briretec.Mos.Devices;
+using Briretec.Mos.Stores;
 using Newtonsoft.Json.Linq;
 
 namespace Briretec.Mos.Tests.Core
@@ -46,7 +48,7 @@ namespace Briretec.Mos.Tests.Core
         [ModuleInitializer]
         internal static void InitializeBinder()
         {
-            MonJsonTypeBinder.CreateOrNothing();
+            MonJsonTypeBinder.CreateOrNothing(MonDevicesJsonBinderHelper.TypeMapping, MonStoresJsonBinderHelper.TypeMapping);
         }
 
         private MonTestContext(Guid uid, Guid serverUid)
@@ -76,8 +78,11 @@ namespace Briretec.Mos.Tests.Core
         /// </summary>
         public static void Call(IMonSummaryTrackingObject target, string method, params object[] arguments)
         {
-            var info = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-                .Single(m => m.Name == method && m.GetParameters().Length == arguments.Length && m.GetCustomAttribute<MonCallerAccessAttribute>() != null);
+            // The method may be a private one of a base class, which only that class's own methods hold.
+            MethodInfo info = null;
+            for (var type = target.GetType(); info == null; type = type.BaseType)
+                info = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+                    .SingleOrDefault(m => m.Name == method && m.GetParameters().Length == arguments.Length && m.GetCustomAttribute<MonCallerAccessAttribute>() != null);
             var callerInfo = new MonMethodCallerInfo(MonMethodSignature.Generate(info), arguments, method);
             MonMosUtils.ExecuteTransaction(target.Context, new MonTransactionDescriptor(target, callerInfo), null);
         }
