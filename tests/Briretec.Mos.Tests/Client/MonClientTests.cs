@@ -2,11 +2,16 @@ using System;
 using System.Linq;
 using Briretec.Mos.Client;
 using Briretec.Mos.Core;
+using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.Errors;
 using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Tags;
+using Briretec.Mos.Core.Transactions;
+using Briretec.Mos.Devices.Modbus;
+using Briretec.Mos.Devices.Modbus.Addresses;
 using Briretec.Mos.Tests.Core;
+using Briretec.Mos.Tests.Devices.Runtime;
 using Briretec.Mos.Tests.Server;
 using Xunit;
 
@@ -120,9 +125,49 @@ namespace Briretec.Mos.Tests.Client
             }
         }
 
+        [Fact]
+        public void ATagOfAModbusDeviceIsReadAndWrittenAndKeptWithItsChangelog()
+        {
+            var port = MonDeviceRuntimeRun.FreeTcpPort();
+            // 400001 is holding register 1.
+            var slave = MonModbusTcpDriverTests.StartSlave(port, "7", "11");
+            var first = CreateClient("");
+            var second = CreateClient("");
+            try
+            {
+                first.Connect();
+                var before = MonClientSteps.CreateProxy(first, _server).GetData().LastRecordId;
+                var device = MonClientSteps.CreateDevice<MonModbusTcpDevice>(first, "PLC");
+                MonTestContext.Set(device, nameof(MonModbusTcpDevice.Port), port);
+                MonTestContext.Set(device, nameof(MonModbusTcpDevice.UseBigEndianByteOrder), true);
+                var tag = MonClientSteps.CreateTag(first, "Level", device, new MonModbusDataAddressParser().Parse("400001", MonPrototypeSettings.Lite));
+
+                Assert.Equal(MonUpdateDataResult.Ok, first.Synchronize().Result);
+                Assert.Equal(11L, Convert.ToInt64(MonClientSteps.WaitForValue(first, _server, tag, v => v.Status.IsGood()).ActualValue));
+                Assert.True(MonClientSteps.WriteValue(first, _server, tag, (ushort)33).Status.IsGood());
+                MonClientSteps.WaitForValue(first, _server, tag, v => v.Status.IsGood() && Convert.ToInt64(v.ActualValue) == 33);
+
+                _server.Stop();
+                Assert.DoesNotContain("Failed to save changelog", _server.ServerOutput);
+                _server.Start();
+                second.Connect();
+                var address = Assert.IsType<MonHoldingRegister>(Assert.Single(second.TagManager.Tags).DataAddress);
+                Assert.Equal("400001@WORD", address.GetKnownPrototype(MonPrototypeSettings.Lite).ToString());
+                var changes = MonClientSteps.CreateProxy(second, _server).GetChangeLog(
+                    new MonGetChangeLogActionRequest(before, second.GetUid(), MonChangeLogRequestMode.Full, null)).ChangeLog;
+                Assert.Contains(changes, x => x.CallerInfo is MonMethodCallerInfo m && m.MethodAlias == "SetDataAddressPrivate" && m.Parameters.Single() is IMonDataAddressPrototype);
+            }
+            finally
+            {
+                first.Dispose();
+                second.Dispose();
+                MonDeviceRuntimeRun.Stop(slave);
+            }
+        }
+
         private MonClient CreateClient(string password)
         {
-            return new MonClient { Host = "127.0.0.1", Port = (ushort)_server.Port, UserName = "admin", Password = password };
+            return MonClientSteps.CreateClient(_server, password);
         }
     }
 }

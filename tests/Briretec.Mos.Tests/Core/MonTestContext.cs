@@ -19,6 +19,8 @@ using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
+using Briretec.Mos.Devices;
+using Briretec.Mos.Stores;
 using Newtonsoft.Json.Linq;
 
 namespace Briretec.Mos.Tests.Core
@@ -46,7 +48,7 @@ namespace Briretec.Mos.Tests.Core
         [ModuleInitializer]
         internal static void InitializeBinder()
         {
-            MonJsonTypeBinder.CreateOrNothing();
+            MonJsonTypeBinder.CreateOrNothing(MonDevicesJsonBinderHelper.TypeMapping, MonStoresJsonBinderHelper.TypeMapping);
         }
 
         private MonTestContext(Guid uid, Guid serverUid)
@@ -77,7 +79,8 @@ namespace Briretec.Mos.Tests.Core
         public static void Call(IMonSummaryTrackingObject target, string method, params object[] arguments)
         {
             var info = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-                .Single(m => m.Name == method && m.GetParameters().Length == arguments.Length && m.GetCustomAttribute<MonCallerAccessAttribute>() != null);
+                .Single(m => m.Name == method && m.GetParameters().Length == arguments.Length && m.GetCustomAttribute<MonCallerAccessAttribute>() != null
+                    && m.GetParameters().Zip(arguments, (p, a) => a == null || p.ParameterType.IsInstanceOfType(a)).All(x => x));
             var callerInfo = new MonMethodCallerInfo(MonMethodSignature.Generate(info), arguments, method);
             MonMosUtils.ExecuteTransaction(target.Context, new MonTransactionDescriptor(target, callerInfo), null);
         }

@@ -198,7 +198,7 @@ namespace Briretec.Mos.Tests.Server
             }
         }
 
-        private string ServerOutput
+        public string ServerOutput
         {
             get
             {

@@ -27,6 +27,15 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
 
 
     /// <summary>
+    /// A whole Word register at address zero, as a new prototype has it; SetDataAddress&lt;T&gt;()
+    /// creates the register this way.
+    /// </summary>
+    internal MonHoldingRegister(IMonContext context, MonInstanceOptions options)
+      : base(context, MonDataType.Word, options) {
+    }//----------------------------------------------------------------------------------------------- Constructor
+
+
+    /// <summary>
     /// Builds the register from a stamp, leaving the address fields as the base constructor sets
     /// them.
     /// </summary>

@@ -36,6 +36,15 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
 		}
 
 		/// <summary>
+		/// A whole Word register at address zero, as a new prototype has it; SetDataAddress&lt;T&gt;()
+		/// creates the register this way.
+		/// </summary>
+		internal MonInternalRegister(IMonContext context, MonInstanceOptions options)
+			: base(context, MonDataType.Word, options)
+		{
+		}
+
+		/// <summary>
 		/// Restores the object from a stamp. Address fields are not set by this constructor.
 		/// </summary>
 		private MonInternalRegister(MonObjectStamp stamp, MonDataType dataType)

@@ -1,4 +1,5 @@
-using System.IO;
+using System.Diagnostics;
+using System.Linq;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Devices.Modbus;
@@ -27,6 +28,16 @@ store = ModbusSlaveContext(hr=ModbusSequentialDataBlock(0, values + [0] * 100), 
 asyncio.run(StartAsyncTcpServer(context=ModbusServerContext(slaves=store, single=True), address=('127.0.0.1', int(sys.argv[1]))))
 ";
 
+        /// <summary>
+        /// Starts the pymodbus server of <see cref="Server"/>; stop it with MonDeviceRuntimeRun.Stop.
+        /// </summary>
+        internal static Process StartSlave(int port, params string[] values)
+        {
+            var server = MonDeviceRuntimeRun.StartProgram(Python, new[] { "-c", Server, port.ToString() }.Concat(values).ToArray());
+            Assert.True(server != null, "Debian's python3-pymodbus is not installed (apt-get install python3-pymodbus).");
+            return server;
+        }
+
         [Fact]
         public void AWrittenByteKeepsTheOtherHalfOfItsRegister()
         {
@@ -42,10 +53,7 @@ asyncio.run(StartAsyncTcpServer(context=ModbusServerContext(slaves=store, single
         private static void RunAgainstSlave(System.Action<MonDeviceRuntimeRun> test, params string[] addresses)
         {
             var port = MonDeviceRuntimeRun.FreeTcpPort();
-            var script = Path.Combine(Path.GetTempPath(), $"mos-modbus-{port}.py");
-            File.WriteAllText(script, Server);
-            var server = MonDeviceRuntimeRun.StartProgram(Python, script, port.ToString(), "11", "22", "4321");
-            Assert.True(server != null, "Debian's python3-pymodbus is not installed (apt-get install python3-pymodbus).");
+            var server = StartSlave(port, "11", "22", "4321");
             try
             {
                 var parser = new MonModbusDataAddressParser();
@@ -67,7 +75,6 @@ asyncio.run(StartAsyncTcpServer(context=ModbusServerContext(slaves=store, single
             finally
             {
                 MonDeviceRuntimeRun.Stop(server);
-                File.Delete(script);
             }
         }
     }

@@ -1,0 +1,84 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using Briretec.Mos.Client;
+using Briretec.Mos.Core.DataAddress;
+using Briretec.Mos.Core.Devices;
+using Briretec.Mos.Core.Interaction;
+using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Core.Tags;
+using Briretec.Mos.Core.Utils;
+using Briretec.Mos.Tests.Core;
+using Briretec.Mos.Tests.Server;
+
+namespace Briretec.Mos.Tests.Client
+{
+    /// <summary>
+    /// What a caller of the client library does against a server started on a MonServerFolder:
+    /// connect as the administrator, record changes as transactions of the client's context, and
+    /// read and write values through the API.
+    /// </summary>
+    internal static class MonClientSteps
+    {
+        public static MonConnectionData ConnectionData(MonServerFolder server, string password = "")
+        {
+            return new MonConnectionData { Host = "127.0.0.1", Port = (ushort)server.Port, Username = "admin", Password = password };
+        }
+
+        public static MonClient CreateClient(MonServerFolder server, string password = "")
+        {
+            var client = new MonClient();
+            ConnectionData(server, password).FillClient(client);
+            return client;
+        }
+
+        public static MonServerProxy CreateProxy(MonClient client, MonServerFolder server)
+        {
+            return new MonServerProxy(ConnectionData(server), client.ClientVersion, client.SocketHandler);
+        }
+
+        public static T CreateDevice<T>(MonClient client, string id) where T : IMonPrimaryDevice
+        {
+            MonTestContext.Call(client.DeviceManager, "CreateDevice", new MonTextId(id), MonReflectionUtils.GetShortQualifiedName(typeof(T)));
+            return (T)client.DeviceManager.Devices.Single(x => x.ID.ToString() == id);
+        }
+
+        /// <summary>
+        /// A tag of the device with the address of the given prototype.
+        /// </summary>
+        public static MonTag CreateTag(MonClient client, string id, IMonDeviceBase device, IMonDataAddressPrototype address)
+        {
+            MonTestContext.Call(client.TagManager, nameof(MonTagManager.CreateTag), new MonTextId(id));
+            var tag = client.TagManager.Tags.Single(x => x.ID.ToString() == id);
+            MonTestContext.Set(tag, nameof(MonTag.Device), device);
+            MonTestContext.Call(tag, "SetDataAddressPrivate", address);
+            return tag;
+        }
+
+        /// <summary>
+        /// The first value that readvalue gives for the tag and that meets the condition.
+        /// </summary>
+        public static MonReadValueResult WaitForValue(MonClient client, MonServerFolder server, MonTag tag, Func<MonReadValueResult, bool> condition)
+        {
+            var watch = Stopwatch.StartNew();
+            MonReadValueResult value;
+            do
+            {
+                value = MonServerProxy.ReadValue(new MonReadValueRequest(new[] { tag.GetObjectWeakPath() }), ConnectionData(server),
+                    client.ClientVersion, client.SocketHandler).Values.Single();
+                if (condition(value))
+                    return value;
+                Thread.Sleep(100);
+            } while (watch.Elapsed < TimeSpan.FromSeconds(20));
+
+            throw new TimeoutException($"Not in time: {value.Status?.Meaning} {value.ActualValue}");
+        }
+
+        public static MonWriteValueResult WriteValue(MonClient client, MonServerFolder server, MonTag tag, object value)
+        {
+            return MonServerProxy.WriteValue(new MonWriteValueRequest(tag.GetObjectWeakPath(), value), ConnectionData(server),
+                client.ClientVersion, client.SocketHandler).Results.Single();
+        }
+    }
+}
