@@ -82,7 +82,8 @@ namespace Briretec.Mos.Tests.Core
             MethodInfo info = null;
             for (var type = target.GetType(); info == null; type = type.BaseType)
                 info = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly)
-                    .SingleOrDefault(m => m.Name == method && m.GetParameters().Length == arguments.Length && m.GetCustomAttribute<MonCallerAccessAttribute>() != null);
+                    .SingleOrDefault(m => m.Name == method && m.GetParameters().Length == arguments.Length && m.GetCustomAttribute<MonCallerAccessAttribute>() != null
+                        && m.GetParameters().Zip(arguments, (p, a) => a == null || p.ParameterType.IsInstanceOfType(a)).All(x => x));
             var callerInfo = new MonMethodCallerInfo(MonMethodSignature.Generate(info), arguments, method);
             MonMosUtils.ExecuteTransaction(target.Context, new MonTransactionDescriptor(target, callerInfo), null);
         }
