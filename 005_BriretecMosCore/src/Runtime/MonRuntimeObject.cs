@@ -70,7 +70,8 @@ namespace Briretec.Mos.Core.Runtime
 
             switch (e.Next.State)
             {
-                case MonObjectState.Modified:
+                // A commit of changes to an object that stays in the tree ends in Unchanged.
+                case MonObjectState.Unchanged:
                 {
                     _mustUpdate = true;
                     break;

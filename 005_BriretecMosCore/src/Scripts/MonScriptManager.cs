@@ -1020,7 +1020,7 @@ namespace Briretec.Mos.Core.Scripts
 
         /// <inheritdoc />
         [MonCallerAccess]
-        [MonPermission(MonTimeSeriesPermissions.CreateTimeSeries | MonTimeSeriesPermissions.UpdateTimeSeries)]
+        [MonPermission(MonScriptPermissions.CreateExpression | MonScriptPermissions.UpdateExpression)]
         [DisplayName("Import csv")]
         public void ImportCsv(string text)
         {

@@ -18,24 +18,12 @@ namespace Briretec.Mos.Tests.Client
     /// reach the server with updatedata.
     /// </summary>
     [Collection(MonServerCollection.Name)]
-    public class MonClientTests : IDisposable
+    public class MonClientTests : MonClientServerTests
     {
-        private readonly MonServerFolder _server = new MonServerFolder();
-
-        public MonClientTests()
-        {
-            _server.Start();
-        }
-
-        public void Dispose()
-        {
-            _server.Dispose();
-        }
-
         [Fact]
         public void ConnectingLoadsTheServerData()
         {
-            var client = CreateClient("");
+            var client = CreateClient("admin", "");
             try
             {
                 client.Connect();
@@ -54,7 +42,7 @@ namespace Briretec.Mos.Tests.Client
         [Fact]
         public void WrongPasswordIsRefused()
         {
-            var client = CreateClient("wrong");
+            var client = CreateClient("admin", "wrong");
             try
             {
                 var error = Assert.Throws<MonMajorErrorException>(() => client.Connect());
@@ -72,8 +60,8 @@ namespace Briretec.Mos.Tests.Client
         [Fact]
         public void ChangeSentWithUpdateDataIsLoadedByASecondClient()
         {
-            var first = CreateClient("");
-            var second = CreateClient("");
+            var first = CreateClient("admin", "");
+            var second = CreateClient("admin", "");
             try
             {
                 first.Connect();
@@ -99,8 +87,8 @@ namespace Briretec.Mos.Tests.Client
         [Fact]
         public void SynchronizeBringsInTheChangesOfAnotherClient()
         {
-            var first = CreateClient("");
-            var second = CreateClient("");
+            var first = CreateClient("admin", "");
+            var second = CreateClient("admin", "");
             try
             {
                 first.Connect();
@@ -118,11 +106,6 @@ namespace Briretec.Mos.Tests.Client
                 first.Dispose();
                 second.Dispose();
             }
-        }
-
-        private MonClient CreateClient(string password)
-        {
-            return new MonClient { Host = "127.0.0.1", Port = (ushort)_server.Port, UserName = "admin", Password = password };
         }
     }
 }

@@ -1,0 +1,145 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using Briretec.Mos.Client;
+using Briretec.Mos.Core.DataTypes;
+using Briretec.Mos.Core.Interaction;
+using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Core.Permissions;
+using Briretec.Mos.Core.Scripts;
+using Briretec.Mos.Core.Security;
+using Briretec.Mos.Core.Tags;
+using Briretec.Mos.Core.Utils;
+using Briretec.Mos.Tests.Core;
+using Briretec.Mos.Tests.Server;
+using Xunit;
+
+namespace Briretec.Mos.Tests.Client
+{
+    /// <summary>
+    /// Expressions and modules made by a client and run by a started server: the values come back
+    /// through the API's readvalue.
+    /// </summary>
+    [Collection(MonServerCollection.Name)]
+    public class MonScriptClientTests : MonClientServerTests
+    {
+        [Fact]
+        public void AChangedModuleReachesTheExpressionThatLinksIt()
+        {
+            var client = Connect("admin");
+            try
+            {
+                MonTestContext.Call(client.ScriptManager, nameof(MonScriptManager.CreateModule), new MonTextId("M1"));
+                var module = client.ScriptManager.Modules.Single();
+                MonTestContext.Set(module, nameof(MonModule.Code), "function triple(x){return 3*x}");
+                var expression = CreateExpression(client, MonDataType.Double, "return triple(2);");
+                MonTestContext.Call(expression, "Include", new[] { module.ID }, new[] { module.Stamp });
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+                WaitForValue(client, expression, 6.0);
+
+                MonTestContext.Set(module, nameof(MonModule.Code), "function triple(x){return 30*x}");
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+
+                WaitForValue(client, expression, 60.0);
+            }
+            finally
+            {
+                client.Dispose();
+            }
+        }
+
+        [Fact]
+        public void AScriptReadsAPropertyOfATag()
+        {
+            var client = Connect("admin");
+            try
+            {
+                MonTestContext.Call(client.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("A"));
+                MonTestContext.Set(client.TagManager.Tags.Single(), nameof(MonTag.DataType), MonDataType.Double);
+                var expression = CreateExpression(client, MonDataType.String, "return MosUtils.getTagProperty('A','DataType');");
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+
+                WaitForValue(client, expression, "DOUBLE");
+            }
+            finally
+            {
+                client.Dispose();
+            }
+        }
+
+        [Fact]
+        public void AUserWithTheExpressionRightsImportsExpressionsFromCsv()
+        {
+            var admin = Connect("admin");
+            try
+            {
+                MonTestContext.Call(admin.SecurityManager, nameof(MonSecurityManager.CreateRole), new MonTextId("Scripter"));
+                var role = admin.SecurityManager.Roles.Single(x => x.ID.Text == "Scripter");
+                MonTestContext.Set(role, nameof(MonRole.GeneralPermissions), MonGeneralPermissions.ConnectOrSync);
+                MonTestContext.Set(role, nameof(MonRole.ScriptPermissions), MonScriptPermissions.CreateExpression | MonScriptPermissions.UpdateExpression);
+                MonTestContext.Call(admin.SecurityManager, nameof(MonSecurityManager.CreateUser), new MonTextId("scripter"));
+                var user = admin.SecurityManager.Users.Single(x => x.ID.Text == "scripter");
+                MonTestContext.Call(user, "GrantRoles", new[] { role.ID }, new[] { role.Stamp });
+                Assert.Equal(MonUpdateDataResult.Ok, admin.Synchronize().Result);
+            }
+            finally
+            {
+                admin.Dispose();
+            }
+
+            var scripter = Connect("scripter");
+            try
+            {
+                MonTestContext.Call(scripter.ScriptManager, nameof(MonScriptManager.ImportCsv),
+                    "Expression Group,Expression,Triggers,Modules,DataType,Code,Comment\r\n,E1,pt=tick:100,,DOUBLE,return 7;,\r\n");
+                Assert.Equal(MonUpdateDataResult.Ok, scripter.Synchronize().Result);
+
+                Assert.Equal("return 7;", Assert.Single(scripter.ScriptManager.Expressions).Code);
+            }
+            finally
+            {
+                scripter.Dispose();
+            }
+        }
+
+        private MonClient Connect(string user)
+        {
+            var client = CreateClient(user, "");
+            client.Connect();
+            return client;
+        }
+
+        /// <summary>
+        /// An expression E1 with the given code, run every 100 ms.
+        /// </summary>
+        private static MonExpression CreateExpression(MonClient client, MonDataType dataType, string code)
+        {
+            MonTestContext.Call(client.ScriptManager, nameof(MonScriptManager.CreateExpression), new MonTextId("E1"));
+            var expression = client.ScriptManager.Expressions.Single();
+            MonTestContext.Set(expression, nameof(MonExpression.DataType), dataType);
+            MonTestContext.Set(expression, nameof(MonExpression.Code), code);
+            MonTestContext.Call(expression, nameof(MonExpression.AddPeriodicTrigger), new MonTextId("tick"), 100u);
+            return expression;
+        }
+
+        /// <summary>
+        /// Reads the value of the object from the server until it is the expected one.
+        /// </summary>
+        private static void WaitForValue(MonClient client, IMonTrackingObject target, object expected)
+        {
+            var connection = new MonConnectionData { Host = client.Host, Port = client.Port, Username = client.UserName, Password = client.Password };
+            var request = new MonReadValueRequest(new[] { target.GetObjectWeakPath() });
+            var watch = Stopwatch.StartNew();
+            MonReadValueResult value;
+            do
+            {
+                Thread.Sleep(100);
+                value = MonServerProxy.ReadValue(request, connection, client.ClientVersion, client.SocketHandler).Values.Single();
+            }
+            while (!Equals(expected, value.ActualValue) && watch.Elapsed < TimeSpan.FromSeconds(10));
+
+            Assert.Equal(expected, value.ActualValue);
+        }
+    }
+}
