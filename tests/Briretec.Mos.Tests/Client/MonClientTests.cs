@@ -31,20 +31,8 @@ namespace Briretec.Mos.Tests.Client
     /// reach the server with updatedata.
     /// </summary>
     [Collection(MonServerCollection.Name)]
-    public class MonClientTests : IDisposable
+    public class MonClientTests : MonClientServerTests
     {
-        private readonly MonServerFolder _server = new MonServerFolder();
-
-        public MonClientTests()
-        {
-            _server.Start();
-        }
-
-        public void Dispose()
-        {
-            _server.Dispose();
-        }
-
         [Fact]
         public void ConnectingLoadsTheServerData()
         {
@@ -145,7 +133,7 @@ namespace Briretec.Mos.Tests.Client
 
                 Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
 
-                var connection = new MonConnectionData { Host = client.Host, Port = client.Port, Username = client.UserName, Password = client.Password };
+                var connection = MonClientSteps.ConnectionData(Server);
                 var status = MonServerProxy.GetStatus(connection, client.ClientVersion, client.SocketHandler);
                 Assert.EndsWith(":" + port, status.UaTcpUrl);
                 Assert.True(status.UaTcpIsRunning);
@@ -207,7 +195,7 @@ namespace Briretec.Mos.Tests.Client
                 Assert.Equal("Tick", Assert.Single(expression.Triggers).ID.ToString());
                 Assert.Equal("Lib", Assert.Single(expression.Modules).Module.ID.ToString());
 
-                var connection = new MonConnectionData { Host = "127.0.0.1", Port = (ushort)_server.Port, Username = "admin", Password = "" };
+                var connection = MonClientSteps.ConnectionData(Server);
                 var request = new MonReadValueRequest(new[] { expression.GetObjectWeakPath() });
                 object value = null;
                 for (var deadline = DateTime.UtcNow.AddSeconds(10); !Equals(value, 42.0) && DateTime.UtcNow < deadline; Thread.Sleep(100))
@@ -244,8 +232,8 @@ namespace Briretec.Mos.Tests.Client
             {
                 if (restart)
                 {
-                    _server.Stop();
-                    _server.Start();
+                    Server.Stop();
+                    Server.Start();
                 }
                 var second = CreateClient("");
                 try
@@ -273,24 +261,24 @@ namespace Briretec.Mos.Tests.Client
             try
             {
                 first.Connect();
-                var before = MonClientSteps.CreateProxy(first, _server).GetData().LastRecordId;
+                var before = MonClientSteps.CreateProxy(first, Server).GetData().LastRecordId;
                 var device = MonClientSteps.CreateDevice<MonModbusTcpDevice>(first, "PLC");
                 MonTestContext.Set(device, nameof(MonModbusTcpDevice.Port), port);
                 MonTestContext.Set(device, nameof(MonModbusTcpDevice.UseBigEndianByteOrder), true);
                 var tag = MonClientSteps.CreateTag(first, "Level", device, new MonModbusDataAddressParser().Parse("400001", MonPrototypeSettings.Lite));
 
                 Assert.Equal(MonUpdateDataResult.Ok, first.Synchronize().Result);
-                Assert.Equal(11L, Convert.ToInt64(MonClientSteps.WaitForValue(first, _server, tag, v => v.Status.IsGood()).ActualValue));
-                Assert.True(MonClientSteps.WriteValue(first, _server, tag, (ushort)33).Status.IsGood());
-                MonClientSteps.WaitForValue(first, _server, tag, v => v.Status.IsGood() && Convert.ToInt64(v.ActualValue) == 33);
+                Assert.Equal(11L, Convert.ToInt64(MonClientSteps.WaitForValue(first, Server, tag, v => v.Status.IsGood()).ActualValue));
+                Assert.True(MonClientSteps.WriteValue(first, Server, tag, (ushort)33).Status.IsGood());
+                MonClientSteps.WaitForValue(first, Server, tag, v => v.Status.IsGood() && Convert.ToInt64(v.ActualValue) == 33);
 
-                _server.Stop();
-                Assert.DoesNotContain("Failed to save changelog", _server.ServerOutput);
-                _server.Start();
+                Server.Stop();
+                Assert.DoesNotContain("Failed to save changelog", Server.ServerOutput);
+                Server.Start();
                 second.Connect();
                 var address = Assert.IsType<MonHoldingRegister>(Assert.Single(second.TagManager.Tags).DataAddress);
                 Assert.Equal("400001@WORD", address.GetKnownPrototype(MonPrototypeSettings.Lite).ToString());
-                var changes = MonClientSteps.CreateProxy(second, _server).GetChangeLog(
+                var changes = MonClientSteps.CreateProxy(second, Server).GetChangeLog(
                     new MonGetChangeLogActionRequest(before, second.GetUid(), MonChangeLogRequestMode.Full, null)).ChangeLog;
                 Assert.Contains(changes, x => x.CallerInfo is MonMethodCallerInfo m && m.MethodAlias == "SetDataAddressPrivate" && m.Parameters.Single() is IMonDataAddressPrototype);
             }
@@ -304,7 +292,7 @@ namespace Briretec.Mos.Tests.Client
 
         private MonClient CreateClient(string password)
         {
-            return MonClientSteps.CreateClient(_server, password);
+            return MonClientSteps.CreateClient(Server, password);
         }
     }
 }
