@@ -1,12 +1,15 @@
 using System;
 using System.Linq;
+using System.Net;
 using Briretec.Mos.Client;
 using Briretec.Mos.Core;
+using Briretec.Mos.Core.CsvAction;
 using Briretec.Mos.Core.Errors;
 using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Tests.Core;
+using Briretec.Mos.Tests.Core.CsvAction;
 using Briretec.Mos.Tests.Server;
 using Xunit;
 
@@ -118,6 +121,30 @@ namespace Briretec.Mos.Tests.Client
                 first.Dispose();
                 second.Dispose();
             }
+        }
+
+        [Fact]
+        public void SlowUpdateDataComesBackThroughCheckTaskResult()
+        {
+            // Importing many tags takes the server longer than its first wait (30 x 20 ms), so it
+            // answers 202 and the client polls checktaskresult at the Location given.
+            var client = CreateClient("");
+            try
+            {
+                client.Connect();
+                var rows = Enumerable.Range(0, 5000).Select(i => MonTagCsvActionTests.Row("", "T" + i, "", "", "1000", "", ""));
+                MonTestContext.Call(client.TagManager, nameof(MonTagManager.ImportCsv), MonTagCsvActionTests.Header + string.Concat(rows), new MonTagsCsvImportArgs());
+
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+            }
+            finally
+            {
+                client.Dispose();
+            }
+
+            var unknown = Guid.NewGuid();
+            Assert.Equal(HttpStatusCode.BadRequest, _server.Post("checktaskresult?taskUid=" + unknown, "admin", "", out var content));
+            Assert.Equal($"Failed to find task (Uid = {unknown})", content);
         }
 
         private MonClient CreateClient(string password)

@@ -129,11 +129,16 @@ namespace Briretec.Mos.Tests.Server
             }
         }
 
+        public HttpStatusCode PostTest(string user, string password)
+        {
+            return Post("test", user, password, out _);
+        }
+
         /// <summary>
         /// POSTs to an action of the API over HTTPS with basic auth; the certificate is the
         /// server's own, made on its first start.
         /// </summary>
-        public HttpStatusCode PostTest(string user, string password)
+        public HttpStatusCode Post(string action, string user, string password, out string content)
         {
             var handler = new HttpClientHandler
             {
@@ -141,11 +146,12 @@ namespace Briretec.Mos.Tests.Server
             };
             using (var client = new HttpClient(handler))
             {
-                var request = new HttpRequestMessage(HttpMethod.Post, $"https://127.0.0.1:{Port}/api/test");
+                var request = new HttpRequestMessage(HttpMethod.Post, $"https://127.0.0.1:{Port}/api/{action}");
                 request.Headers.Authorization = new AuthenticationHeaderValue("Basic",
                     Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password)));
                 using (var response = client.SendAsync(request).GetAwaiter().GetResult())
                 {
+                    content = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
                     return response.StatusCode;
                 }
             }

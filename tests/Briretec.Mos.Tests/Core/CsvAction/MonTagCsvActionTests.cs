@@ -16,7 +16,7 @@ namespace Briretec.Mos.Tests.Core.CsvAction
     [Collection(MonTestContext.CollectionName)]
     public class MonTagCsvActionTests
     {
-        private const string Header =
+        internal const string Header =
             "\"Tag Group\",\"Tag\",\"Device Group\",\"Device\",\"Address\",\"Permissions\",\"Update Rate\",\"Access\",\"Converter\",\"Comment\",\"ChangeTrigger\",\"History Access\",\"DataType\",\"Strict\"\r\n";
 
         private static MonTestContext CreateContext()
@@ -26,7 +26,7 @@ namespace Briretec.Mos.Tests.Core.CsvAction
             return context;
         }
 
-        private static string Row(string group, string tag, string device, string permissions, string updateRate, string converter, string comment) =>
+        internal static string Row(string group, string tag, string device, string permissions, string updateRate, string converter, string comment) =>
             $"\"{group}\",\"{tag}\",\"\",\"{device}\",\"\",\"{permissions}\",\"{updateRate}\",\"Read\",\"{converter}\",\"{comment}\",\"StatusValue\",\"None\",\"DOUBLE\",\"True\"\r\n";
 
         private static void Import(MonTestContext context, string text) =>
