@@ -1,8 +1,10 @@
 using System;
 using System.Linq;
+using System.Net;
 using System.Threading;
 using Briretec.Mos.Client;
 using Briretec.Mos.Core;
+using Briretec.Mos.Core.CsvAction;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Devices;
@@ -19,6 +21,7 @@ using Briretec.Mos.Devices.IEC60870.CS104;
 using Briretec.Mos.Devices.Modbus;
 using Briretec.Mos.Devices.Modbus.Addresses;
 using Briretec.Mos.Tests.Core;
+using Briretec.Mos.Tests.Core.CsvAction;
 using Briretec.Mos.Tests.Devices.Runtime;
 using Briretec.Mos.Tests.Server;
 using Xunit;
@@ -288,6 +291,30 @@ namespace Briretec.Mos.Tests.Client
                 second.Dispose();
                 MonDeviceRuntimeRun.Stop(slave);
             }
+        }
+
+        [Fact]
+        public void SlowUpdateDataComesBackThroughCheckTaskResult()
+        {
+            // Importing many tags takes the server longer than its first wait (30 x 20 ms), so it
+            // answers 202 and the client polls checktaskresult at the Location given.
+            var client = CreateClient("");
+            try
+            {
+                client.Connect();
+                var rows = Enumerable.Range(0, 5000).Select(i => MonTagCsvActionTests.Row("", "T" + i, "", "", "1000", "", ""));
+                MonTestContext.Call(client.TagManager, nameof(MonTagManager.ImportCsv), MonTagCsvActionTests.Header + string.Concat(rows), new MonTagsCsvImportArgs());
+
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+            }
+            finally
+            {
+                client.Dispose();
+            }
+
+            var unknown = Guid.NewGuid();
+            Assert.Equal(HttpStatusCode.BadRequest, Server.Post("checktaskresult?taskUid=" + unknown, "admin", "", out var content));
+            Assert.Equal($"Failed to find task (Uid = {unknown})", content);
         }
 
         private MonClient CreateClient(string password)
