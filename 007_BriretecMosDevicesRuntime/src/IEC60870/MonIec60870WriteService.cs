@@ -265,19 +265,20 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
                 switch (control.ASDUType)
                 {
                 case MonControlASDUType.C_SC:
+                case MonControlASDUType.C_SE_FV:
                 {
                     // The info handle supplies the qualifier byte that closes the information
                     // object.
                     var infoHandle = GetInfoHandle(block);
                     // A single-point control is sent as a short floating-point set-point
-                    // (C_SE_NC_1): the IOA in the link's IOA size, four float bytes from
-                    // BitConverter in host byte order, then the COI byte. True becomes 1.0f and
-                    // false 0.0f.
+                    // (C_SE_NC_1), as a C_SE_FV set-point is: the IOA in the link's IOA size, four
+                    // float bytes from BitConverter in host byte order, then the COI byte. True
+                    // becomes 1.0f and false 0.0f.
                     await SendControlCommandAsync(driver, CyclePrototype, CauseOfTransmission.Activation,
                         new InformationObject(
                             GetIOABytes(driver, block.Addresses[0]).Concat(
                                 BitConverter.GetBytes(
-                                    (float) ((bool) block.Values[0] ? 1 : 0))).Concat(
+                                    Convert.ToSingle(block.Values[0]))).Concat(
                                 new byte[] {infoHandle.ControlInfo.COI()}).ToArray(), TypeID.C_SE_NC_1), awaitingItem,
                         cancellationToken).ConfigureAwait(false);
                     break;
