@@ -152,26 +152,6 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
             properties.Add(_testMode);
         }
 
-        protected override void UpdateSnapshotCore(TDevice creator, TDevicePrototype prevPrototype, TDevicePrototype curPrototype)
-        {
-            base.UpdateSnapshotCore(creator, prevPrototype, curPrototype);
-
-            _timeSyncMode.UpdateValue(curPrototype.TimeSyncMode);
-            _timeSyncInterval.UpdateValue(curPrototype.TimeSyncInterval);
-            _deviceTimeZone.UpdateValue(curPrototype.DeviceTimeZone);
-            _timeSyncInitialization.UpdateValue(curPrototype.TimeSyncInitialization);
-            _giInterval.UpdateValue(curPrototype.GIInterval);
-            _giMode.UpdateValue(curPrototype.GIMode);
-            _giInitialization.UpdateValue(curPrototype.GIInitialization);
-            _ciInterval.UpdateValue(curPrototype.CIInterval);
-            _ciMode.UpdateValue(curPrototype.CIMode);
-            _ciInitialization.UpdateValue(curPrototype.CIInitialization);
-            _commonAddress.UpdateValue(curPrototype.CommonAddress);
-            _enableReads.UpdateValue(curPrototype.EnableReads);
-            _testInterval.UpdateValue(curPrototype.TestInterval);
-            _testMode.UpdateValue(curPrototype.TestMode);
-        }
-
         /// <summary>
         /// Every IEC 60870 setting added in FillProperties takes its value from the new prototype.
         /// </summary>
