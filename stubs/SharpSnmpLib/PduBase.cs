@@ -47,9 +47,14 @@ namespace Lextm.SharpSnmpLib
         {
             return Ber.Tlv((int)TypeCode, Ber.Concat(new[]
             {
-                RequestId.ToBytes(), ErrorStatus.ToBytes(), ErrorIndex.ToBytes(), WriteVariables(Variables)
+                RequestId.ToBytes(), ErrorStatus.ToBytes(), ErrorIndex.ToBytes(), WriteVariables(Bindings)
             }));
         }
+
+        /// <summary>
+        /// The bindings the PDU carries on the wire: its Variables, unless a PDU keeps some apart.
+        /// </summary>
+        protected virtual IEnumerable<Variable> Bindings => Variables;
 
         internal static IList<Variable> ReadVariables(Sequence bindings)
         {

@@ -99,7 +99,7 @@ namespace Briretec.Mos.Devices.Runtime.Snmp
             services.Register(new MonSnmpObtainService(this));
             services.Register(new MonSnmpWriteService(this));
             services.Register(new MonSnmpChannel(this));
-            services.Register(new MonSnmpDiagnosticService(this));
+            services.Register(new MonSnmpDiagnosticService<MonSnmpRequestDevicePrototype>(this));
         }
 
     }

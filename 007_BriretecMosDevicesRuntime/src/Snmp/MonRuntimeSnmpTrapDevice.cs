@@ -1,8 +1,10 @@
 using System.ComponentModel;
 using Briretec.Mos.Core.Devices.Runtime;
+using Briretec.Mos.Core.Devices.Runtime.Services;
 using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Core.Devices.Runtime.PollingGroups;
 using Briretec.Mos.Core.Runtime;
+using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Devices.Runtime.Snmp.Services;
 using Briretec.Mos.Devices.Snmp;
 using Briretec.Mos.Devices.Snmp.Addresses;
@@ -13,7 +15,7 @@ namespace Briretec.Mos.Devices.Runtime.Snmp
 {
     /// <summary>
     /// Runtime side of a device that receives SNMP traps rather than polling; it adds no properties
-    /// or services beyond the base.
+    /// beyond the base.
     /// </summary>
     [DisplayName("SNMP TRAP")]
     public class MonRuntimeSnmpTrapDevice
@@ -35,5 +37,15 @@ namespace Briretec.Mos.Devices.Runtime.Snmp
             }
         }
         public override string FeatureBase => "snmp";
+        /// <summary>
+        /// Obtaining, the channel and diagnostics are registered on top of the base services.
+        /// </summary>
+        protected override void RegisterServices(MonServiceAccessObject<IMonDeviceServiceBase> services)
+        {
+            base.RegisterServices(services);
+            services.Register(new MonSnmpTrapObtainService(this));
+            services.Register(new MonSnmpTrapChannel(this));
+            services.Register(new MonSnmpDiagnosticService<MonSnmpTrapDevicePrototype>(this));
+        }
     }
 }

@@ -1,6 +1,7 @@
 using Lextm.SharpSnmpLib;
 using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.DataTypes;
+using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Devices.Runtime.Socket;
 using Briretec.Mos.Devices.Snmp;
@@ -27,6 +28,28 @@ namespace Briretec.Mos.Devices.Runtime.Snmp
         {
             Enum.TryParse(monsnmpversion.ToString(), out VersionCode version);
             return version;
+        }
+        /// <summary>
+        /// The value state of a received variable. A missing variable or a NoSuchObject or
+        /// NoSuchInstance answer marks only its address bad; a value that doesn't convert to the
+        /// data type is a type mismatch.
+        /// </summary>
+        public static MonRawValueState GetValueState(ISnmpData variable, MonDataType dataType, DateTime utcTime)
+        {
+            if (variable == null || variable.TypeCode == SnmpType.NoSuchObject || variable.TypeCode == SnmpType.NoSuchInstance)
+            {
+                return MonRawValueState.FromType(dataType, unchecked((MonRuntimeValueStatus)MonValueStatus.BadInvalidArgument), utcTime, null);
+            }
+
+            try
+            {
+                var bytes = GetBytes(variable, dataType);
+                return MonRawValueState.CreateFromBytes(dataType, bytes, (MonRuntimeValueStatus)MonValueStatus.Good, utcTime, null);
+            }
+            catch (Exception ex)
+            {
+                return MonRawValueState.FromType(dataType, unchecked((MonRuntimeValueStatus)MonValueStatus.BadTypeMismatch), utcTime, ex);
+            }
         }
         /// <summary>
         /// Converts a received SNMP value into the byte form of the target data type. Null data

@@ -6,9 +6,10 @@ namespace Briretec.Mos.Devices.Runtime.Snmp
 {
     /// <summary>
     /// Per-endpoint state for trap reception: host, port, community, message handlers and events
-    /// raised for received traps and informs.
+    /// raised for received traps and informs; received traps are also kept in the unsolicited
+    /// buffer, where the obtainers take them from.
     /// </summary>
-    public class MonSnmpTrapBundle : MonDriverBundle<MonScanBufferItem>
+    public class MonSnmpTrapBundle : MonDriverBundle<MonSnmpTrapItem>
     {
         /// <summary>
         /// The listener argument is accepted but not stored.
@@ -58,10 +59,12 @@ namespace Briretec.Mos.Devices.Runtime.Snmp
         /// </summary>
         protected virtual void OnTrapV2Revieved(object sender, TrapV2MessageReceivedEventArgs args)
         {
+            AddUnsolicitedData(new MonSnmpTrapItem(args.Sender, args.TrapV2Message, DateTime.UtcNow), MAX_BUFFER_SIZE);
             TrapV2Revieved?.Invoke(sender, args);
         }
         protected virtual void OnTrapV1Revieved(object sender, TrapV1MessageReceivedEventArgs args)
         {
+            AddUnsolicitedData(new MonSnmpTrapItem(args.Sender, args.TrapV1Message, DateTime.UtcNow), MAX_BUFFER_SIZE);
             TrapV1Revieved?.Invoke(sender, args);
         }
         protected virtual void OnInformRequestRevieved(object sender, InformRequestMessageReceivedEventArgs args)

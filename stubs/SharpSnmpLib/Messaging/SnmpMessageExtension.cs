@@ -1,5 +1,7 @@
 // Small working replacement for Lextm.SharpSnmpLib (no registry serves it), written for this
 // project from its callers in part 007 (Snmp).
+using System.Collections.Generic;
+
 namespace Lextm.SharpSnmpLib.Messaging
 {
     public static class SnmpMessageExtension
@@ -13,5 +15,10 @@ namespace Lextm.SharpSnmpLib.Messaging
         /// The request id that pairs a request with its response.
         /// </summary>
         public static int MessageId(this ISnmpMessage message) => message.Pdu().RequestId.ToInt32();
+
+        /// <summary>
+        /// The variable bindings of the message's PDU.
+        /// </summary>
+        public static IList<Variable> Variables(this ISnmpMessage message) => message.Pdu().Variables;
     }
 }

@@ -13,5 +13,7 @@ namespace Lextm.SharpSnmpLib.Messaging
             : base(version, community, pdu)
         {
         }
+
+        public ObjectIdentifier Enterprise => ((TrapV1Pdu)Pdu()).Enterprise;
     }
 }

@@ -5,7 +5,7 @@ using Lextm.SharpSnmpLib;
 namespace Lextm.SharpSnmpLib.Messaging
 {
     /// <summary>
-    /// SNMPv2 trap: sysUpTime.0 and snmpTrapOID.0 lead the variables.
+    /// SNMPv2 trap: its OID is Enterprise; its variables are those after sysUpTime.0 and snmpTrapOID.0.
     /// </summary>
     public sealed class TrapV2Message : CommunityMessage
     {
@@ -13,5 +13,10 @@ namespace Lextm.SharpSnmpLib.Messaging
             : base(version, community, pdu)
         {
         }
+
+        /// <summary>
+        /// The trap's OID (the value of snmpTrapOID.0).
+        /// </summary>
+        public ObjectIdentifier Enterprise => ((TrapV2Pdu)Pdu()).Enterprise;
     }
 }

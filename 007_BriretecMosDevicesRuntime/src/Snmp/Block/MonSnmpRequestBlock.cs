@@ -87,26 +87,7 @@ namespace Briretec.Mos.Devices.Runtime.Snmp.Block
                     // variables come back reordered still maps to the right address.
                     var variable = recvVariables.FirstOrDefault(x => x.Id == new ObjectIdentifier(address.Oid))?.Data;
 
-                    MonRawValueState state;                   
-
-                    // A missing variable or a NoSuchObject or NoSuchInstance answer marks only
-                    // this address bad, leaving the rest of the group readable.
-                    if (variable == null || variable.TypeCode == SnmpType.NoSuchObject || variable.TypeCode == SnmpType.NoSuchInstance)
-                    {
-                        state = MonRawValueState.FromType(address.DataType, unchecked((MonRuntimeValueStatus)MonValueStatus.BadInvalidArgument), now, null);
-                    }
-                    else
-                    {
-                        try
-                        {
-                            var bytes = MonSnmpRuntimeUtils.GetBytes(variable, address.DataType);
-                            state = MonRawValueState.CreateFromBytes(address.DataType, bytes, (MonRuntimeValueStatus)MonValueStatus.Good, now, null);
-                        }
-                        catch (Exception ex)
-                        {
-                            state = MonRawValueState.FromType(address.DataType, unchecked((MonRuntimeValueStatus)MonValueStatus.BadTypeMismatch), now, ex);
-                        }
-                    }
+                    var state = MonSnmpRuntimeUtils.GetValueState(variable, address.DataType, now);
 
                     result.Add(new MonAddressValueSet(address, state, info));
                 }

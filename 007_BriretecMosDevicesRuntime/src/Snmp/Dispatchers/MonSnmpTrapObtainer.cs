@@ -5,6 +5,7 @@ using System.Net;
 using Lextm.SharpSnmpLib;
 using Lextm.SharpSnmpLib.Messaging;
 using Briretec.Common.Utils;
+using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Obtainers;
 using Briretec.Mos.Core.Devices.Runtime.PollingGroups;
@@ -15,8 +16,8 @@ using Briretec.Mos.Devices.Snmp.Addresses;
 namespace Briretec.Mos.Devices.Runtime.Snmp.Dispatchers
 {
     /// <summary>
-    /// Shared base for trap receivers. Matching messages are queued by the version-specific
-    /// handlers; none of the polling members are supported.
+    /// Shared base for trap receivers: values come from the traps in the bundle's unsolicited
+    /// buffer; none of the polling members are supported.
     /// </summary>
     public abstract class MonSnmpTrapObtainer<TMessageType> :
         MonDeviceObtainer<MonSnmpTrapBundle, MonSnmpTrapDevicePrototype, MonSnmpTrapDataAddressPrototype,
@@ -47,25 +48,72 @@ namespace Briretec.Mos.Devices.Runtime.Snmp.Dispatchers
             _block = new MonSnmpTrapBlock(owner);
         }
 
-        protected override MonObtainCapabilities GetObtainCapabilities(MonSnmpTrapDevicePrototype device)
-        {
-            throw new NotSupportedException(); 
-        }
+        /// <summary>
+        /// Orders addresses by their raw OID arrays, then by variable index.
+        /// </summary>
+        private static readonly MonKeyComparer<MonSnmpTrapDataAddressPrototype, uint[]> AddressComparerInstance =
+            new MonKeyComparer<MonSnmpTrapDataAddressPrototype, uint[]>(x => x.Oid, new MonArrayComparer<uint[]>(),
+                new MonKeyComparer<MonSnmpTrapDataAddressPrototype, int>(x => x.VariableIndex), MonCompareMode.Ascending);
 
-        protected override MonSourceValuesOrder GetOriginValuesOrder(MonSnmpTrapDevicePrototype prototype)
-        {
-            throw new NotSupportedException();
-        }
+        /// <summary>
+        /// Traps arrive unasked; nothing is polled.
+        /// </summary>
+        protected override MonObtainCapabilities GetObtainCapabilities(MonSnmpTrapDevicePrototype device) => MonObtainCapabilities.Unsolicited;
 
+        protected override MonSourceValuesOrder GetOriginValuesOrder(MonSnmpTrapDevicePrototype prototype) => MonSourceValuesOrder.Unspecified;
+
+        protected override IComparer<MonSnmpTrapDataAddressPrototype> Comparer => AddressComparerInstance;
+
+        public override int Order => 0;
+
+        /// <summary>
+        /// No setting of the device changes the groups or the addresses: there are none to rebuild.
+        /// </summary>
         protected override void InspectCore(MonSnmpTrapDevicePrototype device, MonImmutableTrue buildSignal, MonImmutableTrue validateSignal)
         {
-            throw new NotSupportedException();
         }
 
+        /// <summary>
+        /// The traps of the buffer that came from the device's host with its community: an address
+        /// takes the variable at its index of each trap with its OID.
+        /// </summary>
         protected override void GetUnsolicitedValues(MonSnmpTrapBundle driver, MonSnmpTrapDevicePrototype device, IList<MonAddressValueSetCollection> data)
         {
-            throw new NotSupportedException();
+            // The host's address is resolved again when the host changes, or after
+            // UPDATE_HOST_ADDRESS_INTERVAL_MS.
+            if (host != device.Host || _lastUpdateIpTimeStamp.IsTimeTo(UPDATE_HOST_ADDRESS_INTERVAL_MS))
+            {
+                host = device.Host;
+                ip = MonNetworkUtils.ResolveDnsAsync(host).GetAwaiter().GetResult();
+                _lastUpdateIpTimeStamp = MonDateTimeUtils.UptimeMilliseconds;
+            }
+            community = new OctetString(device.Community);
+
+            var collection = new MonAddressValueSetCollection();
+            foreach (var item in driver.UnsolicitedBuffer)
+            {
+                if (!(item.Message is TMessageType message) || !Equals(item.Sender.Address, ip) || message.Community() != community)
+                    continue;
+
+                var oid = GetTrapOid(message);
+                var variables = message.Variables();
+                foreach (var (address, info) in Addresses)
+                {
+                    if (new ObjectIdentifier(address.Oid) == oid)
+                    {
+                        var variable = address.VariableIndex < variables.Count ? variables[address.VariableIndex].Data : null;
+                        collection.Add(new MonAddressValueSet(address, MonSnmpRuntimeUtils.GetValueState(variable, address.DataType, item.ArrivalTimeUtc), info));
+                    }
+                }
+            }
+
+            data.Add(collection);
         }
+
+        /// <summary>
+        /// The OID a trap address names: the trap's enterprise.
+        /// </summary>
+        protected abstract ObjectIdentifier GetTrapOid(TMessageType message);
 
         /// <summary>
         /// Concurrent queue, so trap events raised on a listener thread can enqueue while another
@@ -74,7 +122,7 @@ namespace Briretec.Mos.Devices.Runtime.Snmp.Dispatchers
         internal readonly ConcurrentQueue<TMessageType> messages = new ConcurrentQueue<TMessageType>();
         /// <summary>
         /// Together with ip, filters incoming traps: only messages from this address with this
-        /// community are queued.
+        /// community are taken.
         /// </summary>
         protected OctetString community;
         protected string host;

@@ -31,14 +31,18 @@ namespace Briretec.Mos.Devices.Runtime.Snmp.Dispatchers
         #region MonSnmpObtainer implementation
 
         /// <summary>
-        /// Trap obtainers are not polled, so address attachment, group generation, comparers and
-        /// Order all throw; they must not be reached for this type.
+        /// A v1 trap obtainer takes the v1 trap addresses; trap obtainers are not polled, so group
+        /// generation throws; it must not be reached for this type.
         /// </summary>
         protected override void CanBeAttachedCore(MonSnmpTrapDataAddressPrototype address, MonImmutableTrue signal)
         {
-            throw new NotSupportedException();
+            if (address.Version == MonSnmpTrapVersion.TrapV1)
+            {
+                signal.TurnOn();
+            }
         }
 
+        protected override ObjectIdentifier GetTrapOid(TrapV1Message message) => message.Enterprise;
 
         protected override IEnumerable<IMonPollingGroup<MonSnmpTrapBundle, MonSnmpTrapDevicePrototype, MonSnmpTrapDataAddressPrototype, MonPollingGroupOptions<MonSnmpTrapDataAddressPrototype>, int>> GeneratePollingGroups(CancellationToken cancellationToken)
         {
@@ -54,13 +58,6 @@ namespace Briretec.Mos.Devices.Runtime.Snmp.Dispatchers
         {
             get { throw new NotSupportedException(); }
         }
-
-        protected override IComparer<MonSnmpTrapDataAddressPrototype> Comparer
-        {
-            get { throw new NotSupportedException(); }
-        }
-
-        public override int Order => throw new NotSupportedException();
 
         #endregion
     }

@@ -8,12 +8,13 @@ using Briretec.Mos.Devices.Snmp;
 namespace Briretec.Mos.Devices.Runtime.Snmp.Services
 {
     /// <summary>
-    /// Diagnostics for polled devices, using the base service with the standard diagnostic info
-    /// type.
+    /// Diagnostics for polled and trap devices, using the base service with the standard
+    /// diagnostic info type.
     /// </summary>
-    public class MonSnmpDiagnosticService : MonDiagnosticService<MonSnmpRequestDevicePrototype, MonDiagnosticInfo>
+    public class MonSnmpDiagnosticService<TDevice> : MonDiagnosticService<TDevice, MonDiagnosticInfo>
+        where TDevice : IMonDevicePrototype
     {
-        public MonSnmpDiagnosticService([NotNull] IMonRuntimeDevice<MonSnmpRequestDevicePrototype> owner) : base(owner)
+        public MonSnmpDiagnosticService([NotNull] IMonRuntimeDevice<TDevice> owner) : base(owner)
         {
         }
     }
