@@ -45,6 +45,15 @@ namespace Briretec.Mos.Tests.Client
         }
 
         /// <summary>
+        /// A sub device made by the device's CreateSubDevice, a caller-access method of its base class.
+        /// </summary>
+        public static T CreateSubDevice<T>(IMonPrimaryDevice device, string id)
+        {
+            MonTestContext.Call(device, "CreateSubDevice", new MonTextId(id), MonReflectionUtils.GetShortQualifiedName(typeof(T)));
+            return (T)(object)device.SubDevices.Single(x => x.ID.ToString() == id);
+        }
+
+        /// <summary>
         /// A tag of the device with the address of the given prototype.
         /// </summary>
         public static MonTag CreateTag(MonClient client, string id, IMonDeviceBase device, IMonDataAddressPrototype address)
@@ -57,15 +66,16 @@ namespace Briretec.Mos.Tests.Client
         }
 
         /// <summary>
-        /// The first value that readvalue gives for the tag and that meets the condition.
+        /// The first value that readvalue gives for the object (a tag, an expression) and that meets
+        /// the condition.
         /// </summary>
-        public static MonReadValueResult WaitForValue(MonClient client, MonServerFolder server, MonTag tag, Func<MonReadValueResult, bool> condition)
+        public static MonReadValueResult WaitForValue(MonClient client, MonServerFolder server, IMonTrackingObject target, Func<MonReadValueResult, bool> condition)
         {
             var watch = Stopwatch.StartNew();
             MonReadValueResult value;
             do
             {
-                value = MonServerProxy.ReadValue(new MonReadValueRequest(new[] { tag.GetObjectWeakPath() }), ConnectionData(server),
+                value = MonServerProxy.ReadValue(new MonReadValueRequest(new[] { target.GetObjectWeakPath() }), ConnectionData(server),
                     client.ClientVersion, client.SocketHandler).Values.Single();
                 if (condition(value))
                     return value;

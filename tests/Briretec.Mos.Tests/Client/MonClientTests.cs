@@ -1,13 +1,10 @@
 using System;
 using System.Linq;
 using System.Net;
-using System.Threading;
 using Briretec.Mos.Client;
-using Briretec.Mos.Core;
 using Briretec.Mos.Core.CsvAction;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataTypes;
-using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Errors;
 using Briretec.Mos.Core.GroupActions;
 using Briretec.Mos.Core.Interaction;
@@ -136,8 +133,7 @@ namespace Briretec.Mos.Tests.Client
 
                 Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
 
-                var connection = MonClientSteps.ConnectionData(Server);
-                var status = MonServerProxy.GetStatus(connection, client.ClientVersion, client.SocketHandler);
+                var status = MonServerProxy.GetStatus(MonClientSteps.ConnectionData(Server), client.ClientVersion, client.SocketHandler);
                 Assert.EndsWith(":" + port, status.UaTcpUrl);
                 Assert.True(status.UaTcpIsRunning);
             }
@@ -198,12 +194,7 @@ namespace Briretec.Mos.Tests.Client
                 Assert.Equal("Tick", Assert.Single(expression.Triggers).ID.ToString());
                 Assert.Equal("Lib", Assert.Single(expression.Modules).Module.ID.ToString());
 
-                var connection = MonClientSteps.ConnectionData(Server);
-                var request = new MonReadValueRequest(new[] { expression.GetObjectWeakPath() });
-                object value = null;
-                for (var deadline = DateTime.UtcNow.AddSeconds(10); !Equals(value, 42.0) && DateTime.UtcNow < deadline; Thread.Sleep(100))
-                    value = MonServerProxy.ReadValue(request, connection, second.ClientVersion, second.SocketHandler).Values.Single().ActualValue;
-                Assert.Equal(42.0, value);
+                MonClientSteps.WaitForValue(second, Server, expression, v => Equals(42.0, v.ActualValue));
             }
             finally
             {
@@ -218,11 +209,10 @@ namespace Briretec.Mos.Tests.Client
             try
             {
                 first.Connect();
-                MonTestContext.Call(first.DeviceManager, nameof(MonDeviceManager.CreateDevice), new MonTextId("RTU"), MonReflectionUtils.GetShortQualifiedName(typeof(MonIEC104PrimaryDevice)));
-                var rtu = first.DeviceManager.Devices.Single();
-                MonTestContext.Call(rtu, nameof(MonIEC104PrimaryDevice.CreateSubDevice), new MonTextId("Station2"), MonReflectionUtils.GetShortQualifiedName(typeof(MonIEC104SubDevice)));
+                var rtu = MonClientSteps.CreateDevice<MonIEC104PrimaryDevice>(first, "RTU");
+                var station = MonClientSteps.CreateSubDevice<MonIEC104SubDevice>(rtu, "Station2");
                 MonTestContext.Call(first.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("Breaker"));
-                MonTestContext.Set(first.TagManager.Tags.Single(), nameof(MonTag.Device), rtu.SubDevices.Single());
+                MonTestContext.Set(first.TagManager.Tags.Single(), nameof(MonTag.Device), station);
 
                 Assert.Equal(MonUpdateDataResult.Ok, first.Synchronize().Result);
             }

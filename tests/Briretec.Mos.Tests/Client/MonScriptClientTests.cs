@@ -1,7 +1,5 @@
-using System;
 using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 using Briretec.Mos.Client;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Interaction;
@@ -10,7 +8,6 @@ using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Scripts;
 using Briretec.Mos.Core.Security;
 using Briretec.Mos.Core.Tags;
-using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Server;
 using Xunit;
@@ -36,12 +33,12 @@ namespace Briretec.Mos.Tests.Client
                 var expression = CreateExpression(client, MonDataType.Double, "return triple(2);");
                 MonTestContext.Call(expression, "Include", new[] { module.ID }, new[] { module.Stamp });
                 Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
-                WaitForValue(client, expression, 6.0);
+                MonClientSteps.WaitForValue(client, Server, expression, v => Equals(6.0, v.ActualValue));
 
                 MonTestContext.Set(module, nameof(MonModule.Code), "function triple(x){return 30*x}");
                 Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
 
-                WaitForValue(client, expression, 60.0);
+                MonClientSteps.WaitForValue(client, Server, expression, v => Equals(60.0, v.ActualValue));
             }
             finally
             {
@@ -60,7 +57,7 @@ namespace Briretec.Mos.Tests.Client
                 var expression = CreateExpression(client, MonDataType.String, "return MosUtils.getTagProperty('A','DataType');");
                 Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
 
-                WaitForValue(client, expression, "DOUBLE");
+                MonClientSteps.WaitForValue(client, Server, expression, v => Equals("DOUBLE", v.ActualValue));
             }
             finally
             {
@@ -121,25 +118,6 @@ namespace Briretec.Mos.Tests.Client
             MonTestContext.Set(expression, nameof(MonExpression.Code), code);
             MonTestContext.Call(expression, nameof(MonExpression.AddPeriodicTrigger), new MonTextId("tick"), 100u);
             return expression;
-        }
-
-        /// <summary>
-        /// Reads the value of the object from the server until it is the expected one.
-        /// </summary>
-        private static void WaitForValue(MonClient client, IMonTrackingObject target, object expected)
-        {
-            var connection = new MonConnectionData { Host = client.Host, Port = client.Port, Username = client.UserName, Password = client.Password };
-            var request = new MonReadValueRequest(new[] { target.GetObjectWeakPath() });
-            var watch = Stopwatch.StartNew();
-            MonReadValueResult value;
-            do
-            {
-                Thread.Sleep(100);
-                value = MonServerProxy.ReadValue(request, connection, client.ClientVersion, client.SocketHandler).Values.Single();
-            }
-            while (!Equals(expected, value.ActualValue) && watch.Elapsed < TimeSpan.FromSeconds(10));
-
-            Assert.Equal(expected, value.ActualValue);
         }
     }
 }

@@ -1,19 +1,17 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Briretec.Mos.Client;
-using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Devices.Snmp;
 using Briretec.Mos.Devices.Snmp.Addresses;
+using Briretec.Mos.Tests.Client;
 using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Server;
 using Xunit;
@@ -25,42 +23,23 @@ namespace Briretec.Mos.Tests.Devices.Runtime
     /// Debian's snmptrap sends to its port.
     /// </summary>
     [Collection(MonServerCollection.Name)]
-    public class MonSnmpTrapTests : IDisposable
+    public class MonSnmpTrapTests : MonClientServerTests
     {
         private const string Snmptrap = "/usr/bin/snmptrap";
-        private readonly MonServerFolder _server = new MonServerFolder();
-
-        public MonSnmpTrapTests()
-        {
-            _server.Start();
-        }
-
-        public void Dispose()
-        {
-            _server.Dispose();
-        }
 
         [Fact]
         public void TheVarbindsOfATrapReachTheirTags()
         {
             var port = MonDeviceRuntimeRun.FreeUdpPort();
-            var connection = new MonConnectionData { Host = "127.0.0.1", Port = (ushort)_server.Port, Username = "admin", Password = "" };
-            var client = new MonClient();
-            connection.FillClient(client);
+            var connection = MonClientSteps.ConnectionData(Server);
+            var client = MonClientSteps.CreateClient(Server);
             try
             {
                 client.Connect();
-                MonTestContext.Call(client.DeviceManager, "CreateDevice", new MonTextId("Traps"), MonReflectionUtils.GetShortQualifiedName(typeof(MonSnmpTrapDevice)));
-                var device = client.DeviceManager.Devices.Single();
+                var device = MonClientSteps.CreateDevice<MonSnmpTrapDevice>(client, "Traps");
                 MonTestContext.Set(device, nameof(MonSnmpTrapDevice.Port), port);
-                var tags = new MonTag[2];
-                for (var i = 0; i < tags.Length; i++)
-                {
-                    MonTestContext.Call(client.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("T" + i));
-                    tags[i] = client.TagManager.Tags.Single(x => x.ID.ToString() == "T" + i);
-                    MonTestContext.Set(tags[i], nameof(MonTag.Device), device);
-                    SetDataAddress(tags[i], new MonSnmpTrapDataAddressParser().Parse($"TrapV2:1.3.6.1.4.1.99999.0.1[{i}]", MonPrototypeSettings.Lite));
-                }
+                var tags = Enumerable.Range(0, 2).Select(i => MonClientSteps.CreateTag(client, "T" + i, device,
+                    new MonSnmpTrapDataAddressParser().Parse($"TrapV2:1.3.6.1.4.1.99999.0.1[{i}]", MonPrototypeSettings.Lite))).ToArray();
                 Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
 
                 // The device listens once its loop has connected, so the trap is sent until it lands.
@@ -84,16 +63,6 @@ namespace Briretec.Mos.Tests.Devices.Runtime
             {
                 client.Dispose();
             }
-        }
-
-        /// <summary>
-        /// The tag's caller-access SetDataAddressPrivate(prototype), recorded as a client records it.
-        /// </summary>
-        private static void SetDataAddress(MonTag tag, IMonDataAddressPrototype address)
-        {
-            var method = typeof(MonTag).GetMethod("SetDataAddressPrivate", BindingFlags.NonPublic | BindingFlags.Instance, new[] { typeof(IMonDataAddressPrototype) });
-            var call = new MonMethodCallerInfo(MonMethodSignature.Generate(method), new object[] { address }, method.Name);
-            MonMosUtils.ExecuteTransaction(tag.Context, new MonTransactionDescriptor(tag, call), null);
         }
     }
 }

@@ -1,21 +1,16 @@
 using System;
-using System.Linq;
 using System.Net;
-using System.Reflection;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using Briretec.Mos.Client;
-using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.Devices;
-using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Tags;
-using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Stores.DataConnectors;
 using Briretec.Mos.Stores.DataConnectors.Addresses;
+using Briretec.Mos.Tests.Client;
 using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Devices.Runtime;
 using Briretec.Mos.Tests.Server;
@@ -80,19 +75,19 @@ namespace Briretec.Mos.Tests.Stores.Runtime
                 }
             });
 
-            RunServer(client =>
+            RunServer((client, server) =>
             {
-                var channel = CreateDevice<MonRestChannel>(client);
+                var channel = MonClientSteps.CreateDevice<MonRestChannel>(client, "Channel");
                 MonTestContext.Set(channel, nameof(MonRestChannel.Host), "127.0.0.1");
                 MonTestContext.Set(channel, nameof(MonRestChannel.Port), port);
-                var request = CreateSubDevice<MonRestRequester>(channel, "Data");
+                var request = MonClientSteps.CreateSubDevice<MonRestRequester>(channel, "Data");
                 MonTestContext.Set(request, nameof(MonRestRequester.Endpoint), "/data");
                 var tag = CreateTag(client, "T1", request, MonConnectorType.Rest, "jpath=\"$.value\"@Double");
                 Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
 
-                WaitForValues(client, 42.75, tag);
+                WaitForValues(client, server, 42.75, tag);
                 answer = "{\"value\": 7.5}";
-                WaitForValues(client, 7.5, tag);
+                WaitForValues(client, server, 7.5, tag);
             });
         }
 
@@ -108,23 +103,23 @@ namespace Briretec.Mos.Tests.Stores.Runtime
                 $"INSERT INTO public.{table} VALUES ('2024-01-01 10:00:00', 1.25), ('2024-01-01 10:00:01', 42.75)");
             try
             {
-                RunServer(client =>
+                RunServer((client, server) =>
                 {
-                    var channel = CreateDevice<TChannel>(client);
+                    var channel = MonClientSteps.CreateDevice<TChannel>(client, "Channel");
                     setUp(channel);
-                    var query = CreateSubDevice<TQuery>(channel, "Newest");
+                    var query = MonClientSteps.CreateSubDevice<TQuery>(channel, "Newest");
                     MonTestContext.Set(query, nameof(IMonCustomSqlRequester.Template),
                         MonPostgresCustomSql.GenerateDefaultQueryTemplate($"select value from public.{table} order by sample_timestamp desc limit 1"));
-                    var dataSet = CreateSubDevice<TDataSet>(channel, "Readings");
+                    var dataSet = MonClientSteps.CreateSubDevice<TDataSet>(channel, "Readings");
                     MonTestContext.Set(dataSet, nameof(IMonTimeStampedSql.Schema), "public");
                     MonTestContext.Set(dataSet, nameof(IMonTimeStampedSql.TableName), table);
                     var newest = CreateTag(client, "T1", query, connectorType, "v=\"value\"@Double");
                     var last = CreateTag(client, "T2", dataSet, connectorType, "v=\"value, last\"@Double");
                     Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
 
-                    WaitForValues(client, 42.75, newest, last);
+                    WaitForValues(client, server, 42.75, newest, last);
                     Execute($"INSERT INTO public.{table} VALUES ('2024-01-01 10:00:02', 7.5)");
-                    WaitForValues(client, 7.5, newest, last);
+                    WaitForValues(client, server, 7.5, newest, last);
                 });
             }
             finally
@@ -141,15 +136,15 @@ namespace Briretec.Mos.Tests.Stores.Runtime
             command.ExecuteNonQuery();
         }
 
-        private static void RunServer(Action<MonClient> test)
+        private static void RunServer(Action<MonClient, MonServerFolder> test)
         {
             using var server = new MonServerFolder();
-            var client = new MonClient { Host = "127.0.0.1", Port = (ushort) server.Port, UserName = "admin", Password = "" };
+            var client = MonClientSteps.CreateClient(server);
             try
             {
                 server.Start();
                 client.Connect();
-                test(client);
+                test(client, server);
             }
             finally
             {
@@ -157,58 +152,20 @@ namespace Briretec.Mos.Tests.Stores.Runtime
             }
         }
 
-        private static T CreateDevice<T>(MonClient client)
-        {
-            MonTestContext.Call(client.DeviceManager, "CreateDevice", new MonTextId("Channel"), MonReflectionUtils.GetShortQualifiedName(typeof(T)));
-            return (T) client.DeviceManager.Devices.Single();
-        }
-
-        /// <summary>
-        /// A sub device made by the device's CreateSubDevice, a caller-access method of its base class.
-        /// </summary>
-        private static T CreateSubDevice<T>(IMonPrimaryDevice device, string id)
-        {
-            Invoke(device, typeof(MonDeviceBase<,,,,,>).GetMethod("CreateSubDevice", BindingFlags.Instance | BindingFlags.NonPublic, new[] { typeof(MonTextId), typeof(string) }),
-                new MonTextId(id), MonReflectionUtils.GetShortQualifiedName(typeof(T)));
-            return (T) device.SubDevices.Single(x => x.ID.ToString() == id);
-        }
-
         private static MonTag CreateTag(MonClient client, string id, IMonDeviceBase device, MonConnectorType connectorType, string address)
         {
-            MonTestContext.Call(client.TagManager, nameof(MonTagManager.CreateTag), new MonTextId(id));
-            var tag = client.TagManager.Tags.Single(x => x.ID.ToString() == id);
-            MonTestContext.Set(tag, nameof(MonTag.Device), device);
+            var tag = MonClientSteps.CreateTag(client, id, device, MonConnectorAddressParser.Get(connectorType).Parse(address, MonPrototypeSettings.Deep));
             MonTestContext.Set(tag, nameof(MonTag.UpdateRate), 200u);
-            Invoke(tag, typeof(MonTag).GetMethod("SetDataAddressPrivate", BindingFlags.Instance | BindingFlags.NonPublic, new[] { typeof(IMonDataAddressPrototype) }),
-                MonConnectorAddressParser.Get(connectorType).Parse(address, MonPrototypeSettings.Deep));
             return tag;
-        }
-
-        private static void Invoke(IMonSummaryTrackingObject target, MethodInfo method, params object[] arguments)
-        {
-            var callerInfo = new MonMethodCallerInfo(MonMethodSignature.Generate(method), arguments, method.Name);
-            MonMosUtils.ExecuteTransaction(target.Context, new MonTransactionDescriptor(target, callerInfo), null);
         }
 
         /// <summary>
         /// Reads the tags with readvalue until each has the value with a Good status.
         /// </summary>
-        private static void WaitForValues(MonClient client, double expected, params MonTag[] tags)
+        private static void WaitForValues(MonClient client, MonServerFolder server, double expected, params MonTag[] tags)
         {
-            var connection = new MonConnectionData { Host = client.Host, Port = client.Port, Username = client.UserName, Password = client.Password };
-            var request = new MonReadValueRequest(tags.Select(x => x.GetObjectWeakPath()).ToArray());
-            var deadline = DateTime.UtcNow.AddSeconds(30);
-            MonReadValueResult[] values;
-            do
-            {
-                values = MonServerProxy.ReadValue(request, connection, client.ClientVersion, client.SocketHandler).Values;
-                if (values.All(x => x.Status.IsGood() && Equals(x.ActualValue, expected)))
-                    return;
-                Thread.Sleep(200);
-            }
-            while (DateTime.UtcNow < deadline);
-
-            Assert.Fail("Not in time: " + string.Join(", ", values.Select(x => $"{x.Status.Meaning} {x.ActualValue}")));
+            foreach (var tag in tags)
+                MonClientSteps.WaitForValue(client, server, tag, x => x.Status.IsGood() && Equals(x.ActualValue, expected));
         }
     }
 }

@@ -3,15 +3,14 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
-using Briretec.Mos.Client;
 using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Scripts;
 using Briretec.Mos.Core.Stores;
 using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Core.Utils;
-using Briretec.Mos.Stores.Common;
 using Briretec.Mos.Stores.Mongo;
+using Briretec.Mos.Tests.Client;
 using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Devices.Runtime;
 using Briretec.Mos.Tests.Server;
@@ -37,7 +36,7 @@ namespace Briretec.Mos.Tests.Stores.Runtime
             using var stop = new CancellationTokenSource();
             var running = new WireServer(new Commands()).RunAsync(new IPEndPoint(IPAddress.Loopback, port), stop.Token);
             using var server = new MonServerFolder();
-            var client = new MonClient { Host = "127.0.0.1", Port = (ushort) server.Port, UserName = "admin", Password = "" };
+            var client = MonClientSteps.CreateClient(server);
             try
             {
                 server.Start();
