@@ -9,6 +9,7 @@ using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Utils;
+using Briretec.Mos.Devices.Modbus;
 using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Server;
 
@@ -42,6 +43,18 @@ namespace Briretec.Mos.Tests.Client
         {
             MonTestContext.Call(client.DeviceManager, "CreateDevice", new MonTextId(id), MonReflectionUtils.GetShortQualifiedName(typeof(T)));
             return (T)client.DeviceManager.Devices.Single(x => x.ID.ToString() == id);
+        }
+
+        /// <summary>
+        /// A Modbus TCP device that polls the slave on 127.0.0.1:port (as MonModbusTcpDriverTests.StartSlave
+        /// starts it), its registers with the high byte first.
+        /// </summary>
+        public static MonModbusTcpDevice CreateModbusDevice(MonClient client, string id, int port)
+        {
+            var device = CreateDevice<MonModbusTcpDevice>(client, id);
+            MonTestContext.Set(device, nameof(MonModbusTcpDevice.Port), port);
+            MonTestContext.Set(device, nameof(MonModbusTcpDevice.UseBigEndianByteOrder), true);
+            return device;
         }
 
         /// <summary>

@@ -265,9 +265,7 @@ namespace Briretec.Mos.Tests.Client
             {
                 first.Connect();
                 var before = MonClientSteps.CreateProxy(first, Server).GetData().LastRecordId;
-                var device = MonClientSteps.CreateDevice<MonModbusTcpDevice>(first, "PLC");
-                MonTestContext.Set(device, nameof(MonModbusTcpDevice.Port), port);
-                MonTestContext.Set(device, nameof(MonModbusTcpDevice.UseBigEndianByteOrder), true);
+                var device = MonClientSteps.CreateModbusDevice(first, "PLC", port);
                 var tag = MonClientSteps.CreateTag(first, "Level", device, new MonModbusDataAddressParser().Parse("400001", MonPrototypeSettings.Lite));
 
                 Assert.Equal(MonUpdateDataResult.Ok, first.Synchronize().Result);
