@@ -7,6 +7,8 @@ using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Core.Permissions;
+using Briretec.Mos.Core.Security;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Tests.Core;
@@ -26,6 +28,14 @@ namespace Briretec.Mos.Tests.Client
             return new MonConnectionData { Host = "127.0.0.1", Port = (ushort)server.Port, Username = "admin", Password = password };
         }
 
+        /// <summary>
+        /// The login the client connects with.
+        /// </summary>
+        public static MonConnectionData ConnectionData(MonClient client)
+        {
+            return new MonConnectionData { Host = client.Host, Port = client.Port, Username = client.UserName, Password = client.Password };
+        }
+
         public static MonClient CreateClient(MonServerFolder server, string password = "")
         {
             var client = new MonClient();
@@ -42,6 +52,28 @@ namespace Briretec.Mos.Tests.Client
         {
             MonTestContext.Call(client.DeviceManager, "CreateDevice", new MonTextId(id), MonReflectionUtils.GetShortQualifiedName(typeof(T)));
             return (T)client.DeviceManager.Devices.Single(x => x.ID.ToString() == id);
+        }
+
+        /// <summary>
+        /// A role that may connect; the caller gives it its other rights.
+        /// </summary>
+        public static MonRole CreateRole(MonClient client, string id)
+        {
+            MonTestContext.Call(client.SecurityManager, nameof(MonSecurityManager.CreateRole), new MonTextId(id));
+            var role = client.SecurityManager.Roles.Single(x => x.ID.Text == id);
+            MonTestContext.Set(role, nameof(MonRole.GeneralPermissions), MonGeneralPermissions.ConnectOrSync);
+            return role;
+        }
+
+        /// <summary>
+        /// A user with the empty password and the given role.
+        /// </summary>
+        public static MonUser CreateUser(MonClient client, string id, MonRole role)
+        {
+            MonTestContext.Call(client.SecurityManager, nameof(MonSecurityManager.CreateUser), new MonTextId(id));
+            var user = client.SecurityManager.Users.Single(x => x.ID.Text == id);
+            MonTestContext.Call(user, "GrantRoles", new[] { role.ID }, new[] { role.Stamp });
+            return user;
         }
 
         /// <summary>

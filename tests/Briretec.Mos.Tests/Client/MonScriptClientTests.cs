@@ -74,13 +74,9 @@ namespace Briretec.Mos.Tests.Client
             var admin = Connect("admin");
             try
             {
-                MonTestContext.Call(admin.SecurityManager, nameof(MonSecurityManager.CreateRole), new MonTextId("Scripter"));
-                var role = admin.SecurityManager.Roles.Single(x => x.ID.Text == "Scripter");
-                MonTestContext.Set(role, nameof(MonRole.GeneralPermissions), MonGeneralPermissions.ConnectOrSync);
+                var role = MonClientSteps.CreateRole(admin, "Scripter");
                 MonTestContext.Set(role, nameof(MonRole.ScriptPermissions), MonScriptPermissions.CreateExpression | MonScriptPermissions.UpdateExpression);
-                MonTestContext.Call(admin.SecurityManager, nameof(MonSecurityManager.CreateUser), new MonTextId("scripter"));
-                var user = admin.SecurityManager.Users.Single(x => x.ID.Text == "scripter");
-                MonTestContext.Call(user, "GrantRoles", new[] { role.ID }, new[] { role.Stamp });
+                MonClientSteps.CreateUser(admin, "scripter", role);
                 Assert.Equal(MonUpdateDataResult.Ok, admin.Synchronize().Result);
             }
             finally
@@ -128,7 +124,7 @@ namespace Briretec.Mos.Tests.Client
         /// </summary>
         private static void WaitForValue(MonClient client, IMonTrackingObject target, object expected)
         {
-            var connection = new MonConnectionData { Host = client.Host, Port = client.Port, Username = client.UserName, Password = client.Password };
+            var connection = MonClientSteps.ConnectionData(client);
             var request = new MonReadValueRequest(new[] { target.GetObjectWeakPath() });
             var watch = Stopwatch.StartNew();
             MonReadValueResult value;

@@ -64,7 +64,7 @@ namespace Briretec.Mos.Tests.License
         /// <summary>
         /// A well-formed license for this device, signed with a key made for the test alone.
         /// </summary>
-        private static string MakeLicense(string type, DateTime expiration, MonDeviceId deviceId)
+        internal static string MakeLicense(string type, DateTime expiration, MonDeviceId deviceId)
         {
             var license = new XElement("License",
                 new XElement("Id", Guid.NewGuid()),
