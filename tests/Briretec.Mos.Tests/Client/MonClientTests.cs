@@ -15,7 +15,6 @@ using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Devices.IEC60870.CS104;
-using Briretec.Mos.Devices.Modbus;
 using Briretec.Mos.Devices.Modbus.Addresses;
 using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Core.CsvAction;

@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Linq;
 using Briretec.Mos.Client;
 using Briretec.Mos.Core.DataTypes;

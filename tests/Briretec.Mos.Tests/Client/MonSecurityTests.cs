@@ -1,7 +1,5 @@
-using System;
 using System.Linq;
 using Briretec.Mos.Client;
-using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.Errors;
 using Briretec.Mos.Core.Interaction;
@@ -9,7 +7,6 @@ using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Security;
 using Briretec.Mos.Core.Tags;
-using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Devices.Modbus;
 using Briretec.Mos.Devices.Modbus.Addresses;
 using Briretec.Mos.Tests.Core;

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.ServerManagement.Runtime;

@@ -7,7 +7,6 @@ using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Tags;
-using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Stores.DataConnectors;
 using Briretec.Mos.Stores.DataConnectors.Addresses;
 using Briretec.Mos.Tests.Client;
