@@ -7,7 +7,10 @@ using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Core.Scripts;
+using Briretec.Mos.Core.Stores;
 using Briretec.Mos.Core.Tags;
+using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Server;
@@ -42,6 +45,25 @@ namespace Briretec.Mos.Tests.Client
         {
             MonTestContext.Call(client.DeviceManager, "CreateDevice", new MonTextId(id), MonReflectionUtils.GetShortQualifiedName(typeof(T)));
             return (T)client.DeviceManager.Devices.Single(x => x.ID.ToString() == id);
+        }
+
+        /// <summary>
+        /// A store of the type with a time series S1 on it, whose data source is an expression
+        /// that gives 42.5 every 200 ms.
+        /// </summary>
+        public static T CreateStoreWithSeries<T>(MonClient client, string id) where T : IMonStoreProvider
+        {
+            MonTestContext.Call(client.StoreManager, nameof(MonStoreManager.CreateStoreProvider), new MonTextId(id), MonReflectionUtils.GetShortQualifiedName(typeof(T)));
+            var store = (T)client.StoreManager.StoreProviders.Single(x => x.ID.ToString() == id);
+            MonTestContext.Call(client.ScriptManager, nameof(MonScriptManager.CreateExpression), new MonTextId("E1"));
+            var expression = client.ScriptManager.Expressions.Single();
+            MonTestContext.Set(expression, nameof(MonExpression.Code), "return 42.5;");
+            MonTestContext.Call(expression, nameof(MonExpression.AddPeriodicTrigger), new MonTextId("Tick"), 200u);
+            MonTestContext.Call(client.TimeSeriesManager, nameof(MonTimeSeriesManager.CreateSeries), new MonTextId("S1"));
+            var series = client.TimeSeriesManager.TimeSeries.Single();
+            MonTestContext.Set(series, nameof(MonTimeSeries.DataSource), expression);
+            MonTestContext.Set(series, nameof(MonTimeSeries.StoreProvider), store);
+            return store;
         }
 
         /// <summary>

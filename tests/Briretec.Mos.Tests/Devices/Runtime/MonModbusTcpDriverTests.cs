@@ -13,27 +13,34 @@ namespace Briretec.Mos.Tests.Devices.Runtime
     /// </summary>
     public class MonModbusTcpDriverTests
     {
-        private const string Python = "/usr/bin/python3";
+        internal const string Python = "/usr/bin/python3";
 
         /// <summary>
-        /// A pymodbus 3.0 TCP server on 127.0.0.1:port whose holding registers 0, 1, 2... hold the
-        /// given values.
+        /// A pymodbus 3.0 TCP server on 127.0.0.1:port, or an RTU server on a serial port (9600 8N1)
+        /// given by its path, whose holding registers 0, 1, 2... hold the given values.
         /// </summary>
         private const string Server = @"
 import sys, asyncio
 from pymodbus.datastore import ModbusSequentialDataBlock, ModbusSlaveContext, ModbusServerContext
-from pymodbus.server import StartAsyncTcpServer
+from pymodbus.framer.rtu_framer import ModbusRtuFramer
+from pymodbus.server import StartAsyncSerialServer, StartAsyncTcpServer
 values = [int(v) for v in sys.argv[2:]]
 store = ModbusSlaveContext(hr=ModbusSequentialDataBlock(0, values + [0] * 100), zero_mode=True)
-asyncio.run(StartAsyncTcpServer(context=ModbusServerContext(slaves=store, single=True), address=('127.0.0.1', int(sys.argv[1]))))
+context = ModbusServerContext(slaves=store, single=True)
+if sys.argv[1].isdigit():
+    asyncio.run(StartAsyncTcpServer(context=context, address=('127.0.0.1', int(sys.argv[1]))))
+else:
+    asyncio.run(StartAsyncSerialServer(context=context, framer=ModbusRtuFramer, port=sys.argv[1], baudrate=9600))
 ";
 
         /// <summary>
         /// Starts the pymodbus server of <see cref="Server"/>; stop it with MonDeviceRuntimeRun.Stop.
         /// </summary>
-        internal static Process StartSlave(int port, params string[] values)
+        internal static Process StartSlave(int port, params string[] values) => StartSlave(port.ToString(), values);
+
+        internal static Process StartSlave(string port, params string[] values)
         {
-            var server = MonDeviceRuntimeRun.StartProgram(Python, new[] { "-c", Server, port.ToString() }.Concat(values).ToArray());
+            var server = MonDeviceRuntimeRun.StartProgram(Python, new[] { "-c", Server, port }.Concat(values).ToArray());
             Assert.True(server != null, "Debian's python3-pymodbus is not installed (apt-get install python3-pymodbus).");
             return server;
         }

@@ -65,20 +65,8 @@ namespace Briretec.Mos.Tests.Stores.Runtime
         {
             var port = MonDeviceRuntimeRun.FreeTcpPort();
             var answer = "{\"value\": 42.75}";
-            using var listener = new HttpListener();
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-            listener.Start();
-            // Each request gets the answer of the moment; the loop ends when the listener does.
-            _ = Task.Run(async () =>
-            {
-                while (true)
-                {
-                    var exchange = await listener.GetContextAsync();
-                    exchange.Response.ContentType = "application/json";
-                    exchange.Response.OutputStream.Write(Encoding.UTF8.GetBytes(exchange.Request.Url.AbsolutePath == "/data" ? answer : "{}"));
-                    exchange.Response.Close();
-                }
-            });
+            // Each request gets the answer of the moment.
+            using var listener = Serve(port, request => request.Url.AbsolutePath == "/data" ? answer : "{}");
 
             RunServer(client =>
             {
@@ -94,6 +82,28 @@ namespace Briretec.Mos.Tests.Stores.Runtime
                 answer = "{\"value\": 7.5}";
                 WaitForValues(client, 7.5, tag);
             });
+        }
+
+        /// <summary>
+        /// An endpoint on 127.0.0.1:port that answers each request with the JSON the function gives
+        /// for it; the loop ends when the listener does.
+        /// </summary>
+        internal static HttpListener Serve(int port, Func<HttpListenerRequest, string> answer)
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            _ = Task.Run(async () =>
+            {
+                while (true)
+                {
+                    var exchange = await listener.GetContextAsync();
+                    exchange.Response.ContentType = "application/json";
+                    exchange.Response.OutputStream.Write(Encoding.UTF8.GetBytes(answer(exchange.Request)));
+                    exchange.Response.Close();
+                }
+            });
+            return listener;
         }
 
         /// <summary>

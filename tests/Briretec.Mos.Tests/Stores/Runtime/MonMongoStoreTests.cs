@@ -5,13 +5,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using Briretec.Mos.Client;
 using Briretec.Mos.Core.Interaction;
-using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Scripts;
-using Briretec.Mos.Core.Stores;
-using Briretec.Mos.Core.TimeSeries;
-using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Stores.Common;
 using Briretec.Mos.Stores.Mongo;
+using Briretec.Mos.Tests.Client;
 using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Devices.Runtime;
 using Briretec.Mos.Tests.Server;
@@ -42,20 +38,10 @@ namespace Briretec.Mos.Tests.Stores.Runtime
             {
                 server.Start();
                 client.Connect();
-                MonTestContext.Call(client.StoreManager, nameof(MonStoreManager.CreateStoreProvider), new MonTextId("Mongo"),
-                    MonReflectionUtils.GetShortQualifiedName(typeof(MonMongoStoreProvider)));
-                var store = (MonMongoStoreProvider) client.StoreManager.StoreProviders.Single();
+                var store = MonClientSteps.CreateStoreWithSeries<MonMongoStoreProvider>(client, "Mongo");
                 MonTestContext.Set(store, nameof(MonMongoStoreProvider.Host), "127.0.0.1");
                 MonTestContext.Set(store, nameof(MonMongoStoreProvider.Port), port);
                 MonTestContext.Set(store, nameof(MonMongoStoreProvider.Database), "mos");
-                MonTestContext.Call(client.ScriptManager, nameof(MonScriptManager.CreateExpression), new MonTextId("E1"));
-                var expression = client.ScriptManager.Expressions.Single();
-                MonTestContext.Set(expression, nameof(MonExpression.Code), "return 42.5;");
-                MonTestContext.Call(expression, nameof(MonExpression.AddPeriodicTrigger), new MonTextId("Tick"), 200u);
-                MonTestContext.Call(client.TimeSeriesManager, nameof(MonTimeSeriesManager.CreateSeries), new MonTextId("S1"));
-                var series = client.TimeSeriesManager.TimeSeries.Single();
-                MonTestContext.Set(series, nameof(MonTimeSeries.DataSource), expression);
-                MonTestContext.Set(series, nameof(MonTimeSeries.StoreProvider), store);
                 Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
 
                 // The series' metadata document names it; its data documents hold the samples by
