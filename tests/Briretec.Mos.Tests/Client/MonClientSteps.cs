@@ -9,7 +9,10 @@ using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Security;
+using Briretec.Mos.Core.Scripts;
+using Briretec.Mos.Core.Stores;
 using Briretec.Mos.Core.Tags;
+using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Devices.Modbus;
 using Briretec.Mos.Tests.Core;
@@ -96,6 +99,25 @@ namespace Briretec.Mos.Tests.Client
             var user = client.SecurityManager.Users.Single(x => x.ID.Text == id);
             MonTestContext.Call(user, "GrantRoles", new[] { role.ID }, new[] { role.Stamp });
             return user;
+        }
+
+        /// <summary>
+        /// A store of the type with a time series S1 on it, whose data source is an expression
+        /// that gives 42.5 every 200 ms.
+        /// </summary>
+        public static T CreateStoreWithSeries<T>(MonClient client, string id) where T : IMonStoreProvider
+        {
+            MonTestContext.Call(client.StoreManager, nameof(MonStoreManager.CreateStoreProvider), new MonTextId(id), MonReflectionUtils.GetShortQualifiedName(typeof(T)));
+            var store = (T)client.StoreManager.StoreProviders.Single(x => x.ID.ToString() == id);
+            MonTestContext.Call(client.ScriptManager, nameof(MonScriptManager.CreateExpression), new MonTextId("E1"));
+            var expression = client.ScriptManager.Expressions.Single();
+            MonTestContext.Set(expression, nameof(MonExpression.Code), "return 42.5;");
+            MonTestContext.Call(expression, nameof(MonExpression.AddPeriodicTrigger), new MonTextId("Tick"), 200u);
+            MonTestContext.Call(client.TimeSeriesManager, nameof(MonTimeSeriesManager.CreateSeries), new MonTextId("S1"));
+            var series = client.TimeSeriesManager.TimeSeries.Single();
+            MonTestContext.Set(series, nameof(MonTimeSeries.DataSource), expression);
+            MonTestContext.Set(series, nameof(MonTimeSeries.StoreProvider), store);
+            return store;
         }
 
         /// <summary>
