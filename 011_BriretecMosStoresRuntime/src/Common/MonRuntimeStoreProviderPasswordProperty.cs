@@ -23,13 +23,12 @@ namespace Briretec.Mos.Stores.Runtime.Common
         }
 
         /// <summary>
-        /// A password property whose changes need the given permissions.
+        /// A password property whose changes need the given permissions; nothing here checks them.
         /// </summary>
         public MonRuntimeStoreProviderPasswordProperty(
             IMonRuntimeObject runtimeStoreProvider, Enum[] permissions)
             : this(runtimeStoreProvider)
         {
-            Permissions = permissions;
         }
 
         #endregion
@@ -91,11 +90,6 @@ namespace Briretec.Mos.Stores.Runtime.Common
         {
             get { return typeof(string); }
         }
-
-        /// <summary>
-        /// The permissions a change of the password needs; null when none are named.
-        /// </summary>
-        public Enum[] Permissions { get; }
 
         /// <summary>
         /// Gets whether this entry is required to commit after modification.

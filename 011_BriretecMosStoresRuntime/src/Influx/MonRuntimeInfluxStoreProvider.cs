@@ -4,9 +4,6 @@ namespace Briretec.Mos.Stores.Runtime.Influx
   using System.Collections.Generic;
   using System.Linq;
   using System.Net.Http;
-  using System.Net.Security;
-  using System.Net.Sockets;
-  using System.Security.Cryptography.X509Certificates;
   using System.Text;
   using System.Threading;
   using System.Threading.Tasks;
@@ -180,17 +177,7 @@ namespace Briretec.Mos.Stores.Runtime.Influx
     private MonInfluxDbDriver CreateDriver(MonInfluxStoreProviderPrototype prototype)
     {
       return new MonInfluxDbDriver(prototype.Host, prototype.Port, prototype.UseSsl, prototype.UseCredentials, prototype.Username,
-        prototype.Password, prototype.RequestTimeout, CertificateValidation, UserAgentHeader);
-    }
-
-    /// <summary>
-    /// Validation reads the compiled prototype at call time, so the verification mode and
-    /// custom CA in force at connection time are the ones applied.
-    /// </summary>
-    private bool CertificateValidation(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
-    {
-      GetKnownState(MonRuntimeStateType.Compiled, out MonInfluxStoreProviderPrototype prototype);
-      return MonCertificateUtils.CertificateValidationCallback(prototype.SslVerificationMode, certificate, prototype.CustomCaCertificate);
+        prototype.Password, prototype.RequestTimeout, ServerCertificateValidationCallback, UserAgentHeader);
     }
 
     /// <summary>

@@ -18,8 +18,6 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
         /// </summary>
         public IEnumerable<T> Keys => _items.Keys;
 
-        public int Count => _items.Count;
-
         /// <summary>
         /// Adds the item or raises the count of the stored equal item.
         /// </summary>

@@ -22,7 +22,6 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
         {
             _params = @params ?? throw new ArgumentNullException(nameof(@params));
             _capabilities = capabilities ?? MonHistorianCapabilities.Unsupported;
-            IsRaw = isRaw;
             _result = new MonLegacyHistoryReadResult(false, null);
 
             // Every item gets its list, so an item without values still has an (empty) result.
@@ -31,11 +30,6 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                 _result.GetOrAddHistoryValues(item.OpcIndex, item.ValueConverter, item.OriginType, item.StartFrom, item.Calculator);
             }
         }
-
-        /// <summary>
-        /// Whether the read starts fresh and reads the left bound first.
-        /// </summary>
-        public bool IsRaw { get; }
 
         /// <summary>
         /// False once the read was cancelled; values added then are not read any more.

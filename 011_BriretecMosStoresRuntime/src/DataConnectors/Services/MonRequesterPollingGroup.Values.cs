@@ -51,8 +51,23 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                 return;
             }
 
-            var state = ReadValue(reader, valuePath, address, valueIndex, start, statusUsage, statusName, timestampUsage,
-                timestampName, timestampOptions, timeZone);
+            MonValueStatus status = MonValueStatus.Good;
+            if (statusUsage == MonStatusUsage.FieldValue)
+            {
+                status = reader.TryGetStatus(statusName, out var read) && read.HasValue ? read.Value : MonMosUtils.InvalidStatus;
+            }
+
+            var time = start;
+            if (timestampUsage == MonTimestampUsage.FieldValue &&
+                !reader.TryGetUtcTimestamp(timestampName, timestampOptions, timeZone, out time))
+            {
+                time = start;
+                status = MonMosUtils.InvalidTimestamp;
+            }
+
+            var state = reader.TryGetValue(valuePath, address.DataType, valueIndex, out var value)
+                ? MonRawValueState.FromValue(address.DataType, false, value, status, time)
+                : MonRawValueState.CreateWithoutValue(address.DataType, MonValueStatus.BadNoData, time);
 
             switch (cursorMode)
             {
@@ -117,41 +132,6 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
             }
 
             values.AddOrUpdate(address, MonRawValueState.CreateWithoutValue(address.DataType, MonValueStatus.BadNoData, start), info);
-        }
-
-        private static MonRawValueState ReadValue(
-            IMonDataReader<(MonPollingAddressInfo Info, MonConnectorAddressHandle Handle)> reader,
-            string valuePath,
-            TAddress address,
-            int valueIndex,
-            DateTime start,
-            MonStatusUsage statusUsage,
-            string statusName,
-            MonTimestampUsage timestampUsage,
-            string timestampName,
-            MonTimestampOptions timestampOptions,
-            TimeZoneInfo timeZone)
-        {
-            MonValueStatus status = MonValueStatus.Good;
-            if (statusUsage == MonStatusUsage.FieldValue)
-            {
-                status = reader.TryGetStatus(statusName, out var read) && read.HasValue ? read.Value : MonMosUtils.InvalidStatus;
-            }
-
-            var time = start;
-            if (timestampUsage == MonTimestampUsage.FieldValue &&
-                !reader.TryGetUtcTimestamp(timestampName, timestampOptions, timeZone, out time))
-            {
-                time = start;
-                status = MonMosUtils.InvalidTimestamp;
-            }
-
-            if (!reader.TryGetValue(valuePath, address.DataType, valueIndex, out var value))
-            {
-                return MonRawValueState.CreateWithoutValue(address.DataType, MonValueStatus.BadNoData, time);
-            }
-
-            return MonRawValueState.FromValue(address.DataType, false, value, status, time);
         }
     }
 }

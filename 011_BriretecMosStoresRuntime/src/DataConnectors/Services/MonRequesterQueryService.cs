@@ -39,8 +39,6 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
 
     public class MonRestRequestIndexedItem : IMonIndexInfoProvider
     {
-        private MonSimpleIndexInfo _index;
-
         public MonRestRequestIndexedItem(string key, string value, bool isContent)
         {
             Key = key;
@@ -51,7 +49,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
         /// <summary>
         /// One storage for the item's life, so the collections find the indices they set.
         /// </summary>
-        IMonIndexInfo IMonIndexInfoProvider.Index => _index ??= new MonSimpleIndexInfo(Key);
+        IMonIndexInfo IMonIndexInfoProvider.Index { get; } = new MonHybridIndexInfo(1);
 
         public override string ToString()
         {

@@ -33,7 +33,6 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
         private readonly IMonRestRequesterPrototype _prototype;
         private readonly HttpClient _httpClient;
 
-        private MonRestContentType _contentType;
         private JToken _json;
         private XDocument _xml;
         private List<Dictionary<string, string>> _rows;
@@ -290,18 +289,18 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
         /// </summary>
         private void Parse(string content, string mediaType)
         {
-            _contentType = GetContentType(mediaType);
+            var contentType = GetContentType(mediaType);
             content ??= string.Empty;
 
-            if (_contentType == MonRestContentType.Unknown)
+            if (contentType == MonRestContentType.Unknown)
             {
                 var trimmed = content.TrimStart();
-                _contentType = trimmed.StartsWith("{") || trimmed.StartsWith("[")
+                contentType = trimmed.StartsWith("{") || trimmed.StartsWith("[")
                     ? MonRestContentType.Json
                     : trimmed.StartsWith("<") ? MonRestContentType.Xml : MonRestContentType.Csv;
             }
 
-            switch (_contentType)
+            switch (contentType)
             {
                 case MonRestContentType.Json:
                     _json = JToken.Parse(content);

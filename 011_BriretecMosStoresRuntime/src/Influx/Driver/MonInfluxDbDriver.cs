@@ -51,13 +51,9 @@ namespace Briretec.Mos.Stores.Runtime.Influx.Driver
         /// <summary>
         /// Runs InfluxQL statements. A statement the server refuses throws with its message.
         /// </summary>
-        public async Task<MonInfluxResponse> ExecuteQueryAsync(CancellationToken cancellationToken, StringBuilder query, string database = null)
+        public async Task<MonInfluxResponse> ExecuteQueryAsync(CancellationToken cancellationToken, StringBuilder query)
         {
-            var form = new List<KeyValuePair<string, string>> { new KeyValuePair<string, string>("q", query.ToString()) };
-            if (!string.IsNullOrEmpty(database))
-            {
-                form.Add(new KeyValuePair<string, string>("db", database));
-            }
+            var form = new[] { new KeyValuePair<string, string>("q", query.ToString()) };
 
             using (var request = new HttpRequestMessage(HttpMethod.Post, "query") { Content = new FormUrlEncodedContent(form) })
             {
@@ -85,7 +81,7 @@ namespace Briretec.Mos.Stores.Runtime.Influx.Driver
                         }
                     }
 
-                    return new MonInfluxResponse(response.StatusCode, new StringBuilder(body));
+                    return new MonInfluxResponse(new StringBuilder(body));
                 }
             }
         }

@@ -1,20 +1,16 @@
-using System.Net;
 using System.Text;
 
 namespace Briretec.Mos.Stores.Runtime.Influx.Driver
 {
     /// <summary>
-    /// The reply of an InfluxDB query: the status and the JSON body.
+    /// The reply of an InfluxDB query: the JSON body.
     /// </summary>
     public sealed class MonInfluxResponse
     {
-        public MonInfluxResponse(HttpStatusCode statusCode, StringBuilder content)
+        public MonInfluxResponse(StringBuilder content)
         {
-            StatusCode = statusCode;
             Content = content;
         }
-
-        public HttpStatusCode StatusCode { get; }
 
         public StringBuilder Content { get; }
     }
