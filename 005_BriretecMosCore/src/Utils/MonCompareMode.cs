@@ -9,8 +9,7 @@ namespace Briretec.Mos.Core.Utils
 
         Descending,
 
-        // The names other parts use for the default, ascending order.
-        Default = Ascending,
+        // The name another part uses for the default, ascending order.
         Normal = Ascending
     }
 }

@@ -36,17 +36,7 @@ namespace Briretec.Mos.Core.Utils
             lock (_sync)
             {
                 var list = new List<TService>(_services);
-                var index = list.Count;
-                for (var i = 0; i < list.Count; i++)
-                {
-                    if (_comparer.Compare(list[i], service) > 0)
-                    {
-                        index = i;
-                        break;
-                    }
-                }
-
-                list.Insert(index, service);
+                list.AddSorted(service, x => x, _comparer);
                 // Readers always see a complete array, so iteration needs no lock.
                 _services = list.ToArray();
             }

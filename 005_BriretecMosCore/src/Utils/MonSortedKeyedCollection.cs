@@ -134,20 +134,7 @@ namespace Briretec.Mos.Core.Utils
             }
 
             // The first item that is not smaller than value starts the run.
-            var low = 0;
-            var high = _items.Count;
-            while (low < high)
-            {
-                var middle = (low + high) / 2;
-                if (comparer.Compare(extract(_items[middle]), value) < 0)
-                {
-                    low = middle + 1;
-                }
-                else
-                {
-                    high = middle;
-                }
-            }
+            var low = _items.BinarySearchFirstStrictlySmaller(value, extract, comparer) + 1;
 
             var subset = new List<TItem>();
             for (var i = low; i < _items.Count && comparer.Compare(extract(_items[i]), value) == 0; i++)
@@ -176,28 +163,7 @@ namespace Briretec.Mos.Core.Utils
         /// </summary>
         private int Find(TKey key)
         {
-            var low = 0;
-            var high = _items.Count - 1;
-            while (low <= high)
-            {
-                var middle = (low + high) / 2;
-                var cmp = _comparer.Compare(_extract(_items[middle]), key);
-                if (cmp == 0)
-                {
-                    return middle;
-                }
-
-                if (cmp < 0)
-                {
-                    low = middle + 1;
-                }
-                else
-                {
-                    high = middle - 1;
-                }
-            }
-
-            return ~low;
+            return _items.BinarySearchIndexOf(key, _extract, _comparer);
         }
 
         private sealed class MonDictionaryView : IReadOnlyDictionary<TKey, TItem>

@@ -21,22 +21,7 @@ namespace Briretec.Mos.Core.Utils
         public void Add(T item)
         {
             // Insert after the last item that does not sort after the new one.
-            var low = 0;
-            var high = _items.Count;
-            while (low < high)
-            {
-                var middle = (low + high) / 2;
-                if (_comparer.Compare(_items[middle], item) <= 0)
-                {
-                    low = middle + 1;
-                }
-                else
-                {
-                    high = middle;
-                }
-            }
-
-            _items.Insert(low, item);
+            _items.AddSorted(item, x => x, _comparer);
         }
 
         public bool Remove(T item)

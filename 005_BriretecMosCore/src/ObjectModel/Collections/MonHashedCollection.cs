@@ -8,7 +8,7 @@ namespace Briretec.Mos.Core.ObjectModel.Collections
     /// Ordered id-keyed list with a hash lookup by id; each item keeps its own position in the
     /// list through its index info, so finding the index of an id needs no search.
     /// </summary>
-    public sealed class MonHashedCollection<TID, TItem> : MonIdentifiedObjectStrictOrderCollection<TID, TItem>, IMonUniqueObjectOrderedCollection<TID, TItem>
+    public sealed class MonHashedCollection<TID, TItem> : MonIdentifiedObjectStrictOrderCollection<TID, TItem>
         where TID : MonIdBase
         where TItem : IMonUniqueObject<TID>, IMonIndexInfoProvider
     {
@@ -87,45 +87,5 @@ namespace Briretec.Mos.Core.ObjectModel.Collections
             for (var i = from; i < _items.Count; i++)
                 _items[i].Index?.Set(this, i);
         }
-
-        #region IMonUniqueObjectOrderedCollection
-
-        void IMonUniqueObjectCollection<TID, TItem>.AddItem(TItem item) => Add(item);
-
-        MonRemoveItemResult IMonUniqueObjectCollection<TID, TItem>.RemoveItem(TItem item)
-        {
-            var index = IndexOf(item);
-            if (index < 0)
-                return MonRemoveItemResult.NoEffect;
-
-            RemoveAt(index);
-            return new MonRemoveItemResult(true, index);
-        }
-
-        IEnumerable<TItem> IMonUniqueObjectCollection<TID, TItem>.Items => _items;
-
-        void IMonUniqueObjectOrderedCollection<TID, TItem>.InsertItem(int index, TItem item) => Insert(index, item);
-
-        void IMonUniqueObjectOrderedCollection<TID, TItem>.InsertSpan(int index, IEnumerable<TItem> items)
-        {
-            foreach (var item in items)
-                Insert(index++, item);
-        }
-
-        void IMonUniqueObjectOrderedCollection<TID, TItem>.RemoveItemAt(int index) => RemoveAt(index);
-
-        void IMonUniqueObjectOrderedCollection<TID, TItem>.RemoveSpan(int index, int count)
-        {
-            for (var i = 0; i < count; i++)
-                RemoveAt(index);
-        }
-
-        int IMonUniqueObjectOrderedCollection<TID, TItem>.IndexOfItem(TItem target) => IndexOf(target);
-
-        TItem IMonUniqueObjectOrderedCollection<TID, TItem>.GetItemByIndex(int index) => _items[index];
-
-        IList<TItem> IMonUniqueObjectOrderedCollection<TID, TItem>.GetSpan(int index, int count) => _items.GetRange(index, count);
-
-        #endregion
     }
 }

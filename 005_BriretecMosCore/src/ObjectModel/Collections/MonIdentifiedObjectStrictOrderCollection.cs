@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Briretec.Mos.Core.Annotations;
 using Briretec.Common.Infrastructure.Errors;
 
@@ -8,7 +10,7 @@ namespace Briretec.Mos.Core.ObjectModel.Collections
     /// Id-keyed list where positions matter, so every item has an index and can be inserted at a
     /// given place.
     /// </summary>
-    public abstract class MonIdentifiedObjectStrictOrderCollection<TID, TItem> : MonIdentifiedObjectCollectionBase<TID, TItem> 
+    public abstract class MonIdentifiedObjectStrictOrderCollection<TID, TItem> : MonIdentifiedObjectCollectionBase<TID, TItem>, IMonUniqueObjectOrderedCollection<TID, TItem>
         where TID : MonIdBase
         where TItem : IMonUniqueObject<TID>
     {
@@ -126,5 +128,46 @@ namespace Briretec.Mos.Core.ObjectModel.Collections
             // wiring.
             set { throw new NotSupportedException(); }
         }
+
+        #region IMonUniqueObjectOrderedCollection
+
+        void IMonUniqueObjectCollection<TID, TItem>.AddItem(TItem item) => Add(item);
+
+        MonRemoveItemResult IMonUniqueObjectCollection<TID, TItem>.RemoveItem(TItem item)
+        {
+            var index = IndexOf(item);
+            if (index < 0)
+                return MonRemoveItemResult.NoEffect;
+
+            RemoveAt(index);
+            return new MonRemoveItemResult(true, index);
+        }
+
+        IEnumerable<TItem> IMonUniqueObjectCollection<TID, TItem>.Items => Items;
+
+        void IMonUniqueObjectOrderedCollection<TID, TItem>.InsertItem(int index, TItem item) => Insert(index, item);
+
+        void IMonUniqueObjectOrderedCollection<TID, TItem>.InsertSpan(int index, IEnumerable<TItem> items)
+        {
+            foreach (var item in items)
+                Insert(index++, item);
+        }
+
+        void IMonUniqueObjectOrderedCollection<TID, TItem>.RemoveItemAt(int index) => RemoveAt(index);
+
+        void IMonUniqueObjectOrderedCollection<TID, TItem>.RemoveSpan(int index, int count)
+        {
+            for (var i = 0; i < count; i++)
+                RemoveAt(index);
+        }
+
+        int IMonUniqueObjectOrderedCollection<TID, TItem>.IndexOfItem(TItem target) => IndexOf(target);
+
+        TItem IMonUniqueObjectOrderedCollection<TID, TItem>.GetItemByIndex(int index) => GetItemByIndex(index);
+
+        IList<TItem> IMonUniqueObjectOrderedCollection<TID, TItem>.GetSpan(int index, int count) =>
+            Enumerable.Range(index, count).Select(GetItemByIndex).ToList();
+
+        #endregion
     }
 }

@@ -7,7 +7,7 @@ namespace Briretec.Mos.Core.ObjectModel.Collections
     /// Id-keyed collection without positions, so all index-based members throw
     /// NotSupportedException.
     /// </summary>
-    public abstract class MonIdentifiedObjectUnorderedCollection<TID, TItem> : MonIdentifiedObjectCollectionBase<TID, TItem> 
+    public abstract class MonIdentifiedObjectUnorderedCollection<TID, TItem> : MonIdentifiedObjectCollectionBase<TID, TItem>, IMonUniqueObjectCollection<TID, TItem>
         where TID : MonIdBase
         where TItem : IMonUniqueObject<TID>
     {
@@ -91,6 +91,13 @@ namespace Briretec.Mos.Core.ObjectModel.Collections
         }
 
         public override System.Collections.Generic.IEnumerable<TID> SortedIds => throw new NotSupportedException();
+
+        void IMonUniqueObjectCollection<TID, TItem>.AddItem(TItem item) => Add(item);
+
+        MonRemoveItemResult IMonUniqueObjectCollection<TID, TItem>.RemoveItem(TItem item) =>
+            Remove(item) ? new MonRemoveItemResult(true, -1) : MonRemoveItemResult.NoEffect;
+
+        System.Collections.Generic.IEnumerable<TItem> IMonUniqueObjectCollection<TID, TItem>.Items => Items;
 
     }
 

@@ -6,7 +6,7 @@ namespace Briretec.Mos.Core.ObjectModel.Collections
     /// <summary>
     /// Ordered id-keyed list for few items: ids are found by a search along the list.
     /// </summary>
-    public sealed class MonSimpleCollection<TID, TItem> : MonIdentifiedObjectStrictOrderCollection<TID, TItem>, IMonUniqueObjectOrderedCollection<TID, TItem>
+    public sealed class MonSimpleCollection<TID, TItem> : MonIdentifiedObjectStrictOrderCollection<TID, TItem>
         where TID : MonIdBase
         where TItem : IMonUniqueObject<TID>
     {
@@ -60,45 +60,5 @@ namespace Briretec.Mos.Core.ObjectModel.Collections
         public override int Count => _items.Count;
 
         public override IEnumerable<TID> SortedIds => _items.Select(x => x.ID).OrderBy(x => x, Comparer<TID>.Create((a, b) => a.CompareTo(b))).ToArray();
-
-        #region IMonUniqueObjectOrderedCollection
-
-        void IMonUniqueObjectCollection<TID, TItem>.AddItem(TItem item) => Add(item);
-
-        MonRemoveItemResult IMonUniqueObjectCollection<TID, TItem>.RemoveItem(TItem item)
-        {
-            var index = IndexOf(item);
-            if (index < 0)
-                return MonRemoveItemResult.NoEffect;
-
-            RemoveAt(index);
-            return new MonRemoveItemResult(true, index);
-        }
-
-        IEnumerable<TItem> IMonUniqueObjectCollection<TID, TItem>.Items => _items;
-
-        void IMonUniqueObjectOrderedCollection<TID, TItem>.InsertItem(int index, TItem item) => Insert(index, item);
-
-        void IMonUniqueObjectOrderedCollection<TID, TItem>.InsertSpan(int index, IEnumerable<TItem> items)
-        {
-            foreach (var item in items)
-                Insert(index++, item);
-        }
-
-        void IMonUniqueObjectOrderedCollection<TID, TItem>.RemoveItemAt(int index) => RemoveAt(index);
-
-        void IMonUniqueObjectOrderedCollection<TID, TItem>.RemoveSpan(int index, int count)
-        {
-            for (var i = 0; i < count; i++)
-                RemoveAt(index);
-        }
-
-        int IMonUniqueObjectOrderedCollection<TID, TItem>.IndexOfItem(TItem target) => IndexOf(target);
-
-        TItem IMonUniqueObjectOrderedCollection<TID, TItem>.GetItemByIndex(int index) => _items[index];
-
-        IList<TItem> IMonUniqueObjectOrderedCollection<TID, TItem>.GetSpan(int index, int count) => _items.GetRange(index, count);
-
-        #endregion
     }
 }

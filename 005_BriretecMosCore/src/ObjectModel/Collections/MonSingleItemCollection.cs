@@ -7,7 +7,7 @@ namespace Briretec.Mos.Core.ObjectModel.Collections
     /// <summary>
     /// Id-keyed collection that holds at most one item.
     /// </summary>
-    public sealed class MonSingleItemCollection<TID, TItem> : MonIdentifiedObjectUnorderedCollection<TID, TItem>, IMonUniqueObjectCollection<TID, TItem>
+    public sealed class MonSingleItemCollection<TID, TItem> : MonIdentifiedObjectUnorderedCollection<TID, TItem>
         where TID : MonIdBase
         where TItem : IMonUniqueObject<TID>
     {
@@ -77,12 +77,5 @@ namespace Briretec.Mos.Core.ObjectModel.Collections
             get => _hasItem && index == 0 ? _item : throw new ArgumentOutOfRangeException(nameof(index));
             set => throw new NotSupportedException();
         }
-
-        void IMonUniqueObjectCollection<TID, TItem>.AddItem(TItem item) => Add(item);
-
-        MonRemoveItemResult IMonUniqueObjectCollection<TID, TItem>.RemoveItem(TItem item) =>
-            Remove(item) ? new MonRemoveItemResult(true, -1) : MonRemoveItemResult.NoEffect;
-
-        IEnumerable<TItem> IMonUniqueObjectCollection<TID, TItem>.Items => Items;
     }
 }

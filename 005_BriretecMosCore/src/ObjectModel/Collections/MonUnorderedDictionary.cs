@@ -6,7 +6,7 @@ namespace Briretec.Mos.Core.ObjectModel.Collections
     /// <summary>
     /// Id-keyed collection without positions, held in a dictionary.
     /// </summary>
-    public sealed class MonUnorderedDictionary<TID, TItem> : MonIdentifiedObjectUnorderedCollection<TID, TItem>, IMonUniqueObjectCollection<TID, TItem>
+    public sealed class MonUnorderedDictionary<TID, TItem> : MonIdentifiedObjectUnorderedCollection<TID, TItem>
         where TID : MonIdBase
         where TItem : IMonUniqueObject<TID>
     {
@@ -50,12 +50,5 @@ namespace Briretec.Mos.Core.ObjectModel.Collections
         protected override IEnumerable<TItem> Items => _items.Values;
 
         public override int Count => _items.Count;
-
-        void IMonUniqueObjectCollection<TID, TItem>.AddItem(TItem item) => Add(item);
-
-        MonRemoveItemResult IMonUniqueObjectCollection<TID, TItem>.RemoveItem(TItem item) =>
-            Remove(item) ? new MonRemoveItemResult(true, -1) : MonRemoveItemResult.NoEffect;
-
-        IEnumerable<TItem> IMonUniqueObjectCollection<TID, TItem>.Items => _items.Values;
     }
 }
