@@ -1,5 +1,4 @@
 using System;
-using Briretec.Mos.Client;
 using Briretec.Mos.Tests.Server;
 
 namespace Briretec.Mos.Tests.Client
@@ -20,11 +19,6 @@ namespace Briretec.Mos.Tests.Client
         public void Dispose()
         {
             Server.Dispose();
-        }
-
-        protected MonClient CreateClient(string user, string password)
-        {
-            return new MonClient { Host = "127.0.0.1", Port = (ushort)Server.Port, UserName = user, Password = password };
         }
     }
 }

@@ -27,9 +27,9 @@ namespace Briretec.Mos.Tests.Client
     /// </summary>
     internal static class MonClientSteps
     {
-        public static MonConnectionData ConnectionData(MonServerFolder server, string password = "")
+        public static MonConnectionData ConnectionData(MonServerFolder server, string user = "admin", string password = "")
         {
-            return new MonConnectionData { Host = "127.0.0.1", Port = (ushort)server.Port, Username = "admin", Password = password };
+            return new MonConnectionData { Host = "127.0.0.1", Port = (ushort)server.Port, Username = user, Password = password };
         }
 
         /// <summary>
@@ -40,10 +40,10 @@ namespace Briretec.Mos.Tests.Client
             return new MonConnectionData { Host = client.Host, Port = client.Port, Username = client.UserName, Password = client.Password };
         }
 
-        public static MonClient CreateClient(MonServerFolder server, string password = "")
+        public static MonClient CreateClient(MonServerFolder server, string user = "admin", string password = "")
         {
             var client = new MonClient();
-            ConnectionData(server, password).FillClient(client);
+            ConnectionData(server, user, password).FillClient(client);
             return client;
         }
 

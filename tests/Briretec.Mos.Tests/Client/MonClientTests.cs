@@ -127,7 +127,7 @@ namespace Briretec.Mos.Tests.Client
             try
             {
                 client.Connect();
-                var port = (ushort)MonServerFolder.GetFreePort();
+                var port = (ushort)MonDeviceRuntimeRun.FreeTcpPort();
                 MonTestContext.Set(client.OpcUaManager, nameof(MonOpcUaManager.TcpPort), port);
 
                 Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
@@ -306,7 +306,7 @@ namespace Briretec.Mos.Tests.Client
 
         private MonClient CreateClient(string password)
         {
-            return MonClientSteps.CreateClient(Server, password);
+            return MonClientSteps.CreateClient(Server, "admin", password);
         }
     }
 }

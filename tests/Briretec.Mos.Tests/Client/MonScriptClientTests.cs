@@ -97,7 +97,7 @@ namespace Briretec.Mos.Tests.Client
 
         private MonClient Connect(string user)
         {
-            var client = CreateClient(user, "");
+            var client = MonClientSteps.CreateClient(Server, user);
             client.Connect();
             return client;
         }

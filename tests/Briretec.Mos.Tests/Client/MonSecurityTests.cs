@@ -7,7 +7,6 @@ using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Security;
 using Briretec.Mos.Core.Tags;
-using Briretec.Mos.Devices.Modbus;
 using Briretec.Mos.Devices.Modbus.Addresses;
 using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Devices.Runtime;
@@ -34,13 +33,12 @@ namespace Briretec.Mos.Tests.Client
             var port = MonDeviceRuntimeRun.FreeTcpPort();
             var slave = MonModbusTcpDriverTests.StartSlave(port, "7", "11");
             var admin = MonClientSteps.CreateClient(Server);
-            var viewer = CreateClient("viewer", "");
-            var disabled = CreateClient("gone", "");
+            var viewer = MonClientSteps.CreateClient(Server, "viewer");
+            var disabled = MonClientSteps.CreateClient(Server, "gone");
             try
             {
                 admin.Connect();
-                var device = MonClientSteps.CreateDevice<MonModbusTcpDevice>(admin, "PLC");
-                MonTestContext.Set(device, nameof(MonModbusTcpDevice.Port), port);
+                var device = MonClientSteps.CreateModbusDevice(admin, "PLC", port);
                 var tag = MonClientSteps.CreateTag(admin, "Level", device, new MonModbusDataAddressParser().Parse("400001", MonPrototypeSettings.Lite));
                 var role = MonClientSteps.CreateRole(admin, "Viewer");
                 MonTestContext.Set(role, nameof(MonRole.TagClientPermissions), MonClientAccessPermissions.ReadValue);

@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;

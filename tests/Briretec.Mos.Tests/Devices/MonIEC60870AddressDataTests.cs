@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Briretec.Mos.Core.DataModel.Composer;
 using Briretec.Mos.Core.ObjectModel;

@@ -10,6 +10,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using Briretec.Mos.Core.Security.Runtime;
+using Briretec.Mos.Tests.Devices.Runtime;
 using Microsoft.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 
@@ -33,7 +34,7 @@ namespace Briretec.Mos.Tests.Server
         public MonServerFolder()
         {
             Folder = Directory.CreateTempSubdirectory("mos-server-").FullName;
-            Port = GetFreePort();
+            Port = MonDeviceRuntimeRun.FreeTcpPort();
 
             // The test's output holds both programs with all they use. The programs themselves are
             // copied, as a program's folder is the one its file is in; the rest is linked.
@@ -272,15 +273,6 @@ namespace Briretec.Mos.Tests.Server
             {
                 return false;
             }
-        }
-
-        internal static int GetFreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         [DllImport("libc", SetLastError = true)]

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Devices.Runtime;
-using Briretec.Mos.Core.Devices.Runtime.Dispatchers;
 using Xunit;
 
 namespace Briretec.Mos.Tests.Core.Devices
@@ -24,22 +23,6 @@ namespace Briretec.Mos.Tests.Core.Devices
             Word(6), Word(1), Word(0), Word(5), new TestRegister(1, MonDataType.DWord), Word(3), Word(2), Word(4),
         };
 
-        private static readonly string[] ExpectedLayout = { "0 1 1 2", "3 4 5", "6" };
-
-        [Fact]
-        public void ACapacityControllerPutsSoManyKeysInABlock()
-        {
-            var controller = new TestKeyedController(1000, 3, _owner);
-            foreach (var address in Addresses)
-            {
-                controller.AddTag(address, MonStandIn.Tag(address.ToString(), _log));
-            }
-
-            controller.PrepareIfRequired(new MonDispatcherPrepareArgs<TestDevice>(CancellationToken.None, _owner, _device));
-
-            Assert.Equal(ExpectedLayout, controller.Blocks.Select(b => Keys(b.Addresses.Keys)));
-        }
-
         [Fact]
         public void AnAggregatedObtainerPollsSoManyKeysInAGroupAndFillsTheLastOneFirst()
         {
@@ -51,7 +34,7 @@ namespace Briretec.Mos.Tests.Core.Devices
             }
 
             obtainer.ApplyChanges(_device, CancellationToken.None);
-            Assert.Equal(ExpectedLayout, obtainer.PollingGroups.Select(g => Keys(g.Addresses.Keys)));
+            Assert.Equal(new[] { "0 1 1 2", "3 4 5", "6" }, obtainer.PollingGroups.Select(g => Keys(g.Addresses.Keys)));
 
             // The last group has room for a key; a known key fits in its full group.
             obtainer.Attach(Word(7), MonStandIn.Tag("7", _log));

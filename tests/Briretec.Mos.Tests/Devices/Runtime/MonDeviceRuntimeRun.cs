@@ -7,7 +7,6 @@ using System.Threading;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Tags.Runtime;
 using Briretec.Mos.Tests.CoreRuntime;

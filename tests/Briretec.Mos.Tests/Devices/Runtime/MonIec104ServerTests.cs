@@ -23,7 +23,7 @@ namespace Briretec.Mos.Tests.Devices.Runtime
     /// controlled station of stubs/Iec104Station.
     /// </summary>
     [Collection(MonServerCollection.Name)]
-    public class MonIec104ServerTests
+    public class MonIec104ServerTests : MonClientServerTests
     {
         [Fact]
         public async Task AConfiguredDeviceReadsAndWritesTheStation()
@@ -33,9 +33,7 @@ namespace Briretec.Mos.Tests.Devices.Runtime
             var image = new StationImage();
             var station = new Station(image, 1, new ApplicationLayerParameters(), new APCIParameters());
             var running = station.RunAsync(new IPEndPoint(IPAddress.Loopback, port), 0, stop.Token);
-            using var server = new MonServerFolder();
-            server.Start();
-            var client = MonClientSteps.CreateClient(server);
+            var client = MonClientSteps.CreateClient(Server);
             try
             {
                 client.Connect();
@@ -48,10 +46,10 @@ namespace Briretec.Mos.Tests.Devices.Runtime
                 Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
 
                 // The device connects and interrogates the station after the change is committed.
-                Assert.Equal(-3.25f, Convert.ToSingle(MonClientSteps.WaitForValue(client, server, tags[0], v => v.Status.IsGood()).ActualValue));
-                Assert.False(Convert.ToBoolean(MonClientSteps.WaitForValue(client, server, tags[1], v => v.Status.IsGood()).ActualValue));
+                Assert.Equal(-3.25f, Convert.ToSingle(MonClientSteps.WaitForValue(client, Server, tags[0], v => v.Status.IsGood()).ActualValue));
+                Assert.False(Convert.ToBoolean(MonClientSteps.WaitForValue(client, Server, tags[1], v => v.Status.IsGood()).ActualValue));
 
-                Assert.True(MonClientSteps.WriteValue(client, server, tags[2], 7.5f).Status.IsGood());
+                Assert.True(MonClientSteps.WriteValue(client, Server, tags[2], 7.5f).Status.IsGood());
                 Assert.Equal(7.5f, ((MeasuredValueShort)image.Find(301)).Value);
 
                 MonTestContext.Set(client.TagManager.Tags.First(), nameof(MonTag.Comment), "feeder");

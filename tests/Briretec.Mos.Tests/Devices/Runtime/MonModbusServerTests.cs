@@ -21,7 +21,7 @@ namespace Briretec.Mos.Tests.Devices.Runtime
     /// at the other end of a pty pair made by Debian's socat.
     /// </summary>
     [Collection(MonServerCollection.Name)]
-    public class MonModbusServerTests
+    public class MonModbusServerTests : MonClientServerTests
     {
         /// <summary>
         /// A pymodbus client of the slave on 127.0.0.1:port: once holding register 1 holds the
@@ -48,11 +48,11 @@ sys.exit(2)
             {
                 MonTestContext.Set(device, nameof(MonModbusTcpDevice.OperationMode), MonModbusOperationMode.Slave);
                 MonTestContext.Set(device, nameof(MonModbusTcpDevice.Port), port);
-            }, (client, server, tag) =>
+            }, (client, tag) =>
             {
                 // The tag is good once the slave listens.
-                MonClientSteps.WaitForValue(client, server, tag, v => v.Status.IsGood());
-                Assert.True(MonClientSteps.WriteValue(client, server, tag, (ushort)1234).Status.IsGood());
+                MonClientSteps.WaitForValue(client, Server, tag, v => v.Status.IsGood());
+                Assert.True(MonClientSteps.WriteValue(client, Server, tag, (ushort)1234).Status.IsGood());
                 var master = MonDeviceRuntimeRun.StartProgram(MonModbusTcpDriverTests.Python, "-c", Master, port.ToString(), "1234", "4321");
                 try
                 {
@@ -63,7 +63,7 @@ sys.exit(2)
                 {
                     MonDeviceRuntimeRun.Stop(master);
                 }
-                MonClientSteps.WaitForValue(client, server, tag, v => v.Status.IsGood() && Convert.ToInt64(v.ActualValue) == 4321);
+                MonClientSteps.WaitForValue(client, Server, tag, v => v.Status.IsGood() && Convert.ToInt64(v.ActualValue) == 4321);
             });
         }
 
@@ -80,11 +80,11 @@ sys.exit(2)
                     Thread.Sleep(50);
                 slave = MonModbusTcpDriverTests.StartSlave(Path.Combine(folder, "slave"), "7", "11");
                 RunWithTag<MonModbusSerialDevice>(device => MonTestContext.Set(device, nameof(MonModbusSerialDevice.ComId), Path.Combine(folder, "master")),
-                    (client, server, tag) =>
+                    (client, tag) =>
                     {
-                        Assert.Equal(11L, Convert.ToInt64(MonClientSteps.WaitForValue(client, server, tag, v => v.Status.IsGood()).ActualValue));
-                        Assert.True(MonClientSteps.WriteValue(client, server, tag, (ushort)33).Status.IsGood());
-                        MonClientSteps.WaitForValue(client, server, tag, v => v.Status.IsGood() && Convert.ToInt64(v.ActualValue) == 33);
+                        Assert.Equal(11L, Convert.ToInt64(MonClientSteps.WaitForValue(client, Server, tag, v => v.Status.IsGood()).ActualValue));
+                        Assert.True(MonClientSteps.WriteValue(client, Server, tag, (ushort)33).Status.IsGood());
+                        MonClientSteps.WaitForValue(client, Server, tag, v => v.Status.IsGood() && Convert.ToInt64(v.ActualValue) == 33);
                     });
             }
             finally
@@ -96,14 +96,12 @@ sys.exit(2)
         }
 
         /// <summary>
-        /// A started server with a device of the type, set up by the given step, whose tag is
+        /// A device of the type on the started server, set up by the given step, whose tag is
         /// holding register 1 (400001; the device's addressing isn't zero-based).
         /// </summary>
-        private static void RunWithTag<T>(Action<T> setUp, Action<MonClient, MonServerFolder, MonTag> test) where T : IMonPrimaryModbusDevice
+        private void RunWithTag<T>(Action<T> setUp, Action<MonClient, MonTag> test) where T : IMonPrimaryModbusDevice
         {
-            using var server = new MonServerFolder();
-            server.Start();
-            var client = MonClientSteps.CreateClient(server);
+            var client = MonClientSteps.CreateClient(Server);
             try
             {
                 client.Connect();
@@ -112,7 +110,7 @@ sys.exit(2)
                 MonTestContext.Set(device, nameof(IMonPrimaryModbusDevice.UseBigEndianByteOrder), true);
                 var tag = MonClientSteps.CreateTag(client, "Level", device, new MonModbusDataAddressParser().Parse("400001", MonPrototypeSettings.Lite));
                 Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
-                test(client, server, tag);
+                test(client, tag);
             }
             finally
             {

@@ -25,7 +25,7 @@ namespace Briretec.Mos.Tests.Stores.Runtime
     /// 127.0.0.1. readvalue gives the tags their values, and a new row or answer reaches them.
     /// </summary>
     [Collection(MonServerCollection.Name)]
-    public class MonDataConnectorTests
+    public class MonDataConnectorTests : MonClientServerTests
     {
         [Fact]
         public void PostgresChannelFeedsTagsFromACustomQueryAndATimeStampedDataSet()
@@ -62,7 +62,7 @@ namespace Briretec.Mos.Tests.Stores.Runtime
             // Each request gets the answer of the moment.
             using var listener = Serve(port, request => request.Url.AbsolutePath == "/data" ? answer : "{}");
 
-            RunServer((client, server) =>
+            WithClient(client =>
             {
                 var channel = MonClientSteps.CreateDevice<MonRestChannel>(client, "Channel");
                 MonTestContext.Set(channel, nameof(MonRestChannel.Host), "127.0.0.1");
@@ -72,9 +72,9 @@ namespace Briretec.Mos.Tests.Stores.Runtime
                 var tag = CreateTag(client, "T1", request, MonConnectorType.Rest, "jpath=\"$.value\"@Double");
                 Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
 
-                WaitForValues(client, server, 42.75, tag);
+                WaitForValues(client, 42.75, tag);
                 answer = "{\"value\": 7.5}";
-                WaitForValues(client, server, 7.5, tag);
+                WaitForValues(client, 7.5, tag);
             });
         }
 
@@ -104,7 +104,7 @@ namespace Briretec.Mos.Tests.Stores.Runtime
         /// A channel with a custom query (the newest value of the table) and a time-stamped data set
         /// (its rows oldest first; the address takes the last one) over a new table of PostgreSQL.
         /// </summary>
-        private static void ReadTableThroughChannel<TChannel, TQuery, TDataSet>(MonConnectorType connectorType, Action<TChannel> setUp)
+        private void ReadTableThroughChannel<TChannel, TQuery, TDataSet>(MonConnectorType connectorType, Action<TChannel> setUp)
             where TChannel : IMonPrimaryDevice where TQuery : IMonCustomSqlRequester where TDataSet : IMonTimeStampedSql
         {
             var table = "dc_readings_" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -112,7 +112,7 @@ namespace Briretec.Mos.Tests.Stores.Runtime
                 $"INSERT INTO public.{table} VALUES ('2024-01-01 10:00:00', 1.25), ('2024-01-01 10:00:01', 42.75)");
             try
             {
-                RunServer((client, server) =>
+                WithClient(client =>
                 {
                     var channel = MonClientSteps.CreateDevice<TChannel>(client, "Channel");
                     setUp(channel);
@@ -126,9 +126,9 @@ namespace Briretec.Mos.Tests.Stores.Runtime
                     var last = CreateTag(client, "T2", dataSet, connectorType, "v=\"value, last\"@Double");
                     Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
 
-                    WaitForValues(client, server, 42.75, newest, last);
+                    WaitForValues(client, 42.75, newest, last);
                     Execute($"INSERT INTO public.{table} VALUES ('2024-01-01 10:00:02', 7.5)");
-                    WaitForValues(client, server, 7.5, newest, last);
+                    WaitForValues(client, 7.5, newest, last);
                 });
             }
             finally
@@ -145,15 +145,13 @@ namespace Briretec.Mos.Tests.Stores.Runtime
             command.ExecuteNonQuery();
         }
 
-        private static void RunServer(Action<MonClient, MonServerFolder> test)
+        private void WithClient(Action<MonClient> test)
         {
-            using var server = new MonServerFolder();
-            var client = MonClientSteps.CreateClient(server);
+            var client = MonClientSteps.CreateClient(Server);
             try
             {
-                server.Start();
                 client.Connect();
-                test(client, server);
+                test(client);
             }
             finally
             {
@@ -171,10 +169,10 @@ namespace Briretec.Mos.Tests.Stores.Runtime
         /// <summary>
         /// Reads the tags with readvalue until each has the value with a Good status.
         /// </summary>
-        private static void WaitForValues(MonClient client, MonServerFolder server, double expected, params MonTag[] tags)
+        private void WaitForValues(MonClient client, double expected, params MonTag[] tags)
         {
             foreach (var tag in tags)
-                MonClientSteps.WaitForValue(client, server, tag, x => x.Status.IsGood() && Equals(x.ActualValue, expected));
+                MonClientSteps.WaitForValue(client, Server, tag, x => x.Status.IsGood() && Equals(x.ActualValue, expected));
         }
     }
 }

@@ -12,7 +12,6 @@ namespace Briretec.Mos.Tests.Stores.Runtime
     /// authentication): the store makes its database, writes the series as line protocol and reads
     /// it back with InfluxQL.
     /// </summary>
-    [Collection(MonStoreServers.Name)]
     public class MonInfluxStoreTests
     {
         [Fact]

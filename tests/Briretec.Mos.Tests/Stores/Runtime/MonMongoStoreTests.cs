@@ -22,7 +22,7 @@ namespace Briretec.Mos.Tests.Stores.Runtime
     /// of an expression, and the series' documents are read back from the stand-in.
     /// </summary>
     [Collection(MonServerCollection.Name)]
-    public class MonMongoStoreTests
+    public class MonMongoStoreTests : MonClientServerTests
     {
         [Fact]
         public async Task MongoStoreWritesTheSamplesOfAnExpression()
@@ -30,11 +30,9 @@ namespace Briretec.Mos.Tests.Stores.Runtime
             var port = MonDeviceRuntimeRun.FreeTcpPort();
             using var stop = new CancellationTokenSource();
             var running = new WireServer(new Commands()).RunAsync(new IPEndPoint(IPAddress.Loopback, port), stop.Token);
-            using var server = new MonServerFolder();
-            var client = MonClientSteps.CreateClient(server);
+            var client = MonClientSteps.CreateClient(Server);
             try
             {
-                server.Start();
                 client.Connect();
                 var store = MonClientSteps.CreateStoreWithSeries<MonMongoStoreProvider>(client, "Mongo");
                 MonTestContext.Set(store, nameof(MonMongoStoreProvider.Host), "127.0.0.1");

@@ -16,7 +16,7 @@ namespace Briretec.Mos.Tests.Stores.Runtime
     /// against an endpoint the test serves on 127.0.0.1.
     /// </summary>
     [Collection(MonServerCollection.Name)]
-    public class MonRestStoreTests
+    public class MonRestStoreTests : MonClientServerTests
     {
         [Fact]
         public void RestStorePostsTheSamplesOfAnExpression()
@@ -29,9 +29,7 @@ namespace Briretec.Mos.Tests.Stores.Runtime
                 requests.Add($"{request.HttpMethod} {request.Url.PathAndQuery} {new StreamReader(request.InputStream).ReadToEnd()}");
                 return "{}";
             });
-            using var server = new MonServerFolder();
-            server.Start();
-            var client = MonClientSteps.CreateClient(server);
+            var client = MonClientSteps.CreateClient(Server);
             try
             {
                 client.Connect();

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Stores.Pgsql;
 using Npgsql;
 using Xunit;
@@ -12,7 +11,6 @@ namespace Briretec.Mos.Tests.Stores.Runtime
     /// the user mos (password mos). Each test writes a time series through the store's loop into a
     /// database of its own and reads it back through the store.
     /// </summary>
-    [Collection(MonStoreServers.Name)]
     public class MonSqlStoreTests
     {
         private static void SetUpPostgres(MonPgsqlStoreProvider store, string database, string password = "mos")

@@ -5,7 +5,6 @@ using System.Threading;
 using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Runtime.History;
 using Briretec.Mos.Core.Stores;
 using Briretec.Mos.Core.Stores.Runtime;
