@@ -1,6 +1,5 @@
 // Stand-in MongoDB server for runs of this project (a small server written for it, no MongoDB code):
 // the wire protocol and the commands the MongoDB store sends, over documents held in memory.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using MongoDB.Bson;
@@ -9,13 +8,13 @@ namespace MongoServer
 {
     /// <summary>
     /// The commands, over collections held in memory by "database.collection": hello (isMaster),
-    /// ping, createIndexes, update with replacement documents (upserts too) and find; filters match
-    /// fields by equality. Any other command fails as MongoDB fails an unknown one.
+    /// createIndexes (accepted; no index is kept), update with replacement documents (upserts too)
+    /// and find; filters match fields by equality. Any other command fails as MongoDB fails an
+    /// unknown one.
     /// </summary>
     public sealed class Commands
     {
         private readonly Dictionary<string, List<BsonDocument>> _collections = new Dictionary<string, List<BsonDocument>>();
-        private readonly Dictionary<string, HashSet<string>> _indexes = new Dictionary<string, HashSet<string>>();
         private int _connectionId;
 
         public BsonDocument Run(string database, BsonDocument command)
@@ -27,25 +26,16 @@ namespace MongoServer
                 {
                     case "hello":
                     case "isMaster":
-                    case "ismaster":
                         return new BsonDocument
                         {
                             { "helloOk", true },
                             { name == "hello" ? "isWritablePrimary" : "ismaster", true },
-                            { "maxBsonObjectSize", 16 * 1024 * 1024 },
-                            { "maxMessageSizeBytes", 48000000 },
-                            { "maxWriteBatchSize", 100000 },
-                            { "localTime", DateTime.UtcNow },
                             { "connectionId", ++_connectionId },
-                            { "minWireVersion", 0 },
                             { "maxWireVersion", 17 },
-                            { "readOnly", false },
                             { "ok", 1.0 }
                         };
-                    case "ping":
-                        return new BsonDocument("ok", 1.0);
                     case "createIndexes":
-                        return CreateIndexes(database + "." + command[0].AsString, command["indexes"].AsBsonArray);
+                        return new BsonDocument("ok", 1.0);
                     case "update":
                         return Update(Collection(database + "." + command[0].AsString), command["updates"].AsBsonArray);
                     case "find":
@@ -67,24 +57,6 @@ namespace MongoServer
             if (!_collections.TryGetValue(ns, out var documents))
                 _collections[ns] = documents = new List<BsonDocument>();
             return documents;
-        }
-
-        private BsonDocument CreateIndexes(string ns, BsonArray indexes)
-        {
-            var created = !_collections.ContainsKey(ns);
-            Collection(ns);
-            if (!_indexes.TryGetValue(ns, out var names))
-                _indexes[ns] = names = new HashSet<string> { "_id_" };
-            var before = names.Count;
-            foreach (var index in indexes)
-                names.Add(index["name"].AsString);
-            return new BsonDocument
-            {
-                { "numIndexesBefore", before },
-                { "numIndexesAfter", names.Count },
-                { "createdCollectionAutomatically", created },
-                { "ok", 1.0 }
-            };
         }
 
         /// <summary>

@@ -80,7 +80,7 @@ namespace MongoServer
                         await stream.WriteAsync(reply, cancellationToken).ConfigureAwait(false);
                     }
                 }
-                catch (Exception e) when (e is IOException || e is EndOfStreamException || e is OperationCanceledException)
+                catch (Exception e) when (e is IOException || e is OperationCanceledException)
                 {
                 }
             }

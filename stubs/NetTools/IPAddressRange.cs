@@ -1,9 +1,7 @@
 // Small working replacement for NetTools.IPAddressRange (the NetTools package is not served here):
-// parses "address", "address/prefix", "address/mask" and "begin-end" ranges, IPv4 and IPv6, and
-// tells whether an address lies in the range.
+// parses "address", "address/prefix", "address/mask" and "begin-end" ranges, IPv4 and IPv6.
 using System;
 using System.Net;
-using System.Net.Sockets;
 
 namespace NetTools
 {
@@ -96,26 +94,6 @@ namespace NetTools
 			}
 
 			return new IPAddressRange(ParseAddress(text));
-		}
-
-		/// <summary>Tells whether the address lies in this range (IPv4-mapped IPv6 addresses count as IPv4).</summary>
-		public bool Contains(IPAddress ipAddress)
-		{
-			if (ipAddress == null)
-				throw new ArgumentNullException(nameof(ipAddress));
-
-			if (ipAddress.AddressFamily != Begin.AddressFamily)
-			{
-				if (ipAddress.IsIPv4MappedToIPv6 && Begin.AddressFamily == AddressFamily.InterNetwork)
-					ipAddress = ipAddress.MapToIPv4();
-				else if (ipAddress.AddressFamily == AddressFamily.InterNetwork && Begin.AddressFamily == AddressFamily.InterNetworkV6)
-					ipAddress = ipAddress.MapToIPv6();
-				else
-					return false;
-			}
-
-			var bytes = ipAddress.GetAddressBytes();
-			return Compare(Begin.GetAddressBytes(), bytes) <= 0 && Compare(bytes, End.GetAddressBytes()) <= 0;
 		}
 
 		private static IPAddress ParseAddress(string text)

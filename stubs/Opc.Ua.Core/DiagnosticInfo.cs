@@ -3,6 +3,5 @@ namespace Opc.Ua
 {
     public class DiagnosticInfo
     {
-        public string AdditionalInfo { get; set; }
     }
 }

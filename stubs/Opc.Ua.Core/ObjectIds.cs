@@ -1,5 +1,5 @@
 // Plain in-process stand-in for the OPC UA stack: the node ids of standard objects the address space
-// and the history aggregates use.
+// uses.
 namespace Opc.Ua
 {
     public static class ObjectIds
@@ -9,14 +9,5 @@ namespace Opc.Ua
         public static readonly NodeId TypesFolder = new NodeId(86);
         public static readonly NodeId ViewsFolder = new NodeId(87);
         public static readonly NodeId Server = new NodeId(2253);
-
-        public static readonly NodeId AggregateFunction_Average = new NodeId(2342);
-        public static readonly NodeId AggregateFunction_Minimum = new NodeId(2346);
-        public static readonly NodeId AggregateFunction_Maximum = new NodeId(2347);
-        public static readonly NodeId AggregateFunction_Range = new NodeId(2350);
-        public static readonly NodeId AggregateFunction_Count = new NodeId(2352);
-        public static readonly NodeId AggregateFunction_Start = new NodeId(2357);
-        public static readonly NodeId AggregateFunction_End = new NodeId(2358);
-        public static readonly NodeId AggregateFunction_Delta = new NodeId(2359);
     }
 }

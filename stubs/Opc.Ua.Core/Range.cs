@@ -1,10 +1,8 @@
-// Plain in-process stand-in for the OPC UA stack: the low and high limit of a value (engineering units range).
+// Plain in-process stand-in for the OPC UA stack: the engineering units range of a value; no node here
+// carries one, so filter validation hands back none.
 namespace Opc.Ua
 {
     public class Range
     {
-        public double Low { get; set; }
-
-        public double High { get; set; }
     }
 }

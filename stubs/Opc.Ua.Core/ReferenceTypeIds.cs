@@ -4,12 +4,9 @@ namespace Opc.Ua
     public static class ReferenceTypeIds
     {
         public static readonly NodeId References = new NodeId(31);
-        public static readonly NodeId NonHierarchicalReferences = new NodeId(32);
         public static readonly NodeId HierarchicalReferences = new NodeId(33);
-        public static readonly NodeId HasChild = new NodeId(34);
         public static readonly NodeId Organizes = new NodeId(35);
         public static readonly NodeId HasTypeDefinition = new NodeId(40);
-        public static readonly NodeId Aggregates = new NodeId(44);
         public static readonly NodeId HasProperty = new NodeId(46);
         public static readonly NodeId HasComponent = new NodeId(47);
     }

@@ -3,6 +3,5 @@ namespace Opc.Ua
 {
     public class ViewDescription
     {
-        public NodeId ViewId { get; set; }
     }
 }

@@ -11,9 +11,6 @@ namespace PostSharp.Extensibility
 	{
 		public MulticastAttributeUsageAttribute(MulticastTargets validOn)
 		{
-			ValidOn = validOn;
 		}
-
-		public MulticastTargets ValidOn { get; }
 	}
 }

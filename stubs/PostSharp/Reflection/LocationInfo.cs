@@ -6,37 +6,29 @@ using System.Reflection;
 
 namespace PostSharp.Reflection
 {
-	/// <summary>A field or a property, seen as one location.</summary>
+	/// <summary>
+	/// A field or a property, seen as one location; the program binds locations to properties only
+	/// (MonPropertyLocationBinding), so every location here is a property.
+	/// </summary>
 	public sealed class LocationInfo
 	{
-		public LocationInfo(FieldInfo fieldInfo)
-		{
-			FieldInfo = fieldInfo ?? throw new ArgumentNullException(nameof(fieldInfo));
-			LocationKind = LocationKind.Field;
-		}
-
 		public LocationInfo(PropertyInfo propertyInfo)
 		{
 			PropertyInfo = propertyInfo ?? throw new ArgumentNullException(nameof(propertyInfo));
-			LocationKind = LocationKind.Property;
 		}
 
-		public LocationKind LocationKind { get; }
+		public LocationKind LocationKind => LocationKind.Property;
 
-		public FieldInfo FieldInfo { get; }
+		public FieldInfo FieldInfo => null;
 
 		public PropertyInfo PropertyInfo { get; }
 
-		public MemberInfo MemberInfo => (MemberInfo)FieldInfo ?? PropertyInfo;
+		public string Name => PropertyInfo.Name;
 
-		public string Name => MemberInfo.Name;
+		public Type DeclaringType => PropertyInfo.DeclaringType;
 
-		public Type DeclaringType => MemberInfo.DeclaringType;
+		public Type LocationType => PropertyInfo.PropertyType;
 
-		public Type LocationType => FieldInfo != null ? FieldInfo.FieldType : PropertyInfo.PropertyType;
-
-		public bool IsStatic => FieldInfo != null
-			? FieldInfo.IsStatic
-			: (PropertyInfo.GetGetMethod(true) ?? PropertyInfo.GetSetMethod(true)).IsStatic;
+		public bool IsStatic => (PropertyInfo.GetGetMethod(true) ?? PropertyInfo.GetSetMethod(true)).IsStatic;
 	}
 }

@@ -3,12 +3,10 @@
 
 namespace PostSharp.Reflection
 {
-	/// <summary>Kind of a location (field, property, parameter or return value).</summary>
+	/// <summary>Kind of a location (field or property).</summary>
 	public enum LocationKind
 	{
 		Field,
-		Property,
-		Parameter,
-		ReturnValue
+		Property
 	}
 }

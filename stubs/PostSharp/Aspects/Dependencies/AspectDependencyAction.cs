@@ -6,10 +6,5 @@ namespace PostSharp.Aspects.Dependencies
 	/// <summary>How one aspect depends on another.</summary>
 	public enum AspectDependencyAction
 	{
-		None,
-		Order,
-		Require,
-		Conflict,
-		Commute
 	}
 }
