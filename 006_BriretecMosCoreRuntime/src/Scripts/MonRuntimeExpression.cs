@@ -483,7 +483,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts
             lock (_stateLock)
             {
                 var last = _state;
-                changed = !Equals(last.Status, state.Status) || !ValueEquals(last.ActualValue, state.ActualValue);
+                changed = !Equals(last.Status, state.Status) || !MonMosUtils.IsEqualValues(last.ActualValue, state.ActualValue);
                 _state = state;
             }
 
@@ -491,16 +491,6 @@ namespace Briretec.Mos.Core.Runtime.Scripts
             {
                 ValueChanged?.Invoke(this, new MonDataSourceValuesChanged(new[] { state }));
             }
-        }
-
-        private static bool ValueEquals(object a, object b)
-        {
-            if (a is Array arrayA && b is Array arrayB)
-            {
-                return arrayA.Length == arrayB.Length && arrayA.Cast<object>().SequenceEqual(arrayB.Cast<object>());
-            }
-
-            return Equals(a, b);
         }
 
         #endregion

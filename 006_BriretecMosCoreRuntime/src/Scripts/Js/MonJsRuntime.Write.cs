@@ -27,7 +27,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Js
 
             if (device != null && address != null && runtimeTag.AccessRights.HasFlag(MonTagAccessRights.Write))
             {
-                return new MonTagWriteGroupInfo(destinationIndex, runtimeTag, device, address, runtimeTag.UpdateRate, value);
+                return new MonTagWriteGroupInfo(device, runtimeTag, address, destinationIndex, runtimeTag.UpdateRate, value);
             }
 
             var state = runtimeTag.WriteValue(value);
