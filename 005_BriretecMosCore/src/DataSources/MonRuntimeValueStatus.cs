@@ -15,9 +15,6 @@ namespace Briretec.Mos.Core.DataSources
         private const uint SEVERITY_BAD = 0x80000000;
 
         public static readonly MonRuntimeValueStatus Okay = new MonRuntimeValueStatus(MonValueStatus.Good);
-        public static readonly MonRuntimeValueStatus Uncertain = new MonRuntimeValueStatus(MonValueStatus.Uncertain);
-        public static readonly MonRuntimeValueStatus Bad = new MonRuntimeValueStatus(MonValueStatus.Bad);
-        public static readonly MonRuntimeValueStatus BadTypeMismatch = new MonRuntimeValueStatus(MonValueStatus.BadTypeMismatch);
 
         [JsonConstructor]
         public MonRuntimeValueStatus(uint code)

@@ -157,7 +157,7 @@ namespace Briretec.Mos.Core.Stores
         [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(MAX_BUFFER_SIZE_DISPLAY_NAME)]
         [MonIntGreaterThanValidation(FieldName = MAX_BUFFER_SIZE_DISPLAY_NAME, Second = 1)]
-        [Category("General")]
+        [Category(MonCategories.GENERAL)]
         public int MaxBufferSize
         {
             get => _maxBufferSize;
@@ -168,7 +168,7 @@ namespace Briretec.Mos.Core.Stores
         [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(WAIT_AFTER_WRITE_DISPLAY_NAME)]
         [MonIntGreaterThanValidation(FieldName = WAIT_AFTER_WRITE_DISPLAY_NAME, Second = 0)]
-        [Category("General")]
+        [Category(MonCategories.GENERAL)]
         public int WaitAfterWrite
         {
             get => _waitAfterWrite;
@@ -179,7 +179,7 @@ namespace Briretec.Mos.Core.Stores
         [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(WAIT_AFTER_ERROR_DISPLAY_NAME)]
         [MonIntGreaterThanValidation(FieldName = WAIT_AFTER_ERROR_DISPLAY_NAME, Second = 0)]
-        [Category("General")]
+        [Category(MonCategories.GENERAL)]
         public int WaitAfterError
         {
             get => _waitAfterError;
@@ -190,7 +190,7 @@ namespace Briretec.Mos.Core.Stores
         [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(SERIES_PER_REQUEST_DISPLAY_NAME)]
         [MonIntGreaterThanValidation(FieldName = SERIES_PER_REQUEST_DISPLAY_NAME, Second = 1)]
-        [Category("General")]
+        [Category(MonCategories.GENERAL)]
         public virtual int SeriesPerRequest
         {
             get => _seriesPerRequest;
@@ -201,7 +201,7 @@ namespace Briretec.Mos.Core.Stores
         [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(SAMPLES_PER_REQUEST_DISPLAY_NAME)]
         [MonIntGreaterThanValidation(FieldName = SAMPLES_PER_REQUEST_DISPLAY_NAME, Second = 1)]
-        [Category("General")]
+        [Category(MonCategories.GENERAL)]
         public virtual int SamplesPerRequest
         {
             get => _samplesPerRequest;
@@ -212,7 +212,7 @@ namespace Briretec.Mos.Core.Stores
         [MonPermission(MonStorePermissions.UpdateStore)]
         [DisplayName(INTER_REQUEST_INTERVAL_DISPLAY_NAME)]
         [MonIntGreaterThanValidation(FieldName = INTER_REQUEST_INTERVAL_DISPLAY_NAME, Second = 0)]
-        [Category("General")]
+        [Category(MonCategories.GENERAL)]
         public int InterRequestInterval
         {
             get => _interRequestInterval;

@@ -4,10 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.StoreAddresses;
-using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Core.TimeSeries.Runtime;
 
 namespace Briretec.Mos.Core.Stores.Runtime
@@ -41,10 +39,8 @@ namespace Briretec.Mos.Core.Stores.Runtime
             FrozenAddress = frozenAddress;
 
             // Path and comment are taken once, as the store registers the series under them.
-            var creator = (MonTimeSeries)timeSeries.GetCreator();
-            FrozenSeriesPath = MonPathUtils.GetTimeSeriesObviousPath(creator);
-            timeSeries.GetKnownState(MonRuntimeStateType.Current, out MonTimeSeriesPrototype prototype);
-            FrozenComment = prototype?.Comment;
+            FrozenSeriesPath = timeSeries.Path;
+            FrozenComment = timeSeries.Comment;
 
             timeSeries.NewSample += TimeSeriesOnNewSample;
             _listening = true;

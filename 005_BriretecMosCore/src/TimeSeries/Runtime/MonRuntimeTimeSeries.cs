@@ -94,11 +94,6 @@ namespace Briretec.Mos.Core.TimeSeries.Runtime
         public override MonClientAccessCategory Category => MonClientAccessCategory.TimeSeries;
 
         /// <summary>
-        /// The store address the series is registered under, as its store knows it.
-        /// </summary>
-        public IMonStoreAddressPrototype StoreAddress => _storeAddress;
-
-        /// <summary>
         /// The path under which stores register the series (part 011 reads history by it).
         /// </summary>
         public string Path => MonPathUtils.GetTimeSeriesObviousPath((MonTimeSeries)GetCreator());
