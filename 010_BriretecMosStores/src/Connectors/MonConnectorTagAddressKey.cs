@@ -43,8 +43,6 @@ namespace Briretec.Mos.Stores.Connectors
         /// </summary>
         public abstract TPair GetTagPair(IMonCommonDatabaseConnectorTagAddressTuple tuple);
 
-        public int Count => _pairs.Length;
-
         public bool IsEmpty() => _pairs.Length == 0;
 
         /// <summary>

@@ -8,9 +8,5 @@ namespace Briretec.Mos.Stores.DataConnectors
     /// </summary>
     public interface IMonAbstractRequester : IMonCapacityDevice, IMonSubDevice, IMonCommonAbstractRequester
     {
-        /// <summary>
-        /// Requesters of a higher priority are served first.
-        /// </summary>
-        int Priority { get; set; }
     }
 }

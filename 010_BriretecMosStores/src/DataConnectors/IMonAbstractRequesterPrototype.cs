@@ -8,9 +8,5 @@ namespace Briretec.Mos.Stores.DataConnectors
     /// </summary>
     public interface IMonAbstractRequesterPrototype : IMonCapacityDevicePrototype, IMonSubDevicePrototype, IMonCommonAbstractRequester
     {
-        /// <summary>
-        /// Requesters of a higher priority are served first.
-        /// </summary>
-        int Priority { get; set; }
     }
 }
