@@ -470,7 +470,7 @@ namespace Briretec.Mos.Server.Controllers
                         if (completion.Error is MonMajorErrorException majorErrorException)
                             return BadRequest(majorErrorException.ErrorType.ToString());
                         else
-                            return StatusCode(500, completion.Error);
+                            return StatusCode(500, completion.Error.Message);
                 }
             }
 
@@ -544,7 +544,7 @@ namespace Briretec.Mos.Server.Controllers
                 }
                 catch (Exception ex)
                 {
-                    return StatusCode(500, ex);
+                    return StatusCode(500, ex.Message);
                 }
             }
 

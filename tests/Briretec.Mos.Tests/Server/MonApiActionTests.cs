@@ -94,5 +94,33 @@ namespace Briretec.Mos.Tests.Server
                 }
             }
         }
+
+        /// <summary>
+        /// uploadconfig of a file that is no zip tells the client why it failed (issue 36), and
+        /// the server restores its own configuration.
+        /// </summary>
+        [Fact]
+        public void AFileThatIsNoZipIsRefusedWithItsReasonAndTheTagsStay()
+        {
+            var client = MonClientSteps.CreateClient(Server);
+            var check = MonClientSteps.CreateClient(Server);
+            try
+            {
+                client.Connect();
+                MonTestContext.Call(client.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("Boiler"));
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+
+                var e = Assert.ThrowsAny<Exception>(() => client.UploadConfig(System.Text.Encoding.ASCII.GetBytes("not a zip")));
+
+                Assert.Contains("could not be unzipped", e.Message);
+                check.Connect();
+                Assert.Equal("Boiler", Assert.Single(check.TagManager.Tags).ID.ToString());
+            }
+            finally
+            {
+                client.Dispose();
+                check.Dispose();
+            }
+        }
     }
 }
