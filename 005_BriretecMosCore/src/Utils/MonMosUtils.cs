@@ -874,9 +874,9 @@ namespace Briretec.Mos.Core.Utils
             if (type == null)
                 throw new ArgumentException(string.Format(Resources.Error_Commonl_UnableToFindType, typeName));
 
-            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
-            // Constructors are looked up with instance and non-public binding flags. A null
+            // Constructors are looked up among public and non-public instance ones. A null
             // arguments array becomes an empty one, so the parameterless constructor is chosen.
             return (T)Activator.CreateInstance(type, flags, null, arguments ?? Array.Empty<object>(), null);
         }

@@ -281,6 +281,34 @@ namespace Briretec.Mos.Tests.Client
         }
 
         [Fact]
+        public void ATagGivenSetDataAddressOfOutputCoilsReadsAndWritesTheSlavesCoil()
+        {
+            var port = MonDeviceRuntimeRun.FreeTcpPort();
+            var slave = MonModbusTcpDriverTests.StartSlave(port);
+            var client = CreateClient("");
+            try
+            {
+                client.Connect();
+                var device = MonClientSteps.CreateModbusDevice(client, "PLC", port);
+                MonTestContext.Call(client.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("Valve"));
+                var tag = client.TagManager.Tags.Single();
+                MonTestContext.Set(tag, nameof(MonTag.Device), device);
+                // The transaction that SetDataAddress<MonOutputCoils>() records.
+                MonTestContext.Call(tag, "SetDataAddressPrivate", MonReflectionUtils.GetShortQualifiedName(typeof(MonOutputCoils)));
+
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+                Assert.False(Convert.ToBoolean(MonClientSteps.WaitForValue(client, Server, tag, v => v.Status.IsGood()).ActualValue));
+                Assert.True(MonClientSteps.WriteValue(client, Server, tag, true).Status.IsGood());
+                MonClientSteps.WaitForValue(client, Server, tag, v => v.Status.IsGood() && Convert.ToBoolean(v.ActualValue));
+            }
+            finally
+            {
+                client.Dispose();
+                MonDeviceRuntimeRun.Stop(slave);
+            }
+        }
+
+        [Fact]
         public void SlowUpdateDataComesBackThroughCheckTaskResult()
         {
             // Importing many tags takes the server longer than its first wait (30 x 20 ms), so it
