@@ -22,14 +22,14 @@ namespace Briretec.Mos.Tests.Client
         {
             var port = MonDeviceRuntimeRun.FreeTcpPort();
             // 400001 is holding register 1.
-            var slave = MonModbusTcpDriverTests.StartSlave(port, "0", "100", "50", "1");
+            var slave = MonModbusTcpDriverTests.StartSlave(port, "0", "125", "50", "1");
             var client = MonClientSteps.CreateClient(Server);
             try
             {
                 client.Connect();
                 var device = MonClientSteps.CreateModbusDevice(client, "PLC", port);
                 var parser = new MonModbusDataAddressParser();
-                var tags = new[] { ("400001", "DIV 4"), ("400002", "LIN (100;0;20;4)"), ("400003.0", "NOT") };
+                var tags = new[] { ("400001", "DIV 10"), ("400002", "LIN (100;0;20;4)"), ("400003.0", "NOT") };
                 var created = Array.ConvertAll(tags, t =>
                 {
                     var tag = MonClientSteps.CreateTag(client, "T" + t.Item1.Replace(".", "_"), device, parser.Parse(t.Item1, MonPrototypeSettings.Lite));
@@ -39,8 +39,11 @@ namespace Briretec.Mos.Tests.Client
 
                 Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
                 var divided = MonClientSteps.WaitForValue(client, Server, created[0], v => v.Status.IsGood());
-                Assert.Equal(100L, Convert.ToInt64(divided.SourceValue));
-                Assert.Equal(25.0, Convert.ToDouble(divided.ActualValue));
+                // The tag has no data type of its own: it takes the converter's double, not the register's WORD.
+                Assert.Equal(125L, Convert.ToInt64(divided.SourceValue));
+                Assert.Equal(12.5, Convert.ToDouble(divided.ActualValue));
+                Assert.True(MonClientSteps.WriteValue(client, Server, created[0], 7.5).Status.IsGood());
+                MonClientSteps.WaitForValue(client, Server, created[0], v => Convert.ToInt64(v.SourceValue) == 75 && Convert.ToDouble(v.ActualValue) == 7.5);
                 var scaled = MonClientSteps.WaitForValue(client, Server, created[1], v => v.Status.IsGood());
                 Assert.Equal(50L, Convert.ToInt64(scaled.SourceValue));
                 Assert.Equal(12.0, Convert.ToDouble(scaled.ActualValue));

@@ -67,7 +67,12 @@ namespace Briretec.Mos.Core.Tags.Runtime
             }
         }
 
-        public override MonDataType DataType => Current?.DataType ?? OriginType ?? MonDataType.Double;
+        /// <summary>
+        /// The tag's own data type; without one, the type the converter gives for the address's
+        /// type, or the address's type itself when there is no converter.
+        /// </summary>
+        public override MonDataType DataType => Current?.DataType ??
+            (OriginType != null ? GetCurrentValueConverter()?.GetDataType(OriginType) ?? OriginType : MonDataType.Double);
 
         /// <summary>
         /// The data type of the values the device reads: the type of the tag's address.
