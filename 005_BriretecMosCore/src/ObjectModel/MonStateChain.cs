@@ -50,18 +50,23 @@ namespace Briretec.Mos.Core.ObjectModel
         public bool IsLost => Current == MonObjectState.Detached;
 
         /// <summary>
-        /// Removed from the tree by a committed change.
+        /// Removed from the tree by a committed change, or a stored object removed by a change that
+        /// is not committed yet (the save before the commit deletes it).
         /// </summary>
-        public bool IsDead => Current == MonObjectState.Deleted;
+        public bool IsDead => Current == MonObjectState.Deleted || IsLost && !IsNew;
 
         /// <summary>
         /// Whether any change since the last commit, up to the current state, counts for the
-        /// persisted object; coming into or leaving the tree always counts.
+        /// persisted object; coming into or leaving the tree always counts, except for an object
+        /// never stored that has left it again.
         /// </summary>
         public bool IsImportant
         {
             get
             {
+                if (IsNew && IsLost)
+                    return false;
+
                 for (var i = 1; i <= _position; i++)
                 {
                     var item = _items[i];

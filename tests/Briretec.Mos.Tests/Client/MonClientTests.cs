@@ -280,6 +280,74 @@ namespace Briretec.Mos.Tests.Client
             }
         }
 
+        /// <summary>
+        /// Removing saved objects and replacing a saved tag's data address in one synchronize: the
+        /// save before the commit drops the removed objects and the replaced address, and skips an
+        /// object made and removed since the last save.
+        /// </summary>
+        [Fact]
+        public void DeletingSavedObjectsAndReplacingAnAddressIsSaved()
+        {
+            var port = MonDeviceRuntimeRun.FreeTcpPort();
+            // Holding register n (400000 + n) holds 100 + n.
+            var slave = MonModbusTcpDriverTests.StartSlave(port, Enumerable.Range(100, 12).Select(x => x.ToString()).ToArray());
+            var first = CreateClient("");
+            try
+            {
+                first.Connect();
+                var parser = new MonModbusDataAddressParser();
+                var device = MonClientSteps.CreateModbusDevice(first, "PLC", port);
+                var level = MonClientSteps.CreateTag(first, "Level", device, parser.Parse("400010", MonPrototypeSettings.Lite));
+                var pump = MonClientSteps.CreateTag(first, "Pump", device, parser.Parse("400001", MonPrototypeSettings.Lite));
+                MonTestContext.Call(first.ScriptManager, nameof(MonScriptManager.CreateModule), new MonTextId("Lib"));
+                first.Synchronize();
+
+                MonTestContext.Call(first.TagManager, "DeleteTags", new[] { pump.ID }, new[] { pump.Stamp });
+                var module = first.ScriptManager.Modules.Single();
+                MonTestContext.Call(first.ScriptManager, "DeleteModules", new[] { module.ID }, new[] { module.Stamp });
+                MonTestContext.Call(level, "SetDataAddressPrivate", parser.Parse("400011", MonPrototypeSettings.Lite));
+                // A tag made and deleted again before the synchronize is never saved.
+                var spare = MonClientSteps.CreateTag(first, "Spare", device, parser.Parse("400002", MonPrototypeSettings.Lite));
+                MonTestContext.Call(first.TagManager, "DeleteTags", new[] { spare.ID }, new[] { spare.Stamp });
+
+                Assert.Equal(MonUpdateDataResult.Ok, first.Synchronize().Result);
+            }
+            finally
+            {
+                first.Dispose();
+            }
+
+            try
+            {
+                foreach (var restart in new[] { false, true })
+                {
+                    if (restart)
+                    {
+                        Server.Stop();
+                        Server.Start();
+                    }
+                    var second = CreateClient("");
+                    try
+                    {
+                        second.Connect();
+                        var tag = Assert.Single(second.TagManager.Tags);
+                        Assert.Equal("Level", tag.ID.ToString());
+                        Assert.Equal("400011@WORD", Assert.IsType<MonHoldingRegister>(tag.DataAddress).GetKnownPrototype(MonPrototypeSettings.Lite).ToString());
+                        Assert.Empty(second.ScriptManager.Modules);
+                        MonClientSteps.WaitForValue(second, Server, tag, v => v.Status.IsGood() && Convert.ToInt64(v.ActualValue) == 111);
+                    }
+                    finally
+                    {
+                        second.Dispose();
+                    }
+                }
+            }
+            finally
+            {
+                MonDeviceRuntimeRun.Stop(slave);
+            }
+        }
+
         [Fact]
         public void SlowUpdateDataComesBackThroughCheckTaskResult()
         {
