@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.Linq;
 using Briretec.Mos.Client;
 using Briretec.Mos.Core.DataTypes;
@@ -7,7 +9,9 @@ using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Scripts;
 using Briretec.Mos.Core.Security;
 using Briretec.Mos.Core.Tags;
+using Briretec.Mos.Devices.Modbus.Addresses;
 using Briretec.Mos.Tests.Core;
+using Briretec.Mos.Tests.Devices.Runtime;
 using Briretec.Mos.Tests.Server;
 using Xunit;
 
@@ -92,6 +96,53 @@ namespace Briretec.Mos.Tests.Client
             finally
             {
                 scripter.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ADataTriggerThatWritesATagOfItsDeviceLetsTheWriteOfItsTagReturn()
+        {
+            var port = MonDeviceRuntimeRun.FreeTcpPort();
+            // 400001 (B) is holding register 1, 400002 (A) register 2.
+            var slave = MonModbusTcpDriverTests.StartSlave(port, "0", "0", "5");
+            var client = Connect("admin");
+            try
+            {
+                var device = MonClientSteps.CreateModbusDevice(client, "PLC", port);
+                var parser = new MonModbusDataAddressParser();
+                var a = MonClientSteps.CreateTag(client, "A", device, parser.Parse("400002", MonPrototypeSettings.Lite));
+                var b = MonClientSteps.CreateTag(client, "B", device, parser.Parse("400001", MonPrototypeSettings.Lite));
+                MonTestContext.Call(client.ScriptManager, nameof(MonScriptManager.CreateExpression), new MonTextId("E1"));
+                var expression = client.ScriptManager.Expressions.Single();
+                MonTestContext.Set(expression, nameof(MonExpression.Code),
+                    "var s = context.data.get('src').state; MosUtils.writeTagValueSync('B', 2 * s.value); return s.value;");
+                MonTestContext.Call(expression, "AddDataTriggerPrivate", new MonTextId("src"), a.GetObjectWeakPath());
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+                MonClientSteps.WaitForValue(client, Server, b, v => v.Status.IsGood() && Convert.ToInt64(v.ActualValue) == 10);
+
+                var watch = Stopwatch.StartNew();
+                Assert.True(MonClientSteps.WriteValue(client, Server, a, (ushort)21).Status.IsGood());
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(5));
+                MonClientSteps.WaitForValue(client, Server, b, v => v.Status.IsGood() && Convert.ToInt64(v.ActualValue) == 42);
+
+                // The slave holds 42 in B's register; the master's 7 there comes back by polling.
+                var master = MonDeviceRuntimeRun.StartProgram(MonModbusTcpDriverTests.Python, "-c", MonModbusServerTests.Master, port.ToString(), "42", "7");
+                try
+                {
+                    Assert.True(master.WaitForExit(30000));
+                    Assert.Equal(0, master.ExitCode);
+                }
+                finally
+                {
+                    MonDeviceRuntimeRun.Stop(master);
+                }
+                MonClientSteps.WaitForValue(client, Server, b, v => v.Status.IsGood() && Convert.ToInt64(v.ActualValue) == 7);
+                Server.Stop();
+            }
+            finally
+            {
+                client.Dispose();
+                MonDeviceRuntimeRun.Stop(slave);
             }
         }
 

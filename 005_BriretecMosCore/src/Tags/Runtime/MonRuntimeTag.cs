@@ -335,13 +335,24 @@ namespace Briretec.Mos.Core.Tags.Runtime
         /// <summary>
         /// Called by the write service for each written value: a good write becomes the tag's
         /// state at once; a failed one leaves the state as it is and only reports the status.
+        /// The change is raised through the dispatcher, as a polled one is: this runs on the
+        /// device's loop, which a handler that writes to the device would wait for.
         /// </summary>
         public MonFinalValueState SetValueAndRaiseWhenGood(object writtenValue, object inputValue, DataSources.MonRuntimeValueStatus status, DateTime utcTime)
         {
             if (status.IsGood())
             {
                 var state = new MonFinalValueState(writtenValue, DataType.ConvertValueFrom(inputValue, Strict), status, utcTime, null);
-                SetState(state, true);
+                var dispatcher = RuntimeContext?.TaskDispatcher;
+                var device = _attachedDevice;
+                var address = _attachedAddress;
+                var queued = dispatcher != null && dispatcher.IsStarted && device != null && address != null;
+                if (SetState(state, !queued) && queued)
+                {
+                    var args = new MonTagValueChangedArgs(address, address.GetHashCode(), new MonRawValueState[0], MonSourceValuesOrder.Ascending);
+                    dispatcher.EnqueueCheap<MonTagValueChangedQueuedTask, MonEventTaskIteration<MonTagValueChangedArgs>>(new MonTagValueChangedQueuedTask(this, device, args,
+                        new EventHandler<MonTagValueChangedArgs>[] { (s, e) => ValueChanged?.Invoke(this, new MonDataSourceValuesChanged(new[] { state })) }, null), null, dispatcher.CheapQueueSize);
+                }
                 return state;
             }
 

@@ -27,7 +27,7 @@ namespace Briretec.Mos.Tests.Devices.Runtime
         /// A pymodbus client of the slave on 127.0.0.1:port: once holding register 1 holds the
         /// expected value, it writes the new one there; the exit code tells whether it did.
         /// </summary>
-        private const string Master = @"
+        internal const string Master = @"
 import sys, time
 from pymodbus.client import ModbusTcpClient
 client = ModbusTcpClient('127.0.0.1', int(sys.argv[1]))
