@@ -1,3 +1,4 @@
+using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.Devices.Runtime;
 using Briretec.Mos.Core.Devices.Runtime.Services;
 using Briretec.Mos.Core.Runtime;
@@ -41,11 +42,20 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors
         }
 
         /// <summary>
-        /// The diagnostic service of the requester; REST requests report HTTP diagnostics instead.
+        /// The diagnostic service of the requester; REST and Influx 2.x requests report HTTP
+        /// diagnostics instead.
         /// </summary>
         protected virtual IMonDiagnosticService CreateDiagnosticService(IMonRuntimeDevice<TPrototype> owner)
         {
             return new MonRequesterDiagnosticService<TPrototype, MonDiagnosticInfo>(owner);
+        }
+
+        /// <summary>
+        /// Variables and columns are written by their own write services.
+        /// </summary>
+        public override System.Type GetBaseAddress(IMonDataAddressPrototype address)
+        {
+            return address is IMonVariableAddressPrototype ? typeof(IMonVariableAddressPrototype) : typeof(IMonColumnarAddressPrototype);
         }
 
         /// <summary>
