@@ -1,6 +1,9 @@
 using System;
+using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Briretec.Mos.Client;
 using Briretec.Mos.Core.Devices;
@@ -13,6 +16,7 @@ using Briretec.Mos.Tests.Client;
 using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Devices.Runtime;
 using Briretec.Mos.Tests.Server;
+using Influx2Server;
 using Npgsql;
 using Xunit;
 
@@ -21,8 +25,9 @@ namespace Briretec.Mos.Tests.Stores.Runtime
     /// <summary>
     /// Data connector channels of a started server, set up by a client: a PostgreSQL channel and an
     /// ODBC channel (the DSN MosPostgres of .ci/servers) with a custom query and a time-stamped data
-    /// set over a table the test fills, and a REST channel against an endpoint the test serves on
-    /// 127.0.0.1. readvalue gives the tags their values, and a new row or answer reaches them.
+    /// set over a table the test fills, a REST channel against an endpoint the test serves on
+    /// 127.0.0.1, and an Influx 2.x channel against the InfluxDB 2 stand-in of stubs/Influx2Server.
+    /// readvalue gives the tags their values, and a new row, answer or point reaches them.
     /// </summary>
     [Collection(MonServerCollection.Name)]
     public class MonDataConnectorTests : MonClientServerTests
@@ -76,6 +81,50 @@ namespace Briretec.Mos.Tests.Stores.Runtime
                 answer = "{\"value\": 7.5}";
                 WaitForValues(client, 7.5, tag);
             });
+        }
+
+        [Fact]
+        public async Task Influx2XChannelFeedsTagsFromPointsAndWritesOne()
+        {
+            var port = MonDeviceRuntimeRun.FreeTcpPort();
+            var influx = new HttpServer();
+            using var stop = new CancellationTokenSource();
+            var running = influx.RunAsync(port, stop.Token);
+            using var http = new HttpClient();
+            void Write(string lines) => http.PostAsync($"http://127.0.0.1:{port}/api/v2/write?bucket=mos&precision=ms", new StringContent(lines)).Result.EnsureSuccessStatusCode();
+            try
+            {
+                Write("readings value=1.25,level=3 1704103200000\nreadings value=42.75,level=4.5 1704103201000");
+                WithClient(client =>
+                {
+                    var channel = MonClientSteps.CreateDevice<MonInflux2XChannel>(client, "Channel");
+                    MonTestContext.Set(channel, nameof(MonInflux2XChannel.Host), "127.0.0.1");
+                    MonTestContext.Set(channel, nameof(MonInflux2XChannel.Port), port);
+                    var query = MonClientSteps.CreateSubDevice<MonInflux2XCustomSql>(channel, "Newest");
+                    MonTestContext.Set(query, nameof(IMonCustomSqlRequester.Template),
+                        MonInflux2XCustomSql.GenerateDefaultQueryTemplate("from(bucket: \"mos\") |> range(start: 0) |> filter(fn: (r) => r._measurement == \"readings\")"));
+                    var dataSet = MonClientSteps.CreateSubDevice<MonInflux2XTimeStampedSql>(channel, "Readings");
+                    MonTestContext.Set(dataSet, nameof(IMonTimeStampedSql.Schema), "mos");
+                    MonTestContext.Set(dataSet, nameof(IMonTimeStampedSql.TableName), "readings");
+                    var tags = new[] { "value", "level" }.SelectMany(field => new[] { query, (IMonDeviceBase) dataSet }
+                        .Select(device => CreateTag(client, device.ID + field, device, MonConnectorType.Influx2X, $"v=\"{field}, last\"@Double"))).ToArray();
+                    Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+
+                    WaitForValues(client, 42.75, tags[0], tags[1]);
+                    WaitForValues(client, 4.5, tags[2], tags[3]);
+                    Write("readings value=7.5,level=5 1704103202000");
+                    WaitForValues(client, 7.5, tags[0], tags[1]);
+                    WaitForValues(client, 5.0, tags[2], tags[3]);
+
+                    Assert.True(MonClientSteps.WriteValue(client, Server, tags[1], 9.25).Status.IsGood());
+                    Assert.Contains(influx.Points("mos"), x => x.Measurement == "readings" && x.Field == "value" && Equals(x.Value, 9.25));
+                });
+            }
+            finally
+            {
+                stop.Cancel();
+                await running;
+            }
         }
 
         /// <summary>
