@@ -213,13 +213,13 @@ namespace Briretec.Mos.Core.Security
             if (memberInfo.Name != nameof(CreatePermission) && memberInfo.Name != nameof(DeletePermission) &&
                 memberInfo.Name != nameof(DeletePermissions) && memberInfo.Name == nameof(ClearPermissions)) return;
 
-            // The extra permission depends on the concrete type reflected by the member; other
-            // types receive no addition.
-            if (memberInfo.ReflectedType == typeof(Tags.MonTag))
+            // The extra permission depends on the concrete type of this object (the member is
+            // found on the class that declares it); other types receive no addition.
+            if (GetType() == typeof(Tags.MonTag))
                 dynamicPermissions.Add(MonTagPermissions.UpdateTag);
-            else if (memberInfo.ReflectedType == typeof(TimeSeries.MonTimeSeries))
+            else if (GetType() == typeof(TimeSeries.MonTimeSeries))
                 dynamicPermissions.Add(MonTimeSeriesPermissions.UpdateTimeSeries);
-            else if (memberInfo.ReflectedType == typeof(Scripts.MonExpression))
+            else if (GetType() == typeof(Scripts.MonExpression))
                 dynamicPermissions.Add(MonScriptPermissions.UpdateExpression);       
         }
     }

@@ -216,12 +216,12 @@ namespace Briretec.Mos.Server.Controllers
                     {
                         if (server.RuntimeContext.TryFindObject(path, out IMonRuntimeValueContainer dataSource))
                         {
-                            MonLocalClientAccessResult hasPathAccess = MonLocalClientAccessResult.Accept;
+                            MonLocalClientAccessResult hasPathAccess = MonLocalClientAccessResult.Undefined;
 
                             if (dataSource is IMonRuntimeLocalClientAccessObject accessObject)
                                 hasPathAccess = accessObject.HasClientAccess(user, MonClientAccessPermissions.ReadValue);
 
-                            if (hasPathAccess == MonLocalClientAccessResult.Denied || !user.HasReadValueAccess(dataSource.Category))
+                            if (hasPathAccess == MonLocalClientAccessResult.Denied || hasPathAccess == MonLocalClientAccessResult.Undefined && !user.HasReadValueAccess(dataSource.Category))
                             {
                                 results.Add(new MonReadValueResult(MonValueStatus.Bad_UserAccessDenied));
                                 continue;
@@ -282,12 +282,12 @@ namespace Briretec.Mos.Server.Controllers
 
                     if (server.RuntimeContext?.TryFindObject(path, out MonRuntimeTag tag) == true)
                     {
-                        MonLocalClientAccessResult hasPathAccess = MonLocalClientAccessResult.Accept;
+                        MonLocalClientAccessResult hasPathAccess = MonLocalClientAccessResult.Undefined;
 
                         if (tag is IMonRuntimeLocalClientAccessObject accessObject)
                             hasPathAccess = accessObject.HasClientAccess(user, MonClientAccessPermissions.WriteValue);
 
-                        if (hasPathAccess == MonLocalClientAccessResult.Denied || !user.HasWriteValueAccess(tag.Category))
+                        if (hasPathAccess == MonLocalClientAccessResult.Denied || hasPathAccess == MonLocalClientAccessResult.Undefined && !user.HasWriteValueAccess(tag.Category))
                         {
                             results.Add(new MonWriteValueResult(MonValueStatus.Bad_UserAccessDenied, DateTime.MinValue));
                             continue;

@@ -154,7 +154,7 @@ namespace Briretec.Mos.Tests.Client
 
         public static MonWriteValueResult WriteValue(MonClient client, MonServerFolder server, MonTag tag, object value)
         {
-            return MonServerProxy.WriteValue(new MonWriteValueRequest(tag.GetObjectWeakPath(), value), ConnectionData(server),
+            return MonServerProxy.WriteValue(new MonWriteValueRequest(tag.GetObjectWeakPath(), value), ConnectionData(client),
                 client.ClientVersion, client.SocketHandler).Results.Single();
         }
     }

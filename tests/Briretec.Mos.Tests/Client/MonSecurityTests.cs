@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Net;
 using Briretec.Mos.Client;
 using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.Errors;
@@ -64,6 +65,66 @@ namespace Briretec.Mos.Tests.Client
                 admin.Dispose();
                 viewer.Dispose();
                 disabled.Dispose();
+                MonDeviceRuntimeRun.Stop(slave);
+            }
+        }
+
+        /// <summary>
+        /// A password changed through the API is the one the server takes, also after a restart.
+        /// </summary>
+        [Fact]
+        public void AChangedPasswordReplacesTheOldOne()
+        {
+            var admin = MonClientSteps.CreateClient(Server);
+            admin.Connect();
+            var user = MonClientSteps.CreateUser(admin, "op", MonClientSteps.CreateRole(admin, "Operators"));
+            Assert.Equal(MonUpdateDataResult.Ok, admin.Synchronize().Result);
+            MonTestContext.Call(user, nameof(MonUser.SetPassword), "Pw-Pass-2");
+            Assert.Equal(MonUpdateDataResult.Ok, admin.Synchronize().Result);
+            admin.Dispose();
+            for (var run = 0; run < 2; run++)
+            {
+                Assert.Equal(HttpStatusCode.OK, Server.PostTest("op", "Pw-Pass-2"));
+                Assert.Equal(HttpStatusCode.Forbidden, Server.PostTest("op", ""));
+                Server.Stop();
+                Server.Start();
+            }
+        }
+
+        /// <summary>
+        /// The administrator gives a role the right to write one tag: its user writes that tag and
+        /// is refused on another.
+        /// </summary>
+        [Fact]
+        public void ARoleGivenWriteRightsOnOneTagWritesOnlyThatTag()
+        {
+            var port = MonDeviceRuntimeRun.FreeTcpPort();
+            var slave = MonModbusTcpDriverTests.StartSlave(port, "7", "11");
+            var admin = MonClientSteps.CreateClient(Server);
+            var op = MonClientSteps.CreateClient(Server, "op");
+            try
+            {
+                admin.Connect();
+                var device = MonClientSteps.CreateModbusDevice(admin, "PLC", port);
+                var parser = new MonModbusDataAddressParser();
+                var open = MonClientSteps.CreateTag(admin, "Open", device, parser.Parse("400001", MonPrototypeSettings.Lite));
+                var other = MonClientSteps.CreateTag(admin, "Other", device, parser.Parse("400002", MonPrototypeSettings.Lite));
+                var role = MonClientSteps.CreateRole(admin, "Operators");
+                MonTestContext.Set(role, nameof(MonRole.TagClientPermissions), MonClientAccessPermissions.ReadValue);
+                MonClientSteps.CreateUser(admin, "op", role);
+                MonTestContext.Call(open, nameof(MonTag.CreatePermission), role);
+                MonTestContext.Set(open.LocalPermissions.Single(), nameof(MonLocalClientAccessInfo.Permissions), MonClientAccessPermissions.WriteValue);
+                Assert.Equal(MonUpdateDataResult.Ok, admin.Synchronize().Result);
+                MonClientSteps.WaitForValue(admin, Server, other, v => v.Status.IsGood());
+
+                op.Connect();
+                Assert.True(MonClientSteps.WriteValue(op, Server, open, (ushort)33).Status.IsGood());
+                Assert.Equal(MonValueStatus.Bad_UserAccessDenied, MonClientSteps.WriteValue(op, Server, other, (ushort)33).Status);
+            }
+            finally
+            {
+                admin.Dispose();
+                op.Dispose();
                 MonDeviceRuntimeRun.Stop(slave);
             }
         }

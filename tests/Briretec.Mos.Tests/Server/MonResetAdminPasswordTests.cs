@@ -1,5 +1,10 @@
 using System.IO;
+using System.Linq;
 using System.Net;
+using Briretec.Mos.Core.Interaction;
+using Briretec.Mos.Core.Security;
+using Briretec.Mos.Tests.Client;
+using Briretec.Mos.Tests.Core;
 using Xunit;
 
 namespace Briretec.Mos.Tests.Server
@@ -78,10 +83,24 @@ namespace Briretec.Mos.Tests.Server
         private static MonServerFolder StoppedServerWithChangedPassword()
         {
             var folder = new MonServerFolder();
-            folder.Start();
-            folder.Stop();
-            folder.ChangeAdminPassword("secret");
-            return folder;
+            try
+            {
+                folder.Start();
+                var admin = MonClientSteps.CreateClient(folder);
+                admin.Connect();
+                MonTestContext.Call(admin.SecurityManager.Users.Single(), nameof(MonUser.SetPassword), "secret");
+                // Sent as Synchronize sends it; its following read of the change log would need the new password.
+                var request = new MonUpdateDataRequest(admin.ChangeTracker.UndoStack.Select(x => x.Descriptor).ToArray());
+                Assert.Equal(MonUpdateDataResult.Ok, MonClientSteps.CreateProxy(admin, folder).UpdateData(request, null).Result);
+                admin.Dispose();
+                folder.Stop();
+                return folder;
+            }
+            catch
+            {
+                folder.Dispose();
+                throw;
+            }
         }
     }
 }

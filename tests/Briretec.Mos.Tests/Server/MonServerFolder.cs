@@ -9,7 +9,6 @@ using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
-using Briretec.Mos.Core.Security.Runtime;
 using Briretec.Mos.Tests.Devices.Runtime;
 using Microsoft.Data.Sqlite;
 using Newtonsoft.Json.Linq;
@@ -167,28 +166,6 @@ namespace Briretec.Mos.Tests.Server
             {
                 connection.Open();
                 return FindAdmin(ReadSecuritySection(connection));
-            }
-        }
-
-        /// <summary>
-        /// Gives the stored administrator another password, as a change of it saved by the server
-        /// would: a new hash of the password with the user's salt.
-        /// </summary>
-        public void ChangeAdminPassword(string password)
-        {
-            using (var connection = new SqliteConnection("Data Source=" + DataFilePath + ";Pooling=False"))
-            {
-                connection.Open();
-                var section = ReadSecuritySection(connection);
-                var admin = FindAdmin(section);
-                admin["PasswordHash"] = MonRuntimeUser.GetPasswordHash(password, admin["Salt"].Value<string>());
-
-                using (var command = connection.CreateCommand())
-                {
-                    command.CommandText = "UPDATE tbl_buf_security SET json_data = $data WHERE section_index = 0";
-                    command.Parameters.AddWithValue("$data", Encoding.UTF8.GetBytes(section.ToString(Newtonsoft.Json.Formatting.None)));
-                    command.ExecuteNonQuery();
-                }
             }
         }
 
