@@ -101,11 +101,12 @@ namespace Briretec.Mos.Core.OpcUa
                         var aliasObj = _aliasCollection?.GetItemById(id) ?? CreateAlias(new MonNumericId(alias.ID));
 
                         // All four fields are overwritten from the record, so a blank cell
-                        // replaces the stored value instead of keeping it.
-                        aliasObj.NamespaceIndex = alias.NamespaceIndex;
-                        aliasObj.Replacement = alias.Replacement;
-                        aliasObj.Pattern = alias.Pattern;
-                        aliasObj.Type = alias.Type;
+                        // replaces the stored value instead of keeping it; each is set as the
+                        // replay of a property update, so the change is recorded.
+                        new MonPropertyCallerInfo(nameof(aliasObj.NamespaceIndex), alias.NamespaceIndex, nameof(aliasObj.NamespaceIndex)).Call(aliasObj);
+                        new MonPropertyCallerInfo(nameof(aliasObj.Replacement), alias.Replacement, nameof(aliasObj.Replacement)).Call(aliasObj);
+                        new MonPropertyCallerInfo(nameof(aliasObj.Pattern), alias.Pattern, nameof(aliasObj.Pattern)).Call(aliasObj);
+                        new MonPropertyCallerInfo(nameof(aliasObj.Type), alias.Type, nameof(aliasObj.Type)).Call(aliasObj);
                     }
                 }
             }

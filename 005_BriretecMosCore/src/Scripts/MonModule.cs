@@ -92,9 +92,9 @@ namespace Briretec.Mos.Core.Scripts {
       // patch_apply returns an object array: element 0 holds the patched text and element 1 holds
       // one bool per patch that tells whether it applied.
       var result = (object[])diff.patch_apply(patches.Select(x => x.Patch).ToList(), Code);
-      // Assigning through the Code setter rather than _code directly keeps the write in the same
-      // path as client edits.
-      Code = (string)result[0];
+      // Set as the replay of a property update, the path of client edits, so the change is
+      // recorded.
+      new MonPropertyCallerInfo(nameof(Code), result[0], nameof(Code)).Call(this);
     }
 
     #endregion

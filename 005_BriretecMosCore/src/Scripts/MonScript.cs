@@ -53,7 +53,8 @@ namespace Briretec.Mos.Core.Scripts
             // Patches go through diff_match_patch patch_apply against the current Code; only the
             // patched text (element 0) is kept, and the per-patch success flags are dropped.
             object[] results = diffMatchPatch.patch_apply(patches.Select(x => x.Patch).ToList(), Code);
-            Code = (string)results[0];
+            // Set as the replay of a property update, so the change is recorded.
+            new Transactions.MonPropertyCallerInfo(nameof(Code), results[0], nameof(Code)).Call(this);
         }
     }
 }

@@ -103,11 +103,12 @@ namespace Briretec.Mos.Stores.DataConnectors
             , MonTimestampOptions timestampOptions
             )
         {
-            StartIdentQuote = startIdentQuote;
-            EndIdentQuote = endIdentQuote;
-            DateTimeFormat = dateTimeFormat;
-            LimitClauseFormat = limitClauseFormat;
-            LimitClauseLocation = limitLocation;
+            // Each value is set as the replay of a property update, so the change is recorded.
+            new MonPropertyCallerInfo(nameof(StartIdentQuote), startIdentQuote, nameof(StartIdentQuote)).Call(this);
+            new MonPropertyCallerInfo(nameof(EndIdentQuote), endIdentQuote, nameof(EndIdentQuote)).Call(this);
+            new MonPropertyCallerInfo(nameof(DateTimeFormat), dateTimeFormat, nameof(DateTimeFormat)).Call(this);
+            new MonPropertyCallerInfo(nameof(LimitClauseFormat), limitClauseFormat, nameof(LimitClauseFormat)).Call(this);
+            new MonPropertyCallerInfo(nameof(LimitClauseLocation), limitLocation, nameof(LimitClauseLocation)).Call(this);
             // Each call overwrites the timestamp encoding on every requester, including any value
             // set per sub-device.
             foreach (var subDevice in SubDevices)
@@ -116,7 +117,7 @@ namespace Briretec.Mos.Stores.DataConnectors
                 // skipped, and with no sub-devices only the channel-level syntax settings change.
                 if (subDevice is IMonAbstractRequester requester)
                 {
-                    requester.TimestampOptions = timestampOptions;
+                    new MonPropertyCallerInfo(nameof(requester.TimestampOptions), timestampOptions, nameof(requester.TimestampOptions)).Call(requester);
                 }
             }
         }

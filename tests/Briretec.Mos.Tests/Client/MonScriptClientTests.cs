@@ -45,6 +45,33 @@ namespace Briretec.Mos.Tests.Client
             }
         }
 
+        /// <summary>
+        /// An expression's code changed by patches, as an editor sends them, is run and kept.
+        /// </summary>
+        [Fact]
+        public void APatchedExpressionRunsItsNewCode()
+        {
+            var client = Connect("admin");
+            try
+            {
+                var expression = CreateExpression(client, MonDataType.Double, "return 6;");
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+                MonClientSteps.WaitForValue(client, Server, expression, v => Equals(6.0, v.ActualValue));
+
+                MonTestContext.Call(expression, nameof(MonExpression.UpdateCode), (object)MonScriptUtils.GetPathes("return 6;", "return 7;"));
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+
+                MonClientSteps.WaitForValue(client, Server, expression, v => Equals(7.0, v.ActualValue));
+                Server.Stop();
+                Server.Start();
+                MonClientSteps.WaitForValue(client, Server, expression, v => Equals(7.0, v.ActualValue));
+            }
+            finally
+            {
+                client.Dispose();
+            }
+        }
+
         [Fact]
         public void AScriptReadsAPropertyOfATag()
         {
