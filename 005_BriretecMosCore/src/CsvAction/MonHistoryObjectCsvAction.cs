@@ -35,7 +35,7 @@ namespace Briretec.Mos.Core.CsvAction
 
             // Always overwritten from the record, so a missing column resets existing items to the
             // default rights.
-            item.HistoryAccessRights = record.HistoryAccessRights;
+            SetProperty(item, nameof(item.HistoryAccessRights), record.HistoryAccessRights);
         }
 
         protected override void ModifyCsvRecord(TCsvRecord record, TTarget target, TItem item)

@@ -77,11 +77,11 @@ namespace Briretec.Mos.Core.CsvAction
 
                     if (alreadyPresentRole != null)
                     {
-                        alreadyPresentRole.Permissions = (MonClientAccessPermissions)permissions;
+                        SetProperty(alreadyPresentRole, nameof(alreadyPresentRole.Permissions), (MonClientAccessPermissions)permissions);
                     }
                     else
                     {
-                        item.CreatePermission(tagRole).Permissions = (MonClientAccessPermissions)permissions;
+                        SetProperty(item.CreatePermission(tagRole), nameof(MonLocalClientAccessInfo.Permissions), (MonClientAccessPermissions)permissions);
                     }
                 }
             }

@@ -99,7 +99,7 @@ namespace Briretec.Mos.Core.CsvAction
             if (isNewItem == false)
             {
                 item.ResetDataAddress();
-                item.Device = null;
+                SetProperty(item, nameof(item.Device), null);
             }
 
             // This overwrites the row's own device columns, so every imported tag goes to the one
@@ -142,7 +142,7 @@ namespace Briretec.Mos.Core.CsvAction
                             devPath));
                 }
 
-                item.Device = device;
+                SetProperty(item, nameof(item.Device), device);
 
                 // The address is parsed only after the device is set, because each device parses
                 // its own address format.
@@ -157,21 +157,21 @@ namespace Briretec.Mos.Core.CsvAction
             // 20000000 becomes 10800000.
             if (record.UpdateRate > 10800000u)
             {
-                item.UpdateRate = 10800000u;
+                SetProperty(item, nameof(item.UpdateRate), 10800000u);
             }
             else if (record.UpdateRate != 0 && record.UpdateRate < 10)
             {
-                item.UpdateRate = 10;
+                SetProperty(item, nameof(item.UpdateRate), 10u);
             }
             else
             {
-                item.UpdateRate = record.UpdateRate;
+                SetProperty(item, nameof(item.UpdateRate), record.UpdateRate);
             }
 
-            item.AccessRights = record.Access;
-            item.ChangeTrigger = record.ChangeTrigger;
+            SetProperty(item, nameof(item.AccessRights), record.Access);
+            SetProperty(item, nameof(item.ChangeTrigger), record.ChangeTrigger);
             // A blank comment is stored as null, not as an empty string.
-            item.Comment = !String.IsNullOrWhiteSpace(record.Comment) ? record.Comment : null;
+            SetProperty(item, nameof(item.Comment), !String.IsNullOrWhiteSpace(record.Comment) ? record.Comment : null);
         }
     }
 

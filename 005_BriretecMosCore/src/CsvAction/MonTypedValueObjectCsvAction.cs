@@ -23,7 +23,7 @@ namespace Briretec.Mos.Core.CsvAction
             {
                 if (MonDataType.DataTypes.TryGetValue(record.DataType, out MonDataType dataType))
                 {
-                    item.DataType = dataType;
+                    SetProperty(item, nameof(item.DataType), dataType);
                 }
                 else
                 {
@@ -33,10 +33,10 @@ namespace Briretec.Mos.Core.CsvAction
             }
             else
             {
-                item.DataType = null;
+                SetProperty(item, nameof(item.DataType), null);
             }
             // IsStrict is always overwritten, whether or not the data type column is filled.
-            item.IsStrict = record.IsStrict;
+            SetProperty(item, nameof(item.IsStrict), record.IsStrict);
         }
 
         protected override void ModifyCsvRecord(TCsvRecord record, TTarget target, TItem item)

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using Briretec.Mos.Client;
+using Briretec.Mos.Core.Converters;
 using Briretec.Mos.Core.CsvAction;
 using Briretec.Mos.Core.DataAddress;
 using Briretec.Mos.Core.DataTypes;
@@ -283,7 +284,9 @@ namespace Briretec.Mos.Tests.Client
         /// <summary>
         /// Removing saved objects and replacing a saved tag's data address in one synchronize: the
         /// save before the commit drops the removed objects and the replaced address, and skips an
-        /// object made and removed since the last save.
+        /// object made and removed since the last save. In the same synchronize a tag CSV
+        /// re-import gives an existing tag a new address and a tag without a device a new comment,
+        /// and the group action ModifyConverter (not on subgroups) replaces the saved converter.
         /// </summary>
         [Fact]
         public void DeletingSavedObjectsAndReplacingAnAddressIsSaved()
@@ -299,6 +302,10 @@ namespace Briretec.Mos.Tests.Client
                 var device = MonClientSteps.CreateModbusDevice(first, "PLC", port);
                 var level = MonClientSteps.CreateTag(first, "Level", device, parser.Parse("400010", MonPrototypeSettings.Lite));
                 var pump = MonClientSteps.CreateTag(first, "Pump", device, parser.Parse("400001", MonPrototypeSettings.Lite));
+                MonClientSteps.CreateTag(first, "Flow", device, parser.Parse("400003", MonPrototypeSettings.Lite));
+                MonTestContext.Call(first.TagManager, nameof(MonTagManager.CreateGroup), new MonTextId("Hall"));
+                MonTestContext.Call(first.TagManager.Groups.Single(), nameof(MonTagGroup.CreateTag), new MonTextId("Note"));
+                MonTestContext.Call(level, "SetValueConverterPrivate", MonValueConverterParser.Parse("DIV 5", MonPrototypeSettings.Deep));
                 MonTestContext.Call(first.ScriptManager, nameof(MonScriptManager.CreateModule), new MonTextId("Lib"));
                 first.Synchronize();
 
@@ -309,6 +316,12 @@ namespace Briretec.Mos.Tests.Client
                 // A tag made and deleted again before the synchronize is never saved.
                 var spare = MonClientSteps.CreateTag(first, "Spare", device, parser.Parse("400002", MonPrototypeSettings.Lite));
                 MonTestContext.Call(first.TagManager, "DeleteTags", new[] { spare.ID }, new[] { spare.Stamp });
+                MonTestContext.Call(first.TagManager, nameof(MonTagManager.ImportCsv), MonTagCsvActionTests.Header +
+                    "\"\",\"Flow\",\"\",\"PLC\",\"400004\",\"\",\"500\",\"Read\",\"\",\"\",\"StatusValue\",\"None\",\"\",\"False\"\r\n" +
+                    MonTagCsvActionTests.Row("Hall", "Note", "", "", "500", "", "kept"), new MonTagsCsvImportArgs());
+                var action = new MonTagGroupActionSettings { ModifyConverter = true, ConverterPrototype = MonValueConverterParser.Parse("DIV 2", MonPrototypeSettings.Deep) };
+                MonTestContext.Call(first.TagManager, "PerformActionPrivate", action,
+                    first.TagManager.GetHierarchyConcurrencyChecks<MonTextId, IMonTagGroup, MonTextId, MonTag>(false));
 
                 Assert.Equal(MonUpdateDataResult.Ok, first.Synchronize().Result);
             }
@@ -330,11 +343,13 @@ namespace Briretec.Mos.Tests.Client
                     try
                     {
                         second.Connect();
-                        var tag = Assert.Single(second.TagManager.Tags);
-                        Assert.Equal("Level", tag.ID.ToString());
-                        Assert.Equal("400011@WORD", Assert.IsType<MonHoldingRegister>(tag.DataAddress).GetKnownPrototype(MonPrototypeSettings.Lite).ToString());
+                        var tags = second.TagManager.Tags.OrderBy(x => x.ID.ToString()).ToArray();
+                        Assert.Equal(new[] { "Flow", "Level" }, tags.Select(x => x.ID.ToString()));
+                        Assert.Equal(new[] { "400004@WORD", "400011@WORD" }, tags.Select(x => Assert.IsType<MonHoldingRegister>(x.DataAddress).GetKnownPrototype(MonPrototypeSettings.Lite).ToString()));
+                        Assert.Equal("kept", second.TagManager.Groups.Single().Tags.Single().Comment);
+                        Assert.All(tags, x => Assert.Equal("DIV 2", x.ValueConverter.DisplayText));
                         Assert.Empty(second.ScriptManager.Modules);
-                        MonClientSteps.WaitForValue(second, Server, tag, v => v.Status.IsGood() && Convert.ToInt64(v.ActualValue) == 111);
+                        MonClientSteps.WaitForValue(second, Server, tags[1], v => v.Status.IsGood() && Convert.ToDouble(v.ActualValue) == 55.5);
                     }
                     finally
                     {
