@@ -190,9 +190,9 @@ namespace Briretec.Mos.Core.CsvAction
                 }
             }
             // Blank code becomes an empty string, whereas a blank comment becomes null.
-            expression.Code = !String.IsNullOrWhiteSpace(record.Code) ? record.Code : String.Empty;
-            expression.Comment = !string.IsNullOrWhiteSpace(record.Comment) ? record.Comment : null;
-            expression.ExecutionQueueSize = record.ExecutionQueueSize;
+            SetProperty(expression, nameof(expression.Code), !String.IsNullOrWhiteSpace(record.Code) ? record.Code : String.Empty);
+            SetProperty(expression, nameof(expression.Comment), !string.IsNullOrWhiteSpace(record.Comment) ? record.Comment : null);
+            SetProperty(expression, nameof(expression.ExecutionQueueSize), record.ExecutionQueueSize);
         }
 
         public override MonCsvExpression[] ExportCore(IMonExpressionGroup target)

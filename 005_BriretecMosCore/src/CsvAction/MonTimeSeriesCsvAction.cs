@@ -29,8 +29,8 @@ namespace Briretec.Mos.Core.CsvAction
             if (isNewItem == false)
             {
                 series.ResetStoreAddress();
-                series.StoreProvider = null;
-                series.DataSource = null;
+                SetProperty(series, nameof(series.StoreProvider), null);
+                SetProperty(series, nameof(series.DataSource), null);
             }
 
             // With ReplaceStoreFromCsv set, every row goes to the store named in the arguments,
@@ -58,7 +58,7 @@ namespace Briretec.Mos.Core.CsvAction
                             stName));
                 }
 
-                series.StoreProvider = provider;
+                SetProperty(series, nameof(series.StoreProvider), provider);
 
                 // The address is parsed by the provider just found and needs the series itself, so
                 // the provider must be set first.
@@ -134,24 +134,24 @@ namespace Briretec.Mos.Core.CsvAction
                             dataSourcePath));
                 }
 
-                series.DataSource = dataSource;
+                SetProperty(series, nameof(series.DataSource), dataSource);
             }
 
             // Enum.Parse and Double.Parse throw on empty or unknown text, so these columns are
             // required on every row.
-            series.DeadbandMode =
-                (MonDeadbandMode)Enum.Parse(typeof(MonDeadbandMode), record.DeadBandMode);
+            SetProperty(series, nameof(series.DeadbandMode),
+                (MonDeadbandMode)Enum.Parse(typeof(MonDeadbandMode), record.DeadBandMode));
             // The deadband is read with the invariant culture so that "0.5" means the same on
             // every machine; export writes it the same way.
-            series.Deadband = Double.Parse(record.DeadBand, System.Globalization.CultureInfo.InvariantCulture);
-            series.SamplingMode =
+            SetProperty(series, nameof(series.Deadband), Double.Parse(record.DeadBand, System.Globalization.CultureInfo.InvariantCulture));
+            SetProperty(series, nameof(series.SamplingMode),
                 (MonTimeSeriesSamplingMode)Enum.Parse(
-                    typeof(MonTimeSeriesSamplingMode), record.SamplingMode);
-            series.SamplingDeltaFactor = record.SamplingDeltaFactor;
-            series.RepeatLastSample = record.RepeatLastSample;
-            series.RepeatLastSampleFactor = record.RepeatLastSampleFactor;
+                    typeof(MonTimeSeriesSamplingMode), record.SamplingMode));
+            SetProperty(series, nameof(series.SamplingDeltaFactor), record.SamplingDeltaFactor);
+            SetProperty(series, nameof(series.RepeatLastSample), record.RepeatLastSample);
+            SetProperty(series, nameof(series.RepeatLastSampleFactor), record.RepeatLastSampleFactor);
 
-            series.Comment = !String.IsNullOrWhiteSpace(record.Comment) ? record.Comment : null;
+            SetProperty(series, nameof(series.Comment), !String.IsNullOrWhiteSpace(record.Comment) ? record.Comment : null);
         }
 
         public override MonCsvTimeSeries[] ExportCore(IMonTimeSeriesGroup target)

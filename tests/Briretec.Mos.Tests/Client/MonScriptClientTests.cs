@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using Briretec.Mos.Client;
+using Briretec.Mos.Core.CsvAction;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
@@ -9,6 +10,7 @@ using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Scripts;
 using Briretec.Mos.Core.Security;
 using Briretec.Mos.Core.Tags;
+using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Devices.Modbus.Addresses;
 using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Devices.Runtime;
@@ -123,6 +125,49 @@ namespace Briretec.Mos.Tests.Client
             finally
             {
                 scripter.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// A CSV re-import onto a saved expression and a saved time series is saved. The expression
+        /// has no trigger and keeps its data type, either of which would mark it changed anyway.
+        /// </summary>
+        [Fact]
+        public void ACsvReimportOntoASavedExpressionAndSeriesIsSaved()
+        {
+            var client = Connect("admin");
+            try
+            {
+                MonTestContext.Call(client.ScriptManager, nameof(MonScriptManager.CreateExpression), new MonTextId("E1"));
+                MonTestContext.Set(client.ScriptManager.Expressions.Single(), nameof(MonExpression.DataType), MonDataType.Double);
+                MonTestContext.Call(client.TimeSeriesManager, nameof(MonTimeSeriesManager.CreateSeries), new MonTextId("S1"));
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+
+                MonTestContext.Call(client.ScriptManager, nameof(MonScriptManager.ImportCsv),
+                    "Expression Group,Expression,Triggers,Modules,DataType,Code,Comment\r\n,E1,,,DOUBLE,return 7;,new\r\n");
+                MonTestContext.Call(client.TimeSeriesManager, nameof(MonTimeSeriesManager.ImportCsv),
+                    "Series Group,Series,Store,Data Source Object Type,Data Source Group,Data Source,Address,Converter,Deadband,Deadband Mode,Sampling Mode,Sampling Delta Factor,Repeat Last Sample,Repeat Last Sample Factor,Comment\r\n" +
+                    ",S1,,,,,,,0.5,Absolute,None,1,False,1,new\r\n", new MonTimeSeriesCsvImportArgs());
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+            }
+            finally
+            {
+                client.Dispose();
+            }
+
+            Server.Stop();
+            Server.Start();
+            var second = Connect("admin");
+            try
+            {
+                var series = Assert.Single(second.TimeSeriesManager.TimeSeries);
+                Assert.Equal(("new", 0.5), (series.Comment, series.Deadband));
+                var expression = Assert.Single(second.ScriptManager.Expressions);
+                Assert.Equal(("return 7;", "new"), (expression.Code, expression.Comment));
+            }
+            finally
+            {
+                second.Dispose();
             }
         }
 
