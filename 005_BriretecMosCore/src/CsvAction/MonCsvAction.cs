@@ -6,7 +6,6 @@ using System.Text;
 using CsvHelper;
 using CsvHelper.Configuration;
 using Briretec.Mos.Core.Properties;
-using Briretec.Mos.Core.Transactions;
 
 namespace Briretec.Mos.Core.CsvAction
 {
@@ -49,15 +48,6 @@ namespace Briretec.Mos.Core.CsvAction
 
         protected virtual void ModifyCsvRecord(TCsvRecord record, TTarget target, TItem item)
         {
-        }
-
-        /// <summary>
-        /// Sets a property as the replay of a property update does, so the change is recorded in
-        /// the open transaction; nothing weaves the setters.
-        /// </summary>
-        protected static void SetProperty(IMonTrackingObject subject, string propertyName, object value)
-        {
-            new MonPropertyCallerInfo(propertyName, value, propertyName).Call(subject);
         }
 
         void ImportCore(TTarget target, TArgs csvArgs, TCsvRecord record)

@@ -9,6 +9,7 @@ using Briretec.Mos.Core.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Briretec.Mos.Core.Transactions;
 
 namespace Briretec.Mos.Core.CsvAction
 {
@@ -190,9 +191,9 @@ namespace Briretec.Mos.Core.CsvAction
                 }
             }
             // Blank code becomes an empty string, whereas a blank comment becomes null.
-            SetProperty(expression, nameof(expression.Code), !String.IsNullOrWhiteSpace(record.Code) ? record.Code : String.Empty);
-            SetProperty(expression, nameof(expression.Comment), !string.IsNullOrWhiteSpace(record.Comment) ? record.Comment : null);
-            SetProperty(expression, nameof(expression.ExecutionQueueSize), record.ExecutionQueueSize);
+            MonPropertyCallerInfo.Set(expression, nameof(expression.Code), !String.IsNullOrWhiteSpace(record.Code) ? record.Code : String.Empty);
+            MonPropertyCallerInfo.Set(expression, nameof(expression.Comment), !string.IsNullOrWhiteSpace(record.Comment) ? record.Comment : null);
+            MonPropertyCallerInfo.Set(expression, nameof(expression.ExecutionQueueSize), record.ExecutionQueueSize);
         }
 
         public override MonCsvExpression[] ExportCore(IMonExpressionGroup target)

@@ -5,6 +5,7 @@ using Briretec.Mos.Core.Common.History;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Security;
 using System.Runtime.CompilerServices;
+using Briretec.Mos.Core.Transactions;
 
 namespace Briretec.Mos.Core.CsvAction
 {
@@ -35,7 +36,7 @@ namespace Briretec.Mos.Core.CsvAction
 
             // Always overwritten from the record, so a missing column resets existing items to the
             // default rights.
-            SetProperty(item, nameof(item.HistoryAccessRights), record.HistoryAccessRights);
+            MonPropertyCallerInfo.Set(item, nameof(item.HistoryAccessRights), record.HistoryAccessRights);
         }
 
         protected override void ModifyCsvRecord(TCsvRecord record, TTarget target, TItem item)

@@ -6,6 +6,7 @@ using Briretec.Mos.Core.Security;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Briretec.Mos.Core.Transactions;
 
 namespace Briretec.Mos.Core.CsvAction
 {
@@ -77,11 +78,11 @@ namespace Briretec.Mos.Core.CsvAction
 
                     if (alreadyPresentRole != null)
                     {
-                        SetProperty(alreadyPresentRole, nameof(alreadyPresentRole.Permissions), (MonClientAccessPermissions)permissions);
+                        MonPropertyCallerInfo.Set(alreadyPresentRole, nameof(alreadyPresentRole.Permissions), (MonClientAccessPermissions)permissions);
                     }
                     else
                     {
-                        SetProperty(item.CreatePermission(tagRole), nameof(MonLocalClientAccessInfo.Permissions), (MonClientAccessPermissions)permissions);
+                        MonPropertyCallerInfo.Set(item.CreatePermission(tagRole), nameof(MonLocalClientAccessInfo.Permissions), (MonClientAccessPermissions)permissions);
                     }
                 }
             }

@@ -6,6 +6,7 @@ using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Utils;
+using Briretec.Mos.Core.Transactions;
 
 namespace Briretec.Mos.Core.CsvAction
 {
@@ -99,7 +100,7 @@ namespace Briretec.Mos.Core.CsvAction
             if (isNewItem == false)
             {
                 item.ResetDataAddress();
-                SetProperty(item, nameof(item.Device), null);
+                MonPropertyCallerInfo.Set(item, nameof(item.Device), null);
             }
 
             // This overwrites the row's own device columns, so every imported tag goes to the one
@@ -142,7 +143,7 @@ namespace Briretec.Mos.Core.CsvAction
                             devPath));
                 }
 
-                SetProperty(item, nameof(item.Device), device);
+                MonPropertyCallerInfo.Set(item, nameof(item.Device), device);
 
                 // The address is parsed only after the device is set, because each device parses
                 // its own address format.
@@ -157,21 +158,21 @@ namespace Briretec.Mos.Core.CsvAction
             // 20000000 becomes 10800000.
             if (record.UpdateRate > 10800000u)
             {
-                SetProperty(item, nameof(item.UpdateRate), 10800000u);
+                MonPropertyCallerInfo.Set(item, nameof(item.UpdateRate), 10800000u);
             }
             else if (record.UpdateRate != 0 && record.UpdateRate < 10)
             {
-                SetProperty(item, nameof(item.UpdateRate), 10u);
+                MonPropertyCallerInfo.Set(item, nameof(item.UpdateRate), 10u);
             }
             else
             {
-                SetProperty(item, nameof(item.UpdateRate), record.UpdateRate);
+                MonPropertyCallerInfo.Set(item, nameof(item.UpdateRate), record.UpdateRate);
             }
 
-            SetProperty(item, nameof(item.AccessRights), record.Access);
-            SetProperty(item, nameof(item.ChangeTrigger), record.ChangeTrigger);
+            MonPropertyCallerInfo.Set(item, nameof(item.AccessRights), record.Access);
+            MonPropertyCallerInfo.Set(item, nameof(item.ChangeTrigger), record.ChangeTrigger);
             // A blank comment is stored as null, not as an empty string.
-            SetProperty(item, nameof(item.Comment), !String.IsNullOrWhiteSpace(record.Comment) ? record.Comment : null);
+            MonPropertyCallerInfo.Set(item, nameof(item.Comment), !String.IsNullOrWhiteSpace(record.Comment) ? record.Comment : null);
         }
     }
 

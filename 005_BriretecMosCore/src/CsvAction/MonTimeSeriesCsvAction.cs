@@ -9,6 +9,7 @@ using Briretec.Mos.Core.Stores;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Core.Utils;
+using Briretec.Mos.Core.Transactions;
 
 namespace Briretec.Mos.Core.CsvAction
 {
@@ -29,8 +30,8 @@ namespace Briretec.Mos.Core.CsvAction
             if (isNewItem == false)
             {
                 series.ResetStoreAddress();
-                SetProperty(series, nameof(series.StoreProvider), null);
-                SetProperty(series, nameof(series.DataSource), null);
+                MonPropertyCallerInfo.Set(series, nameof(series.StoreProvider), null);
+                MonPropertyCallerInfo.Set(series, nameof(series.DataSource), null);
             }
 
             // With ReplaceStoreFromCsv set, every row goes to the store named in the arguments,
@@ -58,7 +59,7 @@ namespace Briretec.Mos.Core.CsvAction
                             stName));
                 }
 
-                SetProperty(series, nameof(series.StoreProvider), provider);
+                MonPropertyCallerInfo.Set(series, nameof(series.StoreProvider), provider);
 
                 // The address is parsed by the provider just found and needs the series itself, so
                 // the provider must be set first.
@@ -134,24 +135,24 @@ namespace Briretec.Mos.Core.CsvAction
                             dataSourcePath));
                 }
 
-                SetProperty(series, nameof(series.DataSource), dataSource);
+                MonPropertyCallerInfo.Set(series, nameof(series.DataSource), dataSource);
             }
 
             // Enum.Parse and Double.Parse throw on empty or unknown text, so these columns are
             // required on every row.
-            SetProperty(series, nameof(series.DeadbandMode),
+            MonPropertyCallerInfo.Set(series, nameof(series.DeadbandMode),
                 (MonDeadbandMode)Enum.Parse(typeof(MonDeadbandMode), record.DeadBandMode));
             // The deadband is read with the invariant culture so that "0.5" means the same on
             // every machine; export writes it the same way.
-            SetProperty(series, nameof(series.Deadband), Double.Parse(record.DeadBand, System.Globalization.CultureInfo.InvariantCulture));
-            SetProperty(series, nameof(series.SamplingMode),
+            MonPropertyCallerInfo.Set(series, nameof(series.Deadband), Double.Parse(record.DeadBand, System.Globalization.CultureInfo.InvariantCulture));
+            MonPropertyCallerInfo.Set(series, nameof(series.SamplingMode),
                 (MonTimeSeriesSamplingMode)Enum.Parse(
                     typeof(MonTimeSeriesSamplingMode), record.SamplingMode));
-            SetProperty(series, nameof(series.SamplingDeltaFactor), record.SamplingDeltaFactor);
-            SetProperty(series, nameof(series.RepeatLastSample), record.RepeatLastSample);
-            SetProperty(series, nameof(series.RepeatLastSampleFactor), record.RepeatLastSampleFactor);
+            MonPropertyCallerInfo.Set(series, nameof(series.SamplingDeltaFactor), record.SamplingDeltaFactor);
+            MonPropertyCallerInfo.Set(series, nameof(series.RepeatLastSample), record.RepeatLastSample);
+            MonPropertyCallerInfo.Set(series, nameof(series.RepeatLastSampleFactor), record.RepeatLastSampleFactor);
 
-            SetProperty(series, nameof(series.Comment), !String.IsNullOrWhiteSpace(record.Comment) ? record.Comment : null);
+            MonPropertyCallerInfo.Set(series, nameof(series.Comment), !String.IsNullOrWhiteSpace(record.Comment) ? record.Comment : null);
         }
 
         public override MonCsvTimeSeries[] ExportCore(IMonTimeSeriesGroup target)

@@ -2,6 +2,7 @@ using Briretec.Mos.Core.Common;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
 using System;
+using Briretec.Mos.Core.Transactions;
 
 namespace Briretec.Mos.Core.CsvAction
 {
@@ -23,7 +24,7 @@ namespace Briretec.Mos.Core.CsvAction
             {
                 if (MonDataType.DataTypes.TryGetValue(record.DataType, out MonDataType dataType))
                 {
-                    SetProperty(item, nameof(item.DataType), dataType);
+                    MonPropertyCallerInfo.Set(item, nameof(item.DataType), dataType);
                 }
                 else
                 {
@@ -33,10 +34,10 @@ namespace Briretec.Mos.Core.CsvAction
             }
             else
             {
-                SetProperty(item, nameof(item.DataType), null);
+                MonPropertyCallerInfo.Set(item, nameof(item.DataType), null);
             }
             // IsStrict is always overwritten, whether or not the data type column is filled.
-            SetProperty(item, nameof(item.IsStrict), record.IsStrict);
+            MonPropertyCallerInfo.Set(item, nameof(item.IsStrict), record.IsStrict);
         }
 
         protected override void ModifyCsvRecord(TCsvRecord record, TTarget target, TItem item)

@@ -3,6 +3,7 @@ using Briretec.Mos.Core.Common;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Scripts;
 using Briretec.Mos.Core.Tags;
+using Briretec.Mos.Core.Transactions;
 
 namespace Briretec.Mos.Core.GroupActions
 {
@@ -96,7 +97,7 @@ namespace Briretec.Mos.Core.GroupActions
             {
                 try
                 {
-                    SetProperty(item, nameof(item.ExecutionQueueSize), preparedSettings.Settings.ExecutionQueueSize);
+                    MonPropertyCallerInfo.Set(item, nameof(item.ExecutionQueueSize), preparedSettings.Settings.ExecutionQueueSize);
                 }
                 catch
                 {

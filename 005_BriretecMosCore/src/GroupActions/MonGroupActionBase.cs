@@ -4,7 +4,6 @@ using System.Linq;
 using Briretec.Mos.Core.Errors;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
 
 namespace Briretec.Mos.Core.GroupActions
@@ -24,14 +23,6 @@ namespace Briretec.Mos.Core.GroupActions
         {
         }
 
-        /// <summary>
-        /// Sets a property as the replay of a property update does, so the change is recorded in
-        /// the open transaction; nothing weaves the setters.
-        /// </summary>
-        protected static void SetProperty(IMonTrackingObject subject, string propertyName, object value)
-        {
-            new MonPropertyCallerInfo(propertyName, value, propertyName).Call(subject);
-        }
 
         /// <summary>
         /// concurrencyChecks must hold one entry per visited node, in pre-order; too few entries

@@ -3,6 +3,7 @@ using Briretec.Mos.Core.Common.History;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Security;
+using Briretec.Mos.Core.Transactions;
 
 namespace Briretec.Mos.Core.GroupActions
 {
@@ -23,7 +24,7 @@ namespace Briretec.Mos.Core.GroupActions
             {
                 try
                 {
-                    SetProperty(item, nameof(item.HistoryAccessRights), preparedSettings.Settings.HistoryAccessRights);
+                    MonPropertyCallerInfo.Set(item, nameof(item.HistoryAccessRights), preparedSettings.Settings.HistoryAccessRights);
                 }
                 catch
                 {

@@ -4,6 +4,7 @@ using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Properties;
 using Briretec.Mos.Core.Security;
+using Briretec.Mos.Core.Transactions;
 
 namespace Briretec.Mos.Core.GroupActions
 {
@@ -50,11 +51,11 @@ namespace Briretec.Mos.Core.GroupActions
                             MonLocalClientAccessInfo? info = item.Collection?.GetItemById(MonStampId.CreateFrom(role));
                             if (info == null)
                             {
-                                SetProperty(item.CreatePermission(role), nameof(MonLocalClientAccessInfo.Permissions), prototype.Permissions);
+                                MonPropertyCallerInfo.Set(item.CreatePermission(role), nameof(MonLocalClientAccessInfo.Permissions), prototype.Permissions);
                             }
                             else
                             {
-                                SetProperty(info, nameof(MonLocalClientAccessInfo.Permissions), prototype.Permissions);
+                                MonPropertyCallerInfo.Set(info, nameof(MonLocalClientAccessInfo.Permissions), prototype.Permissions);
                             }
                         }
                     }

@@ -1,4 +1,5 @@
 using Briretec.Mos.Core.Tags;
+using Briretec.Mos.Core.Transactions;
 
 namespace Briretec.Mos.Core.GroupActions
 {
@@ -17,7 +18,7 @@ namespace Briretec.Mos.Core.GroupActions
                 try
                 {
                     // The device was resolved once in Prepare; if no path was given it stays null.
-                    SetProperty(tag, nameof(tag.Device), preparedSettings.Device);
+                    MonPropertyCallerInfo.Set(tag, nameof(tag.Device), preparedSettings.Device);
                 }
                 catch
                 {
@@ -29,7 +30,7 @@ namespace Briretec.Mos.Core.GroupActions
             {
                 try
                 {
-                    SetProperty(tag, nameof(tag.UpdateRate), preparedSettings.Settings.UpdateRate);
+                    MonPropertyCallerInfo.Set(tag, nameof(tag.UpdateRate), preparedSettings.Settings.UpdateRate);
                 }
                 catch
                 {
@@ -41,7 +42,7 @@ namespace Briretec.Mos.Core.GroupActions
             {
                 try
                 {
-                    SetProperty(tag, nameof(tag.AccessRights), preparedSettings.Settings.AccessRights);
+                    MonPropertyCallerInfo.Set(tag, nameof(tag.AccessRights), preparedSettings.Settings.AccessRights);
                 }
                 catch
                 {
@@ -73,7 +74,7 @@ namespace Briretec.Mos.Core.GroupActions
             {
                 try
                 {
-                    SetProperty(tag, nameof(tag.ChangeTrigger), preparedSettings.Settings.ChangeTrigger);
+                    MonPropertyCallerInfo.Set(tag, nameof(tag.ChangeTrigger), preparedSettings.Settings.ChangeTrigger);
                 }
                 catch
                 {

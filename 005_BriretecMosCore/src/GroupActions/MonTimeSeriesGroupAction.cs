@@ -1,6 +1,7 @@
 using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.StoreAddresses;
+using Briretec.Mos.Core.Transactions;
 
 namespace Briretec.Mos.Core.GroupActions {
     public sealed class MonTimeSeriesGroupAction
@@ -25,7 +26,7 @@ namespace Briretec.Mos.Core.GroupActions {
                         ?.GetPrototype(MonPrototypeSettings.Deep) as IMonStoreAddressPrototype;
                     // StoreProvider may be null if the path was empty or no identical object was
                     // found; it is still assigned.
-                    SetProperty(series, nameof(series.StoreProvider), preparedSettings.StoreProvider);
+                    MonPropertyCallerInfo.Set(series, nameof(series.StoreProvider), preparedSettings.StoreProvider);
 
                     // The address is reset only when asked and no prototype could be taken from
                     // the old address.
@@ -37,42 +38,42 @@ namespace Briretec.Mos.Core.GroupActions {
 
             if (preparedSettings.Settings.ModifyDeadband) {
                 try {
-                    SetProperty(series, nameof(series.Deadband), preparedSettings.Settings.Deadband);
+                    MonPropertyCallerInfo.Set(series, nameof(series.Deadband), preparedSettings.Settings.Deadband);
                 }
                 catch { }
             }
 
             if (preparedSettings.Settings.ModifyDeadbandMode) {
                 try {
-                    SetProperty(series, nameof(series.DeadbandMode), preparedSettings.Settings.DeadbandMode);
+                    MonPropertyCallerInfo.Set(series, nameof(series.DeadbandMode), preparedSettings.Settings.DeadbandMode);
                 }
                 catch { }
             }
 
             if (preparedSettings.Settings.ModifySamplingMode) {
                 try {
-                    SetProperty(series, nameof(series.SamplingMode), preparedSettings.Settings.SamplingMode);
+                    MonPropertyCallerInfo.Set(series, nameof(series.SamplingMode), preparedSettings.Settings.SamplingMode);
                 }
                 catch { }
             }
 
             if (preparedSettings.Settings.ModifyRepeatLastSample) {
                 try {
-                    SetProperty(series, nameof(series.RepeatLastSample), preparedSettings.Settings.RepeatLastSample);
+                    MonPropertyCallerInfo.Set(series, nameof(series.RepeatLastSample), preparedSettings.Settings.RepeatLastSample);
                 }
                 catch { }
             }
 
             if (preparedSettings.Settings.ModifyRepeatLastSampleFactor) {
                 try {
-                    SetProperty(series, nameof(series.RepeatLastSampleFactor), preparedSettings.Settings.RepeatLastSampleFactor);
+                    MonPropertyCallerInfo.Set(series, nameof(series.RepeatLastSampleFactor), preparedSettings.Settings.RepeatLastSampleFactor);
                 }
                 catch { }
             }
 
             if (preparedSettings.Settings.ModifySamplingDeltaFactor) {
                 try {
-                    SetProperty(series, nameof(series.SamplingDeltaFactor), preparedSettings.Settings.SamplingDeltaFactor);
+                    MonPropertyCallerInfo.Set(series, nameof(series.SamplingDeltaFactor), preparedSettings.Settings.SamplingDeltaFactor);
                 }
                 catch { }
             }

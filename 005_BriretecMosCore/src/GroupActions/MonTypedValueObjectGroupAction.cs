@@ -1,6 +1,7 @@
 using Briretec.Mos.Core.Common;
 using Briretec.Mos.Core.Infrastructure;
 using Briretec.Mos.Core.ObjectModel;
+using Briretec.Mos.Core.Transactions;
 
 namespace Briretec.Mos.Core.GroupActions
 {
@@ -22,7 +23,7 @@ namespace Briretec.Mos.Core.GroupActions
             {
                 try
                 {
-                    SetProperty(item, nameof(item.DataType), preparedSettings.Settings.DataType);
+                    MonPropertyCallerInfo.Set(item, nameof(item.DataType), preparedSettings.Settings.DataType);
                 }
                 catch
                 {
@@ -32,7 +33,7 @@ namespace Briretec.Mos.Core.GroupActions
 
             if (preparedSettings.Settings.ModifyIsStrict)
             {
-                SetProperty(item, nameof(item.IsStrict), preparedSettings.Settings.IsStrict);
+                MonPropertyCallerInfo.Set(item, nameof(item.IsStrict), preparedSettings.Settings.IsStrict);
             }
         }
     }

@@ -103,10 +103,10 @@ namespace Briretec.Mos.Core.OpcUa
                         // All four fields are overwritten from the record, so a blank cell
                         // replaces the stored value instead of keeping it; each is set as the
                         // replay of a property update, so the change is recorded.
-                        new MonPropertyCallerInfo(nameof(aliasObj.NamespaceIndex), alias.NamespaceIndex, nameof(aliasObj.NamespaceIndex)).Call(aliasObj);
-                        new MonPropertyCallerInfo(nameof(aliasObj.Replacement), alias.Replacement, nameof(aliasObj.Replacement)).Call(aliasObj);
-                        new MonPropertyCallerInfo(nameof(aliasObj.Pattern), alias.Pattern, nameof(aliasObj.Pattern)).Call(aliasObj);
-                        new MonPropertyCallerInfo(nameof(aliasObj.Type), alias.Type, nameof(aliasObj.Type)).Call(aliasObj);
+                        MonPropertyCallerInfo.Set(aliasObj, nameof(aliasObj.NamespaceIndex), alias.NamespaceIndex);
+                        MonPropertyCallerInfo.Set(aliasObj, nameof(aliasObj.Replacement), alias.Replacement);
+                        MonPropertyCallerInfo.Set(aliasObj, nameof(aliasObj.Pattern), alias.Pattern);
+                        MonPropertyCallerInfo.Set(aliasObj, nameof(aliasObj.Type), alias.Type);
                     }
                 }
             }

@@ -94,7 +94,7 @@ namespace Briretec.Mos.Core.Scripts {
       var result = (object[])diff.patch_apply(patches.Select(x => x.Patch).ToList(), Code);
       // Set as the replay of a property update, the path of client edits, so the change is
       // recorded.
-      new MonPropertyCallerInfo(nameof(Code), result[0], nameof(Code)).Call(this);
+      MonPropertyCallerInfo.Set(this, nameof(Code), result[0]);
     }
 
     #endregion

@@ -54,7 +54,7 @@ namespace Briretec.Mos.Core.Scripts
             // patched text (element 0) is kept, and the per-patch success flags are dropped.
             object[] results = diffMatchPatch.patch_apply(patches.Select(x => x.Patch).ToList(), Code);
             // Set as the replay of a property update, so the change is recorded.
-            new Transactions.MonPropertyCallerInfo(nameof(Code), results[0], nameof(Code)).Call(this);
+            Transactions.MonPropertyCallerInfo.Set(this, nameof(Code), results[0]);
         }
     }
 }

@@ -448,7 +448,7 @@ namespace Briretec.Mos.Core.Scripts
                              CreateModule(moduleId);
                 // Code is assigned one module at a time. A failure partway leaves the earlier
                 // modules already updated.
-                new MonPropertyCallerInfo(nameof(MonModule.Code), strings[i], nameof(MonModule.Code)).Call(module);
+                MonPropertyCallerInfo.Set(module, nameof(MonModule.Code), strings[i]);
             }
         }
 

@@ -496,8 +496,8 @@ namespace Briretec.Mos.Core.Security
 				// A new salt is made on every password change, so equal passwords never keep the
 				// same hash; the salt must be set before the hash because the hash is computed
 				// from Salt. Both are set as the replay of a property update, so they are recorded.
-				new MonPropertyCallerInfo(nameof(Salt), CreateSalt(), nameof(Salt)).Call(this);
-				new MonPropertyCallerInfo(nameof(PasswordHash), MonRuntimeUser.GetPasswordHash(newPassword, Salt), nameof(PasswordHash)).Call(this);
+				MonPropertyCallerInfo.Set(this, nameof(Salt), CreateSalt());
+				MonPropertyCallerInfo.Set(this, nameof(PasswordHash), MonRuntimeUser.GetPasswordHash(newPassword, Salt));
 			}
 		}
 

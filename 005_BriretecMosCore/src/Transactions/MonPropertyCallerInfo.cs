@@ -24,6 +24,15 @@ namespace Briretec.Mos.Core.Transactions
             DisplayName = displayName ?? propertyName;
         }
 
+        /// <summary>
+        /// Sets a property of subject as the replay of a property update does, so that a
+        /// [MonCallerAccess] method's change of a kept object is recorded in the open transaction.
+        /// </summary>
+        public static void Set(IMonTrackingObject subject, string propertyName, object value)
+        {
+            new MonPropertyCallerInfo(propertyName, value, propertyName).Call(subject);
+        }
+
         [JsonProperty("propertyName")]
         public string PropertyName { get; private set; }
 

@@ -104,11 +104,11 @@ namespace Briretec.Mos.Stores.DataConnectors
             )
         {
             // Each value is set as the replay of a property update, so the change is recorded.
-            new MonPropertyCallerInfo(nameof(StartIdentQuote), startIdentQuote, nameof(StartIdentQuote)).Call(this);
-            new MonPropertyCallerInfo(nameof(EndIdentQuote), endIdentQuote, nameof(EndIdentQuote)).Call(this);
-            new MonPropertyCallerInfo(nameof(DateTimeFormat), dateTimeFormat, nameof(DateTimeFormat)).Call(this);
-            new MonPropertyCallerInfo(nameof(LimitClauseFormat), limitClauseFormat, nameof(LimitClauseFormat)).Call(this);
-            new MonPropertyCallerInfo(nameof(LimitClauseLocation), limitLocation, nameof(LimitClauseLocation)).Call(this);
+            MonPropertyCallerInfo.Set(this, nameof(StartIdentQuote), startIdentQuote);
+            MonPropertyCallerInfo.Set(this, nameof(EndIdentQuote), endIdentQuote);
+            MonPropertyCallerInfo.Set(this, nameof(DateTimeFormat), dateTimeFormat);
+            MonPropertyCallerInfo.Set(this, nameof(LimitClauseFormat), limitClauseFormat);
+            MonPropertyCallerInfo.Set(this, nameof(LimitClauseLocation), limitLocation);
             // Each call overwrites the timestamp encoding on every requester, including any value
             // set per sub-device.
             foreach (var subDevice in SubDevices)
@@ -117,7 +117,7 @@ namespace Briretec.Mos.Stores.DataConnectors
                 // skipped, and with no sub-devices only the channel-level syntax settings change.
                 if (subDevice is IMonAbstractRequester requester)
                 {
-                    new MonPropertyCallerInfo(nameof(requester.TimestampOptions), timestampOptions, nameof(requester.TimestampOptions)).Call(requester);
+                    MonPropertyCallerInfo.Set(requester, nameof(requester.TimestampOptions), timestampOptions);
                 }
             }
         }

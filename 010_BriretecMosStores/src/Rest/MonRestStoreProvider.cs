@@ -173,7 +173,7 @@ return message;";
             var patchText = new diff_match_patch().patch_apply(patches.Select(x => x.Patch).ToList(), MessageScript);
             // Only the text is taken, so a caller cannot tell from this method whether every patch
             // applied. It is set as the replay of a property update, so the change is recorded.
-            new MonPropertyCallerInfo(nameof(MessageScript), patchText[0], nameof(MessageScript)).Call(this);
+            MonPropertyCallerInfo.Set(this, nameof(MessageScript), patchText[0]);
         }
 
         #endregion
