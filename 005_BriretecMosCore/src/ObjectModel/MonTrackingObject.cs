@@ -329,6 +329,9 @@ namespace Briretec.Mos.Core.ObjectModel
                 if (IsClientContext)
                     PathChangedHandler(false);
 
+                // The holding collection re-keys the object on this event, or refuses a duplicate
+                // ID before it is set.
+                ((IMonTrackingHelper)this).RaiseNotifyPropertyChanging(new MonPropertyChangingEventArgs(nameof(ID), value, _id));
                 _id = value;
 
                 PathChangedHandler(false);

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using Briretec.Common.Infrastructure.Errors;
 using Briretec.Mos.Client;
 using Briretec.Mos.Core.Converters;
 using Briretec.Mos.Core.CsvAction;
@@ -16,6 +17,7 @@ using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Devices.IEC60870.CS104;
+using Briretec.Mos.Devices.Modbus;
 using Briretec.Mos.Devices.Modbus.Addresses;
 using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Core.CsvAction;
@@ -355,6 +357,82 @@ namespace Briretec.Mos.Tests.Client
                     {
                         second.Dispose();
                     }
+                }
+            }
+            finally
+            {
+                MonDeviceRuntimeRun.Stop(slave);
+            }
+        }
+
+        /// <summary>
+        /// A saved tag, device and expression renamed by a client take further changes under their
+        /// new names from that client and a second one, free their old names, and read and write
+        /// under the new names, also after a restart; a sibling's name is refused and not saved.
+        /// </summary>
+        [Fact]
+        public void RenamedTagDeviceAndExpressionAreKeptUnderTheirNewNames()
+        {
+            var port = MonDeviceRuntimeRun.FreeTcpPort();
+            var slave = MonModbusTcpDriverTests.StartSlave(port, "7");
+            var first = CreateClient("");
+            var second = CreateClient("");
+            try
+            {
+                first.Connect();
+                var device = MonClientSteps.CreateModbusDevice(first, "RnDev", port);
+                var tag = MonClientSteps.CreateTag(first, "RnT", device, new MonModbusDataAddressParser().Parse("400001", MonPrototypeSettings.Lite));
+                MonTestContext.Call(first.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("RnKeep"));
+                MonTestContext.Call(first.ScriptManager, nameof(MonScriptManager.CreateExpression), new MonTextId("RnX"));
+                var expression = first.ScriptManager.Expressions.Single();
+                MonTestContext.Set(expression, nameof(MonExpression.Code), "return context.data.get('a').state.value + 1000;");
+                MonTestContext.Call(expression, "AddDataTriggerPrivate", new MonTextId("a"), tag.GetObjectWeakPath());
+                first.Synchronize();
+
+                MonTestContext.Set(tag, nameof(MonTag.ID), new MonTextId("RnT2"));
+                MonTestContext.Set(device, nameof(MonModbusTcpDevice.ID), new MonTextId("RnDev2"));
+                MonTestContext.Set(expression, nameof(MonExpression.ID), new MonTextId("RnX2"));
+                Assert.Equal(MonUpdateDataResult.Ok, first.Synchronize().Result);
+                MonTestContext.Set(tag, nameof(MonTag.Comment), "renamed");
+                MonTestContext.Call(first.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("RnT"));
+                Assert.Equal(MonUpdateDataResult.Ok, first.Synchronize().Result);
+                second.Connect();
+                MonTestContext.Set(second.DeviceManager.Devices.Single(), nameof(MonModbusTcpDevice.WritesPerOneLoop), 5);
+                MonTestContext.Set(second.ScriptManager.Expressions.Single(), nameof(MonExpression.Comment), "renamed");
+                Assert.Equal(MonUpdateDataResult.Ok, second.Synchronize().Result);
+                Assert.True(MonClientSteps.WriteValue(first, Server, tag, (ushort)33).Status.IsGood());
+                MonClientSteps.WaitForValue(first, Server, expression, v => Convert.ToInt64(v.ActualValue) == 1033);
+
+                var keep = first.TagManager.Tags.Single(x => x.ID.ToString() == "RnKeep");
+                var undo = first.ChangeTracker.UndoStackCount;
+                Assert.Throws<DuplicateIdException>(() => MonTestContext.Set(keep, nameof(MonTag.ID), new MonTextId("RnT2")));
+                Assert.Equal(("RnKeep", undo), (keep.ID.ToString(), first.ChangeTracker.UndoStackCount));
+                Assert.Equal(MonUpdateDataResult.Ok, first.Synchronize().Result);
+            }
+            finally
+            {
+                first.Dispose();
+                second.Dispose();
+            }
+
+            try
+            {
+                Server.Stop();
+                Server.Start();
+                var third = CreateClient("");
+                try
+                {
+                    third.Connect();
+                    Assert.Equal(new[] { "RnKeep", "RnT", "RnT2" }, third.TagManager.Tags.Select(x => x.ID.ToString()).OrderBy(x => x, StringComparer.Ordinal));
+                    Assert.Equal("renamed", third.TagManager.Tags.Single(x => x.ID.ToString() == "RnT2").Comment);
+                    Assert.Equal(("RnDev2", 5), (third.DeviceManager.Devices.Single().ID.ToString(), ((MonModbusTcpDevice)third.DeviceManager.Devices.Single()).WritesPerOneLoop));
+                    var expression = third.ScriptManager.Expressions.Single();
+                    Assert.Equal(("RnX2", "renamed"), (expression.ID.ToString(), expression.Comment));
+                    MonClientSteps.WaitForValue(third, Server, expression, v => Convert.ToInt64(v.ActualValue) == 1033);
+                }
+                finally
+                {
+                    third.Dispose();
                 }
             }
             finally
