@@ -52,15 +52,18 @@ namespace Briretec.Mos.Core.Transactions
             value = MonCallerValues.ToType(value, property.PropertyType);
 
             // Nothing weaves the setter, so the set runs the advices woven around it: an unchanged
-            // value is not set (MonPropertyAspectAttribute), a new one is set and recorded in the
-            // open transaction, with the object's new state (MonFieldAspectAttribute).
+            // value is not set (MonPropertyAspectAttribute), a new one that the property's rules
+            // refuse throws MonValidationException before anything is recorded
+            // (MonSetterValidationAspectAttribute), and a good one is set and recorded in the open
+            // transaction, with the object's new state (MonFieldAspectAttribute).
             if (Equals(property.GetValue(subject), value))
                 return;
 
             var binding = new MonPropertyLocationBinding(property);
             var fieldAspect = new MonFieldAspectAttribute();
             fieldAspect.RuntimeInitialize(binding.LocationInfo);
-            fieldAspect.OnSetValue(new LocationInterceptionArgs(subject, binding, value));
+            MonSetterValidationInvoker.Set(subject, property.GetSetMethod(true), value,
+                () => fieldAspect.OnSetValue(new LocationInterceptionArgs(subject, binding, value)));
         }
 
         public override MemberInfo GetMemberInfo(object targetObject)

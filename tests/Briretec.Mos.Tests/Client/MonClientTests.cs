@@ -15,8 +15,10 @@ using Briretec.Mos.Core.Scripts;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
+using Briretec.Mos.Core.Validation;
 using Briretec.Mos.Devices.IEC60870.CS104;
 using Briretec.Mos.Devices.Modbus.Addresses;
+using Briretec.Mos.Stores.DataConnectors;
 using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Core.CsvAction;
 using Briretec.Mos.Tests.Devices.Runtime;
@@ -89,6 +91,49 @@ namespace Briretec.Mos.Tests.Client
                 Assert.Equal("Boiler", tag.ID.ToString());
                 Assert.Equal("boiler room", tag.Comment);
                 Assert.Equal(first.TagManager.Tags.Single().Stamp, tag.Stamp);
+            }
+            finally
+            {
+                first.Dispose();
+                second.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Property updates that break the property's rules (an update rate of 5 ms, a blank user
+        /// name of a REST channel) fail on the client with the validator's message and get
+        /// updatedata Bad as raw descriptors; a second client sees none of them, only a good rate.
+        /// </summary>
+        [Fact]
+        public void PropertyUpdatesThatBreakTheRulesAreRefusedAndNotSaved()
+        {
+            var first = CreateClient("");
+            var second = CreateClient("");
+            try
+            {
+                first.Connect();
+                MonTestContext.Call(first.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("Boiler"));
+                var tag = first.TagManager.Tags.Single();
+                var channel = MonClientSteps.CreateDevice<MonRestChannel>(first, "Channel");
+                first.Synchronize();
+                var rate = new MonPropertyCallerInfo(nameof(MonTag.UpdateRate), 5u, nameof(MonTag.UpdateRate));
+                var user = new MonPropertyCallerInfo(nameof(MonRestChannel.Username), "", nameof(MonRestChannel.Username));
+                var rateMessage = "The value must be greater than or equal to 10, or equal to 0.";
+
+                Assert.StartsWith(rateMessage, Assert.Throws<MonValidationException>(() => MonTestContext.Set(tag, rate.PropertyName, 5u)).Message);
+                Assert.Equal("Username can't be blank.", Assert.Throws<MonValidationException>(() => MonTestContext.Set(channel, user.PropertyName, "")).Message);
+                var response = MonClientSteps.CreateProxy(first, Server).UpdateData(new MonUpdateDataRequest(new[]
+                    { new MonTransactionDescriptor(tag, rate), new MonTransactionDescriptor(channel, user) }), null);
+                Assert.Equal(MonUpdateDataResult.Bad, response.Result);
+                Assert.Equal(new[] { 0, 1 }, response.BadIndices);
+                Assert.Contains(rateMessage, response.Messages[0]);
+                Assert.Contains("Username can't be blank.", response.Messages[1]);
+                MonTestContext.Set(tag, nameof(MonTag.UpdateRate), 2000u);
+                Assert.Equal(MonUpdateDataResult.Ok, first.Synchronize().Result);
+
+                second.Connect();
+                Assert.Equal(2000u, Assert.Single(second.TagManager.Tags).UpdateRate);
+                Assert.Equal(MonRestChannel.DEFAULT_USERNAME, Assert.IsType<MonRestChannel>(Assert.Single(second.DeviceManager.Devices)).Username);
             }
             finally
             {

@@ -147,7 +147,7 @@ namespace Briretec.Mos.Tests.Client
                     "Expression Group,Expression,Triggers,Modules,DataType,Code,Comment\r\n,E1,,,DOUBLE,return 7;,new\r\n");
                 MonTestContext.Call(client.TimeSeriesManager, nameof(MonTimeSeriesManager.ImportCsv),
                     "Series Group,Series,Store,Data Source Object Type,Data Source Group,Data Source,Address,Converter,Deadband,Deadband Mode,Sampling Mode,Sampling Delta Factor,Repeat Last Sample,Repeat Last Sample Factor,Comment\r\n" +
-                    ",S1,,,,,,,0.5,Absolute,None,1,False,1,new\r\n", new MonTimeSeriesCsvImportArgs());
+                    ",S1,,,,,,,0.5,Absolute,None,2,False,100,new\r\n", new MonTimeSeriesCsvImportArgs());
                 Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
             }
             finally
