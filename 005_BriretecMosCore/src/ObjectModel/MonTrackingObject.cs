@@ -169,6 +169,11 @@ namespace Briretec.Mos.Core.ObjectModel
                 throw new InvalidOperationException(Resources.Error_MonObjectModel_SetParent_ParentIsAlreadyAssigned);
 
             _parent = (TParent)parent;
+
+            // Nothing weaves MonFieldAspectAttribute into the constructors, so the references an
+            // object is built or read with are filed when it joins the tree.
+            foreach (var property in GetType().GetProperties().Where(x => x.IsDefined(typeof(MonObjectReferenceAttribute), true)))
+                (property.GetValue(this) as IMonTrackingObjectInternal)?.GetReferenceCollector().AddReference(this, property.GetValue(this), property);
         }
 
         /// <summary>
@@ -528,11 +533,21 @@ namespace Briretec.Mos.Core.ObjectModel
         [MonReferenceInterceptor]
         protected virtual void ResetReferenceHandler(System.Reflection.PropertyInfo propertyInfo)
         {
+            // Nothing weaves MonReferenceInterceptorAttribute: a reference property with a public
+            // setter goes to none, recorded.
+            if (propertyInfo.GetSetMethod() != null)
+                MonPropertyCallerInfo.Set(this, propertyInfo.Name, null);
         }
 
         void IMonTrackingObjectInternal.ResetReference(MonPropertyReferenceInfo referenceInfo)
         {
-            ResetReferenceHandler(referenceInfo.Property);
+            // A filed reference stays when its object leaves the tree (deleted, or its making
+            // undone), so only an object still in the tree is reset.
+            IMonTrackingObject node = this;
+            while (node != null && !node.IsRoot())
+                node = node.GetParent();
+            if (node != null)
+                ResetReferenceHandler(referenceInfo.Property);
         }
 
         /// <summary>

@@ -46,7 +46,7 @@ namespace Briretec.Mos.Core.Scripts
             base.ResetReferenceHandler(propertyInfo);
             // Resetting the source reference leaves a trigger with no tag to watch, so it removes
             // itself from its parent; a reset of any other reference only runs the base handling.
-            if ("_source".Equals(propertyInfo.Name))
+            if (nameof(Source).Equals(propertyInfo.Name))
             {
                 this.Parent.DeleteTriggers(new IMonExpressionTrigger[] { this });
             }
@@ -67,7 +67,7 @@ namespace Briretec.Mos.Core.Scripts
             MonTag source = MonPathUtils.FindSimilarObject<MonTag>(path, this.Context);
             if (source == null) { throw new ArgumentException("path"); }
 
-            _source = source;
+            MonPropertyCallerInfo.Set(this, nameof(Source), source);
 		}
 
 		public void SetDataSource( MonTag source )
@@ -92,6 +92,7 @@ namespace Briretec.Mos.Core.Scripts
         public MonTag Source
 		{
 			get { return _source; }
+			private set { _source = value; }
         }
 
         /// <summary>

@@ -38,7 +38,7 @@ namespace Briretec.Mos.Core.Scripts
 			{
 				// When the referenced module is reset, this link drops itself from its holder
 				// instead of keeping a null module.
-				case "_module":
+				case nameof(Module):
 					Parent.Exclude(new[] { this });
 					break;
 			}

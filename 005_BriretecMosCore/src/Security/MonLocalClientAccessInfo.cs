@@ -65,7 +65,7 @@ namespace Briretec.Mos.Core.Security
             base.ResetReferenceHandler(propertyInfo);
             // Once the role reference is reset, the entry grants nothing to anyone, so it removes
             // itself from its parent after the base reset has run.
-            if (propertyInfo.Name == nameof(_role))
+            if (propertyInfo.Name == nameof(Role))
                 Parent.DeletePermission(this);
         }
 

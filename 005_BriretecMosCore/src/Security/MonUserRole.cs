@@ -52,7 +52,7 @@ namespace Briretec.Mos.Core.Security
 
             // Runs after the base reset: once the role reference is cleared, the whole link is
             // revoked from its user rather than kept without a role.
-            if (propertyInfo.Name == nameof(_role))
+            if (propertyInfo.Name == nameof(Role))
                 Parent.RevokeRole(Role);
         }
 

@@ -5,6 +5,7 @@ using Briretec.Mos.Core.Errors;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Scripts;
 using Briretec.Mos.Core.Tags;
+using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
 
 namespace Briretec.Mos.Core.TimeSeries
@@ -62,7 +63,7 @@ namespace Briretec.Mos.Core.TimeSeries
                             MonInstanceOptions.AsCopy(level));
                     }
 
-                    destTimeSeries.DataSource = srcItem;
+                    MonPropertyCallerInfo.Set(destTimeSeries, nameof(destTimeSeries.DataSource), srcItem);
                 }
             }
 

@@ -11,11 +11,15 @@ using Briretec.Mos.Core.GroupActions;
 using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.OpcUa;
+using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Scripts;
+using Briretec.Mos.Core.Security;
 using Briretec.Mos.Core.Tags;
+using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Core.Transactions;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Devices.IEC60870.CS104;
+using Briretec.Mos.Devices.Modbus;
 using Briretec.Mos.Devices.Modbus.Addresses;
 using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Core.CsvAction;
@@ -360,6 +364,83 @@ namespace Briretec.Mos.Tests.Client
             finally
             {
                 MonDeviceRuntimeRun.Stop(slave);
+            }
+        }
+
+        /// <summary>
+        /// Deleting objects that others refer to, both objects made in the session (A) and objects
+        /// read at start (B, deleted after a restart): a deleted device leaves its tags without
+        /// one, a deleted tag removes the data trigger that watches it and leaves the time series
+        /// that records it without a data source, a deleted module removes its link (the
+        /// expression then reports its error), and a deleted role its permission entry and user
+        /// role. After each, the server starts again and a second client loads.
+        /// </summary>
+        [Fact]
+        public void DeletingReferredObjectsLeavesNoDeadReference()
+        {
+            var client = CreateClient("");
+            try
+            {
+                client.Connect();
+                foreach (var set in new[] { "A", "B" })
+                {
+                    var device = MonClientSteps.CreateDevice<MonModbusTcpDevice>(client, "D" + set);
+                    foreach (var id in new[] { "T", "U" })
+                    {
+                        MonTestContext.Call(client.TagManager, nameof(MonTagManager.CreateTag), new MonTextId(id + set));
+                        MonTestContext.Set(client.TagManager.Tags.Last(), nameof(MonTag.Device), device);
+                    }
+                    MonTestContext.Call(client.ScriptManager, nameof(MonScriptManager.CreateModule), new MonTextId("L" + set));
+                    var module = client.ScriptManager.Modules.Last();
+                    MonTestContext.Set(module, nameof(MonModule.Code), "function k(x){return x+100}");
+                    MonTestContext.Call(client.ScriptManager, nameof(MonScriptManager.CreateExpression), new MonTextId("E" + set));
+                    var expression = client.ScriptManager.Expressions.Last();
+                    MonTestContext.Set(expression, nameof(MonExpression.Code), "return k(1);");
+                    MonTestContext.Call(expression, nameof(MonExpression.AddPeriodicTrigger), new MonTextId("tick"), 100u);
+                    MonTestContext.Call(expression, "AddDataTriggerPrivate", new MonTextId("c"), client.TagManager.Tags.First(x => x.ID.Text == "T" + set).GetObjectWeakPath());
+                    MonTestContext.Call(expression, "Include", new[] { module.ID }, new[] { module.Stamp });
+                    var role = MonClientSteps.CreateRole(client, "R" + set);
+                    MonClientSteps.CreateUser(client, "u" + set, role);
+                    MonTestContext.Call(client.TagManager.Tags.Last(), nameof(MonTag.CreatePermission), role);
+                    MonTestContext.Set(client.TagManager.Tags.Last().LocalPermissions.Single(), nameof(MonLocalClientAccessInfo.Permissions), MonClientAccessPermissions.ReadValue);
+                    MonTestContext.Call(client.TimeSeriesManager, nameof(MonTimeSeriesManager.CreateSeries), new MonTextId("S" + set));
+                    MonTestContext.Set(client.TimeSeriesManager.TimeSeries.Last(), nameof(MonTimeSeries.DataSource), client.TagManager.Tags.First(x => x.ID.Text == "T" + set));
+                }
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+                MonClientSteps.WaitForValue(client, Server, client.ScriptManager.Expressions.First(), v => Equals(101.0, Convert.ToDouble(v.ActualValue)));
+
+                foreach (var set in new[] { "A", "B" })
+                {
+                    var device = client.DeviceManager.Devices.Single(x => x.ID.ToString() == "D" + set);
+                    MonTestContext.Call(client.DeviceManager, "DeleteDevices", new[] { device.ID }, new[] { device.Stamp });
+                    var tag = client.TagManager.Tags.Single(x => x.ID.Text == "T" + set);
+                    MonTestContext.Call(client.TagManager, "DeleteTags", new[] { tag.ID }, new[] { tag.Stamp });
+                    var module = client.ScriptManager.Modules.Single(x => x.ID.Text == "L" + set);
+                    MonTestContext.Call(client.ScriptManager, "DeleteModules", new[] { module.ID }, new[] { module.Stamp });
+                    var role = client.SecurityManager.Roles.Single(x => x.ID.Text == "R" + set);
+                    MonTestContext.Call(client.SecurityManager, "DeleteRoles", new[] { role.ID }, new[] { role.Stamp });
+                    Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+                    if (set == "A")
+                        MonClientSteps.WaitForValue(client, Server, client.ScriptManager.Expressions.First(), v => !v.Status.IsGood());
+
+                    client.Dispose();
+                    Server.Stop();
+                    Server.Start();
+                    client = CreateClient("");
+                    client.Connect();
+                    var left = client.TagManager.Tags.Single(x => x.ID.Text == "U" + set);
+                    Assert.Null(left.Device);
+                    Assert.Empty(left.LocalPermissions);
+                    Assert.DoesNotContain(client.TagManager.Tags, x => x.ID.Text == "T" + set);
+                    var expression = client.ScriptManager.Expressions.Single(x => x.ID.Text == "E" + set);
+                    Assert.Equal(("tick", 0), (Assert.Single(expression.Triggers).ID.ToString(), expression.Modules.Length));
+                    Assert.Empty(client.SecurityManager.Users.Single(x => x.ID.Text == "u" + set).Roles);
+                    Assert.Null(client.TimeSeriesManager.TimeSeries.Single(x => x.ID.Text == "S" + set).DataSource);
+                }
+            }
+            finally
+            {
+                client.Dispose();
             }
         }
 

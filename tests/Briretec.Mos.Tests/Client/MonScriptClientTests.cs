@@ -218,6 +218,60 @@ namespace Briretec.Mos.Tests.Client
             }
         }
 
+        /// <summary>
+        /// A saved data trigger given another source fires on the new tag, for a second client and
+        /// after a restart too, and deleting the old tag keeps the trigger.
+        /// </summary>
+        [Fact]
+        public void AChangedTriggerSourceFiresOnTheNewTag()
+        {
+            var port = MonDeviceRuntimeRun.FreeTcpPort();
+            var slave = MonModbusTcpDriverTests.StartSlave(port, "0", "0");
+            var client = Connect("admin");
+            try
+            {
+                var device = MonClientSteps.CreateModbusDevice(client, "PLC", port);
+                var parser = new MonModbusDataAddressParser();
+                var sx = MonClientSteps.CreateTag(client, "SX", device, parser.Parse("400001", MonPrototypeSettings.Lite));
+                var sz = MonClientSteps.CreateTag(client, "SZ", device, parser.Parse("400002", MonPrototypeSettings.Lite));
+                MonTestContext.Call(client.ScriptManager, nameof(MonScriptManager.CreateExpression), new MonTextId("E1"));
+                var expression = client.ScriptManager.Expressions.Single();
+                MonTestContext.Set(expression, nameof(MonExpression.Code), "return 1000 + context.data.get('src').state.value;");
+                MonTestContext.Call(expression, "AddDataTriggerPrivate", new MonTextId("src"), sx.GetObjectWeakPath());
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+
+                MonTestContext.Call(expression.Triggers.Single(), "SetDataSource", sz.GetObjectWeakPath());
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+                Assert.True(MonClientSteps.WriteValue(client, Server, sx, (ushort)7).Status.IsGood());
+                Assert.True(MonClientSteps.WriteValue(client, Server, sz, (ushort)5).Status.IsGood());
+                MonClientSteps.WaitForValue(client, Server, expression, v => Convert.ToInt64(v.ActualValue) == 1005);
+                MonTestContext.Call(client.TagManager, "DeleteTags", new[] { sx.ID }, new[] { sx.Stamp });
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+                Assert.Single(expression.Triggers);
+
+                Server.Stop();
+                Server.Start();
+                var second = Connect("admin");
+                try
+                {
+                    var restarted = second.ScriptManager.Expressions.Single();
+                    var source = Assert.IsType<MonDataTrigger>(Assert.Single(restarted.Triggers)).Source;
+                    Assert.Equal("SZ", source.ID.ToString());
+                    Assert.True(MonClientSteps.WriteValue(second, Server, source, (ushort)6).Status.IsGood());
+                    MonClientSteps.WaitForValue(second, Server, restarted, v => Convert.ToInt64(v.ActualValue) == 1006);
+                }
+                finally
+                {
+                    second.Dispose();
+                }
+            }
+            finally
+            {
+                client.Dispose();
+                MonDeviceRuntimeRun.Stop(slave);
+            }
+        }
+
         private MonClient Connect(string user)
         {
             var client = MonClientSteps.CreateClient(Server, user);
