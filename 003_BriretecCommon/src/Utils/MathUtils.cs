@@ -228,10 +228,16 @@ namespace Briretec.Common.Utils
             // -1, maxIndex stays -1.
             int maxIndex = -1;
             int iterationCount = 0;
+            var seen = new HashSet<int>();
 
             foreach (var item in list)
             {
                 int index = getIndex(item);
+                if (!seen.Add(index))
+                {
+                    range = null;
+                    return false;
+                }
                 minIndex = Math.Min(minIndex, index);
                 maxIndex = Math.Max(maxIndex, index);
                 ++iterationCount;
