@@ -52,7 +52,11 @@ namespace Briretec.Common.Utils
             if (typeA != typeB)
             {
                 // Prioritize custom comparision
-                if (a is IMonEdgeComparable oa && b is IMonEdgeComparable ob) return oa.Order.CompareTo(ob.Order);
+                if (a is IMonEdgeComparable oa && b is IMonEdgeComparable ob)
+                {
+                    int order = oa.Order.CompareTo(ob.Order);
+                    if (order != 0) return order;
+                }
 
                 // Use alphabetically pre-ordering for types and make sure that we are deterministic
                 int result1 = StringComparer.Ordinal.Compare(typeA.Name, typeB.Name);
