@@ -534,6 +534,7 @@ namespace Briretec.Mos.Client
                 var httpReporter = new MonHttpProgressReporterImpl(this);
 
                 var request = new MonUpdateDataRequest(requestDescriptors);
+                request.RunInBackground = RunInBackground;
                 response = await proxy.UpdateDataAsync(request, httpReporter, cancellationToken);
             }
 
