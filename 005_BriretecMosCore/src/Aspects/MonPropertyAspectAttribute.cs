@@ -100,8 +100,8 @@ namespace Briretec.Mos.Core.Aspects
 			{
 				if (targetObject.Context.ChangeTracker.CurrentMode != MonChangeTrackerMode.Tracking)
 				{
-					// Outside recording mode the write is dropped entirely: the new value is never
-					// stored.
+					// Outside recording mode the new value is stored without change tracking.
+					args.SetNewValue(args.Value);
 					return;
 				}
 
