@@ -145,7 +145,7 @@ namespace Briretec.Mos.Core.CsvAction
 
             if (!String.IsNullOrWhiteSpace(record.InputArguments))
             {
-                string[] inputArgs = record.InputArguments.Split(new String[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
+                string[] inputArgs = SplitArguments(record.InputArguments);
                 foreach (string arg in inputArgs)
                 {
                     // Name and data type are the text between each prefix and the next colon, e.g.
@@ -172,7 +172,7 @@ namespace Briretec.Mos.Core.CsvAction
 
             if (!String.IsNullOrWhiteSpace(record.OutputArguments))
             {
-                string[] outputArgs = record.OutputArguments.Split(new String[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
+                string[] outputArgs = SplitArguments(record.OutputArguments);
                 foreach (string arg in outputArgs)
                 {
                     string Name = MonStringUtils.GetStringInBetween(ARGUMENT_NAME_STRING_PREFFIX, ":", StringComparison.Ordinal, arg);
@@ -276,6 +276,24 @@ namespace Briretec.Mos.Core.CsvAction
             record.OutputArguments = OutputArgumentsText;
             record.ExecutionQueueSize = expression.ExecutionQueueSize;
 
+        }
+
+        private string[] SplitArguments(string text)
+        {
+            // A piece without a data type continues the previous argument's description.
+            List<string> args = new List<string>();
+            foreach (string piece in text.Split(new String[] { ";" }, StringSplitOptions.None))
+            {
+                if (args.Count > 0 && !piece.Contains(ARGUMENT_DATATYPE_STRING_PREFFIX))
+                {
+                    args[args.Count - 1] += ";" + piece;
+                }
+                else if (piece.Length > 0)
+                {
+                    args.Add(piece);
+                }
+            }
+            return args.ToArray();
         }
 
         private String GetArgumentCsvText(IMonMethodArgument argument)
