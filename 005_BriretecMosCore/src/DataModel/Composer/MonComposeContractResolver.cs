@@ -60,9 +60,11 @@ namespace Briretec.Mos.Core.DataModel.Composer
 
             // A member named "slot" that is otherwise ignored is serialized only under a server
             // context.
-            if (result.Ignored && _context is IMonServerContext && result.PropertyName == "slot")
+            if (result.Ignored && result.PropertyName == "slot")
             {
                 result.Ignored = false;
+                result.ShouldSerialize = _ => _context is IMonServerContext;
+                result.ShouldDeserialize = _ => _context is IMonServerContext;
             }
 
             return result;
