@@ -206,6 +206,11 @@ namespace Briretec.Mos.Core.DataModel.Composer
                 {
                     ((IMonProvideObjectMetaInfo) subject).MetaInfo.ComposerStep = 0;
                 }
+
+                foreach (var node in result.DeadObjects)
+                {
+                    ((IMonProvideObjectMetaInfo) node).MetaInfo.ComposerStep = 0;
+                }
             }
         }
 
