@@ -122,7 +122,7 @@ namespace Briretec.Mos.Core.DataTypes {
 				double doubleResult;
 				// The current-culture double parse is tried before the invariant parse, so a
 				// culture using a decimal comma reads "1,5" as 1.5.
-				if( double.TryParse( text, out doubleResult ) ) {
+				if( double.TryParse( text, NumberStyles.Float, CultureInfo.CurrentCulture, out doubleResult ) ) {
 					return SmoothThroughDouble( doubleResult );
 				}
 
@@ -139,6 +139,12 @@ namespace Briretec.Mos.Core.DataTypes {
 				DateTime dateResult;
 				if( System.DateTime.TryParse( text, out dateResult ) ) {
 					return SmoothConvertScalarValue( dateResult );
+				}
+
+				// A current-culture value with thousands separators, such as "1.000,5", is read only
+				// after the invariant and date parses.
+				if( double.TryParse( text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out doubleResult ) ) {
+					return SmoothThroughDouble( doubleResult );
 				}
 
 				// 5. Detect boolean string value.
