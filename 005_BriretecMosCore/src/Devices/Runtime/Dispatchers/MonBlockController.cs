@@ -162,9 +162,14 @@ namespace Briretec.Mos.Core.Devices.Runtime.Dispatchers
             _durationAccum += sw.ElapsedMilliseconds;
 
             // When the read asks for the block to be repeated, the index stays put. The enumerator
-            // has already moved on, though, so the next call reads the following block.
+            // is rewound to just before this block, so the next call reads it again.
             if (readArgs.RepeatBlock.Value)
             {
+                _enumerator.Reset();
+                for (var i = 0; i < _currentIndex; i++)
+                {
+                    _enumerator.MoveNext();
+                }
                 return;
             }
 
