@@ -50,7 +50,15 @@ namespace Briretec.Mos.Core.Devices.Runtime.Dispatchers
 					// Stops at the first address outside the window, which relies on ascending
 					// start order.
 					if (item.Item1.StartAddress < startAddr || item.Item1.EndAddress >= endAddr)
+					{
+						// An address longer than MaxBlockSize gets a block of its own.
+						if (addressesGroups.Count == 0)
+						{
+							endAddr = (uint)(item.Item1.EndAddress + 1);
+							addressesGroups.Add((TBaseAddress)item.Item1, new MonBlockAddressInfo(item.Item2.Tags.Count, item.Item2));
+						}
 						break;
+					}
 
 					addressesGroups.Add((TBaseAddress)item.Item1, new MonBlockAddressInfo(item.Item2.Tags.Count, item.Item2));
 				}
