@@ -101,7 +101,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Dispatchers
 
                         // The scan stops rather than skips, so a block only holds a contiguous
                         // prefix of the remaining sorted addresses.
-                        if (bytedAddress.StartAddress < blockStart || bytedAddress.EndAddress >= blockCeiling)
+                        if (bytedAddress.StartAddress < blockStart || (blockInner.Count > 0 && bytedAddress.EndAddress >= blockCeiling))
                         {
                             break;
                         }
