@@ -129,6 +129,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Dispatchers
 			{
 				// Rebuilt before PrepareCore so block generation can use the current function.
 				AddressValidationFunction = CreateAddressValidationFunction(args);
+				GenerateValidAddresses(true);
 				PrepareCore(args.СancellationToken);
 				// Flags raised after this point turn on the new instance and trigger the next
 				// prepare.
