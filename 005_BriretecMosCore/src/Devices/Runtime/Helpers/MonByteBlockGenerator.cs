@@ -70,7 +70,8 @@ namespace Briretec.Mos.Core.Devices.Runtime.Helpers
                 // тут собираются адреса для группы в порядке возрастания
                 var startAddress = getAddress(item).StartAddress;
                 // The block covers startAddress up to but not including endAddress; for start 100
-                // and maxBlockSize 16 an address must end at 115 or below.
+                // and maxBlockSize 16 an address must end at 115 or below. A first address that
+                // ends later gets a block of its own.
                 var endAddress = startAddress + maxBlockSize;
                 var groupElements = new OrderedDictionary(unpackedElements.Count);
                 IMonByteBlockDataAddressPrototype? lastPassedAddress = null;
@@ -87,7 +88,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Helpers
                     }
 
                     // overflowing - break
-                    if (address.StartAddress < startAddress || address.EndAddress >= endAddress)
+                    if (address.StartAddress < startAddress || (lastPassedAddress != null && address.EndAddress >= endAddress))
                     {
                         break;
                     }
