@@ -36,17 +36,23 @@ namespace Briretec.Mos.Core.Devices.Runtime
 
         /// <summary>
         /// Order matters: callback first, then the signal wakes waiters, then the subclass cleanup.
-        /// A throwing callback leaves the signal unset and waiters blocked.
+        /// A throwing callback still sets the signal and runs the cleanup before the exception propagates.
         /// </summary>
         public void InvokeCallback(IMonRuntimeDeviceBase device,
             MonRuntimeValueStatus operationStatus, object actualValue, DateTime operationUtcTime, [CanBeNull]Exception error)
         {
-            T args =
-                CreateCallbackCompleteArgs(device, operationStatus, actualValue, operationUtcTime, error);
+            try
+            {
+                T args =
+                    CreateCallbackCompleteArgs(device, operationStatus, actualValue, operationUtcTime, error);
 
-            _callback?.Invoke(args);
-            _signal.Set();
-            AfterCompletion();
+                _callback?.Invoke(args);
+            }
+            finally
+            {
+                _signal.Set();
+                AfterCompletion();
+            }
     }
 
         protected abstract T CreateCallbackCompleteArgs(IMonRuntimeDeviceBase device,

@@ -49,19 +49,26 @@ namespace Briretec.Mos.Core.Devices.Runtime
                 _signal.Reset(1);
             }
 
-            // Only the final signal builds the args and fires the callback. The args share the
-            // live Results, Timestamps and Values arrays and get no copies.
-            if ( _signal.CurrentCount == 1 )
+            try
             {
-                var args = CreateCallbackArgs(device, Results, Timestamps, Values);
-                _callback?.Invoke(args);
+                // Only the final signal builds the args and fires the callback. The args share the
+                // live Results, Timestamps and Values arrays and get no copies.
+                if ( _signal.CurrentCount == 1 )
+                {
+                    var args = CreateCallbackArgs(device, Results, Timestamps, Values);
+                    _callback?.Invoke(args);
+                }
             }
+            finally
+            {
+                // A throwing callback still signals and runs AfterCompletion before the exception
+                // propagates.
+                _signal.Signal();
 
-            _signal.Signal();
-
-            // Runs on every call that reaches this point, not only on the call that completes the
-            // job.
-            AfterCompletion();
+                // Runs on every call that reaches this point, not only on the call that completes
+                // the job.
+                AfterCompletion();
+            }
         }
 
         public IMonWriteJobSignal GetSignal()
