@@ -653,8 +653,8 @@ namespace Briretec.Mos.Core.Devices.Runtime
                 {
                     _interruptCts.Cancel();
                 }
-                // The semaphore is released only in the loop's OperationCanceledException handler.
-                // This wait therefore depends on the loop ending through cancellation.
+                // The semaphore is released when the loop ends, whether through cancellation or
+                // through an error.
                 _taskCompletionSignal.Wait();
                 _taskCompletionSignal.SilentDispose();
                 _interruptCts.SilentDispose();
@@ -809,6 +809,7 @@ namespace Briretec.Mos.Core.Devices.Runtime
             // Remembers whether the last communication failure was intended. It is passed on to
             // the Disconnect stage.
             var intent = false;
+            var signalReleased = false;
             thisObject.LoopStarted?.Invoke(thisObject, new MonLoopStartEventArgs(nextStage));
             thisObject.Log($"Main loop has been started: {thisObject._currentStage}", MonLogEventType.Debug);
             try
@@ -1018,18 +1019,18 @@ namespace Briretec.Mos.Core.Devices.Runtime
 				}
 				lock (thisObject.StageLock) { thisObject._currentStage = MonMainLoopStage.Cancelled; }
 				// The cause comes from whether the device is dead and whether the disconnect token
-				// was cancelled. Dead with disconnect gives Stop, dead without it gives
-				// FromRunToDead, alive with disconnect gives FromStopToDead, and alive without it
+				// was cancelled. Dead with disconnect gives FromRunToDead, dead without it gives
+				// FromStopToDead, alive with disconnect gives Stop, and alive without it
 				// gives FromDeadToRun.
 				var causeOfCancellation = thisObject.IsDead
-					? (disconnectionToken.IsCancellationRequested ? MonCauseOfCancellation.Stop : MonCauseOfCancellation.FromRunToDead)
-					: (disconnectionToken.IsCancellationRequested ? MonCauseOfCancellation.FromStopToDead : MonCauseOfCancellation.FromDeadToRun);
+					? (disconnectionToken.IsCancellationRequested ? MonCauseOfCancellation.FromRunToDead : MonCauseOfCancellation.FromStopToDead)
+					: (disconnectionToken.IsCancellationRequested ? MonCauseOfCancellation.Stop : MonCauseOfCancellation.FromDeadToRun);
                 thisObject.Log($"Main loop: causeOfCancellation = {causeOfCancellation}", MonLogEventType.Debug);
                 thisObject.TraversalFull<IMonCycleServiceBase>(service => service.CycleCanceled(causeOfCancellation));
 				if (causeOfCancellation == MonCauseOfCancellation.FromRunToDead || causeOfCancellation == MonCauseOfCancellation.Stop)
 				{
-					// The connection is closed only when the device is going dead, and this call
-					// ignores cancellation.
+					// The connection is closed only when the device is going dead or is being
+					// disabled, and this call ignores cancellation.
 					await thisObject.Gcs.ChannelService.DisconnectAsync(true, CancellationToken.None).ConfigureAwait(false);
                     thisObject.Log("Main loop: disconnected", MonLogEventType.Debug);
 				}
@@ -1044,6 +1045,7 @@ namespace Briretec.Mos.Core.Devices.Runtime
                 thisObject.Log("Main loop: signal try to release", MonLogEventType.Debug);
 				// This must run on every cancellation path, or WaitForStop blocks forever.
 				thisObject._taskCompletionSignal.Release();
+				signalReleased = true;
                 thisObject.Log("Main loop: signal released", MonLogEventType.Debug);
                 thisObject.LoopStopped?.Invoke(thisObject, new MonLoopStopEventArgs(disconnectionToken.IsCancellationRequested));
             }
@@ -1051,6 +1053,13 @@ namespace Briretec.Mos.Core.Devices.Runtime
             {
                 thisObject.Log($"Something went wrong. Bad device cycle: {error}", MonLogEventType.Critical);
                 throw;
+            }
+            finally
+            {
+                if (!signalReleased)
+                {
+                    thisObject._taskCompletionSignal.Release();
+                }
             }
             thisObject.Log($"Main loop: the cycle was stopped", MonLogEventType.Debug);
         }
