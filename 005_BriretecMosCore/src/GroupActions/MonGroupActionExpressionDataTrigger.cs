@@ -20,7 +20,7 @@ namespace Briretec.Mos.Core.GroupActions
             set
             {
                 // Equal assignments are ignored so PropertyChanged fires only on real changes.
-                if (value.Equals(_source))
+                if (Equals(value, _source))
                 {
                     return;
                 }
