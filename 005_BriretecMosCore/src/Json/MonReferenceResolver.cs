@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
+using System.Runtime.CompilerServices;
 using System.Linq;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Utils;
@@ -17,7 +18,20 @@ namespace Briretec.Mos.Core.Json
         #region Variables
 
         private ulong _referenceCount;
-        private readonly Dictionary<object, ulong> _references = new Dictionary<object, ulong>();
+        private readonly Dictionary<object, ulong> _references = new Dictionary<object, ulong>(new IdentityComparer());
+
+        private sealed class IdentityComparer : IEqualityComparer<object>
+        {
+            public new bool Equals(object x, object y)
+            {
+                return ReferenceEquals(x, y);
+            }
+
+            public int GetHashCode(object obj)
+            {
+                return RuntimeHelpers.GetHashCode(obj);
+            }
+        }
 
         #endregion
 
