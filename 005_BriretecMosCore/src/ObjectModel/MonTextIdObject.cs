@@ -94,11 +94,10 @@ namespace Briretec.Mos.Core.ObjectModel
             // server context, or when the flag is off, the field keeps whatever it last held.
             if (cltCtx != null && cltCtx.ShouldGenerateAlphanumericId)
             {
-                if (origin == MonInitializationOrigin.Deserialization)
+                if (origin == MonInitializationOrigin.Deserialization || (object)ID != null)
                 {
-                    // Only objects rebuilt by deserialization get the alphanumeric form here;
-                    // objects initialized from any other origin rely on a later "ID" property
-                    // change to fill it in.
+                    // Objects rebuilt by deserialization, and objects from any other origin whose
+                    // ID is already set, get the alphanumeric form here.
                     _alphanumericId = MonAlphanumericExpression.GenerateFromString(ID.Text);
                 }
             }
