@@ -428,7 +428,9 @@ namespace Briretec.Mos.Core.Runtime
             {
                 lock (_cacheLock)
                 {
-                    return _draftList.Count == _whiteList.Count;
+                    if (_released) return true;
+
+                    return _draftList.Count == _whiteList.Count && _draftList.Keys.All(key => _whiteList.Contains(key));
                 }
             }
         }
