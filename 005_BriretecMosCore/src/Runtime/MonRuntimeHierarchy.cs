@@ -183,10 +183,9 @@ namespace Briretec.Mos.Core.Runtime
         public IEnumerable<T> ChildNodes<T>()
             where T : IMonRuntimeHierarchy
         {
-            // The lock covers only creating the lazy query; enumeration runs later without the
-            // lock.
+            // The children are copied under the lock, so callers enumerate a snapshot.
             lock (_childNodeList)
-                return _childNodeList.OfType<T>();
+                return _childNodeList.OfType<T>().ToArray();
         }
 
         // 逐个获取子结点
