@@ -45,7 +45,14 @@ namespace Briretec.Mos.Core.Runtime
                             // taken afterwards, so listener run time adds to the period. For
                             // example, with 100 ms and listeners taking 30 ms, ticks come about
                             // 130 ms apart.
-                            pair.Value.NotifyListeners(cancellationToken, pair.Key);
+                            try
+                            {
+                                pair.Value.NotifyListeners(cancellationToken, pair.Key);
+                            }
+                            catch (AggregateException)
+                            {
+                                // A failing listener must not end the loop; cancellation is checked after the pass.
+                            }
                             pair.Value.LastTime = MonDateTimeUtils.UptimeMilliseconds;
                         }
                     }
