@@ -122,7 +122,7 @@ namespace Briretec.Mos.Core.Runtime
             new ConcurrentDictionary<uint, MonTimerTuple>();
 
 
-        private readonly AutoResetEvent _cheapWaiter = new AutoResetEvent(false);
+        private AutoResetEvent _cheapWaiter = new AutoResetEvent(false);
 
 
         public ConcurrentDictionary<uint, MonTimerTuple> Timers => _timers;
@@ -219,7 +219,7 @@ namespace Briretec.Mos.Core.Runtime
         #region Expensive task queue
 
         private readonly MonProducerConsumerQueue _expensiveQueue;
-        private readonly AutoResetEvent _expensiveWaiter = new AutoResetEvent(false);
+        private AutoResetEvent _expensiveWaiter = new AutoResetEvent(false);
 
         public MonQueueOperationResult EnqueueExpensive<TTask, TIteration>(
             [NotNull] TTask newTask, [NotNull] TTask waitBeforeRun,
@@ -389,6 +389,9 @@ namespace Briretec.Mos.Core.Runtime
             // Both loops capture this source, so a later Stop and Start does not share tokens with
             // old loops.
             CancellationTokenSource closureToken = _currentTaskToken;
+
+            _cheapWaiter = new AutoResetEvent(false);
+            _expensiveWaiter = new AutoResetEvent(false);
 
 
             // Sets the light queue's concurrency; timer batches take slots from the same

@@ -50,6 +50,10 @@ namespace Briretec.Mos.Core.Runtime.TaskDispatcher
             MaxConcurrentTask = maxConcurrentTask;
             MaxQueueSize = maxQueueSize;
             BatchSize = batchSize;
+            lock (_lock)
+            {
+                _queue = _queue ?? new MonWaitingQueue();
+            }
         }
 
 
