@@ -87,7 +87,7 @@ namespace Briretec.Mos.Core.Runtime.TaskDispatcher
                 }
 
                 MonQueuedTaskInfo info = newTask.Producer.GetQueuedTaskInfo<TTask>();
-                if (info.QueuedTaskCount < taskLimit && _queue.TotalCount < MonTaskDispatcher.UNDEFINED_TASK_LIMIT)
+                if (info.QueuedTaskCount < taskLimit && _queue.TotalCount < MaxQueueSize)
                 {
                     // The count goes up here and down only after the task runs.
                     info.Increase();
@@ -168,6 +168,13 @@ namespace Briretec.Mos.Core.Runtime.TaskDispatcher
                                     catch (OperationCanceledException)
                                     {
                                         // ignore                                        
+                                    }
+                                    catch (Exception e)
+                                    {
+                                        // Keep running the rest of the batch.
+                                        _dispatcher.RuntimeContext.Log(task.Producer,
+                                            @"A task in the operation queue (" + _queueName + @") failed: " + e.Message,
+                                            MonLogEventType.Warning);
                                     }
                                     finally
                                     {
