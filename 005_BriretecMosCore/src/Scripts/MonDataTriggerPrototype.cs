@@ -25,9 +25,9 @@ namespace Briretec.Mos.Core.Scripts
 
         protected override MonDataTrigger CreateObject(MonExpression owner, MonTextId newId, MonInstanceOptions options)
         {
-            // OriginalId is passed instead of newId, so the recreated trigger keeps the original
+            // newId is passed, so the created trigger receives the requested
             // identifier.
-            return owner.AddDataTriggerInternal(OriginalId, Path, options);
+            return owner.AddDataTriggerInternal(newId, Path, options);
         }
 
         public MonWeakPath Path { get; private set; }
