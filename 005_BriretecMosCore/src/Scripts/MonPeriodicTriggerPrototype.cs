@@ -16,9 +16,9 @@ namespace Briretec.Mos.Core.Scripts {
 		MonPeriodicTriggerPrototype(MonTextId originalId, IMonObjectPrototype[] childPrototypes, MonPrototypeSettings settings) : base(originalId, childPrototypes, settings) { }
 
 		/// <summary>
-		/// The trigger is created through the owning expression using the original id, not newId.
+		/// The trigger is created through the owning expression using newId.
 		/// </summary>
-		protected override MonPeriodicTrigger CreateObject(MonExpression owner, MonTextId newId, MonInstanceOptions options) => owner.AddPeriodicTriggerInternal(OriginalId, Interval, options);
+		protected override MonPeriodicTrigger CreateObject(MonExpression owner, MonTextId newId, MonInstanceOptions options) => owner.AddPeriodicTriggerInternal(newId, Interval, options);
 
 		protected override void Fill(MonPeriodicTrigger newObject) {
 			base.Fill(newObject);
