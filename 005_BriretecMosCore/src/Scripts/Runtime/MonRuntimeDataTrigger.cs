@@ -43,7 +43,8 @@ namespace Briretec.Mos.Core.Scripts.Runtime
             : base(creator)
         {
             _jsObject = new MonJsDataTrigger(this);
-            _updateRate = creator.Source.UpdateRate;
+            if (creator.Source != null)
+                _updateRate = creator.Source.UpdateRate;
         }
 
         protected override void GoActionCore()
