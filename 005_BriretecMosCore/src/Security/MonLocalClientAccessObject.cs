@@ -211,7 +211,7 @@ namespace Briretec.Mos.Core.Security
             // Only the listed permission-editing members get extra type-specific permissions
             // below.
             if (memberInfo.Name != nameof(CreatePermission) && memberInfo.Name != nameof(DeletePermission) &&
-                memberInfo.Name != nameof(DeletePermissions) && memberInfo.Name == nameof(ClearPermissions)) return;
+                memberInfo.Name != nameof(DeletePermissions) && memberInfo.Name != nameof(ClearPermissionsPrivate)) return;
 
             // The extra permission depends on the concrete type of this object (the member is
             // found on the class that declares it); other types receive no addition.
