@@ -843,7 +843,7 @@ namespace Briretec.Mos.Core.Stores.Runtime
                                 _hasError.UpdateValue(HasError);
                             }
                         }
-                        catch (OperationCanceledException)
+                        catch (OperationCanceledException) when (cancellationToken.IsCancellationRequested)
                         {
                             cancellationToken.ThrowIfCancellationRequested();
                         }
