@@ -523,7 +523,7 @@ namespace Briretec.Mos.Core.Transactions
       lock (_context.SyncRoot)
       {
         // 1. Execute custom action if any
-        _beforeCommitAction.Invoke(@params);
+        (_beforeCommitAction ?? throw new InvalidOperationException("Sync action is unspecified")).Invoke(@params);
 
         // 2. Fixate internal state
         FixateInternal(true);
@@ -542,7 +542,7 @@ namespace Briretec.Mos.Core.Transactions
 
       await _beforeCommitActionAsync.Invoke(@params).ConfigureAwait(false);
 
-      FixateInternal(true);
+      lock (_context.SyncRoot) { FixateInternal(true); }
 
       if (_afterCommitActionAsync == null) 
       {
