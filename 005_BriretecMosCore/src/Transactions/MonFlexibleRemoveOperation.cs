@@ -102,6 +102,9 @@ namespace Briretec.Mos.Core.Transactions
         protected override void ReproduceCore(MonTransactionDescriptor descriptor)
         {
             var oldItems = new List<TItem>();
+            var indices = new List<int>();
+            var arrayIndices = Indices.ToArray();
+            var position = 0;
 
             foreach (var oldItem in OldItems)
             {
@@ -115,12 +118,18 @@ namespace Briretec.Mos.Core.Transactions
                     // The instance found in the collection is recorded, not the original, so later
                     // undo and redo act on what is actually present.
                     oldItems.Add((TItem)removedItem);
+                    if (position < arrayIndices.Length)
+                    {
+                        indices.Add(arrayIndices[position]);
+                    }
                 }
+
+                position++;
             }
 
-            // Indices are not filtered alongside, so after replay they may no longer line up with
-            // OldItems.
+            // Indices are filtered alongside, so after replay they still line up with OldItems.
             OldItems = oldItems;
+            Indices = indices;
 
             if(Collection.NotifycationSuspended)
             {
