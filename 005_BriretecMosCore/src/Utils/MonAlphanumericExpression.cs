@@ -171,26 +171,30 @@ namespace Briretec.Mos.Core.Utils
 					mosIndex._parts.Add(new MonAlphanumericPart(textMem));
 				}
 
-				// A run of digits longer than int allows makes int.Parse throw an
-				// OverflowException.
-				int number = int.Parse(originalMem.Span.Slice(m.Index, m.Length), NumberStyles.Integer);
-
-				int minDigitsCount = 0;
-				// This stops one short of the run's end so an all-zero run such as "000" counts
-				// two zeros, and the value 0 still supplies its one digit.
-				for (var j = m.Index; j < m.Index + m.Length - 1; j++)
+				// A run of digits longer than int allows is kept as a text part.
+				if (!int.TryParse(originalMem.Span.Slice(m.Index, m.Length), NumberStyles.Integer, CultureInfo.InvariantCulture, out int number))
 				{
-					if (expression[j] != '0')
-					{
-						break;
-					}
-					minDigitsCount++;
+					mosIndex._parts.Add(new MonAlphanumericPart(originalMem.Slice(m.Index, m.Length)));
 				}
-				// Leading zeros are counted only when the run has more than one digit, and the
-				// last digit is never counted, so "0" gives no width. For "007", two zeros plus
-				// one digit of 7 gives a width of 3; with no leading zeros the width is -1.
-				var minDigitsCount2 = minDigitsCount > 0 ? minDigitsCount + MathUtils.GetNumberOfDigits(number) : -1;
-				mosIndex._parts.Add(new MonAlphanumericPart(number, minDigitsCount:minDigitsCount2));
+				else
+				{
+					int minDigitsCount = 0;
+					// This stops one short of the run's end so an all-zero run such as "000" counts
+					// two zeros, and the value 0 still supplies its one digit.
+					for (var j = m.Index; j < m.Index + m.Length - 1; j++)
+					{
+						if (expression[j] != '0')
+						{
+							break;
+						}
+						minDigitsCount++;
+					}
+					// Leading zeros are counted only when the run has more than one digit, and the
+					// last digit is never counted, so "0" gives no width. For "007", two zeros plus
+					// one digit of 7 gives a width of 3; with no leading zeros the width is -1.
+					var minDigitsCount2 = minDigitsCount > 0 ? minDigitsCount + MathUtils.GetNumberOfDigits(number) : -1;
+					mosIndex._parts.Add(new MonAlphanumericPart(number, minDigitsCount:minDigitsCount2));
+				}
 
 				// Any text after the last digit run becomes a final part, and then HasIndex is
 				// false.
@@ -295,6 +299,11 @@ namespace Briretec.Mos.Core.Utils
 
 			var newExpr = new MonAlphanumericExpression(takenChars);
 			newExpr._parts.AddRange(takenPartsArray);
+
+			if (newExpr._parts.Count == 0)
+			{
+				newExpr._parts.Add(new MonAlphanumericPart(ReadOnlyMemory<char>.Empty));
+			}
 
 			return newExpr;
 		}
