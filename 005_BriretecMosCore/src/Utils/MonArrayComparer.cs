@@ -50,8 +50,13 @@ namespace Briretec.Mos.Core.Utils
 				IComparable cx = (IComparable)ax.GetValue(i);
 				IComparable cy = (IComparable)ay.GetValue(i);
 
-				// A null element on the left sorts first. A null on the right is passed to
+				// A null element on the left sorts first unless the right is null too. A null on the right is passed to
 				// CompareTo, and an element that is not IComparable throws InvalidCastException.
+				if (cx == null && cy == null)
+				{
+					continue;
+				}
+
 				if (cx == null)
 				{
 					return -1;
