@@ -1153,18 +1153,18 @@ namespace Briretec.Mos.Core.Utils
 
         public static MonClientAccessCategory GetObjectAccessCategory(Type type)
         {
-            // Only these exact types are matched, with no check for derived types. Passing
-            // obj.GetType() from the overload below therefore matches only when the runtime type
-            // is exactly one of them.
+            // Classes are matched by exact type, with no check for derived types. The device and
+            // store provider interfaces match any type that implements them, so passing
+            // obj.GetType() from the overload below finds those categories too.
             if (type == typeof(MonRole) || type == typeof(MonUser))
                 return MonClientAccessCategory.Security;
-            if (type == typeof(IMonDeviceBase))
+            if (typeof(IMonDeviceBase).IsAssignableFrom(type))
                 return MonClientAccessCategory.Devices;
             if (type == typeof(MonTag))
                 return MonClientAccessCategory.Tags;
             if (type == typeof(MonTimeSeries))
                 return MonClientAccessCategory.TimeSeries;
-            if (type == typeof(IMonStoreProvider))
+            if (typeof(IMonStoreProvider).IsAssignableFrom(type))
                 return MonClientAccessCategory.Stores;
             if (type == typeof(MonExpression) || type == typeof(MonModule))
                 return MonClientAccessCategory.Scripts;
