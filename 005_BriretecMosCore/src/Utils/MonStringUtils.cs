@@ -195,19 +195,19 @@ namespace Briretec.Mos.Core.Utils
             var output = string.Empty;
 
             if (useBoundMarkers)
-                output += START_ARRAY;
+                output += startMarker;
 
             foreach (var item in array)
-                output += item + ELEMENT_SEPARATOR;
+                output += item + separator;
 
             // Only the trailing separator is removed. For example, elements 1, 2 and 3 give
             // "[1;2;3]", and an empty array gives "[]". Null elements add nothing between
             // separators.
-            if (output.IndexOf(ELEMENT_SEPARATOR, StringComparison.Ordinal) != -1)
-                output = output.Remove(output.LastIndexOf(ELEMENT_SEPARATOR, StringComparison.Ordinal), 1);
+            if (output.IndexOf(separator, StringComparison.Ordinal) != -1)
+                output = output.Remove(output.LastIndexOf(separator, StringComparison.Ordinal), separator.Length);
 
             if (useBoundMarkers)
-                output += END_ARRAY;
+                output += endMarker;
 
             return output;
         }
@@ -226,12 +226,12 @@ namespace Briretec.Mos.Core.Utils
             var trimInput = input.Trim();
             // Surrounding whitespace is ignored. A null input throws here, because Trim is called
             // on it.
-            if (trimInput.StartsWith(START_ARRAY, StringComparison.OrdinalIgnoreCase) && trimInput.EndsWith(END_ARRAY, StringComparison.OrdinalIgnoreCase))
+            if (trimInput.StartsWith(startMarker, StringComparison.OrdinalIgnoreCase) && trimInput.EndsWith(endMarker, StringComparison.OrdinalIgnoreCase))
             {
                 // Brackets and separators are all treated as split points, and empty entries are
                 // dropped. For example, "[a;;b]" gives a and b, and "[]" gives an empty array
                 // while still returning true.
-                var tempArray = trimInput.Split(new[] { START_ARRAY, END_ARRAY, ELEMENT_SEPARATOR }, StringSplitOptions.RemoveEmptyEntries);
+                var tempArray = trimInput.Split(new[] { startMarker, endMarker, separator }, StringSplitOptions.RemoveEmptyEntries);
 
                 var collection = new List<string>();
                 collection.AddRange(tempArray);
