@@ -145,9 +145,8 @@ namespace Briretec.Mos.Core.Utils
             // Быстрый проход: документ уже нормализован.
             if (ownerDoc.DocumentElement != null && ownerDoc.DocumentElement.GetAttribute(NormalizationAttribute) == "true")
             {
-                // The marker attribute is written on the root element, so once any query has
-                // normalised part of a document, later queries skip normalisation for the whole
-                // document, even on subtrees that were never normalised.
+                // The marker attribute is written on the root element only after the whole
+                // document has been normalised, so later queries can skip normalisation.
                 return GetNodesByExpression(isSingleSelect, node, expression); // Передаем скомпилированную expression.
             }
 
@@ -172,7 +171,8 @@ namespace Briretec.Mos.Core.Utils
             NormalizeNodeAndChildren(node, ownerDoc, ref isChanged, 0);
 
             // Устанавливаем сигнатуру нормализации.
-            ownerDoc.DocumentElement?.SetAttribute(NormalizationAttribute, "true");
+            if (node == ownerDoc || node == ownerDoc.DocumentElement)
+                ownerDoc.DocumentElement?.SetAttribute(NormalizationAttribute, "true");
 
             // Если документ не изменился.
             if (!isChanged)
@@ -265,7 +265,7 @@ namespace Briretec.Mos.Core.Utils
                     if (fragment != null)
                     {
                         // Отключаем стары данный и присоединяем новый лес XML.
-                        currentNode.RemoveAll();
+                        while (currentNode.FirstChild != null) currentNode.RemoveChild(currentNode.FirstChild);
 
                         if (fragment.FirstChild?.NodeType == XmlNodeType.XmlDeclaration)
                         {
