@@ -25,13 +25,12 @@ namespace Briretec.Mos.Core.Validation
         }
 
         /// <summary>
-        /// Correction always uses ILLEGAL_CHARACTERS, not the IllegalCharacters property, so a
-        /// custom set is checked but not the one replaced.
+        /// Correction uses the IllegalCharacters property, the same set that validation checks.
         /// </summary>
         protected override string CorrectValueCore(object owner, string newValue)
         {
             string output = newValue;
-            var illegalCharacters = ILLEGAL_CHARACTERS.ToCharArray();
+            var illegalCharacters = (IllegalCharacters ?? string.Empty).ToCharArray();
             for (int i = 0; i < illegalCharacters.Length; i++)
             {
                 var illegalChar = illegalCharacters[i];
