@@ -100,7 +100,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.Variables
             // Enum values are published as their long value, matching the data type mapped from
             // the object type.
             if (RuntimeObject.ObjectType.IsEnum)
-                return (long)sourceValue;
+                return Convert.ToInt64(sourceValue);
             return sourceValue;
         }
 
