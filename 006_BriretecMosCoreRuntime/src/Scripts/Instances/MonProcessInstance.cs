@@ -31,7 +31,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Instances
                 proc.StartInfo.FileName = fileName;
                 proc.StartInfo.Arguments = args;
                 proc.StartInfo.UseShellExecute = false;
-                proc.StartInfo.RedirectStandardOutput = true;
+                proc.StartInfo.RedirectStandardOutput = false;
 
                 var started = proc.Start();
 
