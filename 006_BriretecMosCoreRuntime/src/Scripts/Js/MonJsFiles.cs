@@ -53,9 +53,8 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Js
         public DateTime GetLastWriteTime(string filePath)
         {
             var ret = File.GetLastWriteTime(filePath);
-            // The instant is converted to UTC but then labelled Local, so the numbers are UTC
-            // while the Kind claims local time.
-            ret = DateTime.SpecifyKind(ret.ToUniversalTime(), DateTimeKind.Local);
+            // The instant is converted to UTC and labelled Utc, so the numbers and the Kind agree.
+            ret = DateTime.SpecifyKind(ret.ToUniversalTime(), DateTimeKind.Utc);
             return ret;
         }
 	}
