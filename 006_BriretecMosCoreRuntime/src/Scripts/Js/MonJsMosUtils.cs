@@ -248,9 +248,10 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Js
             }
             catch
             {
-                // On any failure all pending changes are undone and the error is swallowed, so
-                // scripts receive no exception.
+                // On any failure all pending changes are undone and the error is passed on to
+                // the script.
                 context?.ChangeTracker.UndoAllInternal(true, false);
+                throw;
             }
         }
    
