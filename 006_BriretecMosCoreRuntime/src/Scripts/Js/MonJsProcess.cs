@@ -21,7 +21,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Js
                 process.StartInfo.FileName = fileName;
                 process.StartInfo.Arguments = args;
                 process.StartInfo.UseShellExecute = false;
-                process.StartInfo.RedirectStandardOutput = true;
+                process.StartInfo.RedirectStandardOutput = false;
 
                 return process.Start();
             }
@@ -41,14 +41,15 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Js
                 process.StartInfo.RedirectStandardOutput = true;
 
                 process.Start();
+                var outputTask = process.StandardOutput.ReadToEndAsync();
                 var hasExited = process.WaitForExit(millis);
                 var output = string.Empty;
 
-                // Output is read only after exit; on timeout it stays empty and nothing is drained
-                // from the redirected stream.
+                // Output is drained while waiting; it is returned only after exit, and on timeout
+                // it stays empty.
                 if (hasExited)
                 {
-                    output = process.StandardOutput.ReadToEnd();
+                    output = outputTask.Result;
                 }
 
                 // ExitCode may be read only once the process has exited, so a still-running
