@@ -53,7 +53,7 @@ namespace Briretec.Mos.Devices.Runtime.OpcUaClient.Controllers
         protected override void CheckIsTokenCore(IMonOpcUaClientDataAddressPrototype address, MonImmutableTrue signal) =>
             signal.TurnOn();
 
-        protected override MonCapacityAddressBlock<MonOpcUaClientDriver, IMonOpcUaClientDataAddressPrototype, TDevice, IMonOpcUaClientDataAddressPrototype> GetChunkInstance() => new MonOpcUaClientBlock<TDevice>();
+        protected override MonCapacityAddressBlock<MonOpcUaClientDriver, IMonOpcUaClientDataAddressPrototype, TDevice, IMonOpcUaClientDataAddressPrototype> GetChunkInstance() => new MonOpcUaClientBlock<TDevice>(Owner);
 
         public override IMonOpcUaClientDataAddressPrototype ExtractKeyFromAddress(
             IMonOpcUaClientDataAddressPrototype prototype) => prototype;
