@@ -77,6 +77,7 @@ namespace Briretec.Mos.Devices.Runtime.OpcUaClient.Services
             // clears any pending apply requests.
             _retryTime = _logErrorTime = 0;
             _subscription.SilentDispose();
+            _subscription = null;
             _savedSettingsModified = new MonImmutableTrue();
             _itemsModifiedRightNow = new MonImmutableTrue();
         }
