@@ -183,8 +183,8 @@ namespace Briretec.Mos.Devices.Runtime.Snmp
                     TimeSpan.TryParse(s, out var ts);
                     return new TimeTicks(ts);
                 }
-                // Numeric input is read as TimeSpan ticks (100 ns units).
-                return new TimeTicks(new TimeSpan(Convert.ToInt64(value)));
+                // Numeric input is read as a raw tick count (hundredths of a second).
+                return new TimeTicks(Convert.ToUInt32(value));
             }
             if (type == SnmpType.Counter64)
             {
