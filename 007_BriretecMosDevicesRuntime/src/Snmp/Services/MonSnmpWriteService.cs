@@ -99,6 +99,10 @@ namespace Briretec.Mos.Devices.Runtime.Snmp.Services
                         for (int i = 0; i < oids.Length; i++)
                         {
                             var oid = oids[i];
+                            if (!responses2.Any(x => x.Id == oid))
+                            {
+                                continue;
+                            }
 
                             var value = block.Values[i];
                             var address = block.Addresses[i];
