@@ -309,7 +309,7 @@ namespace Briretec.Mos.Server.Files
         {
             // FileMode.Open throws if the file does not exist. No defaults are produced in that
             // case.
-            using (FileStream fs = new FileStream(filePath, FileMode.Open))
+            using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
             {
                 return Deserialize<T>(fs);
             }
