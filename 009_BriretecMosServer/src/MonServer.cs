@@ -618,9 +618,9 @@ namespace Briretec.Mos.Server
                                             e.Message);
                     }
 
-                    // The branches handle three cases. Data older than 2.0 is rebuilt through the
-                    // legacy path, data already at the last version is saved directly, and an
-                    // intermediate version skips both branches.
+                    // The branches handle two cases. Data older than 2.0 is rebuilt through the
+                    // legacy path, and any newer data, now migrated to the last version, is saved
+                    // directly.
                     if (migrationResult.FromVersion < MonDataMigrator.Version2dot0)
                     {
                         try
@@ -633,7 +633,7 @@ namespace Briretec.Mos.Server
                                                 e.Message);
                         }
                     } 
-                    else if(migrationResult.FromVersion == MonDataMigrator.LastVersion)
+                    else
                     {
                         try
                         {
@@ -1323,6 +1323,8 @@ namespace Briretec.Mos.Server
                     catch
                     {
                         _mutex.ReleaseMutex();
+                        _mutex.Dispose();
+                        _mutex = null;
                         throw;
                     }
                 }
