@@ -32,9 +32,9 @@ namespace Briretec.Mos.Stores.DataConnectors
 		public override string DescendingSortPhrase => null;
 
 		/// <summary>
-		/// Dates keep single quotes inside JSON text.
+		/// Dates render as double-quoted JSON strings.
 		/// </summary>
-		public override string DateTimeFormat => "'{0:O}'";
+		public override string DateTimeFormat => "\"{0:O}\"";
 
 		public override string LimitFormat => null;
 
