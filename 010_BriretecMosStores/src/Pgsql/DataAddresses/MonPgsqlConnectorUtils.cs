@@ -152,12 +152,12 @@ namespace Briretec.Mos.Stores.Pgsql.DataAddresses
                 {
                     case MonDatabaseConnectorTupleDataType.String:
                         tupleBuilder.Add(
-                            $"{tupleKey}='{EscapeLiteral(tupleValue)}',");
+                            $"{tupleKey}='{EscapeLiteral(tupleValue)}'");
                         break;
                     case MonDatabaseConnectorTupleDataType.Number:
                         tupleBuilder.Add(IsNumber(tupleValue)
-                            ? $"{tupleKey}={tupleValue},"
-                            : $"{tupleKey}='{EscapeLiteral(tupleValue)}',");
+                            ? $"{tupleKey}={tupleValue}"
+                            : $"{tupleKey}='{EscapeLiteral(tupleValue)}'");
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();
