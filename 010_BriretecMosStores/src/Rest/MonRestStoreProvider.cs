@@ -40,8 +40,8 @@ namespace Briretec.Mos.Stores.Rest
         /// break. For example, the sample value 280.871243 with status 0 at 1591172295193 ms on the
         /// series Plant.Generator1.Power becomes "rest_measures,ts_path=Plant.Generator1.Power
         /// value=280.87124,status=0 1591172295193". The value is fixed to 5 decimals and the time
-        /// is in epoch milliseconds. The path is inserted unescaped, so a space in it ends up
-        /// inside the line.
+        /// is in epoch milliseconds. Spaces, commas and equals signs in the path are escaped with
+        /// a backslash.
         /// </summary>
         public const string DEFAULT_MESSAGE_SCRIPT = @"var message = new RestRequestMessage();
 
@@ -62,9 +62,9 @@ for (var i = 0; i < dataContext.series.length; i++)
         var sample = ts.samples[j];
 
 		// Generating a string like this:
-		// rest_measures,ts_path=Plant.Generator1.Power full.kWh value=280.87124,status=0 1591172295193
+		// rest_measures,ts_path=Plant.Generator1.Power\ full.kWh value=280.87124,status=0 1591172295193
 		
-        body += 'rest_measures,ts_path=' + ts.path 
+        body += 'rest_measures,ts_path=' + ts.path.replace(/[ ,=]/g, function (c) { return '\\' + c; }) 
         + ' value=' + sample.value.toFixed(5) 
         + ',status=' + sample.status 
         + ' ' + sample.time.getTime();
