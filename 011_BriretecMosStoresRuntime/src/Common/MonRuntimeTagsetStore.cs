@@ -91,14 +91,15 @@ namespace Briretec.Mos.Stores.Runtime.Common
             // current before the tag settings are refreshed.
             base.UpdateSnapshotCore(creator, prevPrototype, curPrototype);
 
-            // The host name tag property is added to the property list but is not refreshed here,
-            // so its shown value stays whatever it was when it was last set elsewhere.
+            // Every tag property, including the host name tag, is refreshed from the current
+            // prototype.
             _addServerUidTag.UpdateValue(curPrototype.AddServerUidTag);
             _addStoreUidTag.UpdateValue(curPrototype.AddStoreUidTag);
             _addTimeSeriesUidTag.UpdateValue(curPrototype.AddTimeSeriesUidTag);
             _addTimeSeriesPathTag.UpdateValue(curPrototype.AddTimeSeriesPathTag);
             _addTimeSeriesCommentTag.UpdateValue(curPrototype.AddTimeSeriesCommentTag);
             _autoDatabaseCreation.UpdateValue(curPrototype.AutoDatabaseCreation);
+            _addHostnameTag.UpdateValue(curPrototype.AddHostnameTag);
         }
 
         /// <summary>
