@@ -52,8 +52,8 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
         }
 
         /// <summary>
-        /// Custom query templates keep query order; otherwise None reads direct and Ascending
-        /// reversed, and any other sort order throws.
+        /// Custom query templates keep query order; otherwise None and Descending read direct and
+        /// Ascending reversed, and any other sort order throws.
         /// </summary>
         protected override MonSourceValuesOrder GetOriginValuesOrder(TDevice prototype)
         {
@@ -61,6 +61,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
             return prototype.SortOrder switch
             {
                 MonSortOrder.None => MonSourceValuesOrder.Direct,
+                MonSortOrder.Descending => MonSourceValuesOrder.Direct,
                 MonSortOrder.Ascending => MonSourceValuesOrder.Reverse,
                 _ => throw new ArgumentOutOfRangeException()
             };
