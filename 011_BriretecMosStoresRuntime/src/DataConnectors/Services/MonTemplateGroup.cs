@@ -174,9 +174,11 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services {
         public MonTemplateGroupItem this[string columnName] {
             get {
                 if (_fastItems == null) {
-                    // ToImmutableDictionary throws if two items share a column name, for example a
-                    // key and a field with the same name but different data types.
-                    _fastItems = Items.ToImmutableDictionary(x => x.Column.Name, x => x);
+                    // If two items share a column name, for example a key and a field with the
+                    // same name, the first one in item order is kept.
+                    _fastItems = Items
+                        .GroupBy(x => x.Column.Name)
+                        .ToImmutableDictionary(g => g.Key, g => g.First());
                 }
 
                 // An unknown column name gives null rather than throwing.
