@@ -57,8 +57,10 @@ namespace Briretec.Mos.Stores.Runtime.Influx.Driver.LP
                     .Select(x => x.AsString())
                     );
 
-            // With no valid persistent tags this still yields "measurement," ending in a comma.
-            var prefix = string.Format(LINE_PREFIX_FORMAT, escapedMeasurement, persistentTagsAsString);
+            // With no valid persistent tags the prefix is the measurement alone.
+            var prefix = persistentTagsAsString.Length == 0
+                ? escapedMeasurement
+                : string.Format(LINE_PREFIX_FORMAT, escapedMeasurement, persistentTagsAsString);
 
             var first = true;
 
