@@ -8,9 +8,9 @@ namespace MongoServer
 {
     /// <summary>
     /// The commands, over collections held in memory by "database.collection": hello (isMaster),
-    /// createIndexes (accepted; no index is kept), update with replacement documents (upserts too)
-    /// and find; filters match fields by equality. Any other command fails as MongoDB fails an
-    /// unknown one.
+    /// createIndexes (accepted; no index is kept), update with replacement documents or the
+    /// operators $set, $setOnInsert, $min, $max and $inc (upserts too) and find; filters match
+    /// fields by equality. Any other command fails as MongoDB fails an unknown one.
     /// </summary>
     public sealed class Commands
     {
@@ -60,8 +60,9 @@ namespace MongoServer
         }
 
         /// <summary>
-        /// Each statement replaces the first document its filter matches, keeping its _id; with
-        /// upsert and no match, the replacement is inserted with the filter's _id or a new one.
+        /// Each statement replaces or updates the first document its filter matches, keeping its
+        /// _id; with upsert and no match, the replacement, or the filter's fields updated, is
+        /// inserted with the filter's _id or a new one.
         /// </summary>
         private static BsonDocument Update(List<BsonDocument> documents, BsonArray updates)
         {
@@ -71,12 +72,33 @@ namespace MongoServer
             {
                 var update = updates[i].AsBsonDocument;
                 var replacement = update["u"].AsBsonDocument;
-                if (replacement.Names.Any(x => x.StartsWith("$")))
-                    return new BsonDocument { { "ok", 0.0 }, { "errmsg", "only replacement documents are served" }, { "code", 9 }, { "codeName", "FailedToParse" } };
+                var operators = replacement.Names.Any(x => x.StartsWith("$"));
+                if (operators && replacement.Names.Any(x => !Operators.Contains(x)))
+                    return new BsonDocument { { "ok", 0.0 }, { "errmsg", "only the update operators " + string.Join(", ", Operators) + " are served" }, { "code", 9 }, { "codeName", "FailedToParse" } };
 
                 var filter = update["q"].AsBsonDocument;
                 var index = documents.FindIndex(x => Matches(x, filter));
-                if (index >= 0)
+                if (operators)
+                {
+                    var inserted = index < 0;
+                    if (inserted && !update.GetValue("upsert", false).ToBoolean())
+                        continue;
+                    var document = inserted ? new BsonDocument("_id", filter.GetValue("_id", ObjectId.GenerateNewId())).Merge(filter) : documents[index];
+                    var before = document.DeepClone();
+                    Apply(document, replacement, inserted);
+                    if (inserted)
+                    {
+                        documents.Add(document);
+                        upserted.Add(new BsonDocument { { "index", i }, { "_id", document["_id"] } });
+                    }
+                    else
+                    {
+                        matched++;
+                        if (!document.Equals(before))
+                            modified++;
+                    }
+                }
+                else if (index >= 0)
                 {
                     var document = new BsonDocument("_id", documents[index]["_id"]).Merge(replacement);
                     matched++;
@@ -97,6 +119,53 @@ namespace MongoServer
                 result["upserted"] = upserted;
             result["ok"] = 1.0;
             return result;
+        }
+
+        private static readonly string[] Operators = { "$set", "$setOnInsert", "$min", "$max", "$inc" };
+
+        /// <summary>
+        /// Applies the operators to the document; a path such as vsamples.3 names an array slot.
+        /// $setOnInsert applies only to an inserted document; $min and $max set a missing field.
+        /// </summary>
+        private static void Apply(BsonDocument document, BsonDocument update, bool inserted)
+        {
+            foreach (var op in update)
+            {
+                foreach (var field in op.Value.AsBsonDocument)
+                {
+                    var names = field.Name.Split('.');
+                    BsonValue parent = document;
+                    for (var i = 0; i < names.Length - 1; i++)
+                        parent = parent is BsonArray array ? array[int.Parse(names[i])] : parent.AsBsonDocument[names[i]];
+                    var name = names[names.Length - 1];
+                    BsonValue current = parent is BsonArray slots ? slots[int.Parse(name)] : parent.AsBsonDocument.GetValue(name, null);
+                    BsonValue value;
+                    switch (op.Name)
+                    {
+                        case "$setOnInsert":
+                            if (!inserted)
+                                continue;
+                            value = field.Value;
+                            break;
+                        case "$min":
+                            value = current == null || field.Value.CompareTo(current) < 0 ? field.Value : current;
+                            break;
+                        case "$max":
+                            value = current == null || field.Value.CompareTo(current) > 0 ? field.Value : current;
+                            break;
+                        case "$inc":
+                            value = current == null ? field.Value : current.IsInt32 && field.Value.IsInt32 ? current.AsInt32 + field.Value.AsInt32 : (BsonValue) (current.ToDouble() + field.Value.ToDouble());
+                            break;
+                        default:
+                            value = field.Value;
+                            break;
+                    }
+                    if (parent is BsonArray target)
+                        target[int.Parse(name)] = value;
+                    else
+                        parent.AsBsonDocument[name] = value;
+                }
+            }
         }
 
         private static bool Matches(BsonDocument document, BsonDocument filter)

@@ -148,6 +148,7 @@ namespace Briretec.Mos.Stores.Runtime.Mongo {
         FilterDefinition<T> filter = MongoDB.Driver.Builders<T>.Filter.Where(x => dispatcher.MetaInfo.TimeSeriesId == x.tsid && x.tzero == zeroTime);
 
         T d = createDocument();
+        List<UpdateDefinition<T>> sampleSets = new List<UpdateDefinition<T>>();
         d.tzero = zeroTime;
         d.tsid = dispatcher.MetaInfo.TimeSeriesId;
         // Starting at the extreme opposite values means the first sample always replaces both vmin
@@ -177,6 +178,8 @@ namespace Briretec.Mos.Stores.Runtime.Mongo {
             d.vmax = p.Value;
 
           d.vsamples[pMax] = p.Value;
+          int slot = (int)pMax;
+          sampleSets.Add(Builders<T>.Update.Set(x => x.vsamples[slot], p.Value));
 
           // tfirst stays at its default until the first sample is seen, so it records the time of
           // the earliest packed point.
@@ -188,9 +191,8 @@ namespace Briretec.Mos.Stores.Runtime.Mongo {
         }
 
         UpdateDefinitionBuilder<T> builder = new UpdateDefinitionBuilder<T>();
-        // These update definitions only merge vmin, vmax, tfirst, tlast and nsamples into an
-        // existing document. The write model added below is a whole-document replace, so this list
-        // and the extra entries from fillUpdates are not part of what is sent.
+        // These update definitions merge vmin, vmax, tfirst, tlast, nsamples and the written
+        // sample slots into an existing document, together with the extra entries from fillUpdates.
         List<MongoDB.Driver.UpdateDefinition<T>> updates = new List<UpdateDefinition<T>>
                                                            {
                                                              builder.Min(x => x.vmin, d.vmin),
@@ -198,16 +200,18 @@ namespace Briretec.Mos.Stores.Runtime.Mongo {
                                                              builder
                                                                .Min(x => x.tfirst, d.tfirst)
                                                                .Max(x => x.tlast, d.tlast),
-                                                             builder.SetOnInsert(x => x.vsamples, d.vsamples).Inc(x => x.nsamples, d.nsamples),
-                                                             builder.PushEach(x => x.vsamples, d.vsamples.Skip(maxIndex), MonMosUtils.MaxInt32, maxIndex),
-                                                             builder.SetOnInsert(x => x.vmin, d.vmin).SetOnInsert(x => x.vmax, d.vmax).SetOnInsert(x => x.tzero, d.tzero).SetOnInsert(x => x.tsid, d.tsid)
+                                                             builder.Inc(x => x.nsamples, d.nsamples),
+                                                             builder.SetOnInsert(x => x.tzero, d.tzero).SetOnInsert(x => x.tsid, d.tsid)
                                                            };
+
+        updates.AddRange(sampleSets);
 
         fillUpdates?.Invoke(updates, builder);
 
-        // The upsert replaces any existing document for the same series and period with the
-        // freshly built one.
-        documents.Add(new ReplaceOneModel<T>(filter, d) { IsUpsert = true });
+        // The first upsert creates the document with an empty sample array when it is missing;
+        // the second merges this batch into the document for the same series and period.
+        documents.Add(new UpdateOneModel<T>(filter, builder.SetOnInsert(x => x.vsamples, new double[prototype.SamplesPerDocument])) { IsUpsert = true });
+        documents.Add(new UpdateOneModel<T>(filter, builder.Combine(updates)) { IsUpsert = true });
       }
 
       // A new client is built from the frozen settings on every call, so a write always uses the
