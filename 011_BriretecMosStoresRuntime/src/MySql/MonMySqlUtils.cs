@@ -1,5 +1,7 @@
 using System;
 using System.Data.Common;
+using System.IO;
+using System.Security.Cryptography.X509Certificates;
 using MySqlConnector;
 using Briretec.Mos.Stores.MySql;
 using Briretec.Mos.Stores.StandardSql;
@@ -50,14 +52,14 @@ namespace Briretec.Mos.Stores.Runtime.MySql
                         connectionString.SslMode = MySqlSslMode.VerifyFull;
                         break;
                     case MonSslVerificationMode.MonUseCustomRoot:
-                        // Checks the server certificate against the custom CA, whose thumbprint is
+                        // Checks the server certificate against the custom CA certificate, which is
                         // required; a missing certificate is an argument error.
                         connectionString.SslMode = MySqlSslMode.VerifyCA;
                         if (prototype.CustomCaCertificate == null)
                         {
                             throw new ArgumentException(Resources.MonMySqlUtils_NotSpecifiedCustomCertificate);
                         }
-                        connectionString.CertificateThumbprint = prototype.CustomCaCertificate.Certificate.Thumbprint;
+                        connectionString.SslCa = WriteCaCertificateFile(prototype.CustomCaCertificate.Certificate);
                         break;
                     default:
                         throw new ArgumentOutOfRangeException();
@@ -80,6 +82,20 @@ namespace Briretec.Mos.Stores.Runtime.MySql
         public static MySqlConnection CreateConnection(MySqlConnectionStringBuilder csb)
         {
             return new MySqlConnection(csb.ToString());
+        }
+
+        /// <summary>
+        /// Writes the CA certificate as a PEM file in the temp folder, named by its hash, and
+        /// returns its path.
+        /// </summary>
+        private static string WriteCaCertificateFile(X509Certificate certificate)
+        {
+            var path = Path.Combine(Path.GetTempPath(), certificate.GetCertHashString() + ".pem");
+            var pem = "-----BEGIN CERTIFICATE-----\n"
+                + Convert.ToBase64String(certificate.Export(X509ContentType.Cert), Base64FormattingOptions.InsertLineBreaks)
+                + "\n-----END CERTIFICATE-----\n";
+            File.WriteAllText(path, pem);
+            return path;
         }
 
         #endregion
