@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Net.Security;
 using System.Text;
+using System.Text.RegularExpressions;
 using Briretec.Mos.Core.Annotations;
 using Briretec.Mos.Core.Runtime.History;
 using Briretec.Mos.Core.TimeSeries.Runtime;
@@ -57,6 +58,11 @@ namespace Briretec.Mos.Stores.Runtime.Oracle.History
 				(string s, int value) id = ($"s_id_{sid}", sid);
 				command.Parameters.Add(id.s, (object)id.value);
 			}
+			// Any parameter the query text does not reference, such as these or the time bounds a
+			// stage does not use, is removed again.
+			for (var i = command.Parameters.Count - 1; i >= 0; i--)
+				if (!Regex.IsMatch(command.CommandText, Regex.Escape(DatabaseParameterPrefix + command.Parameters[i].ParameterName) + @"\b"))
+					command.Parameters.RemoveAt(i);
 			// Without name binding Oracle binds by position, and the order added here would not
 			// match the placeholders in the SQL.
 			command.BindByName = true;
