@@ -27,8 +27,7 @@ namespace Briretec.Mos.Stores.Runtime.Pgsql.History
         protected override DbConnection CreateConnection(IMonStandardSqlStoreProviderPrototype proto,
             string applicationName, RemoteCertificateValidationCallback certificateValidation)
         {
-            var connectionString = MonPgsqlUtils.GetConnectionString((IMonCommonPgsqlStoreProvider) proto, applicationName).ToString();
-            return new NpgsqlConnection(connectionString);
+            return MonPgsqlUtils.CreateConnection(MonPgsqlUtils.GetConnectionString((IMonCommonPgsqlStoreProvider) proto, applicationName), certificateValidation);
         }
 
 
@@ -48,7 +47,7 @@ namespace Briretec.Mos.Stores.Runtime.Pgsql.History
                 var nextStartTime = query.NextStartTime.HasValue
                     ? DateTime.SpecifyKind(query.NextStartTime.Value, DateTimeKind.Local)
                     : query.NextStartTime;
-                command.Parameters.AddWithValue("nextStartTime", nextStartTime);
+                command.Parameters.AddWithValue("nextStartTime", (object) nextStartTime ?? DBNull.Value);
             }
 
 
@@ -60,7 +59,7 @@ namespace Briretec.Mos.Stores.Runtime.Pgsql.History
                 var nextEndTime = query.NextEndTime.HasValue
                     ? DateTime.SpecifyKind(query.NextEndTime.Value, DateTimeKind.Local)
                     : query.NextEndTime;
-                command.Parameters.AddWithValue("nextEndTime", nextEndTime);
+                command.Parameters.AddWithValue("nextEndTime", (object) nextEndTime ?? DBNull.Value);
             }
 
             // Binds one parameter per series id, named s_id_<id>, which must match the names that
