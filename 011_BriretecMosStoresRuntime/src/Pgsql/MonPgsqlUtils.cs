@@ -80,9 +80,9 @@ namespace Briretec.Mos.Stores.Runtime.Pgsql
 
         public static bool DatabaseIsExists(NpgsqlConnectionStringBuilder sb, string databaseName, RemoteCertificateValidationCallback certificateValidation, string applicationName = null)
         {
-            // The database name is cleared on the passed-in builder itself, so the caller's
-            // builder no longer names a database after this call.
-            sb.Database = null;
+            // The database name is set to the default database on the passed-in builder itself,
+            // so the caller's builder no longer names its original database after this call.
+            sb.Database = DEFAULT_DATABASE;
 
             using (var connection = CreateConnection(sb, certificateValidation))
             {
@@ -150,11 +150,23 @@ WHERE datistemplate = false AND datname = @databaseName", connection);
 
         public static void DropDatabase(NpgsqlConnectionStringBuilder sb, RemoteCertificateValidationCallback certificateValidation, string databaseName, bool shouldKillConnections)
         {
-            // shouldKillConnections is not read here; the drop runs with whatever connections are
-            // open.
+            // When shouldKillConnections is set, other sessions on the database are terminated
+            // before the drop, and a builder naming that database is redirected to the default one.
+            if (shouldKillConnections && string.Equals(sb.Database, databaseName))
+            {
+                sb = new NpgsqlConnectionStringBuilder(sb.ToString()) { Database = DEFAULT_DATABASE };
+            }
+
             using (var connection = CreateConnection(sb, certificateValidation))
             {
                 connection.Open();
+                if (shouldKillConnections)
+                {
+                    var killCommand = new NpgsqlCommand(@"SELECT pg_terminate_backend(pid) FROM pg_stat_activity
+WHERE datname = @databaseName AND pid <> pg_backend_pid()", connection);
+                    killCommand.Parameters.AddWithValue("databaseName", (object)databaseName ?? DBNull.Value);
+                    killCommand.ExecuteNonQuery();
+                }
                 // The name is inserted into the statement text rather than bound as a parameter,
                 // because DROP DATABASE takes an identifier, not a value.
                 var dropCommand = new NpgsqlCommand($@"DROP DATABASE IF EXISTS {databaseName}", connection);
