@@ -67,5 +67,16 @@ namespace Briretec.Mos.Tests.CoreRuntime
             }, CancellationToken.None).Result;
             Assert.Equal(new MonRuntimeValueStatus(MonValueStatus.Bad).Code, response.Results[0].Code);
         }
+
+        [Fact]
+        public void ATagWithALongNumberInItsNameIsBrowsed()
+        {
+            using var context = MonTestServerContext.Create();
+            context.Edit(() => context.TagManager.CreateTag(new MonTextId("Meter20241214103000")));
+            context.StartRuntime();
+
+            using var session = Connect();
+            Find(session, Find(session, ObjectIds.ObjectsFolder, "Tags"), "Meter20241214103000");
+        }
     }
 }
