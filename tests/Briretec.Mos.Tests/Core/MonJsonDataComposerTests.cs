@@ -44,6 +44,24 @@ namespace Briretec.Mos.Tests.Core
         }
 
         [Fact]
+        public void DeletedGroupListsItsTagAsDeadEachTimeItIsDecomposed()
+        {
+            var context = MonTestContext.CreateDefault(Guid.NewGuid());
+            MonTestContext.Call(context.TagManager, nameof(MonTagManager.CreateGroup), new MonTextId("G1"));
+            var group = context.TagManager.Groups.Single();
+            MonTestContext.Call(group, nameof(MonTagGroup.CreateTag), new MonTextId("T1"));
+            var tag = group.Tags.Single();
+            context.ChangeTracker.CommitChanges();
+            MonTestContext.Call(context.TagManager, "DeleteGroups", (IList<MonTextId>)new[] { group.ID }, (IList<MonObjectStamp>)new[] { group.Stamp });
+
+            // A save that failed is tried again with the same changes.
+            MonJsonDataComposer.Server.DecomposeOnlyWithChanges(context, new[] { group }, null);
+            var again = MonJsonDataComposer.Server.DecomposeOnlyWithChanges(context, new[] { group }, null);
+
+            Assert.Equal(new IMonTrackingObject[] { tag, group }, again.DeadObjects);
+        }
+
+        [Fact]
         public void LinksNamedByTheStampOfWhatTheyLinkAreReadBack()
         {
             // A link's ID is the stamp of the object it links, which the data leaves out: a module
