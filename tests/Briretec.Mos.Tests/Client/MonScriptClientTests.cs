@@ -5,6 +5,7 @@ using Briretec.Mos.Client;
 using Briretec.Mos.Core.CsvAction;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Interaction;
+using Briretec.Mos.Core.Method;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Scripts;
@@ -168,6 +169,26 @@ namespace Briretec.Mos.Tests.Client
             finally
             {
                 second.Dispose();
+            }
+        }
+
+        [Fact]
+        public void AnArgumentDescriptionWithASemicolonComesBackFromCsv()
+        {
+            var client = Connect("admin");
+            try
+            {
+                var expression = CreateExpression(client, MonDataType.Double, "return x;");
+                MonTestContext.Call(expression, nameof(MonExpression.AddMethodInputArgument), new MonTextId("x"));
+                MonTestContext.Set((MonMethodInputArgument)expression.InputArguments.Single(), nameof(MonMethodInputArgument.Description), "flow; l/s");
+
+                MonTestContext.Call(client.ScriptManager, nameof(MonScriptManager.ImportCsv), MonScriptManager.ExportCsv(client.ScriptManager));
+
+                Assert.Equal("flow; l/s", Assert.Single(expression.InputArguments).Description);
+            }
+            finally
+            {
+                client.Dispose();
             }
         }
 
