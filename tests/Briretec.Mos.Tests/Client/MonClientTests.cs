@@ -618,9 +618,32 @@ namespace Briretec.Mos.Tests.Client
             Assert.Equal($"Failed to find task (Uid = {unknown})", content);
         }
 
+        [Fact]
+        public void TagCreatedInAClientThatGeneratesAlphanumericIdsHasOne()
+        {
+            var client = new MonAlphanumericClient();
+            MonClientSteps.ConnectionData(Server).FillClient(client);
+            try
+            {
+                client.Connect();
+                MonTestContext.Call(client.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("Pump10"));
+
+                Assert.Equal(MonAlphanumericExpression.GenerateFromString("Pump10"), client.TagManager.Tags.Single().AlphanumericId);
+            }
+            finally
+            {
+                client.Dispose();
+            }
+        }
+
         private MonClient CreateClient(string password)
         {
             return MonClientSteps.CreateClient(Server, "admin", password);
+        }
+
+        private sealed class MonAlphanumericClient : MonClient
+        {
+            public override bool ShouldGenerateAlphanumericId => true;
         }
     }
 }
