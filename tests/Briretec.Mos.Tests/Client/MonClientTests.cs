@@ -6,6 +6,7 @@ using Briretec.Mos.Client;
 using Briretec.Mos.Core.Converters;
 using Briretec.Mos.Core.CsvAction;
 using Briretec.Mos.Core.DataAddress;
+using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Errors;
 using Briretec.Mos.Core.GroupActions;
@@ -327,6 +328,36 @@ namespace Briretec.Mos.Tests.Client
             {
                 first.Dispose();
                 second.Dispose();
+                MonDeviceRuntimeRun.Stop(slave);
+            }
+        }
+
+        [Fact]
+        public void ADisabledDeviceKeepsItsTagsLastValueAndReadsAgainWhenEnabled()
+        {
+            var port = MonDeviceRuntimeRun.FreeTcpPort();
+            var slave = MonModbusTcpDriverTests.StartSlave(port, "7", "11");
+            var client = CreateClient("");
+            try
+            {
+                client.Connect();
+                var device = MonClientSteps.CreateModbusDevice(client, "PLC", port);
+                var tag = MonClientSteps.CreateTag(client, "Level", device, new MonModbusDataAddressParser().Parse("400001", MonPrototypeSettings.Lite));
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+                MonClientSteps.WaitForValue(client, Server, tag, v => v.Status.IsGood());
+
+                MonTestContext.Set(device, nameof(MonModbusTcpDevice.Enabled), false);
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+                var disabled = MonClientSteps.WaitForValue(client, Server, tag, v => !v.Status.IsGood());
+                Assert.Equal((MonValueStatus.UncertainLastUsableValue, 11L), (disabled.Status.Meaning, Convert.ToInt64(disabled.ActualValue)));
+
+                MonTestContext.Set(device, nameof(MonModbusTcpDevice.Enabled), true);
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+                MonClientSteps.WaitForValue(client, Server, tag, v => v.Status.IsGood() && Convert.ToInt64(v.ActualValue) == 11);
+            }
+            finally
+            {
+                client.Dispose();
                 MonDeviceRuntimeRun.Stop(slave);
             }
         }
