@@ -33,5 +33,15 @@ namespace Briretec.Mos.Tests.Core.Devices
 
             Assert.Equal(expected, blocks);
         }
+
+        [Fact]
+        public void AnAddressLongerThanTheMaxBlockSizeGetsABlockOfItsOwn()
+        {
+            var blocks = MonByteBlockGenerator.Generate(new[] { new TestRegister(0, MonDataType.DWord), new TestRegister(2, MonDataType.Word) }, 1, x => x, x => x,
+                (OrderedDictionary elements, bool isArray) => string.Join(" ", elements.Keys.Cast<TestRegister>().Select(a => a.ToString())),
+                true, CancellationToken.None);
+
+            Assert.Equal(new[] { "0..1", "2..2" }, blocks);
+        }
     }
 }
