@@ -113,6 +113,24 @@ namespace Briretec.Mos.Tests.Core.Scripts
         }
 
         [Fact]
+        public void TheExpressionRunsAgainAfterTheDispatcherRestarts()
+        {
+            using var context = MonTestServerContext.Create();
+            MonExpression expression = null;
+            context.Edit(() => expression = CreateExpression(context, "E1"));
+
+            context.StartRuntime();
+            context.RuntimeContext.TaskDispatcher.Stop();
+            context.RuntimeContext.TaskDispatcher.Start();
+
+            using var done = new ManualResetEventSlim();
+            MonRuntScriptArgs args = new("manual", true, DateTime.UtcNow, false);
+            Runtime(context, expression).RunScript(args, _ => done.Set());
+            Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
+            Assert.True(args.ServiceResult.IsGood());
+        }
+
+        [Fact]
         public void TriggersOfOneIntervalShareOneTimer()
         {
             using var context = MonTestServerContext.Create();
