@@ -107,5 +107,19 @@ namespace Briretec.Mos.Tests.CoreRuntime
                 Assert.Equal(MonValueStatus.BadTypeMismatch, state.Status.Meaning);
             }
         }
+
+        [Fact]
+        public void RunAndWaitReturnsOutputLargerThanThePipeBuffer()
+        {
+            var (context, tag, expression) = Start(
+                "return MosProcess.runAndWait('/usr/bin/head', '-c 100000 /dev/zero', 10000).output.length;");
+            using (context)
+            {
+                tag.SetValueAndRaiseWhenGood(1.0, 1.0, MonValueStatus.Good, DateTime.UtcNow);
+
+                expression.GetValueState(out var state);
+                Assert.Equal(100000.0, state.ActualValue);
+            }
+        }
     }
 }
