@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using Briretec.Mos.Server;
 using Xunit;
 
 namespace Briretec.Mos.Tests.Server
@@ -55,6 +56,25 @@ namespace Briretec.Mos.Tests.Server
                 Assert.Equal(uid, ReadServerUid(folder));
                 // Default data made again would give the administrator a new salt.
                 Assert.Equal(admin["Salt"], folder.ReadAdmin()["Salt"]);
+            }
+        }
+
+        [Fact]
+        public void AFailedStartLeavesTheNextStartFree()
+        {
+            var folder = Directory.CreateTempSubdirectory("mos-server-").FullName;
+            try
+            {
+                using (var server = new MonServer())
+                {
+                    // Without server.ini each start fails for that reason, the second one too.
+                    Assert.Throws<InvalidOperationException>(() => server.Start(folder));
+                    Assert.Contains("server.ini", Assert.Throws<InvalidOperationException>(() => server.Start(folder)).Message);
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
             }
         }
 
