@@ -4,8 +4,10 @@ using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.ObjectModel;
 using Briretec.Mos.Core.Utils;
 using Briretec.Mos.Core.Validation;
+using Briretec.Mos.Stores.Connectors;
 using Briretec.Mos.Stores.DataConnectors;
 using Briretec.Mos.Stores.DataConnectors.Addresses;
+using Briretec.Mos.Stores.Pgsql.DataAddresses;
 using Xunit;
 
 namespace Briretec.Mos.Tests.Stores
@@ -118,6 +120,18 @@ namespace Briretec.Mos.Tests.Stores
             Assert.ThrowsAny<ArgumentException>(() => Validate(path, nameof(path.Path), "/data[")); 
             // Arrays are read only from JSON documents.
             Assert.ThrowsAny<ArgumentException>(() => Validate(path, nameof(path.DataType), MonDataType.DoubleArray));
+        }
+
+        [Fact]
+        public void PgsqlConnectorFilterJoinsTheTagPairsOfAKey()
+        {
+            var key = new MonPgsqlConnectorTagAddressKey(new[]
+            {
+                new MonPgsqlTagPair("line", "A", MonDatabaseConnectorTupleDataType.String),
+                new MonPgsqlTagPair("unit", "3", MonDatabaseConnectorTupleDataType.Number)
+            });
+
+            Assert.Equal(" (line='A' AND unit=3) ", MonPgsqlConnectorUtils.CreateFilter(new[] { key }).ToString());
         }
     }
 }
