@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Briretec.Mos.Stores.Pgsql;
+using Briretec.Mos.Stores.Runtime.Pgsql;
 using Npgsql;
 using Xunit;
 
@@ -48,6 +49,25 @@ namespace Briretec.Mos.Tests.Stores.Runtime
             Assert.Equal(new[] { 1.5, 2.5, -3.25 }, history.Select(x => Convert.ToDouble(x.Value)));
             Assert.Equal(new[] { t0, t0.AddSeconds(1), t0.AddSeconds(2) }, history.Select(x => x.SourceTimestamp));
             Assert.All(history, x => Assert.True(Opc.Ua.StatusCode.IsGood(x.StatusCode)));
+        }
+
+        [Fact]
+        public void DatabaseWithASessionOnItIsDroppedWhenConnectionsAreToBeKilled()
+        {
+            var database = "mos_pg_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var builder = new NpgsqlConnectionStringBuilder("Host=127.0.0.1;Port=5432;Username=mos;Password=mos;Pooling=false");
+            Assert.False(MonPgsqlUtils.DatabaseIsExists(builder, database, null));
+            using (var connection = new NpgsqlConnection(builder + ";Database=postgres"))
+            {
+                connection.Open();
+                new NpgsqlCommand($"CREATE DATABASE {database}", connection).ExecuteNonQuery();
+            }
+            using var session = new NpgsqlConnection($"{builder};Database={database}");
+            session.Open();
+
+            MonPgsqlUtils.DropDatabase(builder, null, database, true);
+
+            Assert.False(MonPgsqlUtils.DatabaseIsExists(builder, database, null));
         }
 
         [Fact]
