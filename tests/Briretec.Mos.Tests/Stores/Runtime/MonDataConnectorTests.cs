@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Briretec.Mos.Client;
+using Briretec.Mos.Core.Common;
 using Briretec.Mos.Core.Devices;
 using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.ObjectModel;
@@ -43,6 +44,38 @@ namespace Briretec.Mos.Tests.Stores.Runtime
                 MonTestContext.Set(channel, nameof(MonPostgresChannel.Username), "mos");
                 MonTestContext.Set(channel, nameof(MonPostgresChannel.Password), "mos");
             });
+        }
+
+        [Fact]
+        public void PostgresDataSetSortedDescendingFeedsATagTheNewestRow()
+        {
+            var table = "dc_readings_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Execute($"CREATE TABLE public.{table} (sample_timestamp timestamp NOT NULL, value double precision); " +
+                $"INSERT INTO public.{table} VALUES ('2024-01-01 10:00:00', 1.25), ('2024-01-01 10:00:01', 42.75)");
+            try
+            {
+                WithClient(client =>
+                {
+                    var channel = MonClientSteps.CreateDevice<MonPostgresChannel>(client, "Channel");
+                    MonTestContext.Set(channel, nameof(MonPostgresChannel.Host), "127.0.0.1");
+                    MonTestContext.Set(channel, nameof(MonPostgresChannel.Port), 5432);
+                    MonTestContext.Set(channel, nameof(MonPostgresChannel.Database), "postgres");
+                    MonTestContext.Set(channel, nameof(MonPostgresChannel.Username), "mos");
+                    MonTestContext.Set(channel, nameof(MonPostgresChannel.Password), "mos");
+                    var dataSet = MonClientSteps.CreateSubDevice<MonPostgresTimeStampedSql>(channel, "Readings");
+                    MonTestContext.Set(dataSet, nameof(IMonTimeStampedSql.Schema), "public");
+                    MonTestContext.Set(dataSet, nameof(IMonTimeStampedSql.TableName), table);
+                    MonTestContext.Set(dataSet, nameof(IMonTimeStampedSql.SortOrder), MonSortOrder.Descending);
+                    var newest = CreateTag(client, "T1", dataSet, MonConnectorType.Postgres, "v=\"value\"@Double");
+                    Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+
+                    WaitForValues(client, 42.75, newest);
+                });
+            }
+            finally
+            {
+                Execute($"DROP TABLE public.{table}");
+            }
         }
 
         [Fact]
