@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net.Http;
 using Briretec.Mos.Stores.Influx;
+using Briretec.Mos.Stores.Runtime.Influx.Driver.LP;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -14,6 +15,15 @@ namespace Briretec.Mos.Tests.Stores.Runtime
     /// </summary>
     public class MonInfluxStoreTests
     {
+        [Fact]
+        public void LineWithoutTagsStartsWithTheMeasurementAndThenTheField()
+        {
+            var element = new MonLineProtocolMessageElement(new MonInfluxLpTag[0], null,
+                new[] { new MonInfluxLpVariable(DateTime.UtcNow, "value", new MonInfluxLpDouble(1.5)) });
+
+            Assert.StartsWith("readings value=", element.ToMessage("readings").ToString());
+        }
+
         [Fact]
         public void InfluxStoreWritesTheSeriesAndReadsItBack()
         {
