@@ -6,6 +6,7 @@ using Briretec.Mos.Client;
 using Briretec.Mos.Core.Converters;
 using Briretec.Mos.Core.CsvAction;
 using Briretec.Mos.Core.DataAddress;
+using Briretec.Mos.Core.DataSources;
 using Briretec.Mos.Core.DataTypes;
 using Briretec.Mos.Core.Errors;
 using Briretec.Mos.Core.GroupActions;
@@ -331,6 +332,36 @@ namespace Briretec.Mos.Tests.Client
             }
         }
 
+        [Fact]
+        public void ADisabledDeviceKeepsItsTagsLastValueAndReadsAgainWhenEnabled()
+        {
+            var port = MonDeviceRuntimeRun.FreeTcpPort();
+            var slave = MonModbusTcpDriverTests.StartSlave(port, "7", "11");
+            var client = CreateClient("");
+            try
+            {
+                client.Connect();
+                var device = MonClientSteps.CreateModbusDevice(client, "PLC", port);
+                var tag = MonClientSteps.CreateTag(client, "Level", device, new MonModbusDataAddressParser().Parse("400001", MonPrototypeSettings.Lite));
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+                MonClientSteps.WaitForValue(client, Server, tag, v => v.Status.IsGood());
+
+                MonTestContext.Set(device, nameof(MonModbusTcpDevice.Enabled), false);
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+                var disabled = MonClientSteps.WaitForValue(client, Server, tag, v => !v.Status.IsGood());
+                Assert.Equal((MonValueStatus.UncertainLastUsableValue, 11L), (disabled.Status.Meaning, Convert.ToInt64(disabled.ActualValue)));
+
+                MonTestContext.Set(device, nameof(MonModbusTcpDevice.Enabled), true);
+                Assert.Equal(MonUpdateDataResult.Ok, client.Synchronize().Result);
+                MonClientSteps.WaitForValue(client, Server, tag, v => v.Status.IsGood() && Convert.ToInt64(v.ActualValue) == 11);
+            }
+            finally
+            {
+                client.Dispose();
+                MonDeviceRuntimeRun.Stop(slave);
+            }
+        }
+
         /// <summary>
         /// Removing saved objects and replacing a saved tag's data address in one synchronize: the
         /// save before the commit drops the removed objects and the replaced address, and skips an
@@ -618,9 +649,32 @@ namespace Briretec.Mos.Tests.Client
             Assert.Equal($"Failed to find task (Uid = {unknown})", content);
         }
 
+        [Fact]
+        public void TagCreatedInAClientThatGeneratesAlphanumericIdsHasOne()
+        {
+            var client = new MonAlphanumericClient();
+            MonClientSteps.ConnectionData(Server).FillClient(client);
+            try
+            {
+                client.Connect();
+                MonTestContext.Call(client.TagManager, nameof(MonTagManager.CreateTag), new MonTextId("Pump10"));
+
+                Assert.Equal(MonAlphanumericExpression.GenerateFromString("Pump10"), client.TagManager.Tags.Single().AlphanumericId);
+            }
+            finally
+            {
+                client.Dispose();
+            }
+        }
+
         private MonClient CreateClient(string password)
         {
             return MonClientSteps.CreateClient(Server, "admin", password);
+        }
+
+        private sealed class MonAlphanumericClient : MonClient
+        {
+            public override bool ShouldGenerateAlphanumericId => true;
         }
     }
 }
