@@ -96,7 +96,7 @@ namespace Briretec.Mos.Tests.Server
         }
 
         /// <summary>
-        /// uploadconfig of a file that is no zip tells the client why it failed (issue 36), and
+        /// uploadconfig of a file that is no zip tells the client why it failed, and
         /// the server restores its own configuration.
         /// </summary>
         [Fact]
