@@ -1,37 +1,30 @@
 using System;
-using System.Collections.Generic;
-using Briretec.Mos.Core.Annotations;
+using Briretec.Mos.Core.Properties;
 
 namespace Briretec.Mos.Core.ObjectModel
 {
-    /// <summary>
-    /// Immutable description of one collection change and its affected items.
-    /// </summary>
-    public class MonCollectionChangedArgs<T> : IMonCollectionChangedArgs<T>
+    public class MonCollectionChangedArgs
     {
-        public MonCollectionChangedArgs(MonCollectionChangedMode mode, [NotNull] IEnumerable<T> affectedItems, [CanBeNull] IEnumerable<int> indices, bool isSpan, bool skipNotification)
+        /// <summary>
+        /// affectedItems must not be null. indices may be null.
+        /// </summary>
+        public MonCollectionChangedArgs(MonCollectionChangedMode mode, [NotNull] object[] affectedItems, [CanBeNull] int[] indices)
         {
-            this.Mode = mode;
-            // Affected items are required; indices may be null.
-            this.AffectedItems = affectedItems ?? throw new ArgumentNullException(nameof(affectedItems));
-            this.Indices = indices;
-            this.IsSpan = isSpan;
-            this.SkipNotification = skipNotification;
+            if (affectedItems == null)
+            {
+                throw new ArgumentNullException(nameof(affectedItems));
+            }
+
+            Mode = mode;
+            AffectedItems = affectedItems;
+            Indices = indices;
         }
 
-        public MonCollectionChangedMode Mode { get; }
-
+        public MonCollectionChangedMode Mode { get; private set; }
         [NotNull]
-        public IEnumerable<T> AffectedItems { get; }
-
+        public object[] AffectedItems { get; private set; }
         [CanBeNull]
-        public IEnumerable<int> Indices { get; }
+        public int[] Indices { get; private set; }
 
-        /// <summary>
-        /// IsSpan marks the affected items as one contiguous range.
-        /// </summary>
-        public bool IsSpan { get; }
-
-        public bool SkipNotification { get; }
     }
 }

@@ -1,16 +1,26 @@
-namespace Briretec.Mos.Core.OpcUa {
-  /// <summary>
-  /// Specifies the mode that is used to expose an alias.
-  /// </summary>
-  public enum MonOpcUaAliasMode {
+namespace Briretec.Mos.Core.OpcUa
+{
     /// <summary>
-    /// Exposes groups and tags but not expressions.
+    /// Specify whether alias should always be searched or used only if original NodeIds are not present in the address space.
     /// </summary>
-    GroupsTags,
+    public enum MonOpcUaAliasMode : long
+    {
+        /// <summary>
+        /// Execute alias if node with original node id does not exist 
+        /// </summary>
+        IfNodeIdDoesntExist,
 
-    /// <summary>
-    /// Exposes groups, tags, and expressions.
-    /// </summary>
-    GroupsTagsExpressions
-  }
-} // end namespace
+        /// <summary>
+        /// Always execute alias and the node that was found first is used
+        /// </summary>
+        Always,
+
+        /// <summary>
+        /// Aliases are not used
+        /// </summary>
+        Off,
+
+        Legacy = IfNodeIdDoesntExist,
+        Multilevel = Always
+    }
+}

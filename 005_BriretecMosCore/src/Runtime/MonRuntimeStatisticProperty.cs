@@ -1,45 +1,48 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
-using Briretec.Mos.Core.Annotations;
-using Briretec.Mos.Core.DataSources;
+using Briretec.Mos.Core.Transactions;
 
 namespace Briretec.Mos.Core.Runtime
 {
     /// <summary>
-    /// Diagnostics value read and written on a separate target object, with no global access check
-    /// and no commit.
+    /// Property that wraps CLR property from runtime object
     /// </summary>
-    public sealed class MonRuntimeStatisticProperty<T> : MonRuntimeReflectionProperty
+    public sealed class MonRuntimeStatisticProperty : MonRuntimeReflectionProperty
     {
-        private readonly object _target;
+        #region Constructors
 
-
-        public MonRuntimeStatisticProperty(IMonRuntimeObject owner, [NotNull] object target,
-            PropertyInfo targetProperty)
-            : base(owner, targetProperty)
+        public MonRuntimeStatisticProperty(IMonRuntimeObject owner, PropertyInfo targetProperty, IEnumerable<Enum> accessPermissions = null, Func<object, object> convertTo = null, Func<object, object> convertBack = null)
+            : base(owner, targetProperty, accessPermissions, convertTo, convertBack)
         {
-            // The target receives the writes, so it is required.
-            _target = target ?? throw new ArgumentNullException(nameof(target));
         }
 
+        #endregion
 
-        protected override MonRuntimeValueStatus SetValueCore(object value)
-        {
-            TargetProperty.SetValue(_target, value);
-            return MonValueStatus.Good;
-        }
-
-        public override bool CheckGlobalAccess => false;
+        #region Public Properties
 
         public override bool CommitIsRequired => false;
 
-        public override MonRuntimePropertyType PropertyType => MonRuntimePropertyType.Diagnostics;
+        #endregion
 
-        public T Value
+        #region Protected Methods
+
+        /// <summary>
+        /// Writes straight to the runtime owner and needs no commit. The inner exception is
+        /// unwrapped as in the designtime property.
+        /// </summary>
+        protected override void WriteCore(object value)
         {
-            // Cast throws if the stored value is not a T.
-            get => (T)GetActualValue();
-            set => SetValue(value, out _);
+            try
+            {
+                _targetProperty.SetValue(Owner, value);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
         }
+
+        #endregion
     }
 }

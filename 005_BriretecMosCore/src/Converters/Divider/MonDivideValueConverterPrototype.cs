@@ -1,71 +1,69 @@
 using System;
 using Briretec.Mos.Core.ObjectModel;
-using Briretec.Mos.Core.Analysis;
+using Briretec.Mos.Core.Properties;
+using Newtonsoft.Json;
 
 namespace Briretec.Mos.Core.Converters.Divider
 {
     /// <summary>
-    /// Editable snapshot of a divide converter; changing Divider also raises DisplayText.
+    /// Design-time template for a divide converter; it keeps the divider so that Fill can copy it
+    /// onto the object it creates.
     /// </summary>
-    public sealed class MonDivideValueConverterPrototype : MonValueConverterPrototype<MonDivideValueConverter>,
-        IMonCommonDivideValueConverter
-	{
-		/// <summary>
-		/// Takes the divider from the converter so that writing back unchanged keeps it.
-		/// </summary>
-		internal MonDivideValueConverterPrototype (MonDivideValueConverter original, MonPrototypeSettings settings)
-			: base(original, settings)
-		{
-			this.Divider = original.Divider;
-		}
+    public class MonDivideValueConverterPrototype : MonValueConverterPrototype<MonDivideValueConverter>, IMonCommonDivideValueConverter
+    {
+        /// <summary>
+        /// Starts at 1 so that a template built without a saved "D" value leaves the input
+        /// unchanged.
+        /// </summary>
+        private double _divider = 1;
+
+        internal MonDivideValueConverterPrototype([NotNull] MonDivideValueConverter original, MonPrototypeSettings settings)
+            : base(original, settings)
+        {
+            Divider = original.Divider;
+        }
+
+        [JsonConstructor]
+        public MonDivideValueConverterPrototype(MonPrototypeSettings settings)
+            : base(Array.Empty<IMonObjectPrototype>(), settings)
+        {
+        }
+
+        protected override MonDivideValueConverter CreateObject(IMonValueConverterOwner owner, MonSingleId newId, MonInstanceOptions options)
+        {
+            return ((IMonValueConverterOwnerInternal) owner).SetValueConverterInternal<MonDivideValueConverter>(options);
+        }
 
         /// <summary>
-        /// Used by Newtonsoft.Json; it starts with no child prototypes, and Divider stays 0 until
-        /// it is set from the stored value.
+        /// Base fill runs first, then the divider is copied onto the new converter.
         /// </summary>
-        [Newtonsoft.Json.JsonConstructor]
-        public MonDivideValueConverterPrototype (MonPrototypeSettings settings)
-			: base(Array.Empty<IMonObjectPrototype>(), settings)
-		{
-		}
-
+        protected override void Fill(MonDivideValueConverter newObject)
+        {
+            base.Fill(newObject);
+            newObject.Divider = Divider;
+        }
 
         public override string DisplayText
         {
-            get
-            {
-                return MonDivideValueConverter.GetDisplayText(this);   
-            }
+            get { return MonDivideValueConverter.GetDisplayText(this); }
         }
 
-		private double _divider;
-        [AnalyticsProperty(analyticTypeValue: AnalyticsPropertyType.AnalyticOnly)]
+        /// <summary>
+        /// Saved under the short key "D"; renaming it would break templates that were saved
+        /// earlier.
+        /// </summary>
+        [JsonProperty("D")]
         public double Divider
-		{
-			get
-			{
-				return this._divider;
-			}
-			set
-			{
-				_divider = value;
-                RaisePropertyChanged(nameof(Divider));
+        {
+            get { return _divider; }
+            set
+            {
+                _divider = value;
+                RaisePropertyChanged();
+                // The display text is built from the divider, so a change to the divider also
+                // updates it.
                 RaisePropertyChanged(nameof(DisplayText));
             }
-		}
-
-		protected override MonDivideValueConverter CreateObject(IMonValueConverterOwner owner, MonSingleId newId, MonInstanceOptions options)
-		{
-			return ((IMonValueConverterOwnerInternal)owner).SetValueConverterInternal<MonDivideValueConverter>(options);
-		}
-
-		/// <summary>
-		/// Writes the divider back after the base settings are filled in.
-		/// </summary>
-		protected override void Fill(MonDivideValueConverter newObject)
-		{
-			base.Fill(newObject);
-			newObject.Divider = this.Divider;
-		}
-	}
+        }
+    }
 }

@@ -1,34 +1,58 @@
-using Briretec.Mos.Core.DataAddress;
 using Briretec.Common.Utils;
+using Briretec.Mos.Core.DataAddress;
 
 namespace Briretec.Mos.Core.Devices.Runtime.Dispatchers
 {
     /// <summary>
-    /// Common payload for adding and removing a tag on one address of a block.
+    /// Base type for notices that an address was added to or removed from a dispatcher.
     /// </summary>
-    public abstract class MonDispatcherChangedArgs<TDevice, TAddress> where TDevice: IMonDevicePrototype where TAddress: IMonDataAddressPrototype
+    public abstract class MonDispatcherChangedArgs
     {
-        protected MonDispatcherChangedArgs(TDevice device, TAddress address, IMonSomeTag tag, MonDispatcherAddressInfo info)
-        {
-            Device = device;
-            Tag = tag;
-            Address = address;
-            Info = info;
-        }
-
-        public TDevice Device { get; }
-
-        public IMonSomeTag Tag { get; }
-
-        public TAddress Address { get; }
-
-        public MonDispatcherAddressInfo Info { get; }
-
         /// <summary>
-        /// Each args instance owns its own flag. RemoveAddress turns it on when the address is not
-        /// found in the block.
+        /// Every instance gets its own flag, so raising it for one change never affects another.
         /// </summary>
         private readonly MonImmutableTrue _initializationFlag = new MonImmutableTrue();
-        public MonImmutableTrue InitializationFlag => _initializationFlag;
+
+        protected MonDispatcherChangedArgs(IMonDataAddressPrototype address)
+        {
+            Address = address;
+        }
+
+        /// <summary>
+        /// Changed address
+        /// </summary>
+        public IMonDataAddressPrototype Address { get; private set; }
+
+        /// <summary>
+        /// If inspection device has occured and as a result some special addresses were added, then this flag must be set
+        /// </summary>
+        public MonImmutableTrue InitializationFlag { get { return _initializationFlag; } }
+    }
+
+    /// <summary>
+    /// An add notice also carries the tags and update rate of the address.
+    /// </summary>
+    public sealed class MonDispatcherAddArgs : MonDispatcherChangedArgs
+    {
+        private readonly MonDispatcherAddressInfo _info;
+
+        public MonDispatcherAddArgs(IMonDataAddressPrototype address, MonDispatcherAddressInfo info)
+            : base(address)
+        {
+            _info = info;
+        }
+
+        public MonDispatcherAddressInfo Info { get { return _info; } }
+    }
+
+    /// <summary>
+    /// A remove notice needs only the address.
+    /// </summary>
+    public sealed class MonDispatcherRemoveArgs : MonDispatcherChangedArgs
+    {
+        public MonDispatcherRemoveArgs(IMonDataAddressPrototype address)
+            : base(address)
+        {
+        }
     }
 }
