@@ -26,7 +26,7 @@ namespace Briretec.Mos.Core.Aspects
 		{
 			MonAspectUtils.ValidateDeclaringTypeForChangeTracking(locationInfo.DeclaringType);
 
-			var rico = MonAspectUtils.GetMemberInfoFromLocation(locationInfo);
+			var memberInfo = MonAspectUtils.GetMemberInfoFromLocation(locationInfo);
 			// Only writable instance fields are intercepted; properties, statics, readonly fields
 			// and delegates are rejected.
 			if (locationInfo.LocationKind != LocationKind.Field)
@@ -36,8 +36,8 @@ namespace Briretec.Mos.Core.Aspects
 			if (typeof (Delegate).IsAssignableFrom(locationInfo.FieldInfo.FieldType))
 				return false;
 
-			if (rico != null)
-				MonAspectUtils.EmitWarningIfNecessary(this, rico);
+			if (memberInfo != null)
+				MonAspectUtils.EmitWarningIfNecessary(this, memberInfo);
 
 			return base.CompileTimeValidate(locationInfo);
 		}

@@ -121,13 +121,13 @@ namespace Briretec.Mos.Core.Aspects
 			if (typeof(IMonPropertyReferenceInfo).IsAssignableFrom(type))
 				return;
 
-			var loopProperties0 = propertyCollection.Cast<PropertyDescriptor>()
+			var trackedObjectProperties = propertyCollection.Cast<PropertyDescriptor>()
 				.Where(pd => typeof(IMonTrackingObject).IsAssignableFrom(pd.PropertyType)
 					  || typeof(IEnumerable<IMonTrackingObject>).IsAssignableFrom(pd.PropertyType));
 
 			// Each property holding tracked objects must be marked as a child container, an object
 			// reference, or JsonIgnore, so ownership is never ambiguous.
-			var loopProperties = loopProperties0
+			var loopProperties = trackedObjectProperties
 				.Where(pd =>
 				{
 					var attributes = pd.Attributes.OfType<Attribute>().ToArray();

@@ -929,11 +929,11 @@ namespace Briretec.Mos.Core.ObjectModel
 
             // Generic fallback for nodes that resolve children themselves; its result, including
             // null, counts as defined.
-            var foo = node as IMonProvideFastSearch;
+            var fastSearch = node as IMonProvideFastSearch;
 
-            if (foo != null)
+            if (fastSearch != null)
             {
-                return new MonFastSearchResult(foo.FastSearch(nextPoint));
+                return new MonFastSearchResult(fastSearch.FastSearch(nextPoint));
             }
 
             return MonFastSearchResult.Undefined;

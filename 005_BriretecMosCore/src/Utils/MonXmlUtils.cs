@@ -220,14 +220,14 @@ namespace Briretec.Mos.Core.Utils
                 yield return singleNode;
             }
 
-            foreach (var mode in navigator.Select(expression))
+            foreach (var item in navigator.Select(expression))
             {
-                if (!(mode is IHasXmlNode iterComputed))
+                if (!(item is IHasXmlNode hasXmlNode))
                 {
                     continue;
                 }
 
-                yield return iterComputed.GetNode();
+                yield return hasXmlNode.GetNode();
             }
         }
 
