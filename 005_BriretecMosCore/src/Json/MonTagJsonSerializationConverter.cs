@@ -21,11 +21,11 @@ namespace Briretec.Mos.Core.Json
             }
             else
             {
-                var valueConvertereContract = serializer.ContractResolver.ResolveContract(typedValue.ValueConverter.GetType());
+                var valueConverterContract = serializer.ContractResolver.ResolveContract(typedValue.ValueConverter.GetType());
                 // Turns off reference tracking for the converter's runtime type so it is written
                 // inline, not as a reference to an object elsewhere. The change stays on the
                 // shared contract and affects later serializations of that type.
-                valueConvertereContract.IsReference = false;
+                valueConverterContract.IsReference = false;
                 serializer.Serialize(writer, typedValue.ValueConverter);
             }
 

@@ -50,9 +50,9 @@ namespace Briretec.Mos.Core.Transactions
         protected override void UndoCore()
         {
             // Removal runs last to first, mirroring the add order.
-            var backwardInterable = NewItems.Reverse().ToArray(); // Iterate backwards.
+            var backwardIterable = NewItems.Reverse().ToArray(); // Iterate backwards.
 
-            foreach (var item in backwardInterable)
+            foreach (var item in backwardIterable)
             {
                 Collection.JustRemove(item, out _);
             }
@@ -62,7 +62,7 @@ namespace Briretec.Mos.Core.Transactions
                 return;
             }
 
-            var changedArray = backwardInterable.Cast<object>().ToArray();
+            var changedArray = backwardIterable.Cast<object>().ToArray();
 
             Owner.RaiseCollectionChanged(Collection, new MonCollectionChangedArgs(MonCollectionChangedMode.Remove, changedArray));
         }

@@ -473,7 +473,7 @@ namespace Briretec.Mos.Core.Utils
         }
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage("ReSharper", "LoopCanBeConvertedToQuery")]
-        public static MonTextId[] EnsureNamesUniqueness(IEnumerable<(MonTextId id, MonAlphanumericExpression expression)> existingNames, IEnumerable<(MonTextId id, MonAlphanumericExpression texpression)> preferredNames, Func<MonTextId, bool> containsId, bool scanNow)
+        public static MonTextId[] EnsureNamesUniqueness(IEnumerable<(MonTextId id, MonAlphanumericExpression expression)> existingNames, IEnumerable<(MonTextId id, MonAlphanumericExpression expression)> preferredNames, Func<MonTextId, bool> containsId, bool scanNow)
         {
             if (existingNames == null)
                 throw new ArgumentNullException("existingNames");
