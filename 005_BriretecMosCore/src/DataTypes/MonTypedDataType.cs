@@ -85,7 +85,7 @@ namespace Briretec.Mos.Core.DataTypes
                 return null!;
             }
 
-            return IsArray ? (object)GetArrayValueFromReaderCore(reader, ordinal) : GetScalarValueFromReaderCore(reader, ordinal);
+            return IsArray ? GetArrayValueFromReaderCore(reader, ordinal) : GetScalarValueFromReaderCore(reader, ordinal);
         }
 
         protected bool TryParseTypedScalar(string input, out TScalar result)

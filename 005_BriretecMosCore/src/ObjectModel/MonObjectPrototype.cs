@@ -95,7 +95,7 @@ namespace Briretec.Mos.Core.ObjectModel
         private TObject RecreateObjectTree(TOwner owner, TID newId, MonInstanceOptions options) {
             if ((owner == null))
                 throw new ArgumentNullException("owner");
-            if ((MonIdBase)newId == null)
+            if (newId == null)
                 throw new ArgumentNullException("newId");
             // The object is created first and then filled through the same path used to refill an
             // existing object.

@@ -1596,7 +1596,7 @@ namespace Briretec.Mos.Core.ObjectModel
                 {
                     // The node returned by createNode must itself be a hierarchical node keyed by
                     // TID, otherwise the next step's cast throws.
-                    node = (IMonHierarchicalNodeInternal<TID, TNode>)createNode((TID)id, (TNode)node);
+                    node = (IMonHierarchicalNodeInternal<TID, TNode>)createNode(id, (TNode)node);
                 }
                 else
                 {
@@ -1615,7 +1615,7 @@ namespace Briretec.Mos.Core.ObjectModel
         /// <returns></returns>
         public static IMonTagGroup CreateOrGetTagGroup(this IMonTagGroup start, IEnumerable<MonTextId> path)
         {
-            return start.CreateOrGetNode(path, (id, node) => node.CreateGroup((MonTextId)id));
+            return start.CreateOrGetNode(path, (id, node) => node.CreateGroup(id));
         }
 
         /// <summary>
@@ -1626,7 +1626,7 @@ namespace Briretec.Mos.Core.ObjectModel
         /// <returns></returns>
         public static IMonTimeSeriesGroup CreateOrGetTimeSeriesGroup(this IMonTimeSeriesGroup start, IEnumerable<MonTextId> path)
         {
-            return start.CreateOrGetNode(path, (id, node) => node.CreateGroup((MonTextId)id));
+            return start.CreateOrGetNode(path, (id, node) => node.CreateGroup(id));
         }
 
         /// <summary>
@@ -1639,7 +1639,7 @@ namespace Briretec.Mos.Core.ObjectModel
             this IMonExpressionGroup start,
             IEnumerable<MonTextId> path)
         {
-            return start.CreateOrGetNode(path, (id, node) => node.CreateGroup((MonTextId)id));
+            return start.CreateOrGetNode(path, (id, node) => node.CreateGroup(id));
         }
     }
 }

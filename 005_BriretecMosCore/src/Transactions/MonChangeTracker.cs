@@ -178,7 +178,7 @@ namespace Briretec.Mos.Core.Transactions
         {
           // The presenter list is built only in a client context and only once per transaction;
           // later calls reuse it.
-          if ((object)Context is IMonClientContext && _displays == null)
+          if (Context is IMonClientContext && _displays == null)
           {
             try
             {
@@ -498,7 +498,7 @@ namespace Briretec.Mos.Core.Transactions
       // Walks the tree from the context in pre-order and requires every tracked node to be Added
       // or Unchanged.
       MonTreeUtils.DepthFirstAction<IMonTrackingObject>(MonTreeTraversalOrder.PreOrder
-        , (IMonTrackingObject)_context
+        , _context
         , node => node.GetChildItems()
         , node =>
         {

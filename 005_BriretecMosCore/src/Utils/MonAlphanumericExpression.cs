@@ -561,7 +561,7 @@ namespace Briretec.Mos.Core.Utils
 
 		public MonAlphanumericPartKind Kind
 		{
-			get { return (MonAlphanumericPartKind)_kind; }
+			get { return _kind; }
 		}
 
 		public ReadOnlyMemory<char> Text
