@@ -192,7 +192,7 @@ namespace Briretec.Mos.Core.Utils
 					// Leading zeros are counted only when the run has more than one digit, and the
 					// last digit is never counted, so "0" gives no width. For "007", two zeros plus
 					// one digit of 7 gives a width of 3; with no leading zeros the width is -1.
-					var minDigitsCount2 = minDigitsCount > 0 ? minDigitsCount + MathUtils.GetNumberOfDigits(number) : -1;
+					var minDigitsCount2 = minDigitsCount > 0 ? minDigitsCount + MathUtils.GetNumberOfDigits(number) : MonAlphanumericPart.NO_MIN_DIGITS;
 					mosIndex._parts.Add(new MonAlphanumericPart(number, minDigitsCount:minDigitsCount2));
 				}
 
