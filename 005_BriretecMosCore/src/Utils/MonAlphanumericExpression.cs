@@ -498,19 +498,16 @@ namespace Briretec.Mos.Core.Utils
 				return 1;
 			}
 
-			var thisOne = this as MonAlphanumericPart;
-			var thatOne = other as MonAlphanumericPart;
-			
-			switch (thisOne._kind)
+			switch (_kind)
 			{
 			case MonAlphanumericPartKind.String:
-				switch (thatOne._kind)
+				switch (other._kind)
 				{
 				case MonAlphanumericPartKind.String:
 					var comparisonRule = (careful)
 						? StringComparison.Ordinal
 						: StringComparison.OrdinalIgnoreCase;
-					return thisOne._text.Span.CompareTo(thatOne._text.Span, comparisonRule);
+					return _text.Span.CompareTo(other._text.Span, comparisonRule);
 				// A text part sorts after a number part at the same position.
 				case MonAlphanumericPartKind.Number:
 					return 1;
@@ -518,23 +515,23 @@ namespace Briretec.Mos.Core.Utils
 					throw new ArgumentOutOfRangeException();
 				}
 			case MonAlphanumericPartKind.Number:
-				switch (thatOne._kind)
+				switch (other._kind)
 				{
 				case MonAlphanumericPartKind.String:
 					return -1;
 				case MonAlphanumericPartKind.Number:
 					if (careful)
 					{
-						var result = thisOne._number.CompareTo(thatOne._number);
+						var result = _number.CompareTo(other._number);
 						if (result != 0)
 						{
 							return result;
 						}
 						// When values are equal, an unpadded number (-1) sorts before a padded
 						// one, and a narrower width sorts before a wider one.
-						return thisOne._minDigitsCount.CompareTo(thatOne._minDigitsCount); 
+						return _minDigitsCount.CompareTo(other._minDigitsCount); 
 					}
-					return thisOne._number.CompareTo(thatOne._number);
+					return _number.CompareTo(other._number);
 				default:
 					throw new ArgumentOutOfRangeException();
 				}
