@@ -5,7 +5,7 @@ namespace Briretec.Mos.Core.Json
 {
     public sealed class MonGuidToBase64JsonConverter : JsonConverter
     {
-        private const string TALE = "==";
+        private const string TAIL = "==";
 
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {
@@ -15,7 +15,7 @@ namespace Briretec.Mos.Core.Json
             // dropping the padding leaves 22 characters.
             var base64 = Convert.ToBase64String(guid.ToByteArray());
 
-            base64 = base64.Remove(base64.Length - TALE.Length);
+            base64 = base64.Remove(base64.Length - TAIL.Length);
 
             serializer.Serialize(writer, base64);
         }
@@ -24,7 +24,7 @@ namespace Briretec.Mos.Core.Json
         {
             // The padding is restored before decoding, so input must be the 22-character form;
             // other lengths make the decode or the Guid constructor throw.
-            var base64 = (string)serializer.Deserialize(reader, typeof(string)) + TALE;
+            var base64 = (string)serializer.Deserialize(reader, typeof(string)) + TAIL;
             return new Guid(Convert.FromBase64String(base64));
         }
 

@@ -12,7 +12,7 @@ namespace Briretec.Mos.Core.Json
     {
         #region Вспомогательные переменные
 
-        private const string TALE = "=";
+        private const string TAIL = "=";
         #endregion
 
         #region Implementation of JsonConverter
@@ -45,7 +45,7 @@ namespace Briretec.Mos.Core.Json
         {
             // Adds back the removed '=' to rebuild the 12-character string. The bytes are read in
             // machine byte order, and the result is a ulong.
-            var base64String = (string)serializer.Deserialize(reader, typeof(string)) + TALE;
+            var base64String = (string)serializer.Deserialize(reader, typeof(string)) + TAIL;
             return BitConverter.ToUInt64(Convert.FromBase64String(base64String), 0);
         }
 

@@ -264,9 +264,9 @@ namespace Briretec.Mos.Core.DataModel.Composer
                 // A "$loc" object stands in for a stored slot; it is replaced by that slot and the
                 // slot is walked in turn, so nested references resolve to any depth.
                 if (node is JObject o 
-                    && o.TryGetValue("$loc", out var locI))
+                    && o.TryGetValue("$loc", out var locToken))
                 {
-                    var stamp = MonObjectStamp.FromBase64(locI.Value<string>());
+                    var stamp = MonObjectStamp.FromBase64(locToken.Value<string>());
 
                     if (objects.TryGetValue(stamp, out var location))
                     {
