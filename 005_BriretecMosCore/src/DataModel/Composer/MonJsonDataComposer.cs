@@ -270,7 +270,7 @@ namespace Briretec.Mos.Core.DataModel.Composer
 
                     if (objects.TryGetValue(stamp, out var location))
                     {
-                        ((JObject)node).Replace(location);
+                        node.Replace(location);
                         // Each replacement counts one slot, the same as each head does; Compose
                         // compares this total with the dictionary size.
                         total++;
