@@ -27,7 +27,7 @@ namespace Briretec.Mos.Core.Json
             var base64String = Convert
                 .ToBase64String(BitConverter.GetBytes((ulong)value));
             // Removes the padding character, which is restored on read.
-            base64String = base64String.Remove(base64String.Length - 1);
+            base64String = base64String.Remove(base64String.Length - TAIL.Length);
             serializer.Serialize(writer, base64String);
         }
 
