@@ -22,7 +22,7 @@ namespace Briretec.Mos.Core.DataModel
         /// <summary>
         /// Default port when none is configured.
         /// </summary>
-        public ushort TcpPort { get; set; } = 43043;
+        public ushort TcpPort { get; set; } = MonOpcUaManager.DEFAULT_TCP_UA_PORT;
 
         #endregion
 
@@ -63,45 +63,45 @@ namespace Briretec.Mos.Core.DataModel
 
         #region QoS
 
-        public int MaxNotificationQueueSize { get; set; } = 100;
-        public int MaxMessageQueueSize { get; set; } = 100;
+        public int MaxNotificationQueueSize { get; set; } = MonOpcUaManager.DEFAULT_MAX_NOTIFICATION_QUEUE_SIZE;
+        public int MaxMessageQueueSize { get; set; } = MonOpcUaManager.DEFAULT_MAX_MESSAGE_QUEUE_SIZE;
 
         /// <summary>
         /// 65535 is also used for the string, byte string, array and buffer limits below.
         /// </summary>
-        public int MaxNotificationsPerPublish { get; set; } = 65535;
+        public int MaxNotificationsPerPublish { get; set; } = MonOpcUaManager.DEFAULT_MAX_NOTIFICATIONS_PER_PUBLISH;
         /// <summary>
         /// Timeouts, lifetimes and intervals here are in milliseconds, e.g. 12000 is 12 s and
         /// 1800000 is 30 min.
         /// </summary>
-        public int MinSessionTimeout { get; set; } = 12000;
-        public int MaxSessionTimeout { get; set; } = 1800000;
-        public int MaxSessionCount { get; set; } = 128;
-        public int MaxBrowseContinuationPoints { get; set; } = 10;
+        public int MinSessionTimeout { get; set; } = MonOpcUaManager.DEFAULT_MIN_SESSION_TIMEOUT;
+        public int MaxSessionTimeout { get; set; } = MonOpcUaManager.DEFAULT_MAX_SESSION_TIMEOUT;
+        public int MaxSessionCount { get; set; } = MonOpcUaManager.DEFAULT_MAX_SESSION_COUNT;
+        public int MaxBrowseContinuationPoints { get; set; } = MonOpcUaManager.DEFAULT_MAX_BROWSE_CONTINUATION_POINTS;
 
-        public int MinSubscriptionLifetime { get; set; } = 10000;
-		public int MaxSubscriptionLifetime { get; set; } = 3600000;
+        public int MinSubscriptionLifetime { get; set; } = MonOpcUaManager.DEFAULT_MIN_SUBSCRIPTION_LIFETIME;
+		public int MaxSubscriptionLifetime { get; set; } = MonOpcUaManager.DEFAULT_MAX_SUBSCRIPTION_LIFETIME;
 
-        public int MinPublishingInterval { get; set; } = 100;
-        public int MaxPublishingInterval { get; set; } = 3600000;
+        public int MinPublishingInterval { get; set; } = MonOpcUaManager.DEFAULT_MIN_PUBLISHING_INTERVAL;
+        public int MaxPublishingInterval { get; set; } = MonOpcUaManager.DEFAULT_MAX_PUBLISHING_INTERVAL;
         /// <summary>
         /// No initializer, so it defaults to 0.
         /// </summary>
         public int MinSamplingInterval { get; set; }
 
-        public int OperationTimeout { get; set; } = 120000;
-        public int MaxStringLength { get; set; } = 65535;
-        public int MaxByteStringLength { get; set; } = 65535;
-        public int MaxArrayLength { get; set; } = 65535;
+        public int OperationTimeout { get; set; } = MonOpcUaManager.DEFAULT_OPERATION_TIMEOUT;
+        public int MaxStringLength { get; set; } = MonOpcUaManager.DEFAULT_MAX_STRING_LENGTH;
+        public int MaxByteStringLength { get; set; } = MonOpcUaManager.DEFAULT_MAX_BYTE_STRING_LENGTH;
+        public int MaxArrayLength { get; set; } = MonOpcUaManager.DEFAULT_MAX_ARRAY_LENGTH;
         /// <summary>
         /// 1048576 bytes is 1 MiB.
         /// </summary>
-        public int MaxMessageSize { get; set; } = 1048576;
-        public int MaxBufferSize { get; set; } = 65535;
+        public int MaxMessageSize { get; set; } = MonOpcUaManager.DEFAULT_MAX_MESSAGE_SIZE;
+        public int MaxBufferSize { get; set; } = MonOpcUaManager.DEFAULT_MAX_BUFFER_SIZE;
 
-		public int ChannelLifetime { get; set; } = 600000;
-		public int SecurityTokenLifetime { get; set; } = 3600000;
-        public int MaxSubscriptionCount { get; set; } = 100;
+		public int ChannelLifetime { get; set; } = MonOpcUaManager.DEFAULT_CHANNEL_LIFETIME;
+		public int SecurityTokenLifetime { get; set; } = MonOpcUaManager.DEFAULT_SECURITY_TOKEN_LIFETIME;
+        public int MaxSubscriptionCount { get; set; } = MonOpcUaManager.DEFAULT_MAX_SUBSCRIPTION_COUNT;
 
         #endregion
 
@@ -127,9 +127,9 @@ namespace Briretec.Mos.Core.DataModel
         
         public IEnumerable<MonOpcUaAlias> Aliases { get; private set; }
         public MonOpcUaAliasMode AliasMode { get; set; }
-        public int AliasMaxExecutionTime { get; set; } = 1000;
+        public int AliasMaxExecutionTime { get; set; } = MonOpcUaManager.DEFAULT_ALIAS_MAX_EXECUTION_TIME;
 
-        public int MaxHistoryContinuationPoints { get; set; } = 10;
+        public int MaxHistoryContinuationPoints { get; set; } = MonOpcUaManager.DEFAULT_MAX_HISTORY_CONTINUATION_POINTS;
         /// <summary>
         /// Both history limits default to 0 when not set.
         /// </summary>
