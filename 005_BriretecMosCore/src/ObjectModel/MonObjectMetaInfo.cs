@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using Briretec.Mos.Core.DataModel.Buffer;
 using Briretec.Mos.Core.Validation;
 namespace Briretec.Mos.Core.ObjectModel
 {
@@ -19,7 +20,7 @@ namespace Briretec.Mos.Core.ObjectModel
         /// </summary>
         public IList<MonDeferValidationTuple> DeferValidators { get; } = new List<MonDeferValidationTuple>();
         public MonValidationMode ValidationMode { get; set; } = MonValidationMode.Ignored;
-        public int SlotIndex { get; set; } = -1;
+        public int SlotIndex { get; set; } = MonDataSection<IMonSlotIndexHolder>.UNDEFINED_SLOT_NUMBER;
         public MonObjectMetaInfo()
         {
             // Interlocked makes serials unique across threads; the first instance gets 1, and they
