@@ -60,7 +60,7 @@ namespace Briretec.Mos.Core.ObjectModel
                 throw new ArgumentOutOfRangeException("uuid");
             }
             Uuid = uuid;
-            if (serialNumber == -1L)
+            if (serialNumber == UNDEFINED)
             {
                 throw new ArgumentOutOfRangeException("serialNumber");
             }

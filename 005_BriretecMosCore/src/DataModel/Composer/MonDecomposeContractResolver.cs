@@ -47,7 +47,7 @@ namespace Briretec.Mos.Core.DataModel.Composer
                 var stamp = trackingObjectInternal.Stamp;
                 // Serial numbers -1 and 0 are rejected even when a stamp exists; the missing-stamp
                 // case is checked separately below.
-                if (stamp != null && (stamp.SerialNumber == -1 || stamp.SerialNumber == 0))
+                if (stamp != null && (stamp.SerialNumber == MonObjectStamp.UNDEFINED || stamp.SerialNumber == MonObjectStamp.INITIAL))
                 {
                     var inconsistentObjectPath = MonPathUtils.GetObjectWeakPath(trackingObjectInternal).AsText();
                     throw new SomethingWentWrongException($"Bad serial number in object stamp {inconsistentObjectPath}, sn = {stamp.SerialNumber}");
