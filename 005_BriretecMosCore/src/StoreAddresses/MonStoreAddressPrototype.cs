@@ -118,14 +118,14 @@ namespace Briretec.Mos.Core.StoreAddresses
         public override bool Equals(object obj)
         {
 	        // Any object that is not a store address prototype, and null, is unequal.
-	        var aslf = obj as IMonStoreAddressPrototype;
-	        if (aslf == null)
+	        var prot = obj as IMonStoreAddressPrototype;
+	        if (prot == null)
 		        return false;
 
 	        // A new trigger is made for every comparison, so EqualsCore always starts from false
 	        // and no result carries over from a previous call.
 	        var tmp = new MonImmutableFalse();
-	        EqualsCore(aslf, tmp);
+	        EqualsCore(prot, tmp);
 	        return tmp.Value;
         }
 

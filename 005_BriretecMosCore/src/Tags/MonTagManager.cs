@@ -350,11 +350,11 @@ namespace Briretec.Mos.Core.Tags
         [DisplayName("Group action")]
         private void PerformActionPrivate(MonTagGroupActionSettings settings, IList<MonConcurrencyCheck> concurrencyChecks)
         {
-            var gravity = new MonTagGroupAction();
+            var groupAction = new MonTagGroupAction();
 
             var preparedSettings = new MonTagPreparedGroupActionSettings(settings);
 
-            gravity.PerformGroupAction(this, preparedSettings, concurrencyChecks);
+            groupAction.PerformGroupAction(this, preparedSettings, concurrencyChecks);
         }
 
         public void PerformAction(MonTagGroupActionSettings settings)

@@ -197,16 +197,16 @@ namespace Briretec.Mos.Core.Devices.Runtime
             _currentStage = MonMainLoopStage.Stop;
             StageLock = new object();
             Services = new MonServiceAccessObject<IMonDeviceServiceBase>(MonServiceComparer.Instance);
-            var mwp = MonLambdaUtils.GetPropertyInfo<IMonDeviceBase>(creator, x => x.WritesPerOneLoop);
-            _writesPerOneLoop = MonMosUtils.CreateDesignPropertyProjection(this, mwp); 
-            var mirp = MonLambdaUtils.GetPropertyInfo<IMonDeviceBase>(creator, x => x.InterRequestDelay);
-            _interRequestDelay = MonMosUtils.CreateDesignPropertyProjection(this, mirp);
-            var mrtop = MonLambdaUtils.GetPropertyInfo<TDTObject>(creator, x => ((IMonCommonDevice)x).RequestTimeout);
-            RequestTimeout = MonMosUtils.CreateDesignPropertyProjection(this, mrtop);
-            var maclp = MonLambdaUtils.GetPropertyInfo<TDTObject>(creator, x => ((IMonCommonDevice)x).ActionAfterCommLost);
-            _actionAfterCommLost = MonMosUtils.CreateDesignPropertyProjection(this, maclp);
-            var me = MonLambdaUtils.GetPropertyInfo<IMonDeviceBase>(creator, x => x.Enabled);
-            _enabled = MonMosUtils.CreateDesignPropertyProjection(this, me);
+            var writesPerOneLoopProperty = MonLambdaUtils.GetPropertyInfo<IMonDeviceBase>(creator, x => x.WritesPerOneLoop);
+            _writesPerOneLoop = MonMosUtils.CreateDesignPropertyProjection(this, writesPerOneLoopProperty); 
+            var interRequestDelayProperty = MonLambdaUtils.GetPropertyInfo<IMonDeviceBase>(creator, x => x.InterRequestDelay);
+            _interRequestDelay = MonMosUtils.CreateDesignPropertyProjection(this, interRequestDelayProperty);
+            var requestTimeoutProperty = MonLambdaUtils.GetPropertyInfo<TDTObject>(creator, x => ((IMonCommonDevice)x).RequestTimeout);
+            RequestTimeout = MonMosUtils.CreateDesignPropertyProjection(this, requestTimeoutProperty);
+            var actionAfterCommLostProperty = MonLambdaUtils.GetPropertyInfo<TDTObject>(creator, x => ((IMonCommonDevice)x).ActionAfterCommLost);
+            _actionAfterCommLost = MonMosUtils.CreateDesignPropertyProjection(this, actionAfterCommLostProperty);
+            var enabledProperty = MonLambdaUtils.GetPropertyInfo<IMonDeviceBase>(creator, x => x.Enabled);
+            _enabled = MonMosUtils.CreateDesignPropertyProjection(this, enabledProperty);
         }
 
         /// <summary>

@@ -890,8 +890,8 @@ namespace Briretec.Mos.Core.Stores.Runtime
                                     x =>
                                     {
                                         ((MonRuntimeStoreProvider<TDtObject, TPrototype, TDispatcher, TAddress, TMeta>)x)
-                                            .GetKnownState(MonRuntimeStateType.Current, out TPrototype prot0);
-                                        return prot0.WaitAfterError;
+                                            .GetKnownState(MonRuntimeStateType.Current, out TPrototype prototype);
+                                        return prototype.WaitAfterError;
                                     }, this,
                                     cancellationToken)
                                 .ConfigureAwait(false);

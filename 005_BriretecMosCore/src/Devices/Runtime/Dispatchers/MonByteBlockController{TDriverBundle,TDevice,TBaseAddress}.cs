@@ -75,9 +75,9 @@ namespace Briretec.Mos.Core.Devices.Runtime.Dispatchers
 				blocks.Add(block);
 			}
 
-			var arrrayAddresss = ValidAddressesWithInfo.Select(x => new Tuple<TBaseAddress, MonDispatcherAddressInfo>(x.Item1, x.Item2)).Where(x => x.Item1.DataType.IsArray).OrderBy(x => x.Item1.StartAddress);
+			var arrayAddresses = ValidAddressesWithInfo.Select(x => new Tuple<TBaseAddress, MonDispatcherAddressInfo>(x.Item1, x.Item2)).Where(x => x.Item1.DataType.IsArray).OrderBy(x => x.Item1.StartAddress);
 
-			blocks.AddRange(arrrayAddresss.Select(info => CreateBlock(0, 0, new Dictionary<TBaseAddress, MonBlockAddressInfo>() { { info.Item1, new MonBlockAddressInfo(info.Item2.Tags.Count, info.Item2) } }, true)));
+			blocks.AddRange(arrayAddresses.Select(info => CreateBlock(0, 0, new Dictionary<TBaseAddress, MonBlockAddressInfo>() { { info.Item1, new MonBlockAddressInfo(info.Item2.Tags.Count, info.Item2) } }, true)));
 
 			return blocks.ToArray();
 		}

@@ -356,10 +356,10 @@ namespace Briretec.Mos.Core.Devices.Runtime.Obtainers
             var capabilities = GetObtainCapabilities(device);
             if (capabilities.HasFlag(MonObtainCapabilities.Poll))
             {
-                var pgCore = GeneratePollingGroups(cancellationToken);
+                var pollingGroups = GeneratePollingGroups(cancellationToken);
                 // Groups are generated from the current address set and sorted by key through
                 // GroupComparer.
-                _pollingGroups = new MonPredefinedSortedList<TGroupKey, TGroup>(x => x.Key, GroupComparer, pgCore);
+                _pollingGroups = new MonPredefinedSortedList<TGroupKey, TGroup>(x => x.Key, GroupComparer, pollingGroups);
 
                 _enumerator = _pollingGroups.GetEnumerator();
 
@@ -783,12 +783,12 @@ namespace Briretec.Mos.Core.Devices.Runtime.Obtainers
             }
 
             // One timestamp for all addresses, so every tag gets the same status time.
-            var placeholder = DateTime.UtcNow;
+            var timestamp = DateTime.UtcNow;
             MonTagValueChangedQueuedTask previousTagTask = null;
 
             foreach (var (address, info) in Addresses)
             {
-                var value = MonRawValueState.Fallback(address.DataType, newStatus, placeholder, error, keepLastValue);
+                var value = MonRawValueState.Fallback(address.DataType, newStatus, timestamp, error, keepLastValue);
                 var args = new MonTagValueChangedArgs(address, info.AddressHash, new[] { value }, MonSourceValuesOrder.Unspecified);
 
                 foreach (var tag in info.Tags)

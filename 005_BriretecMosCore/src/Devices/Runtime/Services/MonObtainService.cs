@@ -517,7 +517,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Services
 
         private async Task PollAsync(IMonChannelService<TDriver> channelService, CancellationToken cancellationToken)
         {
-            var overkill = false;
+            var enumeratorWasReset = false;
             var pollingMode = CyclePrototype.PollingMode;
             switch (pollingMode)
             {
@@ -664,13 +664,13 @@ namespace Briretec.Mos.Core.Devices.Runtime.Services
                         {
                             if (!_enumerator.MoveNext())
                             {
-                                if (overkill)
+                                if (enumeratorWasReset)
                                 {
                                     _pollingStage = MonPollingStage.Failed;
                                 }
                                 else
                                 {
-                                    overkill = true;
+                                    enumeratorWasReset = true;
                                     _enumerator.Reset();
                                 }
                             }

@@ -636,16 +636,16 @@ namespace Briretec.Mos.Core.Devices.Runtime.Services
         public virtual void CheckCompletedAsyncJobs(IList<MonAwaitExecutionItem> readyList)
         {
             var now = DateTime.UtcNow;
-            foreach (var limiter in readyList) 
+            foreach (var completedItem in readyList) 
             {
                 // A missing result is passed on as a null status.
                 MonRuntimeValueStatus status = null;
-                if (limiter.Result.HasValue) {
-                    status = limiter.Result.Value;
+                if (completedItem.Result.HasValue) {
+                    status = completedItem.Result.Value;
                 }
-                limiter.Origin.SetResults(status, now);
-                BlockWritingCompleted?.Invoke(this, new MonBlockWriteCompletedEventArgs(limiter.Origin));
-                limiter.Origin.InvokeCallback(Owner);
+                completedItem.Origin.SetResults(status, now);
+                BlockWritingCompleted?.Invoke(this, new MonBlockWriteCompletedEventArgs(completedItem.Origin));
+                completedItem.Origin.InvokeCallback(Owner);
             }
         }
 
