@@ -69,6 +69,6 @@ namespace Briretec.Mos.Core.CsvAction
         /// </summary>
         [Optional]
         [Name("Execution Queue Size")]
-        public int ExecutionQueueSize { get; set; } = 5;
+        public int ExecutionQueueSize { get; set; } = Scripts.MonExpression.DEFAULT_EXECUTION_QUEUE_SIZE;
     }
 }

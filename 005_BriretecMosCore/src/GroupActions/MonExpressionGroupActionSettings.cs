@@ -127,7 +127,7 @@ namespace Briretec.Mos.Core.GroupActions
         /// <summary>
         /// Default queue size is 5 when ModifyExecutionQueueSize is set without a value.
         /// </summary>
-        private int _executionQueueSize = 5;
+        private int _executionQueueSize = Scripts.MonExpression.DEFAULT_EXECUTION_QUEUE_SIZE;
 
         [Category("Advanced")]
         [DisplayName("Modify \"Execution Queue Size\"")]

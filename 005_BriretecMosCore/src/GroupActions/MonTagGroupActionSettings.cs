@@ -19,7 +19,7 @@ namespace Briretec.Mos.Core.GroupActions {
         /// Default update rate of 500 is shown until the user edits it; it is used only when
         /// ModifyUpdateRate is set.
         /// </summary>
-        private uint _updateRate = 500;
+        private uint _updateRate = MonTag.DEFAULT_UPDATE_RATE;
         private bool _modifyDevice;
         private bool _modifyUpdateRate;
         private bool _modifyAccessRights;

@@ -34,8 +34,8 @@ namespace Briretec.Mos.Core.GroupActions {
         /// Default factors of 3 and 200 fall inside the validated ranges (greater than 1, up to
         /// 100000).
         /// </summary>
-        private double _samplingDeltaFactor = 3;
-        private double _repeatLastSampleFactor = 200;
+        private double _samplingDeltaFactor = MonTimeSeries.DEFAULT_SAMPLING_DELTA_FACTOR;
+        private double _repeatLastSampleFactor = MonTimeSeries.DEFAULT_REPEAT_LAST_SAMPLE_FACTOR;
 
         /// <inheritdoc />
         [Category("Advanced")]

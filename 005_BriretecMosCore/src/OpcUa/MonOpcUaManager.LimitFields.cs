@@ -32,25 +32,25 @@ namespace Briretec.Mos.Core.OpcUa
 		/// </summary>
 		[MonAspectSettings(
 			RelatedProperties = new[] { "MaxSubscriptionCount" })]
-		private int _maxSubscriptionCount = 100;
+		private int _maxSubscriptionCount = DEFAULT_MAX_SUBSCRIPTION_COUNT;
 
 		/// <summary>Holds the maximum number of active continuation points 
 		/// per session.</summary>
 		[MonAspectSettings(
 			RelatedProperties = new[] { "MaxHistoryContinuationPoints" })]
-		private int _maxHistoryContinuationPoints = 10;
+		private int _maxHistoryContinuationPoints = DEFAULT_MAX_HISTORY_CONTINUATION_POINTS;
 
 		/// <summary>Holds the minimum interval for history request processing.
 		/// </summary>
 		[MonAspectSettings(
 			RelatedProperties = new[] { "MinHistoryProcessingInterval" })]
-		private long _minHistoryProcessingInterval = 0;
+		private long _minHistoryProcessingInterval = DEFAULT_MIN_HISTORY_PROCESSING_INTERVAL;
 
 		/// <summary>Holds the maximum time which a client can ask for 
 		/// historical data within a single request.</summary>
 		[MonAspectSettings(
 			RelatedProperties = new[] { "MaxHistoryTimeDomain" })]
-		private long _maxHistoryTimeDomain = 0;
+		private long _maxHistoryTimeDomain = DEFAULT_MAX_HISTORY_TIME_DOMAIN;
 
 		/// <summary>
 		/// One CSV row per alias rule; implements IMonCommonOpcUaAlias so imported rows can be

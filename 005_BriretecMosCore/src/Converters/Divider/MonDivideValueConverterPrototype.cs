@@ -15,7 +15,7 @@ namespace Briretec.Mos.Core.Converters.Divider
         /// Starts at 1 so that a template built without a saved "D" value leaves the input
         /// unchanged.
         /// </summary>
-        private double _divider = 1;
+        private double _divider = MonDivideValueConverter.DEFAULT_DIVIDER;
 
         internal MonDivideValueConverterPrototype([NotNull] MonDivideValueConverter original, MonPrototypeSettings settings)
             : base(original, settings)

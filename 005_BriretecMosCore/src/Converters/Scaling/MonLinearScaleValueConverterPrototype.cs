@@ -15,11 +15,11 @@ namespace Briretec.Mos.Core.Converters.Scaling
 		/// Defaults give a raw range of 0..100 and a scaled range of 0..10000 when the snapshot is
 		/// built from JSON.
 		/// </summary>
-		private double _rawHight = 100.0;
+		private double _rawHight = MonLinearScaleValueConverter.DEFAULT_RAW_HIGHT;
 
 		private double _rawLow;
 
-		private double _scaledHight = 10000.0;
+		private double _scaledHight = MonLinearScaleValueConverter.DEFAULT_SCALED_HIGHT;
 
 		private double _scaledLow;
 
