@@ -175,12 +175,12 @@ namespace Briretec.Mos.Core.Devices.Runtime.Services
         public class MonReadyBusyCollectionImpl : MonReadyBusyCollection<MonReadyBusySubject>
         {
             
-            private readonly MonObtainService<TDriver, TDevice, TObtainer, TBaseAddress> _s;
+            private readonly MonObtainService<TDriver, TDevice, TObtainer, TBaseAddress> _service;
 
             public MonReadyBusyCollectionImpl(MonObtainService<TDriver, TDevice, TObtainer,
                 TBaseAddress> service)
             {
-                _s = service;
+                _service = service;
             }
 
             /// <summary>
@@ -196,7 +196,7 @@ namespace Briretec.Mos.Core.Devices.Runtime.Services
                 if (action == MonReadyBusyListAction.Added)
                 {
                  
-                    var obtainer = _s._obtainerList.FirstOrDefault(x => x.CanBeAttached(item.Subject.Address, item.Subject.UpdateRate));
+                    var obtainer = _service._obtainerList.FirstOrDefault(x => x.CanBeAttached(item.Subject.Address, item.Subject.UpdateRate));
 
                     if (obtainer != null)
                     {
@@ -204,22 +204,22 @@ namespace Briretec.Mos.Core.Devices.Runtime.Services
                     }
                     else
                     {
-                        obtainer = _s.CreateObtainer(item.Subject.UpdateRate, item.Subject.Address, _s.CyclePrototype);
-                        obtainer.Initialize(_s.CyclePrototype);
-                        _s._obtainerList.Add(obtainer);
+                        obtainer = _service.CreateObtainer(item.Subject.UpdateRate, item.Subject.Address, _service.CyclePrototype);
+                        obtainer.Initialize(_service.CyclePrototype);
+                        _service._obtainerList.Add(obtainer);
                         // Adding changes the sorted list, so the polling enumerator is rebuilt.
                         // Its position is lost and polling starts again from the front.
-                        _s._enumerator.Dispose();
-                        _s._enumerator = _s._obtainerList.GetEnumerator();
+                        _service._enumerator.Dispose();
+                        _service._enumerator = _service._obtainerList.GetEnumerator();
                         obtainer.Attach(item.Subject.Address, item.Subject.Tag);
                     }
 
-                    _s.TagCount++;
+                    _service.TagCount++;
 
                     // With the device or channel disabled, nothing will poll this tag, so it gets
                     // a fallback value with the disabled status right away instead of waiting for
                     // a read.
-                    if (!_s.CyclePrototype.Enabled || !_s.Owner.Gcs.ChannelEnabled)
+                    if (!_service.CyclePrototype.Enabled || !_service.Owner.Gcs.ChannelEnabled)
                     {
                         var address = item.Subject.Address;
                       
@@ -232,16 +232,16 @@ namespace Briretec.Mos.Core.Devices.Runtime.Services
                                 dataValue
                             }, MonSourceValuesOrder.Unspecified);
 
-                        item.Subject.Tag.UpdateState(_s.Owner, changes, null);
+                        item.Subject.Tag.UpdateState(_service.Owner, changes, null);
                         
 
                     }
                     
-                    _s.AfterAddAddressInterceptor(obtainer, item.Subject.Address, item.Subject.UpdateRate, item.Subject.Tag);
+                    _service.AfterAddAddressInterceptor(obtainer, item.Subject.Address, item.Subject.UpdateRate, item.Subject.Tag);
                     // This flags EndCycle to remove obtainers left empty. Empty obtainers are not
                     // removed here.
-                    _s._hasChanges.TurnOn();
-                    _s.TagAttached?.Invoke(this, EventArgs.Empty);
+                    _service._hasChanges.TurnOn();
+                    _service.TagAttached?.Invoke(this, EventArgs.Empty);
                 }
                 else if (action == MonReadyBusyListAction.Removed)
                 {
@@ -249,15 +249,15 @@ namespace Briretec.Mos.Core.Devices.Runtime.Services
                     // if CanBeAttached still accepts its address and rate. The info is read before
                     // Detach because Detach may drop it.
                     var obtainer =
-                        _s._obtainerList.FirstOrDefault(x => x.CanBeAttached(item.Subject.Address, item.Subject.UpdateRate));
+                        _service._obtainerList.FirstOrDefault(x => x.CanBeAttached(item.Subject.Address, item.Subject.UpdateRate));
                     if (obtainer != null)
                     {
                         obtainer.TryGetInfo(item.Subject.Address, out var obtainerInfo);
                         obtainer.Detach(item.Subject.Address, item.Subject.Tag);
-                        _s.TagCount--;
-                        _s.AfterRemoveAddressInterceptor(obtainer, obtainerInfo, item.Subject.Address, item.Subject.UpdateRate, item.Subject.Tag);
-                        _s._hasChanges.TurnOn();
-                        _s.TagDetached?.Invoke(this, EventArgs.Empty);
+                        _service.TagCount--;
+                        _service.AfterRemoveAddressInterceptor(obtainer, obtainerInfo, item.Subject.Address, item.Subject.UpdateRate, item.Subject.Tag);
+                        _service._hasChanges.TurnOn();
+                        _service.TagDetached?.Invoke(this, EventArgs.Empty);
                     }
                 }
                 else
