@@ -116,8 +116,8 @@ namespace Briretec.Mos.Core.CsvAction
                 ShouldQuote = new ShouldQuote(a => true)
             };
 
-            using (StringWriter sr = new StringWriter(sb))
-            using (CsvWriter csv = new CsvWriter(sr, config))
+            using (StringWriter writer = new StringWriter(sb))
+            using (CsvWriter csv = new CsvWriter(writer, config))
             {
                 csv.WriteRecords(tags);
             }
