@@ -6,13 +6,13 @@ namespace Briretec.Mos.Core.Security
     {
         public sealed override void Update(MonTransactionDescriptor srcDescriptor)
         {
-            var dscr = (MonPropertyCallerInfo) srcDescriptor.CallerInfo;
+            var callerInfo = (MonPropertyCallerInfo) srcDescriptor.CallerInfo;
 
             // A bundle is replaced by a public copy built from its certificate, so no private key
             // is stored. Other values pass through unchanged.
-            if (dscr.NewValue is MonX509Bundle bundle)
+            if (callerInfo.NewValue is MonX509Bundle bundle)
             {
-                dscr.NewValue = MonX509Bundle.CreatePublic(bundle.Certificate);
+                callerInfo.NewValue = MonX509Bundle.CreatePublic(bundle.Certificate);
             }
         }
     }
