@@ -22,7 +22,7 @@ namespace Briretec.Mos.Stores.Common
         public override IMonTimeSeriesDbStoreAddressPrototype ThrowOrParseBase(
             MonTimeSeries timeSeries, string input, MonPrototypeSettings settings)
         {
-            return (IMonTimeSeriesDbStoreAddressPrototype)ThrowOrParse(
+            return ThrowOrParse(
                 timeSeries, input, settings);
         }
 

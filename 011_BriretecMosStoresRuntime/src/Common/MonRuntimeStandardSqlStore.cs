@@ -47,19 +47,19 @@ namespace Briretec.Mos.Stores.Runtime.Common
                     MonLambdaUtils.GetPropertyInfo(creator, holder => holder.TablePrefix));
             _autoTableCreation =
                 MonMosUtils.CreateDesignPropertyProjection(this,
-                    MonLambdaUtils.GetPropertyInfo(creator, holder => (object) holder.AutoTableCreation));
+                    MonLambdaUtils.GetPropertyInfo(creator, holder => holder.AutoTableCreation));
             _connectionTimeout =
                 MonMosUtils.CreateDesignPropertyProjection(this,
-                    MonLambdaUtils.GetPropertyInfo(creator, holder => (object) holder.ConnectionTimeout));
+                    MonLambdaUtils.GetPropertyInfo(creator, holder => holder.ConnectionTimeout));
             _schema =
                 MonMosUtils.CreateDesignPropertyProjection(this,
                     MonLambdaUtils.GetPropertyInfo(creator, holder => holder.Schema));
             _autoIndexCreation =
                 MonMosUtils.CreateDesignPropertyProjection(this,
-                    MonLambdaUtils.GetPropertyInfo(creator, holder => (object) holder.AutoIndexCreation));
+                    MonLambdaUtils.GetPropertyInfo(creator, holder => holder.AutoIndexCreation));
             _autoSchemaCreation =
                 MonMosUtils.CreateDesignPropertyProjection(this,
-                    MonLambdaUtils.GetPropertyInfo(creator, holder => (object) holder.AutoSchemaCreation));
+                    MonLambdaUtils.GetPropertyInfo(creator, holder => holder.AutoSchemaCreation));
             _additionalConnectionStringParameters =
                 MonMosUtils.CreateDesignPropertyProjection(this,
                     MonLambdaUtils.GetPropertyInfo(creator, holder => holder.AdditionalConnectionStringParameters));

@@ -116,7 +116,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors
             var command = CreateCommandCore(connection, commandText);
             // Integer division truncates to whole seconds: 1500 ms becomes 1 s and 999 ms becomes
             // 0. A CommandTimeout of 0 in ADO.NET means no limit.
-            command.CommandTimeout = (int) (timeoutMillis / 1000);
+            command.CommandTimeout = timeoutMillis / 1000;
             return command;
         }
     }

@@ -70,8 +70,8 @@ namespace Briretec.Mos.Stores.Runtime.MsSql
 
       // Timeouts are given in milliseconds and truncated to whole seconds; for example, 2500
       // becomes 2. Values under 1000 become 0, which SqlClient treats as no time limit.
-      cs.ConnectTimeout = (int) (mssql.ConnectionTimeout / 1000);
-      cs.CommandTimeout = (int) (mssql.RequestTimeout / 1000);
+      cs.ConnectTimeout = mssql.ConnectionTimeout / 1000;
+      cs.CommandTimeout = mssql.RequestTimeout / 1000;
 
       cs.ApplicationName = applicationName;
 

@@ -23,7 +23,7 @@ namespace Briretec.Mos.Stores.Runtime.Oracle
             sb.Password = oracle.Password;
             // The configured timeout is in milliseconds, while Oracle expects seconds; integer
             // division truncates, so 2500 gives 2 and anything under 1000 gives 0.
-            sb.ConnectionTimeout = (int)(oracle.ConnectionTimeout / 1000);
+            sb.ConnectionTimeout = oracle.ConnectionTimeout / 1000;
 
             if (!string.IsNullOrWhiteSpace(oracle.AdditionalConnectionStringParameters))
             {

@@ -77,8 +77,8 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
                 .WithComparision(x => (int)x.Type)
                 .WithComparision((first, second) =>
                 {
-                    var a = (object)first.Value;
-                    var b = (object)second.Value;
+                    var a = first.Value;
+                    var b = second.Value;
 
                     // The default comparison decides first; IComparable is consulted only when it
                     // reports a tie.

@@ -69,7 +69,7 @@ namespace Briretec.Mos.Stores.Runtime.Common.History
 
 			// The status tells the client whether bounds cannot be read at all or simply were not
 			// found.
-			var badCode = (uint)(caps.CanReadBounds ? StatusCodes.BadBoundNotFound : StatusCodes.BadBoundNotSupported);
+			var badCode = caps.CanReadBounds ? StatusCodes.BadBoundNotFound : StatusCodes.BadBoundNotSupported;
 
 			DataValue resultLeft;
 			// No left bound is added when the first raw value already sits exactly at the left

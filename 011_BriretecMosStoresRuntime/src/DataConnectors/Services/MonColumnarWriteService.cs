@@ -49,11 +49,11 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
       var fields = template.Where(x => x.IsField).ToArray();
 
       // Create captured value set
-      var timeZone = ((IMonServiceAccessObject)this.Owner).GetService<IMonTimeZoneService>().TimeZone;
+      var timeZone = this.Owner.GetService<IMonTimeZoneService>().TimeZone;
       var captured = MonTemplateGroupCollection.Create(groups, counted, capabilities, x => x.Item1, x => x.Item2);
 
       // Join query
-      var service = ((IMonServiceAccessObject)this.Owner).GetService<IMonRequesterQueryService>();
+      var service = this.Owner.GetService<IMonRequesterQueryService>();
       var syntax = this.Owner.Gcs.ChannelPrototype<IMonAbstractConnectorChannelPrototype>().GetSyntaxOptions();
       var device = this.CyclePrototype;
       var sqlDevice = device as IMonSqlRequesterPrototype;

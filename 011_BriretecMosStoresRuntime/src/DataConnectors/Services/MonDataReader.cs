@@ -380,7 +380,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
 			// 比較結果のキャッシュ・反復処理最適化
 			var result = _resultCache[index];
 			// The address must implement IMonCommonColumnarAddress or the cast throws.
-			result.IsMatch ??= EqualColumns(((IMonCommonColumnarAddress)address).ColumnSet, this);
+			result.IsMatch ??= EqualColumns(address.ColumnSet, this);
 			return result.IsMatch.Value;
 		}
 	}

@@ -109,7 +109,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
             // rely on the same indices.
             _resultCache = new MonColumnSetCheckResult[source.Count()];
             foreach (var (index, (address, _)) in MoreEnumerable.Index(source))
-                _resultCache[index] = new MonColumnSetCheckResult(((IMonCommonColumnarAddress)address).ColumnSet);
+                _resultCache[index] = new MonColumnSetCheckResult(address.ColumnSet);
         }
 
         public override void Dispose()
@@ -162,7 +162,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                 {
                     // Row holds cell values in column order, so the Index taken from the table
                     // columns addresses the cell directly.
-                    var v = ((List<object>)_currentRecord.Row)[c.Index];
+                    var v = _currentRecord.Row[c.Index];
 
                     // A null cell is a successful read with no value, unlike a missing column,
                     // which returns false.
@@ -195,7 +195,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
             {
                 if (_columns.TryGetValue(columnName, out var c))
                 {
-                    var v = ((List<object>)_currentRecord.Row)[c.Index];
+                    var v = _currentRecord.Row[c.Index];
 
                     if (v == null)
                     {
@@ -226,7 +226,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
             {
                 try
                 {
-                    var v = ((List<object>)_currentRecord.Row)[c.Index];
+                    var v = _currentRecord.Row[c.Index];
 
                     if (v == null)
                     {
@@ -256,7 +256,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                 // Parse or throw behaviour is left to ThrowOrParseStatus; any exception it raises
                 // is turned into false by the catch below.
                 if (_columns.TryGetValue(path, out var c))
-                    return ThrowOrParseStatus(((List<object>)_currentRecord.Row)[c.Index], out result);
+                    return ThrowOrParseStatus(_currentRecord.Row[c.Index], out result);
             }
             catch
             {

@@ -175,7 +175,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services {
 			var columns = new MonTemplateColumnCollection(Prototype.TimestampName, Prototype.StatusName, availableAddresses, usage);
 			var keys = columns.Where(x => x.IsKey).ToArray();
 			var fields = columns.Where(x => x.IsField).ToArray();
-			var groupsTemplate = MonTemplateGroupCollection.Create(options, usage, availableAddresses, x => x.key, x => x.prototypes.Select(y => (y, (object)y.DataType.GetDefaultValue())));
+			var groupsTemplate = MonTemplateGroupCollection.Create(options, usage, availableAddresses, x => x.key, x => x.prototypes.Select(y => (y, y.DataType.GetDefaultValue())));
 
 			var schemas = _owner.GetService<IMonTimeZoneService>();
 			var syntax = _owner.Gcs.ChannelPrototype<IMonAbstractConnectorChannelPrototype>().GetSyntaxOptions();

@@ -142,7 +142,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                 this._sortedFieldColumns = this._columnCollection.Where(x => x.IsField).ToArray();
                 // Each field starts with the default value of its data type, used when building
                 // the template before any row is read.
-                this._sortedDataGroups = MonTemplateGroupCollection.Create(g, colCount, ccc, x => x.Item1, x => x.Item2.Select(y => (y, (object) y.DataType.GetDefaultValue())));
+                this._sortedDataGroups = MonTemplateGroupCollection.Create(g, colCount, ccc, x => x.Item1, x => x.Item2.Select(y => (y, y.DataType.GetDefaultValue())));
             }
 
             var owner = @params.Device;

@@ -158,7 +158,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                 throw new ArgumentNullException(nameof(entry));
             }
 
-            MonRuntimeOptions options = ((IMonRuntimeObject)Owner).RuntimeContext.Options;
+            MonRuntimeOptions options = Owner.RuntimeContext.Options;
 
             MonTemplateContext context = MonTemplateContext.GetContextPool(options).Get();
 

@@ -36,7 +36,7 @@ namespace Briretec.Mos.Stores.Runtime.Oracle.History
 			var command = new OracleCommand(sql.ToString(), (OracleConnection) connection);
 			// The timeout arrives in milliseconds and Oracle takes whole seconds, so 2500 ms
 			// becomes 2 s and anything under 1000 ms becomes 0.
-			command.CommandTimeout = (int) (_requestTimeout / 1000);
+			command.CommandTimeout = _requestTimeout / 1000;
 			if (@params.StartTime != null)
 			{
 				command.Parameters.Add("startTime", OracleDbType.TimeStamp);
