@@ -36,8 +36,8 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors
 
             // This is null when the prototype is not a REST requester, and the reader receives
             // that null.
-            var casting = prototype as IMonRestRequesterPrototype;
-            return new MonRestDataReader<THandle>(channel, casting, source, keyNames, http);
+            var restRequester = prototype as IMonRestRequesterPrototype;
+            return new MonRestDataReader<THandle>(channel, restRequester, source, keyNames, http);
         }
 
         public override Task WriteDataAsync(

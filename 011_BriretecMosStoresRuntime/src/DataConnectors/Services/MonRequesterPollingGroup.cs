@@ -121,7 +121,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
             var timeZoneService = this.Owner.GetService<IMonTimeZoneService>();
             var addressVs = new MonAddressValueSetKeyedCollection<TAddress>();
 
-            var ccc = MonConnectorCapabilities.Find(@params.Device.ConnectorType);
+            var capabilities = MonConnectorCapabilities.Find(@params.Device.ConnectorType);
 
             // The column layout and sorted groups are rebuilt only after attach, detach or
             // initialization cleared _columnCollection; otherwise the cached layout from the
@@ -137,12 +137,12 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                     .ToArray();
                 var colCount = MonTemplateColumnCollection.CountColumns(g);
 
-                this._columnCollection = new MonTemplateColumnCollection(@params.Device.TimestampName, @params.Device.StatusName, ccc, colCount);
+                this._columnCollection = new MonTemplateColumnCollection(@params.Device.TimestampName, @params.Device.StatusName, capabilities, colCount);
                 this._sortedKeyColumns = this._columnCollection.Where(x => x.IsKey).ToArray();
                 this._sortedFieldColumns = this._columnCollection.Where(x => x.IsField).ToArray();
                 // Each field starts with the default value of its data type, used when building
                 // the template before any row is read.
-                this._sortedDataGroups = MonTemplateGroupCollection.Create(g, colCount, ccc, x => x.Item1, x => x.Item2.Select(y => (y, y.DataType.GetDefaultValue())));
+                this._sortedDataGroups = MonTemplateGroupCollection.Create(g, colCount, capabilities, x => x.Item1, x => x.Item2.Select(y => (y, y.DataType.GetDefaultValue())));
             }
 
             var owner = @params.Device;
@@ -174,7 +174,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
             {
                 var cp = (IMonRestChannelPrototype)channelPrototype;
                 var s = MonUriUtils.BuildUri(cp.Host, cp.Port, cp.UseSsl, null, null);
-                var th = this.Owner.GetService<MonRestRequestParameterService>();
+                var requestParameters = this.Owner.GetService<MonRestRequestParameterService>();
                 queryOptions = new MonRestRequestOptions("da-read",
                     this._columnCollection,
                     this._sortedKeyColumns,
@@ -184,7 +184,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                     so, 
                     owner.TimestampOptions, s, 
                     httpRequester.Endpoint, 
-                    httpRequester.HttpMethod, th.Headers, th.QueryParams);
+                    httpRequester.HttpMethod, requestParameters.Headers, requestParameters.QueryParams);
             }
             else
             {

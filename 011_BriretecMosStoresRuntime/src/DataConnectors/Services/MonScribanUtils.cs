@@ -33,9 +33,9 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
       if (ident == null) throw new ArgumentNullException(nameof(ident));
       if (context == null) throw new ArgumentNullException(nameof(context));
 
-      var svr = context.GetScriban().GetDsos().GetVariableSpace();
+      var variableSpace = context.GetScriban().GetDsos().GetVariableSpace();
 
-      if (svr == null)
+      if (variableSpace == null)
       {
         // The variable space is not yet available, which is reported as a Bad-status obtainer
         // error.
@@ -43,7 +43,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
       }
 
       // An unknown identifier gives null rather than throwing.
-      return svr.TryGetVariable(ident, out var vi) ? vi : null;
+      return variableSpace.TryGetVariable(ident, out var vi) ? vi : null;
     }
 
     public static object GetVariable(MonTemplateContext context, string ident)
