@@ -289,8 +289,8 @@ namespace Briretec.Mos.Stores.Runtime.Mongo {
         // do not collide.
         switch (store.FrozenAddress)
         {
-          case MonMongoStoreCustomAddressPrototype custompAddress:
-            documentId = custompAddress.Key;
+          case MonMongoStoreCustomAddressPrototype customAddress:
+            documentId = customAddress.Key;
             break;
           case MonMongoStoreHashAddressPrototype _:
             documentId = proto.UseServerUidInHashAddresses ? MonMosUtils.GetUniqueObjectKey(Context.GetServerUid(), store.TimeSeries.Stamp) : store.TimeSeries.Stamp.ToBase64();

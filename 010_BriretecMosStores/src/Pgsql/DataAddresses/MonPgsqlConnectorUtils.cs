@@ -115,7 +115,7 @@ namespace Briretec.Mos.Stores.Pgsql.DataAddresses
                 return new StringBuilder(ANY_WHERE);
             }
 
-            StringBuilder keysFilterBuidler = new StringBuilder();
+            StringBuilder keysFilterBuilder = new StringBuilder();
             bool bFirst = true;
             foreach (MonPgsqlConnectorTagAddressKey k in keys)
             {
@@ -125,17 +125,17 @@ namespace Briretec.Mos.Stores.Pgsql.DataAddresses
 
                 if (bFirst)
                 {
-                    keysFilterBuidler.Append(keyFormat);
+                    keysFilterBuilder.Append(keyFormat);
                 }
                 else
                 {
-                    keysFilterBuidler.Append(WHERE_OR + keyFormat);
+                    keysFilterBuilder.Append(WHERE_OR + keyFormat);
                 }
 
                 bFirst = false;
             }
 
-            return new StringBuilder(string.Format(WHERE_FORMAT, keysFilterBuidler));
+            return new StringBuilder(string.Format(WHERE_FORMAT, keysFilterBuilder));
         }
 
         private static List<string> GetTuplesAsStringList(MonPgsqlConnectorTagAddressKey k)

@@ -35,19 +35,19 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
         public static readonly MonRequesterAggregate Seed = new(0);
         
         private readonly IEnumerable<(MonColumnSet keySet, 
-            IEnumerable<(IMonColumnarAddressPrototype address, object source)> addresseDescriptors)> _groups;
+            IEnumerable<(IMonColumnarAddressPrototype address, object source)> addressDescriptors)> _groups;
 
         private MonRequesterAggregate(int count) : base(count)
         {
             _groups =
                 Array.Empty<(MonColumnSet keySet, 
-                    IEnumerable<(IMonColumnarAddressPrototype address, object source)> addresseDescriptors)>();
+                    IEnumerable<(IMonColumnarAddressPrototype address, object source)> addressDescriptors)>();
         }
         
         private MonRequesterAggregate(
             int count,
             IEnumerable<(MonColumnSet keySet, 
-                IEnumerable<(IMonColumnarAddressPrototype address, object source)> addresseDescriptors)> groups)
+                IEnumerable<(IMonColumnarAddressPrototype address, object source)> addressDescriptors)> groups)
             : base(count)
         {
             _groups = groups ?? throw new ArgumentNullException(nameof(groups));
@@ -83,7 +83,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
         }
 
         public IEnumerable<(MonColumnSet keySet, 
-            IEnumerable<(IMonColumnarAddressPrototype address, object source)> addresseDescriptors)> Groups =>
+            IEnumerable<(IMonColumnarAddressPrototype address, object source)> addressDescriptors)> Groups =>
             _groups;
     }
 }

@@ -62,10 +62,10 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
 
                 foreach (var current in channelService.Headers)
                 {
-                    var (key, (index, text, isConten)) = (current.Key, current.Value);
+                    var (key, (index, text, isContent)) = (current.Key, current.Value);
 
                     // Zone 0 goes to channel headers so they sort before the requester's own.
-                    headers[key] = (0, index, text, isConten);
+                    headers[key] = (0, index, text, isContent);
                 }
 
                 foreach ((Int32 index, var current) in MoreEnumerable.Index(CyclePrototype.GetHttpHeaders()))
