@@ -73,8 +73,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         {
             get
             {
-                var result = this._prefix;
-                return result;
+                return this._prefix;
             }
 
             set
@@ -95,8 +94,7 @@ namespace Briretec.Mos.Stores.DataConnectors
         {
             get
             {
-                var result = this._uri;
-                return result;
+                return this._uri;
             }
 
             set

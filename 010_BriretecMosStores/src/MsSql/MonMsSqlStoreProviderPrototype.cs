@@ -50,8 +50,7 @@ namespace Briretec.Mos.Stores.MsSql
         /// </summary>
         protected override MonMsSqlStoreProvider CreateObject(MonStoreManager owner, MonTextId newId, MonInstanceOptions options)
         {
-            var obj = owner.CreateStoreProviderInternal<MonMsSqlStoreProvider>(newId, options);
-            return obj;
+            return owner.CreateStoreProviderInternal<MonMsSqlStoreProvider>(newId, options);
         }
 
         protected override void Fill(MonMsSqlStoreProvider newObject)

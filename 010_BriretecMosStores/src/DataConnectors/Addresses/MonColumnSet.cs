@@ -253,8 +253,7 @@ namespace Briretec.Mos.Stores.DataConnectors.Addresses
                 .ToArray();
 
             // Duplicate names in the text throw here.
-            var r = new MonColumnSet(columns);
-            return r;
+            return new MonColumnSet(columns);
         }
 
         public MonColumnSet Resort()

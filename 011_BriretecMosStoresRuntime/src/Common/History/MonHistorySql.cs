@@ -93,8 +93,7 @@ namespace Briretec.Mos.Stores.Runtime.Common.History
 					// When the read can be continued, one extra row is fetched. Trimming removes
 					// it and uses its timestamp as the continuation point; for example, a limit of
 					// 100 queries 101 rows.
-					var result = Options.CanBeContinued ? (Options.LimitPerNode.Value + 1) : Options.LimitPerNode.Value;
-					return result;
+					return Options.CanBeContinued ? (Options.LimitPerNode.Value + 1) : Options.LimitPerNode.Value;
 				}
 
 				return null;

@@ -249,9 +249,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                         ColumnarQueryUpdated?.Invoke(this, args);
                     }
 
-                    var prms2 = entry.GetOutputParameters();
-
-                    return (textBuilder, prms2);
+                    return (textBuilder, entry.GetOutputParameters());
                 }
                 
                 // Stages are compared by reference, so a new MonStageInfo with the same label
@@ -266,9 +264,7 @@ namespace Briretec.Mos.Stores.Runtime.DataConnectors.Services
                     val.Query = RenderText(_lastTemplate, val.Entry);
                 }
 
-                var prms = val.Entry.GetOutputParameters();
-
-                return (val.Query, prms);
+                return (val.Query, val.Entry.GetOutputParameters());
             }
         }
 

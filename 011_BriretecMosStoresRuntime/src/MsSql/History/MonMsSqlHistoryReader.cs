@@ -33,8 +33,7 @@ namespace Briretec.Mos.Stores.Runtime.MsSql.History
             // The provider is cast to the common MS SQL provider type, so a prototype of any other
             // kind fails here with an invalid cast.
             var connectionString = MonMsSqlUtils.GetConnectionString((IMonCommonMsSqlStoreProvider)proto, applicationName, out SqlCredential credential);
-            var connection = MonMsSqlUtils.CreateConnection(connectionString, credential);
-            return connection;
+            return MonMsSqlUtils.CreateConnection(connectionString, credential);
         }
 
         protected override DbCommand CreateCommandWithParameters(DbConnection connection, MonReadHistoryParameters @params, MonHistorySql query, StringBuilder sql)

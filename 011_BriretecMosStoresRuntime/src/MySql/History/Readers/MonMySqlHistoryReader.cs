@@ -59,9 +59,8 @@ namespace Briretec.Mos.Stores.Runtime.MySql.History.Readers
             // as s_id_42.
             foreach (var (_, seriesId) in this.SeriesIds)
             {
-                var sId = seriesId;
-                var parameterName = $"s_id_{sId}";
-                cmd.Parameters.AddWithValue(parameterName, sId);
+                var parameterName = $"s_id_{seriesId}";
+                cmd.Parameters.AddWithValue(parameterName, seriesId);
             }
 
             return cmd;
