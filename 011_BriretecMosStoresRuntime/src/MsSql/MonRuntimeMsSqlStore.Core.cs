@@ -108,7 +108,7 @@ namespace Briretec.Mos.Stores.Runtime.MsSql
                     // Only severity 16 with an "already exists" number is swallowed, which makes
                     // the step idempotent; the DatabaseCreated event is raised only when the
                     // create really ran.
-                    if (ex.Class != 16 || (ex.Number != 1801 && ex.Number != 2714)/* already exists */)
+                    if (ex.Class != 16 || (ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_DATABASE && ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_OBJECT)/* already exists */)
                         throw;
                 }
             }
@@ -138,7 +138,7 @@ namespace Briretec.Mos.Stores.Runtime.MsSql
                 {
                     // Same idempotent pattern as the database: only an existing schema is
                     // tolerated, and SchemaCreated is raised only on a real create.
-                    if (ex.Class != 16 || (ex.Number != 2760 && ex.Number != 2714)/* already exists */)
+                    if (ex.Class != 16 || (ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_SCHEMA && ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_OBJECT)/* already exists */)
                         throw;
                 }
             }
@@ -182,7 +182,7 @@ CONSTRAINT PK_{prototype.TablePrefix}{"_metadata"}_{"tag_set_id"} PRIMARY KEY CL
                     {
                         // An existing metadata table is tolerated; any other error aborts before
                         // the data table is attempted.
-                        if (ex.Class != 16 || (ex.Number != 2714)/* already exists */)
+                        if (ex.Class != 16 || (ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_OBJECT)/* already exists */)
                             throw;
                     }
                 }
@@ -208,7 +208,7 @@ CONSTRAINT PK_{prototype.TablePrefix}{"_metadata"}_{"tag_set_id"} PRIMARY KEY CL
                     }
                     catch (SqlException ex)
                     {
-                        if (ex.Class != 16 || (ex.Number != 2714)/* already exists */)
+                        if (ex.Class != 16 || (ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_OBJECT)/* already exists */)
                             throw;
                     }
                 }
@@ -240,7 +240,7 @@ CONSTRAINT PK_{prototype.TablePrefix}{"_metadata"}_{"tag_set_id"} PRIMARY KEY CL
                     {
                         // Numbers 1913 and 2714 both mean the index already exists, so running
                         // this again makes no changes.
-                        if (ex.Class != 16 || (ex.Number != 1913 && ex.Number != 2714)/* already exists */)
+                        if (ex.Class != 16 || (ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_INDEX && ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_OBJECT)/* already exists */)
                             throw;
                     }
                 }
@@ -264,7 +264,7 @@ CONSTRAINT PK_{prototype.TablePrefix}{"_metadata"}_{"tag_set_id"} PRIMARY KEY CL
                     }
                     catch (SqlException ex)
                     {
-                        if (ex.Class != 16 || (ex.Number != 1913 && ex.Number != 2714)/* already exists */)
+                        if (ex.Class != 16 || (ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_INDEX && ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_OBJECT)/* already exists */)
                             throw;
                     }
                 }
@@ -286,7 +286,7 @@ CONSTRAINT PK_{prototype.TablePrefix}{"_metadata"}_{"tag_set_id"} PRIMARY KEY CL
                     }
                     catch (SqlException ex)
                     {
-                        if (ex.Class != 16 || (ex.Number != 1913 && ex.Number != 2714)/* already exists */)
+                        if (ex.Class != 16 || (ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_INDEX && ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_OBJECT)/* already exists */)
                             throw;
                     }
                 }
@@ -308,7 +308,7 @@ CONSTRAINT PK_{prototype.TablePrefix}{"_metadata"}_{"tag_set_id"} PRIMARY KEY CL
                     }
                     catch (SqlException ex)
                     {
-                        if (ex.Class != 16 || (ex.Number != 1913 && ex.Number != 2714)/* already exists */)
+                        if (ex.Class != 16 || (ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_INDEX && ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_OBJECT)/* already exists */)
                             throw;
                     }
                 }
@@ -334,7 +334,7 @@ CONSTRAINT PK_{prototype.TablePrefix}{"_metadata"}_{"tag_set_id"} PRIMARY KEY CL
                     }
                     catch (SqlException ex)
                     {
-                        if (ex.Class != 16 || (ex.Number != 1913 && ex.Number != 2714)/* already exists */)
+                        if (ex.Class != 16 || (ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_INDEX && ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_OBJECT)/* already exists */)
                             throw;
                     }
                 }
@@ -357,7 +357,7 @@ CONSTRAINT PK_{prototype.TablePrefix}{"_metadata"}_{"tag_set_id"} PRIMARY KEY CL
                     }
                     catch (SqlException ex)
                     {
-                        if (ex.Class != 16 || (ex.Number != 1913 && ex.Number != 2714)/* already exists */)
+                        if (ex.Class != 16 || (ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_INDEX && ex.Number != MonMsSqlUtils.ERROR_CODE_DUPLICATE_OBJECT)/* already exists */)
                             throw;
                     }
                 }

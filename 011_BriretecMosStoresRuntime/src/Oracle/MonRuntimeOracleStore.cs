@@ -190,7 +190,7 @@ namespace Briretec.Mos.Stores.Runtime.Oracle
                     // Setup is meant to be rerunnable: an object that already exists is treated as
                     // success, and only other errors propagate. TableCreated is raised only when
                     // the table was actually created.
-                    if (e.Number != 955)             // If it's not 'name is already used by an existing object', throw
+                    if (e.Number != MonOracleUtils.ERROR_NAME_ALREADY_EXIST)             // If it's not 'name is already used by an existing object', throw
                     {
                         throw;
                     }
@@ -208,7 +208,7 @@ namespace Briretec.Mos.Stores.Runtime.Oracle
                 }
                 catch (OracleException e)
                 {
-                    if (e.Number != 955)             // If it's not 'name is already used by an existing object', throw
+                    if (e.Number != MonOracleUtils.ERROR_NAME_ALREADY_EXIST)             // If it's not 'name is already used by an existing object', throw
                     {
                         throw;
                     }
@@ -250,7 +250,7 @@ namespace Briretec.Mos.Stores.Runtime.Oracle
                 {
                     // 4081 is accepted as well as 955 so that running setup again against an
                     // existing trigger does not fail.
-                    if (e.Number != 955 && e.Number != 4081)       // If it's not 'name is already used by an existing object' neither 'trigger already exists', throw
+                    if (e.Number != MonOracleUtils.ERROR_NAME_ALREADY_EXIST && e.Number != MonOracleUtils.ERROR_TRIGGER_ALREADY_EXIST)       // If it's not 'name is already used by an existing object' neither 'trigger already exists', throw
                     {
                         throw;
                     }
@@ -283,7 +283,7 @@ namespace Briretec.Mos.Stores.Runtime.Oracle
                 }
                 catch (OracleException e)
                 {
-                    if (e.Number != 955 && e.Number != 4081)       // If it's not 'name is already used by an existing object' neither 'trigger already exists', throw
+                    if (e.Number != MonOracleUtils.ERROR_NAME_ALREADY_EXIST && e.Number != MonOracleUtils.ERROR_TRIGGER_ALREADY_EXIST)       // If it's not 'name is already used by an existing object' neither 'trigger already exists', throw
                     {
                         throw;
                     }
@@ -316,7 +316,7 @@ namespace Briretec.Mos.Stores.Runtime.Oracle
                 }
                 catch (OracleException e)
                 {
-                    if (e.Number != 955)              // If it's not 'name is already used by an existing object', throw
+                    if (e.Number != MonOracleUtils.ERROR_NAME_ALREADY_EXIST)              // If it's not 'name is already used by an existing object', throw
                     {
                         throw;
                     }
@@ -340,7 +340,7 @@ namespace Briretec.Mos.Stores.Runtime.Oracle
                 }
                 catch (OracleException e)
                 {
-                    if (e.Number != 955)              // If it's not 'name is already used by an existing object', throw
+                    if (e.Number != MonOracleUtils.ERROR_NAME_ALREADY_EXIST)              // If it's not 'name is already used by an existing object', throw
                     {
                         throw;
                     }
@@ -368,7 +368,7 @@ namespace Briretec.Mos.Stores.Runtime.Oracle
                 }
                 catch (OracleException e)
                 {
-                    if (e.Number != 955)              // If it's not 'name is already used by an existing object', throw
+                    if (e.Number != MonOracleUtils.ERROR_NAME_ALREADY_EXIST)              // If it's not 'name is already used by an existing object', throw
                     {
                         throw;
                     }
