@@ -573,7 +573,7 @@ namespace Briretec.Mos.Server
             lock (SyncRoot)
             {
                 // in case of any errors, we are trying to recover from the backup of configuration file
-                var backupFileName = string.Join('.', "mosdata.dat", 
+                var backupFileName = string.Join('.', MonSQLiteMiddleware.DatabaseFileName, 
                     Path.GetRandomFileName(), "bak");
                 var dataFolder = Path.Combine(_baseDirectory, DATA_FOLDER_NAME);
                 var backupFilePath = Path.Combine(dataFolder, backupFileName);
@@ -677,7 +677,7 @@ namespace Briretec.Mos.Server
                         {
                             // Copying the backup back over "mosdata.dat" restores the previous
                             // configuration.
-                            _sqliteMiddleware.CreateDataBackup(backupFileName, "mosdata.dat");
+                            _sqliteMiddleware.CreateDataBackup(backupFileName, MonSQLiteMiddleware.DatabaseFileName);
                         }
                     }
                     catch (Exception e2)
@@ -904,7 +904,7 @@ namespace Briretec.Mos.Server
                 out var privateKey,
                 "SHA256WithRSA", 2048, 40);
 
-            var pfx = MonCertificateUtils.ConvertToPfx(privateKey, cert, string.Empty);
+            var pfx = MonCertificateUtils.ConvertToPfx(privateKey, cert, MonServerUtils.DEFAULT_OWN_CERTIFICATE_PASSWORD);
 
             if (!Directory.Exists(MonServerUtils.OwnPkiFolderPath))
             {
@@ -913,7 +913,7 @@ namespace Briretec.Mos.Server
 
             // The PFX is written with an empty password, matching the empty password
             // TryLoadOwnCertificate uses to load it.
-            var data = pfx.Export(X509ContentType.Pfx, "");
+            var data = pfx.Export(X509ContentType.Pfx, MonServerUtils.DEFAULT_OWN_CERTIFICATE_PASSWORD);
             File.WriteAllBytes(MonServerUtils.OwnPfxFileName, data);
             
             MonCertificateUtils.SaveAsDer(MonServerUtils.OwnDerFileName, cert);
@@ -948,10 +948,10 @@ namespace Briretec.Mos.Server
         private void StartCore(MonProgressReporter reporter)
         {
             var changeLogPath = Path.Combine(_baseDirectory, 
-                DATA_FOLDER_NAME, "changelog.json");
+                DATA_FOLDER_NAME, MonChangelog.FILE_NAME);
             
             var oldDataFilePath = Path.Combine(_baseDirectory, 
-                DATA_FOLDER_NAME, "data.json");
+                DATA_FOLDER_NAME, MonDataMigrator.LEGACY_FILE_NAME);
             
             _sqliteMiddleware = new MonSQLiteMiddleware(_baseDirectory, _startupOptions.SqliteOptions);
 
@@ -980,7 +980,7 @@ namespace Briretec.Mos.Server
                     Directory.CreateDirectory(backupFolder);
                 }
 
-                var backupFileName = string.Format("{0}.migration.{1}.bak", "data.json", Path.GetRandomFileName());
+                var backupFileName = string.Format("{0}.migration.{1}.bak", MonDataMigrator.LEGACY_FILE_NAME, Path.GetRandomFileName());
                 var backupFilePath = Path.Combine(backupFolder, backupFileName);
                 
                 File.Move(oldDataFilePath, backupFilePath);
@@ -1065,7 +1065,7 @@ namespace Briretec.Mos.Server
                         {
                             throw new ArgumentException(string.Format(Resources.Error_MonServer_DirectoryDoesNotExist, baseDirectory));
                         }
-                        var configPath = Path.Combine(baseDirectory, "server.ini");
+                        var configPath = Path.Combine(baseDirectory, MonIniFile.FILE_NAME);
                         if (!File.Exists(configPath))
                         {
                             throw new InvalidOperationException(string.Format(Resources.Error_MonServer_FileDoesNotExist, configPath));
@@ -1109,7 +1109,7 @@ namespace Briretec.Mos.Server
                                 Directory.CreateDirectory(dataFolder);
                             }
                             
-                            var changelogFilePath = Path.Combine(dataFolder, "changelog.json");
+                            var changelogFilePath = Path.Combine(dataFolder, MonChangelog.FILE_NAME);
                             if (File.Exists(changelogFilePath))
                             {
                                 File.Delete(changelogFilePath);
@@ -1171,13 +1171,13 @@ namespace Briretec.Mos.Server
                         CultureInfo cultureInfo;
                         string cultureName;
 
-                        if (string.Equals(_config.ServerCulture, "Invariant", 
+                        if (string.Equals(_config.ServerCulture, MonIniFile.INVARIANT_SERVER_CULTURE, 
                                 StringComparison.OrdinalIgnoreCase))
                         {
                             cultureInfo = CultureInfo.InvariantCulture;
                             cultureName = "Invariant";
                         }
-                        else if (string.Equals(_config.ServerCulture, "Local", StringComparison.OrdinalIgnoreCase))
+                        else if (string.Equals(_config.ServerCulture, MonIniFile.LOCAL_SERVER_CULTURE, StringComparison.OrdinalIgnoreCase))
                         {
                             cultureInfo = _localCulture;
                             cultureName = $"Local ({_localCulture.Name})";
@@ -1345,7 +1345,7 @@ namespace Briretec.Mos.Server
 
             try
             {
-                certificate = new X509Certificate2(MonServerUtils.OwnPfxFileName, "", 
+                certificate = new X509Certificate2(MonServerUtils.OwnPfxFileName, MonServerUtils.DEFAULT_OWN_CERTIFICATE_PASSWORD, 
                     X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
 
                 if (!certificate.HasPrivateKey)
@@ -1382,7 +1382,7 @@ namespace Briretec.Mos.Server
                     try
                     {
                         var changeLogPath = Path.Combine(_baseDirectory, DATA_FOLDER_NAME, 
-                            "changelog.json");
+                            MonChangelog.FILE_NAME);
                         Changelog.Save(changeLogPath);
                     }
                     catch (Exception e)

@@ -819,7 +819,7 @@ namespace Briretec.Mos.Server.Data
 
         private void UpdateToVersion1dot13Revision131(JObject root, int actualRevision)
         {
-            if (actualRevision >= 131)
+            if (actualRevision >= REVISION_131)
             {
                 return;
             }

@@ -144,7 +144,7 @@ namespace Briretec.Mos.Server.Data
             _options = options ?? throw new ArgumentNullException(nameof(options));
             _version = MonDataMigrator.LastVersion;
             // The revision number is written to the info table on every save.
-            _revision = 131;
+            _revision = MonDataMigrator.LAST_REVISION;
         }
 
         #endregion INITIALIZATION
@@ -423,7 +423,7 @@ namespace Briretec.Mos.Server.Data
 
         private Stream ToConfigurationInternal(IDictionary<MonBufferType, IList<Stream>> data)
         {
-            if (data == null) throw new ArgumentNullException(DatabaseFolderName);
+            if (data == null) throw new ArgumentNullException(nameof(data));
             var dicForCombining = new Dictionary<string, Stream>();
             foreach (var item in data)
             {
@@ -1047,7 +1047,7 @@ WHERE ""attribute_name"" = ""{1}""",
             // The server holds this named system-wide mutex while running. WaitOne with a zero
             // timeout fails at once instead of waiting, and the mutex is released in finally only
             // on the path where it was acquired.
-            var globalMutex = new Mutex(false, "Global\\{542B45C4-465A-4F23-B796-347B7BBF5D25}");
+            var globalMutex = new Mutex(false, MonServer.MUTEX_NAME);
             var accessGranted = globalMutex.WaitOne(TimeSpan.Zero);
             if (!accessGranted) throw new InvalidOperationException("The server is running. Please stop the server and restart the utility.");
 

@@ -128,18 +128,14 @@ namespace Briretec.Mos.Server.Data
             return !a.Equals(b);
         }
 
-        /// <summary>
-        /// These literals match the DEFAULT_ constants, but CreateDefault takes its values from
-        /// here, not from the constants.
-        /// </summary>
-        public int DefaultsBufferSize { get; set; } = 100;
-        public int SecurityBufferSize { get; set; } = 500;
-        public int TagsBufferSize { get; set; } = 2000;
-        public int DevicesBufferSize { get; set; } = 500;
-        public int TimeSeriesBufferSize { get; set; } = 2000;
-        public int StoresBufferSize { get; set; } = 500;
-        public int ScriptsBufferSize { get; set; } = 1000;
-        public int OtherBufferSize { get; set; } = 2000;
-        public int MaxDeadBufferCount { get; set; } = 100;
+        public int DefaultsBufferSize { get; set; } = DEFAULT_DEFAULTS_BUFFER_SIZE;
+        public int SecurityBufferSize { get; set; } = DEFAULT_SECURITY_BUFFER_SIZE;
+        public int TagsBufferSize { get; set; } = DEFAULT_TAGS_BUFFER_SIZE;
+        public int DevicesBufferSize { get; set; } = DEFAULT_DEVICES_BUFFER_SIZE;
+        public int TimeSeriesBufferSize { get; set; } = DEFAULT_TIME_SERIES_BUFFER_SIZE;
+        public int StoresBufferSize { get; set; } = DEFAULT_STORES_BUFFER_SIZE;
+        public int ScriptsBufferSize { get; set; } = DEFAULT_SCRIPTS_BUFFER_SIZE;
+        public int OtherBufferSize { get; set; } = DEFAULT_OTHER_BUFFER_SIZE;
+        public int MaxDeadBufferCount { get; set; } = DEFAULT_MAX_DEAD_BUFFER_COUNT;
     }
 }

@@ -1,4 +1,5 @@
 using Briretec.Mos.Core.DataModel;
+using Briretec.Mos.Core.Interaction;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,10 +56,10 @@ namespace Briretec.Mos.Server.Files
         /// </summary>
         public string ServerCulture { get; set; } = DEFAULT_SERVER_CULTURE;
 
-        public int ChangeLogMaxSize { get; set; } = 1000 * 2;
+        public int ChangeLogMaxSize { get; set; } = MonChangelog.DefaultMaxRecordCount;
 
         [MonIniSection("Listener")]
-        public int Port { get; set; } = 9881;
+        public int Port { get; set; } = MonInteractionUtils.DEFAULT_PORT;
 
         /// <summary>
         /// Writes "Yes"/"No" instead of "true"/"false"; any of the aliases still reads back.
