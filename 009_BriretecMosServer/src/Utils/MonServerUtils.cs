@@ -1,9 +1,8 @@
+using System;
 using System.IO;
 
 using Briretec.Common.Utils;
 using Briretec.Mos.Core.Utils;
-
-using BriretecEnvironment = System.Environment;
 
 namespace Briretec.Mos.Server.Utils
 {
@@ -36,7 +35,7 @@ namespace Briretec.Mos.Server.Utils
                     ownCertificatesFolderPath =
                           Path.Combine(MonFileUtils.GetFolderPathEx
                                         (
-                                           BriretecEnvironment.SpecialFolder.CommonApplicationData
+                                           Environment.SpecialFolder.CommonApplicationData
                                         ),
                                            MonMosUtils.PROGRAM_DATA_FOLDER,
                                            CERTIFICATES_FOLDER_NAME,
