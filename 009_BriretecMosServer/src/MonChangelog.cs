@@ -43,9 +43,9 @@ namespace Briretec.Mos.Server
 
         public void PullChanges()
         {
-            var jnxCount = _context.ChangeTracker.UndoStackCount;
+            var journalCount = _context.ChangeTracker.UndoStackCount;
             // Free slots left in the cached changelog before it reaches the limit.
-            var chlCount = _maxRecordCount - _changes.Count;
+            var freeSlotCount = _maxRecordCount - _changes.Count;
             // The undo stack is reversed, then hidden transactions are filtered out, so the counts
             // below include hidden ones while the records added do not.
             var newTraceables = _context.ChangeTracker.UndoStack
@@ -53,11 +53,11 @@ namespace Briretec.Mos.Server
                                         .Where(transaction => !transaction.Settings.Hide);
 
             // Situation 1: journal reaches the limit, rebuild the changelog from the most recent records.
-            if (jnxCount >= _maxRecordCount)
+            if (journalCount >= _maxRecordCount)
             {
                 // Example: with 2500 journal entries and a limit of 2000, the first 500 visible
                 // transactions are skipped.
-                var diff = jnxCount - _maxRecordCount;
+                var diff = journalCount - _maxRecordCount;
                 var newChanges = newTraceables
                                  .Skip(diff)
                                  .Select(t => ConstructRecordFromTransaction(t))
@@ -70,11 +70,11 @@ namespace Briretec.Mos.Server
             }
 
             // Situation 2: journal contains more records than the cached changelog can take, drop the oldest records.
-            if (jnxCount > chlCount)
+            if (journalCount > freeSlotCount)
             {
                 // Example: a limit of 2000 with 1990 cached gives 10 free slots; 25 journal
                 // entries remove the 15 oldest records.
-                var begin = jnxCount - chlCount;
+                var begin = journalCount - freeSlotCount;
                 _changes.RemoveSpan(0, begin);
             }
 
@@ -164,9 +164,9 @@ namespace Briretec.Mos.Server
             return result;
         }
 
-        public bool IsLogged(MonTransactionDescriptor d)
+        public bool IsLogged(MonTransactionDescriptor descriptor)
         {
-            return _changes.ContainsKey((d.ContextUid, d.TransactionId));
+            return _changes.ContainsKey((descriptor.ContextUid, descriptor.TransactionId));
         }
 
         public void Reset()
@@ -187,17 +187,17 @@ namespace Briretec.Mos.Server
 
         internal static MonChangelogRecord ConstructRecordFromTransaction(MonTransaction transaction)
         {
-            var d = transaction.Descriptor;
+            var descriptor = transaction.Descriptor;
 
             if (transaction.Settings.WriteInterceptor != null)
             {
                 // The interceptor type is created fresh for each record and changes the shared
                 // descriptor before the record wraps it.
-                var inspector = (MonDescriptorInterceptor) Activator.CreateInstance(transaction.Settings.WriteInterceptor);
-                inspector.Update(d);
+                var interceptor = (MonDescriptorInterceptor) Activator.CreateInstance(transaction.Settings.WriteInterceptor);
+                interceptor.Update(descriptor);
             }
 
-            return new MonChangelogRecord(d);
+            return new MonChangelogRecord(descriptor);
         }
     }
 

@@ -845,20 +845,20 @@ namespace Briretec.Mos.Server
             try
             {
                 var timer = Stopwatch.StartNew();
-                var pp = new MonPipelineParameters(commitParams.Reporter);
+                var pipelineParameters = new MonPipelineParameters(commitParams.Reporter);
                 RuntimeContext
-                    .PreviousStatesPass(pp)
-                    .CollectGarbage(false, pp)
-                    .ResolveDetach(pp)
-                    .CurrentStatesPass(pp)
-                    .ResolveAttach(pp);
+                    .PreviousStatesPass(pipelineParameters)
+                    .CollectGarbage(false, pipelineParameters)
+                    .ResolveDetach(pipelineParameters)
+                    .CurrentStatesPass(pipelineParameters)
+                    .ResolveAttach(pipelineParameters);
 
                 // do not spawn any data processing tasks in the safe mode
                 if (!_runtimeOptions.SafeMode)
                 {
-                    RuntimeContext.BeforeFinalAction(pp)
-                        .FinalActions(false, pp)
-                        .AfterFinalAction(pp);
+                    RuntimeContext.BeforeFinalAction(pipelineParameters)
+                        .FinalActions(false, pipelineParameters)
+                        .AfterFinalAction(pipelineParameters);
                     
                     RuntimeContext.TaskDispatcher.RemoveDeadTimers();
                 }
@@ -1129,7 +1129,7 @@ namespace Briretec.Mos.Server
                         }
 
                         // Cache hostname
-                        var fqdn = Dns.GetHostName();
+                        var hostName = Dns.GetHostName();
                         
 
                         _eventLog.Clear();
@@ -1153,7 +1153,7 @@ namespace Briretec.Mos.Server
                             {
                                 // After reissuing, the ReissueServerCert flag is cleared in the
                                 // ini file so the next start keeps the new certificate.
-                                ReissueOwnCertificate(fqdn, out var thumbprint);
+                                ReissueOwnCertificate(hostName, out var thumbprint);
 
                                 _config.ReissueServerCert = false;
                                 MonIniSerializer.Serialize(_config, configPath);

@@ -398,7 +398,7 @@ namespace Briretec.Mos.Server.Controllers
             {
                 if (_systemInfoResponse == null)
                 {
-                    List<MonTimeZoneInfo> timeZonies = new List<MonTimeZoneInfo>();
+                    List<MonTimeZoneInfo> timeZones = new List<MonTimeZoneInfo>();
 
                     foreach (TimeZoneInfo tz in TimeZoneInfo.GetSystemTimeZones())
                     {
@@ -413,14 +413,14 @@ namespace Briretec.Mos.Server.Controllers
                                 throw new InvalidOperationException();
                             string displayName = tz.DisplayName;
                             var monTimeZoneInfo = new MonTimeZoneInfo(iana, displayName);
-                            timeZonies.Add(monTimeZoneInfo);
+                            timeZones.Add(monTimeZoneInfo);
                         }
                         catch
                         {
                         }
                     }
 
-                    _systemInfoResponse = new MonGetSystemInfoResponse(timeZonies.ToArray());
+                    _systemInfoResponse = new MonGetSystemInfoResponse(timeZones.ToArray());
                 }
 
                 return new ContentResult
@@ -514,7 +514,7 @@ namespace Briretec.Mos.Server.Controllers
             }
         }
 
-        private async Task<IActionResult> ActionUtils<TRequest>(MonServer server, TRequest request, Func<MonTaskRunParametersBase, CancellationToken, MonActionResponse> coreAction, string hint, CancellationToken cancellationToken) where TRequest : MonLongActionRequest
+        private async Task<IActionResult> RunActionAsync<TRequest>(MonServer server, TRequest request, Func<MonTaskRunParametersBase, CancellationToken, MonActionResponse> coreAction, string hint, CancellationToken cancellationToken) where TRequest : MonLongActionRequest
         {
             MonRuntimeUser user = HttpContext.Items[HTTP_CONTEXT_CURRENT_USER] as MonRuntimeUser;
             if (request?.RunInBackground == false)
@@ -584,7 +584,7 @@ namespace Briretec.Mos.Server.Controllers
         [RequestSizeLimit(BIG_DATA_MAX_BODY_SIZE)]
         public async Task<IActionResult> UpdateData([FromBody] MonUpdateDataRequest request, [FromServices] MonServer server, CancellationToken cancellationToken)
         {
-            return await ActionUtils(server, request, (info, ct) => info.Proxy.UpdateData((MonUpdateDataRequest)info.Request, info.Reporter), ControllerContext.ActionDescriptor.ActionName, cancellationToken);
+            return await RunActionAsync(server, request, (info, ct) => info.Proxy.UpdateData((MonUpdateDataRequest)info.Request, info.Reporter), ControllerContext.ActionDescriptor.ActionName, cancellationToken);
         }
 
         [Microsoft.AspNetCore.Mvc.HttpPost]
@@ -593,7 +593,7 @@ namespace Briretec.Mos.Server.Controllers
         [MonPermission(MonGeneralPermissions.ConnectOrSync)]
         public async Task<IActionResult> GetData([FromServices] MonServer server, CancellationToken cancellationToken)
         {
-            return await ActionUtils(server, null as MonLongActionRequest, (i, c) => i.Proxy.GetData(), ControllerContext.ActionDescriptor.ActionName, cancellationToken);
+            return await RunActionAsync(server, null as MonLongActionRequest, (i, c) => i.Proxy.GetData(), ControllerContext.ActionDescriptor.ActionName, cancellationToken);
         }
 
         [Microsoft.AspNetCore.Mvc.HttpPost]
@@ -602,7 +602,7 @@ namespace Briretec.Mos.Server.Controllers
         [MonPermission(MonGeneralPermissions.ConnectOrSync)]
         public async Task<IActionResult> GetChangeLog([FromBody] MonGetChangeLogActionRequest request, [FromServices] MonServer server, CancellationToken cancellationToken)
         {
-            return await ActionUtils(server, request, (i, c) => i.Proxy.GetChangeLog((MonGetChangeLogActionRequest)i.Request), ControllerContext.ActionDescriptor.ActionName, cancellationToken);
+            return await RunActionAsync(server, request, (i, c) => i.Proxy.GetChangeLog((MonGetChangeLogActionRequest)i.Request), ControllerContext.ActionDescriptor.ActionName, cancellationToken);
         }
 
         [Microsoft.AspNetCore.Mvc.HttpPost]
@@ -611,7 +611,7 @@ namespace Briretec.Mos.Server.Controllers
         [MonPermission(MonGeneralPermissions.UploadLicense)]
         public async Task<IActionResult> UploadLicense([FromBody] MonUploadLicenseRequest request, [FromServices] MonServer server, CancellationToken cancellationToken)
         {
-            return await ActionUtils(server, request, (i, c) => i.Proxy.UploadLicense((MonUploadLicenseRequest)i.Request), ControllerContext.ActionDescriptor.ActionName, cancellationToken);
+            return await RunActionAsync(server, request, (i, c) => i.Proxy.UploadLicense((MonUploadLicenseRequest)i.Request), ControllerContext.ActionDescriptor.ActionName, cancellationToken);
         }
 
         [Microsoft.AspNetCore.Mvc.HttpPost]
@@ -620,7 +620,7 @@ namespace Briretec.Mos.Server.Controllers
         [MonPermission(MonGeneralPermissions.UploadConfig)]
         public async Task<IActionResult> GetConfig([FromBody] MonDownloadConfigRequest request, [FromServices] MonServer server, CancellationToken cancellationToken)
         {
-            return await ActionUtils(server, request, (i, c) => i.Proxy.GetConfig((MonDownloadConfigRequest)i.Request), ControllerContext.ActionDescriptor.ActionName, cancellationToken);
+            return await RunActionAsync(server, request, (i, c) => i.Proxy.GetConfig((MonDownloadConfigRequest)i.Request), ControllerContext.ActionDescriptor.ActionName, cancellationToken);
         }
 
         [Microsoft.AspNetCore.Mvc.HttpPost]
@@ -629,7 +629,7 @@ namespace Briretec.Mos.Server.Controllers
         [MonPermission(MonGeneralPermissions.DownloadConfig)]
         public async Task<IActionResult> UploadConfig([FromBody] MonUploadConfigRequest request, [FromServices] MonServer server, CancellationToken cancellationToken)
         {
-            return await ActionUtils(server, request, (i, c) => i.Proxy.UploadConfig((MonUploadConfigRequest)i.Request, i.Reporter), ControllerContext.ActionDescriptor.ActionName, cancellationToken);
+            return await RunActionAsync(server, request, (i, c) => i.Proxy.UploadConfig((MonUploadConfigRequest)i.Request, i.Reporter), ControllerContext.ActionDescriptor.ActionName, cancellationToken);
         }
 
         [Microsoft.AspNetCore.Mvc.HttpPost]
@@ -638,7 +638,7 @@ namespace Briretec.Mos.Server.Controllers
         [MonPermission(MonGeneralPermissions.Restart)]
         public async Task<IActionResult> Restart([FromServices] MonServer server, CancellationToken cancellationToken)
         {
-            return await ActionUtils(server, null as MonLongActionRequest, (i, c) => { i.Proxy.Restart(i.Reporter); return null; }, ControllerContext.ActionDescriptor.ActionName, cancellationToken);
+            return await RunActionAsync(server, null as MonLongActionRequest, (i, c) => { i.Proxy.Restart(i.Reporter); return null; }, ControllerContext.ActionDescriptor.ActionName, cancellationToken);
         }
     }
 }

@@ -138,7 +138,7 @@ namespace Briretec.Mos.Server.Data
             var adminUser = Legacy_GetAdminUser(json);
             // The admin user's first role entry must have exactly this type name, otherwise
             // migration stops.
-            var users = adminUser.Children<JProperty>()
+            var adminUserRole = adminUser.Children<JProperty>()
                 .First(x => x.Name == "Roles")
                 .Children<JObject>()
                 .First()
@@ -149,16 +149,16 @@ namespace Briretec.Mos.Server.Data
                 .Children<JObject>()
                 .First();
 
-            var adminUserTypeName = (string)users[token];
+            var adminUserRoleTypeName = (string)adminUserRole[token];
 
-            const string hardCoded = "Briretec.Mos.Core.Security.MonUserRole, Briretec.Mos.Core";
+            const string expectedTypeName = "Briretec.Mos.Core.Security.MonUserRole, Briretec.Mos.Core";
 
-            if (adminUserTypeName != hardCoded)
+            if (adminUserRoleTypeName != expectedTypeName)
             {
                 throw new SomethingWentWrongException(@"Unable to find AdminUserRole");
             }
 
-            return users;
+            return adminUserRole;
         }
 
         [SuppressMessage(
@@ -316,12 +316,12 @@ namespace Briretec.Mos.Server.Data
 
                 foreach (var line in lines)
                 {
-                    var tmpString = line.ToLowerInvariant();
-                    if (tmpString.Contains(marker))
+                    var lowerLine = line.ToLowerInvariant();
+                    if (lowerLine.Contains(marker))
                     {
-                        var startIndex = tmpString.IndexOf(marker, StringComparison.OrdinalIgnoreCase) + marker.Length;
-                        var length = tmpString.Length - startIndex;
-                        return Version.Parse(tmpString.Substring(startIndex, length).Trim());
+                        var startIndex = lowerLine.IndexOf(marker, StringComparison.OrdinalIgnoreCase) + marker.Length;
+                        var length = lowerLine.Length - startIndex;
+                        return Version.Parse(lowerLine.Substring(startIndex, length).Trim());
                     }
                 }
 
@@ -413,21 +413,21 @@ namespace Briretec.Mos.Server.Data
                 }
             }
 
-            foreach (var srecurityUser in Legacy_GetUsers(jobj)
+            foreach (var securityUser in Legacy_GetUsers(jobj)
                 .Cast<JObject>())
             {
                 // Users that already have a Salt keep it; otherwise the salt is derived from the
                 // user's existing Stamp string.
-                if (!srecurityUser.ContainsKey(@"Salt"))
+                if (!securityUser.ContainsKey(@"Salt"))
                 {
-                    var stamp = ((JValue)srecurityUser.GetValue(@"Stamp")).Value.ToString();
+                    var stamp = ((JValue)securityUser.GetValue(@"Stamp")).Value.ToString();
                     var salt = MonStringUtils.GetStringInBetween(stamp, 0, 10);
-                    srecurityUser.Add(@"Salt", salt);
+                    securityUser.Add(@"Salt", salt);
                 }
             }
 
             // тут целочисленные типы данных преобразуем в типы MOS
-            Action<JToken> lazyInt = x =>
+            Action<JToken> renameIntegerDataType = x =>
             {
                 if (!(x is JProperty prop))
                 {
@@ -492,11 +492,11 @@ namespace Briretec.Mos.Server.Data
             // здесь ищем в Tags и в папках целочисленные типы данных
             var tagsProp = jobj.Children<JProperty>()
                 .First(x => x.Name == @"Tags");
-            MonTreeUtils.DepthFirstAction<JToken>(MonTreeTraversalOrder.PreOrder, tagsProp, x => x.Children().ToArray(), lazyInt);
+            MonTreeUtils.DepthFirstAction<JToken>(MonTreeTraversalOrder.PreOrder, tagsProp, x => x.Children().ToArray(), renameIntegerDataType);
 
             var tagGroupsProp = jobj.Children<JProperty>()
                 .First(x => x.Name == @"TagGroups");
-            MonTreeUtils.DepthFirstAction<JToken>(MonTreeTraversalOrder.PreOrder, tagGroupsProp, x => x.Children().ToArray(), lazyInt);
+            MonTreeUtils.DepthFirstAction<JToken>(MonTreeTraversalOrder.PreOrder, tagGroupsProp, x => x.Children().ToArray(), renameIntegerDataType);
         }
 
         private void UpdateToVersion1dot4(JObject jobj)
@@ -697,14 +697,14 @@ namespace Briretec.Mos.Server.Data
                         securityClientAccess |= MonClientAccessPermissions.ReadSetting;
                     }
 
-                    var securityClientJavaValue = new JValue((long)securityClientAccess);
+                    var securityClientJsonValue = new JValue((long)securityClientAccess);
                     if (securityRole.ContainsKey(@"SecurityClientPermissions"))
                     {
-                        securityRole[@"SecurityClientPermissions"] = securityClientJavaValue;
+                        securityRole[@"SecurityClientPermissions"] = securityClientJsonValue;
                     }
                     else
                     {
-                        securityRole.Add(@"SecurityClientPermissions", securityClientJavaValue);
+                        securityRole.Add(@"SecurityClientPermissions", securityClientJsonValue);
                     }
 
                     // DEVICE CLIENT OPERATION
@@ -721,14 +721,14 @@ namespace Briretec.Mos.Server.Data
                         deviceClientAccess |= MonClientAccessPermissions.Execute;
                     }
 
-                    var deviceClientJavaValue = new JValue((long)deviceClientAccess);
+                    var deviceClientJsonValue = new JValue((long)deviceClientAccess);
                     if (securityRole.ContainsKey(@"DeviceClientPermissions"))
                     {
-                        securityRole[@"DeviceClientPermissions"] = deviceClientJavaValue;
+                        securityRole[@"DeviceClientPermissions"] = deviceClientJsonValue;
                     }
                     else
                     {
-                        securityRole.Add(@"DeviceClientPermissions", deviceClientJavaValue);
+                        securityRole.Add(@"DeviceClientPermissions", deviceClientJsonValue);
                     }
 
                     // TAG CLIENT OPERATION
@@ -740,33 +740,33 @@ namespace Briretec.Mos.Server.Data
                         tagClientAccess |= MonClientAccessPermissions.ReadSetting;
                     }
 
-                    var tagClientJavaValue = new JValue((long)tagClientAccess);
+                    var tagClientJsonValue = new JValue((long)tagClientAccess);
                     if (securityRole.ContainsKey(@"TagClientPermissions"))
                     {
-                        securityRole[@"TagClientPermissions"] = tagClientJavaValue;
+                        securityRole[@"TagClientPermissions"] = tagClientJsonValue;
                     }
                     else
                     {
-                        securityRole.Add(@"TagClientPermissions", tagClientJavaValue);
+                        securityRole.Add(@"TagClientPermissions", tagClientJsonValue);
                     }
 
                     // TIME SERIES CLIENT OPERATION
-                    var tmClientAccess = this.GetBaseClientAccess(securityRole);
-                    var tmPermissions = ((JValue)securityRole[@"TimeSeriesPermissions"])?.ToObject<MonTimeSeriesPermissions>() ?? MonTimeSeriesPermissions.None;
+                    var timeSeriesClientAccess = this.GetBaseClientAccess(securityRole);
+                    var timeSeriesPermissions = ((JValue)securityRole[@"TimeSeriesPermissions"])?.ToObject<MonTimeSeriesPermissions>() ?? MonTimeSeriesPermissions.None;
 
-                    if (tmPermissions.HasFlag(MonTimeSeriesPermissions.UpdateTimeSeries))
+                    if (timeSeriesPermissions.HasFlag(MonTimeSeriesPermissions.UpdateTimeSeries))
                     {
-                        tmClientAccess |= MonClientAccessPermissions.ReadSetting;
+                        timeSeriesClientAccess |= MonClientAccessPermissions.ReadSetting;
                     }
 
-                    var tmClientJavaValue = new JValue((long)tmClientAccess);
+                    var timeSeriesClientJsonValue = new JValue((long)timeSeriesClientAccess);
                     if (securityRole.ContainsKey(@"TimeSeriesClientPermissions"))
                     {
-                        securityRole[@"TimeSeriesClientPermissions"] = tmClientJavaValue;
+                        securityRole[@"TimeSeriesClientPermissions"] = timeSeriesClientJsonValue;
                     }
                     else
                     {
-                        securityRole.Add(@"TimeSeriesClientPermissions", tmClientJavaValue);
+                        securityRole.Add(@"TimeSeriesClientPermissions", timeSeriesClientJsonValue);
                     }
 
                     // STORE CLIENT OPERATION
@@ -778,14 +778,14 @@ namespace Briretec.Mos.Server.Data
                         storeClientAccess |= MonClientAccessPermissions.ReadSetting;
                     }
 
-                    var storeClientJavaValue = new JValue((long)storeClientAccess);
+                    var storeClientJsonValue = new JValue((long)storeClientAccess);
                     if (securityRole.ContainsKey(@"StoreClientPermissions"))
                     {
-                        securityRole[@"StoreClientPermissions"] = storeClientJavaValue;
+                        securityRole[@"StoreClientPermissions"] = storeClientJsonValue;
                     }
                     else
                     {
-                        securityRole.Add(@"StoreClientPermissions", storeClientJavaValue);
+                        securityRole.Add(@"StoreClientPermissions", storeClientJsonValue);
                     }
 
                     // SCRIPT CLIENT OPERATION
@@ -804,14 +804,14 @@ namespace Briretec.Mos.Server.Data
                         scriptClientAccess |= MonClientAccessPermissions.Execute;
                     }
 
-                    var scriptClientJavaValue = new JValue((long)scriptClientAccess);
+                    var scriptClientJsonValue = new JValue((long)scriptClientAccess);
                     if (securityRole.ContainsKey(@"ScriptClientPermissions"))
                     {
-                        securityRole[@"ScriptClientPermissions"] = scriptClientJavaValue;
+                        securityRole[@"ScriptClientPermissions"] = scriptClientJsonValue;
                     }
                     else
                     {
-                        securityRole.Add(@"ScriptClientPermissions", scriptClientJavaValue);
+                        securityRole.Add(@"ScriptClientPermissions", scriptClientJsonValue);
                     }
                 }
             }
@@ -903,10 +903,10 @@ namespace Briretec.Mos.Server.Data
                 // Type and assembly names come from the same binder used when writing, so the
                 // "$type" comparison matches the stored form.
                 MonJsonTypeBinder.Instance.BindToName(type, out var assemblyName, out var typeName);
-                var tmpValue1 = managerObj[@"$type"].Value<string>();
-                var tmpValue2 = $@"{typeName}, {assemblyName}";
+                var storedTypeName = managerObj[@"$type"].Value<string>();
+                var expectedTypeName = $@"{typeName}, {assemblyName}";
 
-                if (tmpValue1 == tmpValue2)
+                if (storedTypeName == expectedTypeName)
                 {
                     signal.Break = true;
                     return managerObj;
@@ -1002,18 +1002,18 @@ namespace Briretec.Mos.Server.Data
 
             // Expects a top-level "OpcUaManagerSettings" object; a missing key gives a null here
             // and the next access throws.
-            var opcuaUa = (JObject)json[@"OpcUaManagerSettings"];
+            var opcUaSettings = (JObject)json[@"OpcUaManagerSettings"];
 
-            var propCert = opcuaUa[@"PrivateServerCertificate"];
+            var propCert = opcUaSettings[@"PrivateServerCertificate"];
             // An absent or JSON-null private certificate still produces a "ServerCertificate" key,
             // set to null, so later readers always find the key.
             if (propCert == null || propCert.Type == JTokenType.Null)
             {
-                opcuaUa.Add(@"ServerCertificate", JValue.CreateNull());
+                opcUaSettings.Add(@"ServerCertificate", JValue.CreateNull());
             }
             else
             {
-                var propPass = opcuaUa[@"CertificatePassword"];
+                var propPass = opcUaSettings[@"CertificatePassword"];
                 string password;
                 // Assumes "CertificatePassword" exists whenever a certificate does; a null token
                 // is read as an empty password.
@@ -1043,19 +1043,19 @@ namespace Briretec.Mos.Server.Data
                     [@"Password"] = password,
                     [@"RawData"] = rawDataObj
                 };
-                opcuaUa.Add(@"ServerCertificate", newObj);
+                opcUaSettings.Add(@"ServerCertificate", newObj);
             }
 
             // Added only when absent, so an existing ServerSettings object is kept as is.
             if (!json.ContainsKey(@"ServerSettings"))
             {
-                var o = new JObject
+                var serverSettings = new JObject
                 {
                     [@"$type"] = @"Briretec.Mos.Core.DataModel.MonServerManagerSettings, Briretec.Mos.Core",
                     [@"WebApiAccess"] = 0
                 };
 
-                json.Add(@"ServerSettings", o);
+                json.Add(@"ServerSettings", serverSettings);
             }
         }
 

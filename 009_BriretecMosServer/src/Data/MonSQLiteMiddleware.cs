@@ -96,7 +96,7 @@ namespace Briretec.Mos.Server.Data
         /// <summary>
         /// mmap_size is 20 MiB (20 * 1024 * 1024) and the page size is 32 KiB.
         /// </summary>
-        private const int NMAP_SIZE = 20971520;
+        private const int MMAP_SIZE = 20971520;
         private const int PAGE_SIZE = 32768;
 
         private const string CREATE_BUFFER_TABLE_SQL = @"CREATE TABLE IF NOT EXISTS ""{0}"" (
@@ -523,7 +523,7 @@ namespace Briretec.Mos.Server.Data
                     "PRAGMA journal_mode=wal;" +
                     "PRAGMA synchronous = normal;" +
                     "PRAGMA temp_store = memory;" +
-                    "PRAGMA mmap_size = " + NMAP_SIZE.ToString(CultureInfo.InvariantCulture) + ";" +
+                    "PRAGMA mmap_size = " + MMAP_SIZE.ToString(CultureInfo.InvariantCulture) + ";" +
                     "PRAGMA page_size = " + PAGE_SIZE.ToString(CultureInfo.InvariantCulture);
                 command.ExecuteNonQuery();
             }
@@ -909,7 +909,7 @@ WHERE type=""table"" AND name=""{INFO_TABLE_NAME}""";
             }
         }
 
-        public void SaveConfiguration(Guid suuid, JObject config)
+        public void SaveConfiguration(Guid serverUuid, JObject config)
         {
             if (config == null)
                 throw new ArgumentNullException(nameof(config));
@@ -956,7 +956,7 @@ WHERE type=""table"" AND name=""{INFO_TABLE_NAME}""";
 
                     // The info rows record this upload under the given server UUID together with
                     // the current version and revision.
-                    SaveInfoPrivate(connection, MonSaveDataOptions.Upload(suuid),
+                    SaveInfoPrivate(connection, MonSaveDataOptions.Upload(serverUuid),
                         _version, _revision, middlewareOptions);
 
                     transaction.Commit();
@@ -1015,15 +1015,15 @@ WHERE ""attribute_name"" = ""{1}""",
         public static Stream LoadSections(string workingDirectory, MonBufferType type)
         {
             var streams = new List<Stream>();
-            using (var mw = new MonSQLiteMiddleware(workingDirectory, MonSqliteMiddlewareOptions.CreateDefault()))
+            using (var middleware = new MonSQLiteMiddleware(workingDirectory, MonSqliteMiddlewareOptions.CreateDefault()))
             {
-                using (var connection = mw.GetConnection(SqliteOpenMode.ReadWrite))
+                using (var connection = middleware.GetConnection(SqliteOpenMode.ReadWrite))
                 {
                     connection.Open();
-                    mw.SetupPragmas(connection);
+                    middleware.SetupPragmas(connection);
 
                     var tableName = BufferTableNames[type];
-                    mw.LoadSingleOrMultipleSections(streams, connection, tableName, null);
+                    middleware.LoadSingleOrMultipleSections(streams, connection, tableName, null);
                 }
             }
             return MonJsonUtils.CombineArray(streams, type.ToString());
@@ -1031,13 +1031,13 @@ WHERE ""attribute_name"" = ""{1}""",
 
         public static Version GetDataVersion(string workingDirectory)
         {
-            using (var mw = new MonSQLiteMiddleware(workingDirectory, MonSqliteMiddlewareOptions.CreateDefault()))
+            using (var middleware = new MonSQLiteMiddleware(workingDirectory, MonSqliteMiddlewareOptions.CreateDefault()))
             {
-                using (var connection = mw.GetConnection(SqliteOpenMode.ReadWrite))
+                using (var connection = middleware.GetConnection(SqliteOpenMode.ReadWrite))
                 {
                     connection.Open();
-                    mw.SetupPragmas(connection);
-                    return mw.GetDataVersionInternal(connection);
+                    middleware.SetupPragmas(connection);
+                    return middleware.GetDataVersionInternal(connection);
                 }
             }
         }
@@ -1053,15 +1053,15 @@ WHERE ""attribute_name"" = ""{1}""",
 
             try
             {
-                using (var mw = new MonSQLiteMiddleware(workingDirectory, MonSqliteMiddlewareOptions.CreateDefault()))
+                using (var middleware = new MonSQLiteMiddleware(workingDirectory, MonSqliteMiddlewareOptions.CreateDefault()))
                 {
-                    using (var connection = mw.GetConnection(SqliteOpenMode.ReadWrite))
+                    using (var connection = middleware.GetConnection(SqliteOpenMode.ReadWrite))
                     {
                         connection.Open();
-                        mw.SetupPragmas(connection);
+                        middleware.SetupPragmas(connection);
                         using (var transaction = connection.BeginTransaction())
                         {
-                            var loadedVersion = mw.GetDataVersionInternal(connection);
+                            var loadedVersion = middleware.GetDataVersionInternal(connection);
                             // The stored version must match LastVersion exactly. Older data must
                             // be migrated first, and newer data needs newer software.
                             if (loadedVersion < MonDataMigrator.LastVersion)
@@ -1081,7 +1081,7 @@ WHERE ""attribute_name"" = ""{1}""",
                             var list = new List<Stream>();
                             // Only section 0 of the security table is read and written back. The
                             // admin user is expected to be in that section.
-                            mw.LoadSingleOrMultipleSections(list, connection, tableName, 0);
+                            middleware.LoadSingleOrMultipleSections(list, connection, tableName, 0);
                             var rootObj = MonJsonUtils.ToJContainer<JObject>(list.FirstOrDefault());
 
                             if (rootObj == null)
@@ -1100,11 +1100,11 @@ WHERE ""attribute_name"" = ""{1}""",
 
                             // First throws when the admin object has no PasswordHash property, and
                             // then nothing is committed.
-                            var pswdHash = adminObj.Children<JProperty>().First(x => x.Name == "PasswordHash");
+                            var passwordHashProperty = adminObj.Children<JProperty>().First(x => x.Name == "PasswordHash");
                             var hash = MonRuntimeUser.GetPasswordHash(string.Empty, salt);
-                            pswdHash.Value = JToken.FromObject(hash);
+                            passwordHashProperty.Value = JToken.FromObject(hash);
 
-                            mw.SaveJsonSection(connection, tableName, 0, rootObj);
+                            middleware.SaveJsonSection(connection, tableName, 0, rootObj);
 
                             transaction.Commit();
                         }

@@ -28,21 +28,21 @@ namespace Briretec.Mos.Server.Data
             Rewrite = rewrite;
         }
 
-        public static MonSaveDataOptions Migration(Guid suuid) => new MonSaveDataOptions(suuid, "_server", "migration to sqlite", true, false);
+        public static MonSaveDataOptions Migration(Guid serverUuid) => new MonSaveDataOptions(serverUuid, "_server", "migration to sqlite", true, false);
 
-        public static MonSaveDataOptions Initiation(Guid suuid) => new MonSaveDataOptions(suuid, "_server", "initial state", true, false);
+        public static MonSaveDataOptions Initiation(Guid serverUuid) => new MonSaveDataOptions(serverUuid, "_server", "initial state", true, false);
 
-        public static MonSaveDataOptions Upload(Guid suuid) => new MonSaveDataOptions(suuid, "_server", "upload config", true, false);
+        public static MonSaveDataOptions Upload(Guid serverUuid) => new MonSaveDataOptions(serverUuid, "_server", "upload config", true, false);
 
         /// <summary>
         /// Only commit records the caller's user name, and it never rebuilds the schema.
         /// </summary>
-        public static MonSaveDataOptions Commit(string userName, Guid suuid) => new MonSaveDataOptions(suuid, userName, "commit", false, false);
+        public static MonSaveDataOptions Commit(string userName, Guid serverUuid) => new MonSaveDataOptions(serverUuid, userName, "commit", false, false);
 
         /// <summary>
         /// The only factory that sets Rewrite; the others leave it false.
         /// </summary>
-        public static MonSaveDataOptions NewOptions(Guid suuid) => new MonSaveDataOptions(suuid, "_server", "options has been changed", true, true);
+        public static MonSaveDataOptions NewOptions(Guid serverUuid) => new MonSaveDataOptions(serverUuid, "_server", "options has been changed", true, true);
 
         public Guid ServerUuid { get; }
 

@@ -405,7 +405,7 @@ namespace Briretec.Mos.Server.Files
 
             // leaveOpen keeps the caller's stream usable, for example to rewind a MemoryStream and
             // read it back. bufferSize -1 selects the default size.
-            using (StreamWriter target2 = new StreamWriter(target, Encoding.UTF8, bufferSize: -1, leaveOpen: true))
+            using (StreamWriter writer = new StreamWriter(target, Encoding.UTF8, bufferSize: -1, leaveOpen: true))
             {
                 string currentSection = null;
                 foreach (var descriptor in descriptors)
@@ -415,12 +415,12 @@ namespace Briretec.Mos.Server.Files
                         // Two blank lines go between sections but not before the first header.
                         if (!string.IsNullOrEmpty(currentSection))
                         {
-                            target2.WriteLine();
-                            target2.WriteLine();
+                            writer.WriteLine();
+                            writer.WriteLine();
                         }
-                        target2.WriteLine("#------------------------------------------------------------------------------");
-                        target2.WriteLine("# " + descriptor.Section);
-                        target2.WriteLine("#------------------------------------------------------------------------------");
+                        writer.WriteLine("#------------------------------------------------------------------------------");
+                        writer.WriteLine("# " + descriptor.Section);
+                        writer.WriteLine("#------------------------------------------------------------------------------");
                         currentSection = descriptor.Section;
                     }
 
@@ -428,10 +428,10 @@ namespace Briretec.Mos.Server.Files
                     {
                         foreach (string comment in descriptor.Comments)
                         {
-                            target2.WriteLine("# " + comment);
+                            writer.WriteLine("# " + comment);
                         }
                     }
-                    target2.WriteLine(descriptor.Name + KeyValueDelimiter + ConvertToText(descriptor));
+                    writer.WriteLine(descriptor.Name + KeyValueDelimiter + ConvertToText(descriptor));
                 }
             }
         }

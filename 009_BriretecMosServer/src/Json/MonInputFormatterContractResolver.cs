@@ -26,9 +26,9 @@ namespace Briretec.Mos.Server.Json {
             // Any JSON "ID" value is ignored for these types. First throws if no property is named
             // exactly "ID", and the cast assumes an object contract.
             if (MonReflectionUtils.IsSubclassOfRawGeneric(typeof(MonStampIdObject<,,>), objectType)) {
-                JsonObjectContract oContract = (JsonObjectContract) contract;
-                JsonProperty dprop = oContract.Properties.First(x => x.PropertyName == "ID");
-                oContract.Properties.Remove(dprop);
+                JsonObjectContract objectContract = (JsonObjectContract) contract;
+                JsonProperty idProperty = objectContract.Properties.First(x => x.PropertyName == "ID");
+                objectContract.Properties.Remove(idProperty);
             }
             // Every contract gets the callback, so nested tracking objects also receive the
             // context.

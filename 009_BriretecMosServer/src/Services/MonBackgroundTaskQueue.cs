@@ -123,9 +123,9 @@ namespace Briretec.Mos.Server.Services
             foreach (var pair in _dictionary)
             {
                 var taskId = pair.Key;
-                var task2 = pair.Value;
+                var status = pair.Value;
 
-                if (task2.IsCompleted && task2.IsExpired)
+                if (status.IsCompleted && status.IsExpired)
                 {
                     _dictionary.TryRemove(taskId, out _);
                 }
