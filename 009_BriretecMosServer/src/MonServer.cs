@@ -134,7 +134,7 @@ namespace Briretec.Mos.Server
 
         public MonServer()
         {
-            _changeTracker = new MonChangeTracker((IMonContext)this,
+            _changeTracker = new MonChangeTracker(this,
                 p => ThrowOrSaveData(p),
                 null,
                 p => AfterCommitAction(p),
@@ -440,8 +440,7 @@ namespace Briretec.Mos.Server
             {
                 try
                 {
-                    var r = reporter as MonProgressReporter;
-                    return UpdateDataCore(request, r);
+                    return UpdateDataCore(request, reporter as MonProgressReporter);
                 }
                 catch (Exception e)
                 {
@@ -1224,7 +1223,7 @@ namespace Briretec.Mos.Server
                         _runtimeOptions = new MonRuntimeOptions(_config.SafeMode, _config.JintMaxStatements, _config.JintMaxRecursionDepth, _config.ScribanLoopLimit, _config.ScribanRecursiveLimit);
 
                         // We need to read the certificate again if we have created it
-                        TryLoadOwnCertificate(out certificate, out var notExist);
+                        TryLoadOwnCertificate(out certificate, out _);
                         _serverCertificate = certificate;
 
                         // Create address depending on network access settings
@@ -1482,8 +1481,7 @@ namespace Briretec.Mos.Server
 
         void IMonServerProxy.Restart(IMonProgressReporter reporter)
         {
-            var r = reporter as MonProgressReporter;
-            RestartCore(true, r);
+            RestartCore(true, reporter as MonProgressReporter);
         }
 
         Task IMonServerProxy.RestartAsync(IMonProgressReporter reporter, CancellationToken cancellationToken)

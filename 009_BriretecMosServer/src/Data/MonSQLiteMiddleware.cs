@@ -437,8 +437,7 @@ namespace Briretec.Mos.Server.Data
 
             // The root key "ot" holds one entry per buffer type name, each with a "buffer" array,
             // plus the options under "options". SaveConfiguration reads the same layout back.
-            var combinedResult = MonJsonUtils.CombineObject(dicForCombining, "ot");
-            return combinedResult;
+            return MonJsonUtils.CombineObject(dicForCombining, "ot");
         }
 
         public Stream GetConfiguration(Func<MonSlotItem<IMonTrackingObject, Stream>, Stream> reserializerFunction)
