@@ -99,14 +99,14 @@ namespace Briretec.Mos.Core.Runtime.OpcUa
             var browser = new NodeBrowser(context, view, referenceType, includeSubtypes, browseDirection, browseName, additionalReferences, internalOnly);
             MonOpcUaUtils.PopulateStandardReferences(originalBrowser, browser, out var sourceReferences);
 
-            var session = ((ServerSystemContext) context)?.OperationContext?.UserIdentity;
+            var userIdentity = ((ServerSystemContext) context)?.OperationContext?.UserIdentity;
             var mustShowProperties = _browsePropertiesFunc != null && _browsePropertiesFunc(NodeManager);
 
             // Do not perform additional security checks unless required by context
             IList<NodeStateReference> orderingStageReferences;
             // Per-user access checks run only when the runtime context and session require them;
             // otherwise every standard reference is passed on unfiltered.
-            if(MonOpcUaClientAccessUtils.ClientAccessChecksRequired(RuntimeGroup.RuntimeContext, session, out var user))
+            if(MonOpcUaClientAccessUtils.ClientAccessChecksRequired(RuntimeGroup.RuntimeContext, userIdentity, out var user))
                 orderingStageReferences = sourceReferences.Where(x => !MonOpcUaClientAccessUtils.AccessIsDenied(user, (IMonOpcUaNode) x.Target, MonOpcUaClientAccessUtils.MonOpcUaClientOpType.Browse)).ToList();
             else
                 orderingStageReferences = sourceReferences;
@@ -117,37 +117,37 @@ namespace Briretec.Mos.Core.Runtime.OpcUa
             var variables = new List<Tuple<MonAlphanumericExpression, NodeStateReference>>();
 
             // Filter out entries that are properties and sort them by id
-            foreach (var r in orderingStageReferences)
+            foreach (var reference in orderingStageReferences)
             {
                 // Every target is assumed to implement IMonOpcUaNode; any other target throws
                 // here.
-                var t = (IMonOpcUaNode) r.Target;
+                var node = (IMonOpcUaNode) reference.Target;
 
-                if (r.Target is IMonOpcUaOrganize)
+                if (reference.Target is IMonOpcUaOrganize)
                 {
-                    var idExp = MonAlphanumericExpression.GenerateFromString(t.TextId);
-                    references.Add(new Tuple<MonAlphanumericExpression, NodeStateReference>(idExp, r));
+                    var idExp = MonAlphanumericExpression.GenerateFromString(node.TextId);
+                    references.Add(new Tuple<MonAlphanumericExpression, NodeStateReference>(idExp, reference));
                     continue;
                 }
 
                 // Properties are dropped entirely, not just moved, unless the browse-properties
                 // function allows them for this node manager.
-                if (r.Target is MonOpcUaObjectProperty)
+                if (reference.Target is MonOpcUaObjectProperty)
                 {
                     if (mustShowProperties)
                     {
-                        var idExp = MonAlphanumericExpression.GenerateFromString(t.TextId);
-                        properties.Add(new Tuple<MonAlphanumericExpression, NodeStateReference>(idExp, r));
+                        var idExp = MonAlphanumericExpression.GenerateFromString(node.TextId);
+                        properties.Add(new Tuple<MonAlphanumericExpression, NodeStateReference>(idExp, reference));
                     }
                     continue;
                 }
 
                 // Targets that are neither folders, properties nor variables are left out of the
                 // result.
-                if (r.Target is IMonOpcUaVariable)
+                if (reference.Target is IMonOpcUaVariable)
                 {
-                    var idExp = MonAlphanumericExpression.GenerateFromString(t.TextId);
-                    variables.Add(new Tuple<MonAlphanumericExpression, NodeStateReference>(idExp, r));
+                    var idExp = MonAlphanumericExpression.GenerateFromString(node.TextId);
+                    variables.Add(new Tuple<MonAlphanumericExpression, NodeStateReference>(idExp, reference));
                 }
             }
 

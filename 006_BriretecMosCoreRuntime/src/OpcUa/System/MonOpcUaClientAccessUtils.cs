@@ -37,7 +37,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System {
 
         public static bool AccessIsDenied([CanBeNull] MonRuntimeUser user, IMonOpcUaNode node, MonOpcUaClientOpType operationType){
 
-            var ok = true;
+            var isDenied = true;
 
             if (user != null && user.IsEnabled) {
                     
@@ -149,15 +149,15 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System {
 
                 if (localResult == MonLocalClientAccessResult.Undefined) {
 
-                    ok = !user.HasClientAccess(objToCheck.Category, permission);
+                    isDenied = !user.HasClientAccess(objToCheck.Category, permission);
                 }
                 else if (localResult == MonLocalClientAccessResult.Accept) {
 
-                    ok = false;
+                    isDenied = false;
                 }
             }
 
-            return ok;
+            return isDenied;
         }
 
         public static void CorrectValueStatus(MonRuntimeUser user, IMonOpcUaVariable variable, DataValue value){

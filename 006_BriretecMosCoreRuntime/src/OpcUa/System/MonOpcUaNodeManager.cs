@@ -132,11 +132,11 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 
 			this.RuntimeContext.OpcUaManager.CopyChildNodes<MonRuntimeOpcUaAlias>(out var aliases);
 
-            foreach (var n in aliases)
+            foreach (var alias in aliases)
             {
 				try
 				{
-					if (n.TryAlias(source, timeoutInterval, out replacement))
+					if (alias.TryAlias(source, timeoutInterval, out replacement))
 					{
 						return true;
 					}
@@ -252,18 +252,18 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
             }
 
             // add the node to the component cache.
-            var first = AddNodeToComponentCache(context, handle, handle.Node);
+            var cachedNode = AddNodeToComponentCache(context, handle, handle.Node);
 
             // One MonitoredNode2 per NodeId is shared by every item on that node. The handle is
             // redirected to its Node so all items sample the same instance.
-            if (!MonMonitoredNodes.TryGetValue(handle.Node.NodeId, out var second))
+            if (!MonMonitoredNodes.TryGetValue(handle.Node.NodeId, out var monitoredNode))
             {
-                MonMonitoredNodes[handle.Node.NodeId] = second = new MonitoredNode2(this, first);
+                MonMonitoredNodes[handle.Node.NodeId] = monitoredNode = new MonitoredNode2(this, cachedNode);
             }
 
             // save a reference to the monitored node in the handle.
-            handle.Node = second.Node;
-            handle.MonitoredNode = second;
+            handle.Node = monitoredNode.Node;
+            handle.MonitoredNode = monitoredNode;
             
             // create a globally unique identifier.
             var monitoredItemId = Opc.Ua.Utils.IncrementIdentifier(ref globalIdCounter);
@@ -358,7 +358,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 
             MonMonitoredItems.Add(monitoredItemId, datachangeItem);
 
-            second.Add(datachangeItem);
+            monitoredNode.Add(datachangeItem);
 
             OnMonitoredItemCreated(context, handle, datachangeItem);
             // Fires once per created item, after the item is fully registered.
@@ -480,7 +480,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 		{
             // The manager object must already exist in the runtime context when the address space
             // is created.
-            if (false == this.RuntimeContext.TryFindObject<IMonRuntimeOpcUaOrganize>(managerPath, out var m))
+            if (false == this.RuntimeContext.TryFindObject<IMonRuntimeOpcUaOrganize>(managerPath, out var manager))
             {
                 throw new SomethingWentWrongException();
             }
@@ -488,7 +488,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
             var result = new MonOpcUaOrganize<TUnderlyingVariable>(
                 this,
                 null,
-                m,
+                manager,
                 x => x is TUnderlyingOrganize || x is TUnderlyingVariable,
                 createVariableAction,
                 browsePropertiesFunc)
@@ -513,21 +513,21 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 
 			// Subfolders and variables are built with addToPredefinedNodes false. They are
 			// registered together with the root by the AddPredefinedNode call below.
-			foreach (var series in m.ChildNodes<TUnderlyingOrganize>())
+			foreach (var child in manager.ChildNodes<TUnderlyingOrganize>())
             {
-                MonTextId k = (MonTextId)series.GetId(MonRuntimeStateType.Known);
+                MonTextId childId = (MonTextId)child.GetId(MonRuntimeStateType.Known);
                 
-                CreateUaHierarchy<TUnderlyingOrganize, TUnderlyingVariable>(result, series, displayName, k.Text, createVariableAction, browsePropertiesFunc, false);
+                CreateUaHierarchy<TUnderlyingOrganize, TUnderlyingVariable>(result, child, displayName, childId.Text, createVariableAction, browsePropertiesFunc, false);
             }
 
             // Without a variable factory, only organize children are published.
             if (createVariableAction != null)
             {
-	            foreach (var series in m.ChildNodes<TUnderlyingVariable>())
+	            foreach (var child in manager.ChildNodes<TUnderlyingVariable>())
 	            {
-                    MonTextId k = (MonTextId)series.GetId(MonRuntimeStateType.Known);
+                    MonTextId childId = (MonTextId)child.GetId(MonRuntimeStateType.Known);
                     
-                    createVariableAction(result, series, displayName, k.Text, false);
+                    createVariableAction(result, child, displayName, childId.Text, false);
                 }
             }
 
@@ -580,9 +580,9 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
                 parentName == "EngineeringUnits" ||
                 parentName == "Title";
 
-            foreach (var mn in MonitoredNodes.Values)
+            foreach (var monitoredNode in MonitoredNodes.Values)
             {
-	            var child = mn.Node.FindChild(systemContext, property.BrowseName);
+	            var child = monitoredNode.Node.FindChild(systemContext, property.BrowseName);
 
 	            // A property is matched by browse name and NodeId, so a same-named property of
 	            // another node is ignored.
@@ -592,24 +592,24 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
                 if (Opc.Ua.Utils.IsEqual(newPropertyValue, previousPropertyValue)) continue;
 
 
-                foreach (var item in mn.DataChangeMonitoredItems)
+                foreach (var item in monitoredNode.DataChangeMonitoredItems)
                 {
                     if (item.AttributeId == Attributes.Value)
                     {
-                        var it = mn.Node;
+                        var node = monitoredNode.Node;
 
                         bool inScope =
-                            (it is AnalogItemState && (parentName == "EURange" || parentName == "EngineeringUnits")) ||
-                            (it is TwoStateDiscreteState && (parentName == "FalseState" || parentName == "TrueState")) ||
-                            (it is MultiStateDiscreteState && parentName == "EnumStrings") ||
-                            (it is ArrayItemState && arrayCommon) ||
-                            ((it is YArrayItemState || it is XYArrayItemState) &&
+                            (node is AnalogItemState && (parentName == "EURange" || parentName == "EngineeringUnits")) ||
+                            (node is TwoStateDiscreteState && (parentName == "FalseState" || parentName == "TrueState")) ||
+                            (node is MultiStateDiscreteState && parentName == "EnumStrings") ||
+                            (node is ArrayItemState && arrayCommon) ||
+                            ((node is YArrayItemState || node is XYArrayItemState) &&
                                 (arrayCommon || parentName == "XAxisDefinition")) ||
-                            (it is ImageItemState &&
+                            (node is ImageItemState &&
                                 (arrayCommon || parentName == "XAxisDefinition" || parentName == "YAxisDefinition")) ||
-                            (it is CubeItemState &&
+                            (node is CubeItemState &&
                                 (arrayCommon || parentName == "XAxisDefinition" || parentName == "YAxisDefinition" || parentName == "ZAxisDefinition")) ||
-                            (it is NDimensionArrayItemState && (arrayCommon || parentName == "AxisDefinition"));
+                            (node is NDimensionArrayItemState && (arrayCommon || parentName == "AxisDefinition"));
 
                         if (inScope)
                         {
@@ -620,7 +620,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
                                 ServerTimestamp = DateTime.UtcNow
                             };
 
-                            mn.Node.ReadAttribute(
+                            monitoredNode.Node.ReadAttribute(
                                 systemContext,
                                 Attributes.Value,
                                 item.IndexRange,
@@ -774,16 +774,16 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 
 			// Standard properties.
 
-			foreach (var pair in properties.Where(x => x.CheckGlobalAccess == false))
+			foreach (var property in properties.Where(x => x.CheckGlobalAccess == false))
 			{
 				// Property ids get a "_" prefix, e.g. Name under "Tags.Area1.Pump" becomes
 				// "Tags.Area1.Pump._Name". This keeps them apart from child nodes of the same
 				// name.
 				CreateUaProperty(
 					node,
-					pair,
+					property,
 					nodePath,
-					"_" + pair.Name,
+					"_" + property.Name,
 					MonOpcUaPropertyAccessMode.Custom,
 					false
 				);
@@ -798,17 +798,17 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 				var commonAccess =
 					GetActualPropertyAccessMode();
 
-				foreach (var pair in properties.Where(x => x.CheckGlobalAccess))
+				foreach (var property in properties.Where(x => x.CheckGlobalAccess))
 				{
-					var accessMode = pair.CheckGlobalAccess
+					var accessMode = property.CheckGlobalAccess
 						? commonAccess
 						: MonOpcUaPropertyAccessMode.ReadOnly;
 
 					CreateUaProperty(
 						node,
-						pair,
+						property,
 						nodePath,
-						"_" + pair.Name,
+						"_" + property.Name,
 						accessMode,
 						false
 					);
@@ -892,15 +892,15 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 
                 if (createVariableAction != null)
                 {
-	                foreach (var details in group.ChildNodes<TUnderlyingVariable>())
+	                foreach (var variable in group.ChildNodes<TUnderlyingVariable>())
 	                {
-		                MonTextId m = (MonTextId)details.GetId(MonRuntimeStateType.Known);
+		                MonTextId textId = (MonTextId)variable.GetId(MonRuntimeStateType.Known);
 		                
 		                createVariableAction(
 			                newNode,
-			                details,
+			                variable,
 			                nodePath,
-			                m.Text,
+			                textId.Text,
 			                false
 			            );
 	                }
@@ -930,14 +930,14 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 		public void CreateUaValueInstance<TResult, TUnderlyingVariable>(
             Func<MonOpcUaNodeManager, NodeState, TUnderlyingVariable, bool, string, TResult> createInstance,
 			NodeState									parent,
-			TUnderlyingVariable							proj,
+			TUnderlyingVariable							underlyingVariable,
 			string										pathPrefix,
 			string										nodeId,
 			bool										addToPredefinedNodes = true)
 			where TResult : BaseDataVariableState, IMonOpcUaVariable
 		{
 			if (parent == null) { throw new ArgumentNullException(nameof(parent)); }
-			if (proj == null) { throw new ArgumentNullException(nameof(proj)); }
+			if (underlyingVariable == null) { throw new ArgumentNullException(nameof(underlyingVariable)); }
 			if (pathPrefix == null) { throw new ArgumentNullException(nameof(pathPrefix)); }
 			if (nodeId == null) { throw new ArgumentNullException(nameof(nodeId)); }
 
@@ -945,7 +945,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 			{
 				var hasBrowseFlag = false;
 
-				var node = createInstance(this, parent, proj, hasBrowseFlag, pathPrefix);
+				var node = createInstance(this, parent, underlyingVariable, hasBrowseFlag, pathPrefix);
 
 				node.NodeId = new NodeId(pathPrefix + "." + nodeId, NamespaceIndex);
 				node.BrowseName = new QualifiedName(nodeId, NamespaceIndex);
@@ -956,9 +956,9 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 
 				var nodePath = pathPrefix + "." + nodeId;
 
-				if (proj is IMonRuntimeObject r)
+				if (underlyingVariable is IMonRuntimeObject runtimeObject)
 				{
-					CreateOpcUaProperties(r, node, nodePath);
+					CreateOpcUaProperties(runtimeObject, node, nodePath);
 				}
 
                 if (hasBrowseFlag) return;
@@ -967,26 +967,26 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 
                 // If a monitored node already exists for this NodeId, its items are moved onto the
                 // new node instance. This lets subscriptions survive the node being rebuilt.
-                if (MonMonitoredNodes.TryGetValue(node.NodeId, out var mn))
+                if (MonMonitoredNodes.TryGetValue(node.NodeId, out var monitoredNode))
                 {
                     // Copied because Remove changes DataChangeMonitoredItems while the items are
                     // being moved.
-                    var monitoredItems = new List<MonitoredItem>(mn.DataChangeMonitoredItems);
+                    var monitoredItems = new List<MonitoredItem>(monitoredNode.DataChangeMonitoredItems);
 
-                    foreach (var mni in monitoredItems)
+                    foreach (var monitoredItem in monitoredItems)
                     {
-                        mn.Remove(mni);
+                        monitoredNode.Remove(monitoredItem);
                     }
 
-                    mn.Node = node;
+                    monitoredNode.Node = node;
 
-                    foreach (var mni in monitoredItems)
+                    foreach (var monitoredItem in monitoredItems)
                     {
-                        mn.Add(mni);
+                        monitoredNode.Add(monitoredItem);
 
                         // node doesn't know about added items. doing this.
 
-                        mn.QueueValue(this.SystemContext, node, mni);
+                        monitoredNode.QueueValue(this.SystemContext, node, monitoredItem);
                     }
                 }
 
@@ -1293,8 +1293,8 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
             // moment. Grouping by historian gives each historian a single request.
             var z = nodesToProcess
                 .Select(h => (h.Index, (IMonHistoryItemInfoProvider)((IMonOpcUaVariable)h.Node).UnknownRuntimeObject))
-                .Where(t1 => errors[t1.Index] == null)
-                .Select(t2 => (t2.Index, HistoryItem: t2.Item2, Calculator: calculators?[t2.Index], continuePoints[t2.Index]))
+                .Where(item => errors[item.Index] == null)
+                .Select(item => (item.Index, HistoryItem: item.Item2, Calculator: calculators?[item.Index], continuePoints[item.Index]))
                 .GroupBy(g => g.HistoryItem.Info.Historian);
 
             return z;

@@ -62,7 +62,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.Variables {
                 }
             }
 
-            var referencesToOrder2 = referencesToOrder
+            var orderedReferences = referencesToOrder
                 .Select(x => {
 
                     var expr = MonAlphanumericExpression.GenerateFromString(((IMonOpcUaNode)x.Target).TextId);
@@ -70,8 +70,8 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.Variables {
                 })
                 .ToList();
 
-            referencesToOrder2.Sort((a, b) => a.expr.CompareTo(b.expr));
-            referencesToOrder2.ForEach(x => organizedByToAdd.Add(x.Ref));
+            orderedReferences.Sort((a, b) => a.expr.CompareTo(b.expr));
+            orderedReferences.ForEach(x => organizedByToAdd.Add(x.Ref));
 
             return organizedByToAdd;
         }
