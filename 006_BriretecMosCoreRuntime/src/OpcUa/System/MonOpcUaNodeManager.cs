@@ -198,7 +198,7 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 		        }
 	        }
 
-	        var replacement = (NodeId)null;
+	        NodeId replacement = null;
 
 	        try
 	        {
@@ -1291,13 +1291,11 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
             // This query is deferred. It runs when ReadHistoryCore enumerates it under
             // RuntimeContext.SyncRoot, and it reads errors and continuePoints as they are at that
             // moment. Grouping by historian gives each historian a single request.
-            var z = nodesToProcess
+            return nodesToProcess
                 .Select(h => (h.Index, (IMonHistoryItemInfoProvider)((IMonOpcUaVariable)h.Node).UnknownRuntimeObject))
                 .Where(item => errors[item.Index] == null)
                 .Select(item => (item.Index, HistoryItem: item.Item2, Calculator: calculators?[item.Index], continuePoints[item.Index]))
                 .GroupBy(g => g.HistoryItem.Info.Historian);
-
-            return z;
         }
 
         private void ValidateHistoryTimeDomain(MonReadHistoryParameters @params)
