@@ -47,10 +47,10 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Instances
         {
             // A new wrapper is built on every get, so two reads of the same key give different JS
             // objects over the same info.
-            var result = ExecutionContext.GetInputArgument(key, out var value2);
+            var result = ExecutionContext.GetInputArgument(key, out var argumentInfo);
             // The null-forgiving operator relies on a true result always coming with a non-null
             // value.
-            value = result ? new MonJurassicInputArgument(Engine, value2!) : null;
+            value = result ? new MonJurassicInputArgument(Engine, argumentInfo!) : null;
             return result;
         }
 
@@ -67,8 +67,8 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Instances
         {
             // Copies the arguments as they are now; changes made later to the context do not show
             // in the returned array.
-            var kvs = ExecutionContext.GetInputsArguments();
-            return kvs.Select(k => new KeyValuePair<string, MonJurassicInputArgument>(k.Key,
+            var arguments = ExecutionContext.GetInputsArguments();
+            return arguments.Select(k => new KeyValuePair<string, MonJurassicInputArgument>(k.Key,
                 new MonJurassicInputArgument(Engine, k.Value))).ToArray();
         }
 

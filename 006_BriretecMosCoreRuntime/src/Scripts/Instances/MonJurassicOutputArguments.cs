@@ -57,8 +57,8 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Instances
         {
             // A new wrapper is built on every get, so two reads of the same key give different JS
             // objects over the same info.
-            var result = ExecutionContext.GetOutputArgument(key, out var value2);
-            value = result ? new MonJurassicOutputArgument(Engine, value2!) : null;
+            var result = ExecutionContext.GetOutputArgument(key, out var argumentInfo);
+            value = result ? new MonJurassicOutputArgument(Engine, argumentInfo!) : null;
             return result;
         }
 
@@ -75,8 +75,8 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Instances
         {
             // Copies the arguments as they are now; changes made later to the context do not show
             // in the returned array.
-            var kvs = ExecutionContext.GetOutputsArguments();
-            return kvs.Select(k => new KeyValuePair<string, MonJurassicOutputArgument>(k.Key,
+            var arguments = ExecutionContext.GetOutputsArguments();
+            return arguments.Select(k => new KeyValuePair<string, MonJurassicOutputArgument>(k.Key,
                 new MonJurassicOutputArgument(Engine, k.Value))).ToArray();
         }
 
