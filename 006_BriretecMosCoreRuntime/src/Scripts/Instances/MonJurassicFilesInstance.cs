@@ -117,7 +117,7 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Instances
             // Local time; a file that does not exist returns 1601-01-01 in local time rather than
             // throwing.
             var dt = System.IO.File.GetLastWriteTime(filePath);
-            return (DateInstance) MonJurassicUtils.ToJurassic(Engine, (object) dt);
+            return (DateInstance) MonJurassicUtils.ToJurassic(Engine, dt);
         }
     }
 }
