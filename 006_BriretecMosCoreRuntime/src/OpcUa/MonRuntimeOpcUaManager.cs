@@ -140,9 +140,9 @@ namespace Briretec.Mos.Core.Runtime.OpcUa
                 {
                     // Each inner exception is logged on its own line, so the real causes are not
                     // hidden inside the wrapper's message.
-                    foreach (var iex in ae.InnerExceptions)
+                    foreach (var innerException in ae.InnerExceptions)
                     {
-                        var errMsg = string.Format(Resources.Error_MonOpcUaManager_FailedToStartOpcUaServer, iex.Message);
+                        var errMsg = string.Format(Resources.Error_MonOpcUaManager_FailedToStartOpcUaServer, innerException.Message);
                         Context.Log(this, errMsg, MonLogEventType.Error);
                     }
                 }

@@ -149,13 +149,13 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.Variables {
 
                 Monitor.Exit(NodeManager.Lock);
 
-                var vs = RuntimeObject.WriteValue(value);
-                timestamp = vs.UtcTime;
-                statusCode = vs.Status.ToOpcUaStatus();
-                value = vs.ActualValue;
+                var valueState = RuntimeObject.WriteValue(value);
+                timestamp = valueState.UtcTime;
+                statusCode = valueState.Status.ToOpcUaStatus();
+                value = valueState.ActualValue;
 
-                return vs.Error == null ? new ServiceResult(statusCode)
-                    : new ServiceResult(statusCode, vs.Error.Message);
+                return valueState.Error == null ? new ServiceResult(statusCode)
+                    : new ServiceResult(statusCode, valueState.Error.Message);
 
             }
             catch (Exception exception) {

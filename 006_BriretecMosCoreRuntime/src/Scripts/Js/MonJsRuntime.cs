@@ -83,10 +83,10 @@ namespace Briretec.Mos.Core.Runtime.Scripts.Js
 
             foreach (var path in relativePaths)
             {
-                var src = path.TransformToTagPath(false);
+                var tagPath = path.TransformToTagPath(false);
                 var value = values[destinationIndex];
 
-                var tag = src.FindSimilarObject<MonTag>(parent);
+                var tag = tagPath.FindSimilarObject<MonTag>(parent);
 
                 if (tag == null)
                 {
