@@ -661,11 +661,11 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
 				        {
 					        if (handle.Node is MonOpcUaObjectProperty property)
 					        {
-						        var data = property.RuntimeObject;
+						        var runtimeProperty = property.RuntimeObject;
 
-						        if (data.CommitIsRequired)
+						        if (runtimeProperty.CommitIsRequired)
 						        {
-							        ctx = ((IMonContextDependent)data.Owner.GetCreator()).Context;
+							        ctx = ((IMonContextDependent)runtimeProperty.Owner.GetCreator()).Context;
 
 							        hasTransactions = true;
 						        }
@@ -1246,9 +1246,9 @@ namespace Briretec.Mos.Core.Runtime.OpcUa.System
                     continue;
                 }
 
-                var data = context?.OperationContext?.UserIdentity;
+                var userIdentity = context?.OperationContext?.UserIdentity;
 
-                if (MonOpcUaClientAccessUtils.ClientAccessChecksRequired(RuntimeContext, data, out var user))
+                if (MonOpcUaClientAccessUtils.ClientAccessChecksRequired(RuntimeContext, userIdentity, out var user))
                 {
                     if (MonOpcUaClientAccessUtils.AccessIsDenied(user, opcUaVariable, MonOpcUaClientAccessUtils.MonOpcUaClientOpType.ReadHistory))
                     {
