@@ -96,7 +96,7 @@ namespace Briretec.Mos.Server.Data
         /// <summary>
         /// mmap_size is 20 MiB (20 * 1024 * 1024) and the page size is 32 KiB.
         /// </summary>
-        private const int NMAP_SIZE = 20971520;
+        private const int MMAP_SIZE = 20971520;
         private const int PAGE_SIZE = 32768;
 
         private const string CREATE_BUFFER_TABLE_SQL = @"CREATE TABLE IF NOT EXISTS ""{0}"" (
@@ -144,7 +144,7 @@ namespace Briretec.Mos.Server.Data
             _options = options ?? throw new ArgumentNullException(nameof(options));
             _version = MonDataMigrator.LastVersion;
             // The revision number is written to the info table on every save.
-            _revision = 131;
+            _revision = MonDataMigrator.LAST_REVISION;
         }
 
         #endregion INITIALIZATION
@@ -423,7 +423,7 @@ namespace Briretec.Mos.Server.Data
 
         private Stream ToConfigurationInternal(IDictionary<MonBufferType, IList<Stream>> data)
         {
-            if (data == null) throw new ArgumentNullException(DatabaseFolderName);
+            if (data == null) throw new ArgumentNullException(nameof(data));
             var dicForCombining = new Dictionary<string, Stream>();
             foreach (var item in data)
             {
@@ -437,8 +437,7 @@ namespace Briretec.Mos.Server.Data
 
             // The root key "ot" holds one entry per buffer type name, each with a "buffer" array,
             // plus the options under "options". SaveConfiguration reads the same layout back.
-            var combinedResult = MonJsonUtils.CombineObject(dicForCombining, "ot");
-            return combinedResult;
+            return MonJsonUtils.CombineObject(dicForCombining, "ot");
         }
 
         public Stream GetConfiguration(Func<MonSlotItem<IMonTrackingObject, Stream>, Stream> reserializerFunction)
@@ -523,7 +522,7 @@ namespace Briretec.Mos.Server.Data
                     "PRAGMA journal_mode=wal;" +
                     "PRAGMA synchronous = normal;" +
                     "PRAGMA temp_store = memory;" +
-                    "PRAGMA mmap_size = " + NMAP_SIZE.ToString(CultureInfo.InvariantCulture) + ";" +
+                    "PRAGMA mmap_size = " + MMAP_SIZE.ToString(CultureInfo.InvariantCulture) + ";" +
                     "PRAGMA page_size = " + PAGE_SIZE.ToString(CultureInfo.InvariantCulture);
                 command.ExecuteNonQuery();
             }
@@ -909,7 +908,7 @@ WHERE type=""table"" AND name=""{INFO_TABLE_NAME}""";
             }
         }
 
-        public void SaveConfiguration(Guid suuid, JObject config)
+        public void SaveConfiguration(Guid serverUuid, JObject config)
         {
             if (config == null)
                 throw new ArgumentNullException(nameof(config));
@@ -956,7 +955,7 @@ WHERE type=""table"" AND name=""{INFO_TABLE_NAME}""";
 
                     // The info rows record this upload under the given server UUID together with
                     // the current version and revision.
-                    SaveInfoPrivate(connection, MonSaveDataOptions.Upload(suuid),
+                    SaveInfoPrivate(connection, MonSaveDataOptions.Upload(serverUuid),
                         _version, _revision, middlewareOptions);
 
                     transaction.Commit();
@@ -1015,15 +1014,15 @@ WHERE ""attribute_name"" = ""{1}""",
         public static Stream LoadSections(string workingDirectory, MonBufferType type)
         {
             var streams = new List<Stream>();
-            using (var mw = new MonSQLiteMiddleware(workingDirectory, MonSqliteMiddlewareOptions.CreateDefault()))
+            using (var middleware = new MonSQLiteMiddleware(workingDirectory, MonSqliteMiddlewareOptions.CreateDefault()))
             {
-                using (var connection = mw.GetConnection(SqliteOpenMode.ReadWrite))
+                using (var connection = middleware.GetConnection(SqliteOpenMode.ReadWrite))
                 {
                     connection.Open();
-                    mw.SetupPragmas(connection);
+                    middleware.SetupPragmas(connection);
 
                     var tableName = BufferTableNames[type];
-                    mw.LoadSingleOrMultipleSections(streams, connection, tableName, null);
+                    middleware.LoadSingleOrMultipleSections(streams, connection, tableName, null);
                 }
             }
             return MonJsonUtils.CombineArray(streams, type.ToString());
@@ -1031,13 +1030,13 @@ WHERE ""attribute_name"" = ""{1}""",
 
         public static Version GetDataVersion(string workingDirectory)
         {
-            using (var mw = new MonSQLiteMiddleware(workingDirectory, MonSqliteMiddlewareOptions.CreateDefault()))
+            using (var middleware = new MonSQLiteMiddleware(workingDirectory, MonSqliteMiddlewareOptions.CreateDefault()))
             {
-                using (var connection = mw.GetConnection(SqliteOpenMode.ReadWrite))
+                using (var connection = middleware.GetConnection(SqliteOpenMode.ReadWrite))
                 {
                     connection.Open();
-                    mw.SetupPragmas(connection);
-                    return mw.GetDataVersionInternal(connection);
+                    middleware.SetupPragmas(connection);
+                    return middleware.GetDataVersionInternal(connection);
                 }
             }
         }
@@ -1047,21 +1046,21 @@ WHERE ""attribute_name"" = ""{1}""",
             // The server holds this named system-wide mutex while running. WaitOne with a zero
             // timeout fails at once instead of waiting, and the mutex is released in finally only
             // on the path where it was acquired.
-            var globalMutex = new Mutex(false, "Global\\{542B45C4-465A-4F23-B796-347B7BBF5D25}");
+            var globalMutex = new Mutex(false, MonServer.MUTEX_NAME);
             var accessGranted = globalMutex.WaitOne(TimeSpan.Zero);
             if (!accessGranted) throw new InvalidOperationException("The server is running. Please stop the server and restart the utility.");
 
             try
             {
-                using (var mw = new MonSQLiteMiddleware(workingDirectory, MonSqliteMiddlewareOptions.CreateDefault()))
+                using (var middleware = new MonSQLiteMiddleware(workingDirectory, MonSqliteMiddlewareOptions.CreateDefault()))
                 {
-                    using (var connection = mw.GetConnection(SqliteOpenMode.ReadWrite))
+                    using (var connection = middleware.GetConnection(SqliteOpenMode.ReadWrite))
                     {
                         connection.Open();
-                        mw.SetupPragmas(connection);
+                        middleware.SetupPragmas(connection);
                         using (var transaction = connection.BeginTransaction())
                         {
-                            var loadedVersion = mw.GetDataVersionInternal(connection);
+                            var loadedVersion = middleware.GetDataVersionInternal(connection);
                             // The stored version must match LastVersion exactly. Older data must
                             // be migrated first, and newer data needs newer software.
                             if (loadedVersion < MonDataMigrator.LastVersion)
@@ -1081,7 +1080,7 @@ WHERE ""attribute_name"" = ""{1}""",
                             var list = new List<Stream>();
                             // Only section 0 of the security table is read and written back. The
                             // admin user is expected to be in that section.
-                            mw.LoadSingleOrMultipleSections(list, connection, tableName, 0);
+                            middleware.LoadSingleOrMultipleSections(list, connection, tableName, 0);
                             var rootObj = MonJsonUtils.ToJContainer<JObject>(list.FirstOrDefault());
 
                             if (rootObj == null)
@@ -1100,11 +1099,11 @@ WHERE ""attribute_name"" = ""{1}""",
 
                             // First throws when the admin object has no PasswordHash property, and
                             // then nothing is committed.
-                            var pswdHash = adminObj.Children<JProperty>().First(x => x.Name == "PasswordHash");
+                            var passwordHashProperty = adminObj.Children<JProperty>().First(x => x.Name == "PasswordHash");
                             var hash = MonRuntimeUser.GetPasswordHash(string.Empty, salt);
-                            pswdHash.Value = JToken.FromObject(hash);
+                            passwordHashProperty.Value = JToken.FromObject(hash);
 
-                            mw.SaveJsonSection(connection, tableName, 0, rootObj);
+                            middleware.SaveJsonSection(connection, tableName, 0, rootObj);
 
                             transaction.Commit();
                         }
