@@ -180,7 +180,7 @@ namespace Briretec.Mos.Tests.Client
             {
                 var expression = CreateExpression(client, MonDataType.Double, "return x;");
                 MonTestContext.Call(expression, nameof(MonExpression.AddMethodInputArgument), new MonTextId("x"));
-                MonTestContext.Set((MonMethodInputArgument)expression.InputArguments.Single(), nameof(MonMethodInputArgument.Description), "flow; l/s");
+                MonTestContext.Set(expression.InputArguments.Single(), nameof(MonMethodInputArgument.Description), "flow; l/s");
 
                 MonTestContext.Call(client.ScriptManager, nameof(MonScriptManager.ImportCsv), MonScriptManager.ExportCsv(client.ScriptManager));
 

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Briretec.Mos.Core.DataModel.Composer;
 using Briretec.Mos.Core.ObjectModel;
@@ -52,7 +51,7 @@ namespace Briretec.Mos.Tests.Core
             MonTestContext.Call(group, nameof(MonTagGroup.CreateTag), new MonTextId("T1"));
             var tag = group.Tags.Single();
             context.ChangeTracker.CommitChanges();
-            MonTestContext.Call(context.TagManager, "DeleteGroups", (IList<MonTextId>)new[] { group.ID }, (IList<MonObjectStamp>)new[] { group.Stamp });
+            MonTestContext.Call(context.TagManager, "DeleteGroups", new[] { group.ID }, new[] { group.Stamp });
 
             // A save that failed is tried again with the same changes.
             MonJsonDataComposer.Server.DecomposeOnlyWithChanges(context, new[] { group }, null);
@@ -72,7 +71,7 @@ namespace Briretec.Mos.Tests.Core
             MonTestContext.Call(context.ScriptManager, nameof(MonScriptManager.CreateExpression), new MonTextId("E1"));
             var module = context.ScriptManager.Modules.Single();
             MonTestContext.Call(context.ScriptManager.Expressions.Single(), "Include",
-                (IList<MonTextId>)new[] { module.ID }, (IList<MonObjectStamp>)new[] { module.Stamp });
+                new[] { module.ID }, new[] { module.Stamp });
             MonTestContext.Call(context.SecurityManager, nameof(MonSecurityManager.CreateRole), new MonTextId("R1"));
             MonTestContext.Call(context.TagManager, nameof(MonTagManager.CreateGroup), new MonTextId("G1"));
             MonTestContext.Call(context.TagManager.Groups.Single(), nameof(MonTagGroup.CreateTag), new MonTextId("T1"));

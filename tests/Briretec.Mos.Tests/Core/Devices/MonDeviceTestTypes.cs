@@ -98,7 +98,7 @@ namespace Briretec.Mos.Tests.Core.Devices
         public static IMonSomeTag Tag(string name, List<TestTagUpdate> log)
         {
             var tag = Create<IMonSomeTag, MonStandIn>();
-            var standIn = (MonStandIn)(object)tag;
+            var standIn = (MonStandIn)tag;
             standIn._name = name;
             standIn._log = log;
             return tag;
@@ -107,7 +107,7 @@ namespace Briretec.Mos.Tests.Core.Devices
         public static IMonRuntimeBlockDevice Device()
         {
             var device = Create<IMonRuntimeBlockDevice, MonStandIn>();
-            ((MonStandIn)(object)device)._diagnostics = Create<IMonDiagnosticService, MonStandIn>();
+            ((MonStandIn)device)._diagnostics = Create<IMonDiagnosticService, MonStandIn>();
             return device;
         }
 

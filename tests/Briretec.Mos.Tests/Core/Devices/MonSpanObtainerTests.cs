@@ -84,7 +84,7 @@ namespace Briretec.Mos.Tests.Core.Devices
             await PollAllAsync(obtainer);
 
             Assert.Equal(new[] { "first", "second" }, _log.Select(u => u.Tag));
-            Assert.All(_log, u => Assert.Equal((object)33, Assert.Single(u.Args.Values).Value));
+            Assert.All(_log, u => Assert.Equal(33, Assert.Single(u.Args.Values).Value));
             Assert.Single(_driver.Requests);
         }
 
