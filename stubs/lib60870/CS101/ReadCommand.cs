@@ -27,7 +27,7 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS101
         internal ReadCommand(ApplicationLayerParameters parameters, byte[] m, int index, bool isSequence, TypeID type, int extraSize)
             : base(0, type)
         {
-            var i = ElementStart(parameters, m, index, isSequence, 0 + extraSize, out var address);
+            ElementStart(parameters, m, index, isSequence, 0 + extraSize, out var address);
             ObjectAddress = address;
         }
 
