@@ -19,112 +19,112 @@ namespace Briretec.Mos.Devices.OpcUaClient
         /// The backing fields carry no validation or change notification; every setting is a plain
         /// stored value until Fill pushes it to a device.
         /// </summary>
-        private int pub;
+        private int _publishingInterval;
         public int PublishingInterval
         {
-            get => pub;
-            set { pub = value; }
+            get => _publishingInterval;
+            set { _publishingInterval = value; }
         }
 
-        private int maxn;
+        private int _maxNotificationsPerPublish;
         public int MaxNotificationsPerPublish
         {
-            get => maxn;
-            set { maxn = value; }
+            get => _maxNotificationsPerPublish;
+            set { _maxNotificationsPerPublish = value; }
         }
         
-        private int kac;
+        private int _keepAliveCount;
         public int KeepAliveCount
         {
-            get => kac;
-            set { kac = value; }
+            get => _keepAliveCount;
+            set { _keepAliveCount = value; }
         }
 
         /// <summary>
         /// Held as a byte, so the priority is limited to 0 through 255.
         /// </summary>
-        private byte subp;
+        private byte _subscriptionPriority;
         public byte SubscriptionPriority
         {
-            get => subp;
-            set { subp = value; }
+            get => _subscriptionPriority;
+            set { _subscriptionPriority = value; }
         }
 
-        private int subc;
+        private int _lifetimeCount;
         public int LifetimeCount
         {
-            get => subc;
-            set { subc = value; }
+            get => _lifetimeCount;
+            set { _lifetimeCount = value; }
         }
 
-        private int sint;
+        private int _sampleInterval;
         public int SampleInterval
         {
-            get => sint;
-            set { sint = value; }
+            get => _sampleInterval;
+            set { _sampleInterval = value; }
         }
 
-        private int queue;
+        private int _queueSize;
         public int QueueSize
         {
-            get => queue;
-            set { queue = value; }
+            get => _queueSize;
+            set { _queueSize = value; }
         }
 
-        private bool discq;
+        private bool _discardOldest;
         public bool DiscardOldest
         {
-            get => discq;
-            set { discq = value; }
+            get => _discardOldest;
+            set { _discardOldest = value; }
         }
 
-        private MonOpcUaClientDeadbandType type;
+        private MonOpcUaClientDeadbandType _deadbandType;
         public MonOpcUaClientDeadbandType DeadbandType
         {
-            get => type;
-            set { type = value; }
+            get => _deadbandType;
+            set { _deadbandType = value; }
         }
 
         /// <summary>
         /// Used together with DeadbandType; the value is stored as given regardless of which
         /// deadband type is selected.
         /// </summary>
-        private double dval;
+        private double _deadbandValue;
         public double DeadbandValue
         {
-            get => dval;
-            set { dval = value; }
+            get => _deadbandValue;
+            set { _deadbandValue = value; }
         }
 
-        private MonOpcUaClientDataChangeTrigger data;
+        private MonOpcUaClientDataChangeTrigger _dataChangeTrigger;
         public MonOpcUaClientDataChangeTrigger DataChangeTrigger
         {
-            get => data;
-            set { data = value; }
+            get => _dataChangeTrigger;
+            set { _dataChangeTrigger = value; }
         }
 
-        private MonOpcUaClientTimestampSettings time;
+        private MonOpcUaClientTimestampSettings _usedTimestamp;
         public MonOpcUaClientTimestampSettings UsedTimestamp
         {
-            get => time;
-            set { time = value; }
+            get => _usedTimestamp;
+            set { _usedTimestamp = value; }
         }
 
         /// <summary>
         /// Unsigned, so a negative count cannot be stored here.
         /// </summary>
-        private uint reap;
+        private uint _reapplyingChanges;
         public uint ReapplyingChanges
         {
-            get => reap;
-            set { reap = value; }
+            get => _reapplyingChanges;
+            set { _reapplyingChanges = value; }
         }
 
-        private MonOpcUaClientUpdateMode mode;
+        private MonOpcUaClientUpdateMode _updateMode;
         public MonOpcUaClientUpdateMode UpdateMode
         {
-            get => mode;
-            set { mode = value; }
+            get => _updateMode;
+            set { _updateMode = value; }
         }
 
         /// <summary>
