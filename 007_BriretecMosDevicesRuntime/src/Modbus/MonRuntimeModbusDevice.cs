@@ -43,41 +43,41 @@ namespace Briretec.Mos.Devices.Runtime.Modbus
         {
             var src = creator;
 
-            var p1 = MonLambdaUtils.GetPropertyInfo(src, x => x.UseBigEndianByteOrder);
-            _useBigEndianByteOrder = this.CreateDesignPropertyProjection(p1);
+            var useBigEndianByteOrderPropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.UseBigEndianByteOrder);
+            _useBigEndianByteOrder = this.CreateDesignPropertyProjection(useBigEndianByteOrderPropInfo);
 
-            var p2 = MonLambdaUtils.GetPropertyInfo(src, x => x.FirstWordLowIn32Bit);
-            _firstWordLowIn32Bit = this.CreateDesignPropertyProjection(p2);
+            var firstWordLowIn32BitPropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.FirstWordLowIn32Bit);
+            _firstWordLowIn32Bit = this.CreateDesignPropertyProjection(firstWordLowIn32BitPropInfo);
 
-            var p3 = MonLambdaUtils.GetPropertyInfo(src, x => x.UseFunction06ForSingleRegisterWrites);
-            _useFunction06ForSingleRegisterWrites = this.CreateDesignPropertyProjection(p3);
+            var useFunction06ForSingleRegisterWritesPropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.UseFunction06ForSingleRegisterWrites);
+            _useFunction06ForSingleRegisterWrites = this.CreateDesignPropertyProjection(useFunction06ForSingleRegisterWritesPropInfo);
 
-            var p4 = MonLambdaUtils.GetPropertyInfo(src, x => x.UseFunction05ForSingleCoilWrites);
-            _useFunction05ForSingleCoilWrites = this.CreateDesignPropertyProjection(p4);
+            var useFunction05ForSingleCoilWritesPropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.UseFunction05ForSingleCoilWrites);
+            _useFunction05ForSingleCoilWrites = this.CreateDesignPropertyProjection(useFunction05ForSingleCoilWritesPropInfo);
 
-            var p5 = MonLambdaUtils.GetPropertyInfo(src, x => x.OutputCoilsBlockSize);
-            _outputCoilsBlockSize = this.CreateDesignPropertyProjection(p5);
+            var outputCoilsBlockSizePropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.OutputCoilsBlockSize);
+            _outputCoilsBlockSize = this.CreateDesignPropertyProjection(outputCoilsBlockSizePropInfo);
 
-            var p6 = MonLambdaUtils.GetPropertyInfo(src, x => x.InputCoilsBlockSize);
-            _inputCoilsBlockSize = this.CreateDesignPropertyProjection(p6);
+            var inputCoilsBlockSizePropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.InputCoilsBlockSize);
+            _inputCoilsBlockSize = this.CreateDesignPropertyProjection(inputCoilsBlockSizePropInfo);
 
-            var p7 = MonLambdaUtils.GetPropertyInfo(src, x => x.InternalRegistersBlockSize);
-            _internalRegistersBlockSize = this.CreateDesignPropertyProjection(p7);
+            var internalRegistersBlockSizePropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.InternalRegistersBlockSize);
+            _internalRegistersBlockSize = this.CreateDesignPropertyProjection(internalRegistersBlockSizePropInfo);
 
-            var p8 = MonLambdaUtils.GetPropertyInfo(src, x => x.HoldingRegistersBlockSize);
-            _holdingRegistersBlockSize = this.CreateDesignPropertyProjection(p8);
+            var holdingRegistersBlockSizePropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.HoldingRegistersBlockSize);
+            _holdingRegistersBlockSize = this.CreateDesignPropertyProjection(holdingRegistersBlockSizePropInfo);
 
-            var p9 = MonLambdaUtils.GetPropertyInfo(src, x => x.SlaveId);
-            _slaveId = this.CreateDesignPropertyProjection(p9);
+            var slaveIdPropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.SlaveId);
+            _slaveId = this.CreateDesignPropertyProjection(slaveIdPropInfo);
 
-            var p10 = MonLambdaUtils.GetPropertyInfo(src, x => x.ReverseBitOrdering);
-            _reverseBitOrdering = this.CreateDesignPropertyProjection(p10);
+            var reverseBitOrderingPropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.ReverseBitOrdering);
+            _reverseBitOrdering = this.CreateDesignPropertyProjection(reverseBitOrderingPropInfo);
 
-            var p11 = MonLambdaUtils.GetPropertyInfo(src, x => x.FirstDwordLowIn64Bit);
-            _firstDwordLowIn64Bit = this.CreateDesignPropertyProjection(p11);
+            var firstDwordLowIn64BitPropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.FirstDwordLowIn64Bit);
+            _firstDwordLowIn64Bit = this.CreateDesignPropertyProjection(firstDwordLowIn64BitPropInfo);
 
-            var p12 = MonLambdaUtils.GetPropertyInfo(src, x => x.SwapBytesInString);
-            _swapBytesInString = this.CreateDesignPropertyProjection(p12);
+            var swapBytesInStringPropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.SwapBytesInString);
+            _swapBytesInString = this.CreateDesignPropertyProjection(swapBytesInStringPropInfo);
         }
 
         protected override void FillProperties(MonRuntimeObjectPropertyCollection properties)

@@ -191,12 +191,12 @@ namespace Briretec.Mos.Devices.Runtime.Modbus
                 // Only as many characters as the tag holds are encoded; extra characters are
                 // dropped, and a short string is zero padded to the full register count.
                 var s = (int) Math.Min(value1.Length, address.NumberOfElements);
-                var tintTwo = Encoding.ASCII.GetBytes(value1.ToCharArray(), 0, s);
+                var asciiBytes = Encoding.ASCII.GetBytes(value1.ToCharArray(), 0, s);
 
                 var data = new byte[address.SizeInUnits * 2];
 
                 data.Fill(FILL_BYTE);
-                Buffer.BlockCopy(tintTwo, 0, data, 0, s);
+                Buffer.BlockCopy(asciiBytes, 0, data, 0, s);
 
                 if (prototype.SwapBytesInString)
                     Buffer.BlockCopy(MonEncodingUtils.SwapEveryTwoBytes(data).ToArray(), 0, data, 0, data.Length);

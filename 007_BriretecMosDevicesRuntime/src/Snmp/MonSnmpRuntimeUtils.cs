@@ -225,12 +225,12 @@ namespace Briretec.Mos.Devices.Runtime.Snmp
             // to another request.
             if (responseId != requestID)
                 throw OperationException.Create(string.Format(CultureInfo.InvariantCulture, "Wrong response sequence: expected {0}, received {1}", requestID, responseId), connector.Binding.Address);
-            var result2 = reply.Pdu();
+            var pdu = reply.Pdu();
             // Any non-zero error status in the reply raises ErrorException, so callers receive
             // variables only from error-free replies.
-            if (result2.ErrorStatus.ToInt32() != 0)
+            if (pdu.ErrorStatus.ToInt32() != 0)
                 throw ErrorException.Create("Error in response", connector.Binding.Address, reply);
-            return result2.Variables;
+            return pdu.Variables;
 
         }
 

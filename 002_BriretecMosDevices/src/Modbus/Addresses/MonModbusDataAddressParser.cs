@@ -64,14 +64,14 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
 				var regS = regArrGroup.Value.Split('@')[0];
 				var index0 = regS.IndexOf("[", 0, StringComparison.OrdinalIgnoreCase);
 				var index1 = regS.IndexOf("]", 0, StringComparison.OrdinalIgnoreCase);
-				var res0 = uint.Parse(regS.Substring(0, index0), NumberStyles.Any, CultureInfo.InvariantCulture);
-				var proto = GetAddressTypeFromStartAddress(res0, settings);
+				var startAddress = uint.Parse(regS.Substring(0, index0), NumberStyles.Any, CultureInfo.InvariantCulture);
+				var proto = GetAddressTypeFromStartAddress(startAddress, settings);
 				// The array length must fit in ushort; more than 65535 throws.
-				var res1 = ushort.Parse(regS.Substring((index0 + 1), index1 - index0 - 1), NumberStyles.Any, CultureInfo.InvariantCulture);
+				var numberOfElements = ushort.Parse(regS.Substring((index0 + 1), index1 - index0 - 1), NumberStyles.Any, CultureInfo.InvariantCulture);
 				// Without an explicit type, bit addresses become Boolean arrays and registers
 				// become Word arrays.
 				proto.DataType = GetDefaultArrayType(proto);
-				proto.NumberOfElements = res1;
+				proto.NumberOfElements = numberOfElements;
 				return proto;
 			}
 
@@ -153,9 +153,9 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
 				var rs0 = regS[0];
 				var index0 = rs0.IndexOf("[", 0, StringComparison.OrdinalIgnoreCase);
 				var index1 = rs0.IndexOf("]", 0, StringComparison.OrdinalIgnoreCase);
-				var idt0 = uint.Parse(rs0.Substring(0, index0), NumberStyles.Any, CultureInfo.InvariantCulture);
+				var startAddress = uint.Parse(rs0.Substring(0, index0), NumberStyles.Any, CultureInfo.InvariantCulture);
 
-				var addressProto = GetAddressTypeFromStartAddress(idt0, settings);
+				var addressProto = GetAddressTypeFromStartAddress(startAddress, settings);
 				var arrSize = ushort.Parse(rs0.Substring((index0 + 1), (index1 - index0 - 1)), NumberStyles.Any, CultureInfo.InvariantCulture);
 				var typeString = regS[1];
 

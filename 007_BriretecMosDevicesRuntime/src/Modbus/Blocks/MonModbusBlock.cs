@@ -65,14 +65,14 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Blocks
             var proto = (IMonModbusDevicePrototype)@params.Device;
             try
             {
-                var redRaw = await ThrowOrReadModbusRegistersAsync(proto, @params.Driver, @params.CancellationToken).ConfigureAwait(false);
+                var rawData = await ThrowOrReadModbusRegistersAsync(proto, @params.Driver, @params.CancellationToken).ConfigureAwait(false);
                 var addressValueSets = new MonAddressValueSetCollection(Addresses.Count);
                 // One timestamp is shared by every value decoded from this single read.
                 var utcNow = DateTime.UtcNow;
                 foreach (var item in Addresses)
                 {
                     var addr = item.Key;
-                    var rawBytes = GetBytes((TAddress)addr, redRaw, proto);
+                    var rawBytes = GetBytes((TAddress)addr, rawData, proto);
                     var rawState = MonRawValueState.CreateFromBytes(addr.DataType, rawBytes, MonValueStatus.Ok, utcNow, null);
                     addressValueSets.Add(new MonAddressValueSet(addr, rawState, item.Value));
                 }

@@ -104,9 +104,9 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Underlying
             outputStream.Write(lrcBytes, 0, lrcBytes.Length);
             outputStream.Write(EndBytes, 0, EndBytes.Length);
             
-            var rv2 = outputStream.ToArray();
+            var frame = outputStream.ToArray();
             
-            await _connector.SendAsync(rv2, rv2.Length, cancellationToken).ConfigureAwait(false);
+            await _connector.SendAsync(frame, frame.Length, cancellationToken).ConfigureAwait(false);
         }
 
         public override IMonConnector Connector => _connector;

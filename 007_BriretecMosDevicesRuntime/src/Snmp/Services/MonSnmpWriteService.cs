@@ -66,7 +66,7 @@ namespace Briretec.Mos.Devices.Runtime.Snmp.Services
 
                         // Sized for the GET response, but it only holds the OIDs whose type was
                         // found.
-                        var responses2 = new List<Variable>(responses.Count);
+                        var setVariables = new List<Variable>(responses.Count);
 
                         var utcTime = DateTime.UtcNow;
                         for (int i = 0; i < oids.Length; i++)
@@ -88,18 +88,18 @@ namespace Briretec.Mos.Devices.Runtime.Snmp.Services
 
                             var dataValue = MonSnmpRuntimeUtils.GetSnmpValue(typeCode.Value, block.Values[i]);
 
-                            responses2.Add(new Variable(oid, dataValue));
+                            setVariables.Add(new Variable(oid, dataValue));
                         }
 
-                        var responses3 = await MonSnmpRuntimeUtils.InvokeRequestAsync(
-                                new SetRequestMessage(RequestCounter.NextId, version, community, responses2),
+                        var setResponses = await MonSnmpRuntimeUtils.InvokeRequestAsync(
+                                new SetRequestMessage(RequestCounter.NextId, version, community, setVariables),
                                 driver.Connector, cancellationToken)
                             .ConfigureAwait(false);
 
                         for (int i = 0; i < oids.Length; i++)
                         {
                             var oid = oids[i];
-                            if (!responses2.Any(x => x.Id == oid))
+                            if (!setVariables.Any(x => x.Id == oid))
                             {
                                 continue;
                             }
@@ -109,7 +109,7 @@ namespace Briretec.Mos.Devices.Runtime.Snmp.Services
 
                             // Any variable echoed back with data counts as written; an OID absent
                             // from the SET response is marked Uncertain rather than failed.
-                            if (responses3.FirstOrDefault(x => x.Id == oid)?.Data != null)
+                            if (setResponses.FirstOrDefault(x => x.Id == oid)?.Data != null)
                             {
                                 // The written value is passed through the read conversion, so the
                                 // block records the value as it would be read back, with its
