@@ -41,42 +41,40 @@ namespace Briretec.Mos.Devices.Runtime.Modbus
         /// </summary>
         protected MonRuntimeModbusDevice(IMonModbusDevice creator) : base(creator)
         {
-            var src = creator;
-
-            var useBigEndianByteOrderPropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.UseBigEndianByteOrder);
+            var useBigEndianByteOrderPropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.UseBigEndianByteOrder);
             _useBigEndianByteOrder = this.CreateDesignPropertyProjection(useBigEndianByteOrderPropInfo);
 
-            var firstWordLowIn32BitPropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.FirstWordLowIn32Bit);
+            var firstWordLowIn32BitPropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.FirstWordLowIn32Bit);
             _firstWordLowIn32Bit = this.CreateDesignPropertyProjection(firstWordLowIn32BitPropInfo);
 
-            var useFunction06ForSingleRegisterWritesPropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.UseFunction06ForSingleRegisterWrites);
+            var useFunction06ForSingleRegisterWritesPropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.UseFunction06ForSingleRegisterWrites);
             _useFunction06ForSingleRegisterWrites = this.CreateDesignPropertyProjection(useFunction06ForSingleRegisterWritesPropInfo);
 
-            var useFunction05ForSingleCoilWritesPropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.UseFunction05ForSingleCoilWrites);
+            var useFunction05ForSingleCoilWritesPropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.UseFunction05ForSingleCoilWrites);
             _useFunction05ForSingleCoilWrites = this.CreateDesignPropertyProjection(useFunction05ForSingleCoilWritesPropInfo);
 
-            var outputCoilsBlockSizePropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.OutputCoilsBlockSize);
+            var outputCoilsBlockSizePropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.OutputCoilsBlockSize);
             _outputCoilsBlockSize = this.CreateDesignPropertyProjection(outputCoilsBlockSizePropInfo);
 
-            var inputCoilsBlockSizePropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.InputCoilsBlockSize);
+            var inputCoilsBlockSizePropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.InputCoilsBlockSize);
             _inputCoilsBlockSize = this.CreateDesignPropertyProjection(inputCoilsBlockSizePropInfo);
 
-            var internalRegistersBlockSizePropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.InternalRegistersBlockSize);
+            var internalRegistersBlockSizePropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.InternalRegistersBlockSize);
             _internalRegistersBlockSize = this.CreateDesignPropertyProjection(internalRegistersBlockSizePropInfo);
 
-            var holdingRegistersBlockSizePropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.HoldingRegistersBlockSize);
+            var holdingRegistersBlockSizePropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.HoldingRegistersBlockSize);
             _holdingRegistersBlockSize = this.CreateDesignPropertyProjection(holdingRegistersBlockSizePropInfo);
 
-            var slaveIdPropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.SlaveId);
+            var slaveIdPropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.SlaveId);
             _slaveId = this.CreateDesignPropertyProjection(slaveIdPropInfo);
 
-            var reverseBitOrderingPropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.ReverseBitOrdering);
+            var reverseBitOrderingPropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.ReverseBitOrdering);
             _reverseBitOrdering = this.CreateDesignPropertyProjection(reverseBitOrderingPropInfo);
 
-            var firstDwordLowIn64BitPropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.FirstDwordLowIn64Bit);
+            var firstDwordLowIn64BitPropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.FirstDwordLowIn64Bit);
             _firstDwordLowIn64Bit = this.CreateDesignPropertyProjection(firstDwordLowIn64BitPropInfo);
 
-            var swapBytesInStringPropInfo = MonLambdaUtils.GetPropertyInfo(src, x => x.SwapBytesInString);
+            var swapBytesInStringPropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.SwapBytesInString);
             _swapBytesInString = this.CreateDesignPropertyProjection(swapBytesInStringPropInfo);
         }
 

@@ -54,8 +54,7 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
 				// A long digit run can still fail here with an overflow error even though the
 				// pattern matched.
 				var regGroupIntVal = uint.Parse(regGroup.Value, NumberStyles.Any, CultureInfo.InvariantCulture);
-				var outputCoilsProto = GetAddressTypeFromStartAddress(regGroupIntVal, settings);
-				return outputCoilsProto;
+				return GetAddressTypeFromStartAddress(regGroupIntVal, settings);
 			}
 			//Регистр с размером массива.
 			if (regArrGroup.Success)

@@ -102,8 +102,7 @@ namespace Briretec.Mos.Devices.OpcUaClient.Addresses
         {
             get
             {
-                var retVal = _namespaceIndex;
-                return retVal;
+                return _namespaceIndex;
             }
             set
             {

@@ -103,8 +103,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor
         {
             get
             {
-                var ret = _asduType;
-                return ret;
+                return _asduType;
             }
             set
             {
@@ -124,8 +123,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor
         {
             get
             {
-                var ret = _readMode;
-                return ret;
+                return _readMode;
             }
             set
             {
