@@ -227,12 +227,12 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
             base.RegisterServices(services);
 
             //services
-            services.Register((IMonDeviceServiceBase) new MonIec60870TimeZoneService<TDevicePrototype>(this));
-            services.Register((IMonDeviceServiceBase) new MonIec60870ObtainService<TDriverBundle, TDevicePrototype>(this));
+            services.Register(new MonIec60870TimeZoneService<TDevicePrototype>(this));
+            services.Register(new MonIec60870ObtainService<TDriverBundle, TDevicePrototype>(this));
             // The cast needs this device to also be a runtime device over
             // IMonIEC60870DevicePrototype, which the TDevicePrototype constraint alone does not
             // show; if it is not, the cast throws when services are registered.
-            services.Register((IMonDeviceServiceBase) new MonIec60870AddressValidationService((IMonRuntimeDevice<IMonIEC60870DevicePrototype>) this));
+            services.Register(new MonIec60870AddressValidationService((IMonRuntimeDevice<IMonIEC60870DevicePrototype>) this));
         }
         #endregion//overrides
     }

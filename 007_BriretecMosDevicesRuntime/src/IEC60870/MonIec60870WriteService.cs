@@ -483,7 +483,7 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
         {
             // Scheduled commands and reads are sent only while the current driver reports StartDT;
             // otherwise this call does nothing.
-            if (((MonIEC60870DriverBundle) Owner.Gcs.GetChannelService<TDriver>().CurrentDriver()).StartDT)
+            if (Owner.Gcs.GetChannelService<TDriver>().CurrentDriver().StartDT)
             {
                 //General Interrogation
                 if (_runGeneralInterrogationProperty.ShouldBeRun(CyclePrototype))

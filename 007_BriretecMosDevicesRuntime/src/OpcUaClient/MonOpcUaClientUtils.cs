@@ -172,8 +172,8 @@ namespace Briretec.Mos.Devices.Runtime.OpcUaClient
             var clientCertificate = client.SecurityCertificate?.Certificate ?? defaultCertificate;
 
             // получить конфиг
-            return GetConfiguration(client.RequestTimeout, (int)(client.SessionTimeout * 1000),
-                clientCertificate, certificateValidator, (int)(client.ChannelRenewalTimeout * 1000));
+            return GetConfiguration(client.RequestTimeout, client.SessionTimeout * 1000,
+                clientCertificate, certificateValidator, client.ChannelRenewalTimeout * 1000);
         }
 
         /// <summary>

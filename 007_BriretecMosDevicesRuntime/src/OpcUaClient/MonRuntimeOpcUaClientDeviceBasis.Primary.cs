@@ -67,7 +67,7 @@ namespace Briretec.Mos.Devices.Runtime.OpcUaClient
                 // Reads the current known state each time, so a changed reconnect interval applies
                 // to the next wait without recreating the device.
                 GetKnownState(MonRuntimeStateType.Current, out MonOpcUaClientPrimaryDevicePrototype currentProp);
-                return (int) (currentProp.ReconnectInterval * 1000);
+                return currentProp.ReconnectInterval * 1000;
             }
         }
 

@@ -93,7 +93,7 @@ namespace Briretec.Mos.Devices.Runtime.S7 {
 				var str = (string)value;
 
 				// Truncate string by number of elements.
-				int length = (int)Math.Min(str.Length, (long)address.NumberOfElements);
+				int length = (int)Math.Min(str.Length, address.NumberOfElements);
 				byte[] stringBytes = Encoding.ASCII.GetBytes(str.ToCharArray(), 0, length);
 
 				// The rest of the buffer is filled with zero bytes, so a shorter string also
@@ -110,7 +110,7 @@ namespace Briretec.Mos.Devices.Runtime.S7 {
 			}
 
 			// Output longer than the address is cut to the address size.
-			if (bytes.Length > (long)address.SizeInUnits) {
+			if (bytes.Length > address.SizeInUnits) {
 				var temp = new byte[address.SizeInUnits];
 
 				bytes.CopyToEx(0, temp, 0, (int)address.SizeInUnits);

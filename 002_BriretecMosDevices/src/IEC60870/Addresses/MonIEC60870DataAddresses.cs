@@ -271,7 +271,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses
 
             // An address with a one-octet IOA field allows IOA values 0 to 255, for example 256 is
             // rejected.
-            return ((IMonCommonIOADataAddress)address).IOA <= MonIEC60870DataAddressUtils.MAX_ONE_OCTET_SIZE;
+            return address.IOA <= MonIEC60870DataAddressUtils.MAX_ONE_OCTET_SIZE;
         }
 
         public static bool IsValidTwoOctetAddress(IMonIOADataAddressPrototype address)
@@ -280,7 +280,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses
                 return true;
 
             // An address with a two-octet IOA field allows IOA values up to 65535.
-            return ((IMonCommonIOADataAddress)address).IOA <= MonIEC60870DataAddressUtils.MAX_TWO_OCTET_SIZE;
+            return address.IOA <= MonIEC60870DataAddressUtils.MAX_TWO_OCTET_SIZE;
         }
 
         public static bool IsValidThreeOctetAddress(IMonIOADataAddressPrototype address)
@@ -299,17 +299,17 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses
                 // The read mode is written as its integer value, for example
                 // "M_SP.5.VALUE,Read=1". This differs from the declaration-order index used in
                 // parsing whenever the enum values are not 0, 1, 2 and so on.
-                return string.Format("{0}.{1}.{2},Read={3}", address.ASDUType, ((IMonCommonIOADataAddress)address).IOA, address.Option, (int)address.ReadMode);
+                return string.Format("{0}.{1}.{2},Read={3}", address.ASDUType, address.IOA, address.Option, (int)address.ReadMode);
             }
 
-            return string.Format("{0}.{1}.{2}", address.ASDUType, ((IMonCommonIOADataAddress)address).IOA, address.Option);
+            return string.Format("{0}.{1}.{2}", address.ASDUType, address.IOA, address.Option);
         }
 
         public static string GetDisplayText(IMonCommonControlDataAddress address)
         {
             // The option is always written, so None or similar values still produce a third
             // segment.
-            string result = string.Format("{0}.{1}.{2}", address.ASDUType, ((IMonCommonIOADataAddress)address).IOA, address.Option);
+            string result = string.Format("{0}.{1}.{2}", address.ASDUType, address.IOA, address.Option);
             if (address.SubOption != MonControlASDUSubOption.None)
             {
                 // Sub-option and timestamp are appended in the same order the parser expects, so

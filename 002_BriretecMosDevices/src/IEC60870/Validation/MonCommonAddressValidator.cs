@@ -24,7 +24,7 @@ namespace Briretec.Mos.Devices.IEC60870.Validation
             // IMonIEC60870PrimaryDevice.
             var primaryDevice = owner as IMonIEC60870PrimaryDevice ??
                 (IMonIEC60870PrimaryDevice)MonTreeUtils.FindParent<IMonTrackingObject>(
-                    (IMonTrackingObject)owner,
+                    owner,
                     x => x.GetParent(),
                     x => x is IMonIEC60870PrimaryDevice);
             // A device not yet initialized and not yet placed under a primary device has no CA

@@ -101,7 +101,7 @@ namespace Briretec.Mos.Devices.Runtime.OpcUaClient.Controllers
             uint? lastClientHandle = null;
             MonitoredItem lastMonitoredItem = null;
 
-            var obtainService = ((IMonServiceAccessObject) Owner).GetService<IMonOpcUaObtainService>();
+            var obtainService = Owner.GetService<IMonOpcUaObtainService>();
 
             foreach (var item in driver.UnsolicitedBuffer)
             {
