@@ -84,8 +84,8 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses
         public override bool SupportedHistoryRead => false;
 
         [DisplayName(IOA_DISPLAY_NAME)]
-        [MonIntLessThanValidation(FieldName = IOA_DISPLAY_NAME, Second = 0x00FFFFFF)]
-        [MonIntGreaterThanValidation(FieldName = IOA_DISPLAY_NAME, Second = 0x00000001)]
+        [MonIntLessThanValidation(FieldName = IOA_DISPLAY_NAME, Second = MonIEC60870DataAddressUtils.MAX_IOA)]
+        [MonIntGreaterThanValidation(FieldName = IOA_DISPLAY_NAME, Second = MonIEC60870DataAddressUtils.MIN_IOA)]
         [MonPermission(MonTagPermissions.UpdateTag)]
         [MonCallerAccess]
         public uint IOA

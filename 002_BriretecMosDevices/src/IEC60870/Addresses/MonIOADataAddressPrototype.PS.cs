@@ -63,8 +63,8 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses
         /// Defaults to 1, the same as the address class.
         /// </summary>
         private uint _ioa = 1;
-        [MonIntLessThanValidation(FieldName = "Information Object Address", Second = 0x00FFFFFF)]
-        [MonIntGreaterThanValidation(FieldName = "Information Object Address", Second = 0x00000001)]
+        [MonIntLessThanValidation(FieldName = "Information Object Address", Second = MonIEC60870DataAddressUtils.MAX_IOA)]
+        [MonIntGreaterThanValidation(FieldName = "Information Object Address", Second = MonIEC60870DataAddressUtils.MIN_IOA)]
         public uint IOA
         {
             get => _ioa;

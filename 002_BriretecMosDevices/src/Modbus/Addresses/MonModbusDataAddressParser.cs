@@ -190,7 +190,7 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
 		/// </summary>
 		internal MonModbusDataAddressPrototype GetAddressTypeFromStartAddress(uint start, MonPrototypeSettings settings)
 		{
-			if ((0 <= start) && (start <= 65535))
+			if ((MonModbusDataAddress.MIN_START_OUTPUT_COILS <= start) && (start <= MonModbusDataAddress.MAX_START_OUTPUT_COILS))
 			{
 				return new MonOutputCoilsPrototype(settings)
 				{
@@ -199,31 +199,31 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
 				};
 			}
 
-			if ((100_000 <= start) && (start <= 165535))
+			if ((MonModbusDataAddress.MIN_START_INPUT_COILS <= start) && (start <= MonModbusDataAddress.MAX_START_INPUT_COILS))
 			{
 				return new MonInputCoilsPrototype(settings)
 				{
-					StartAddress = start - 100_000,
+					StartAddress = start - MonModbusDataAddress.MIN_START_INPUT_COILS,
 					NumberOfElements = 1,
 				};
 			}
 
-			if ((300_000 <= start) && (start <= 365535))
+			if ((MonModbusDataAddress.MIN_START_INTERNAL_REGISTERS <= start) && (start <= MonModbusDataAddress.MAX_START_INTERNAL_REGISTERS))
 			{
 				return new MonInternalRegisterPrototype(settings)
 				{
-					StartAddress = start - 300_000,
+					StartAddress = start - MonModbusDataAddress.MIN_START_INTERNAL_REGISTERS,
 					NumberOfElements = 1,
 					IsMsb = false,
 					BitIndex = 0
 				};
 			}
 
-			if ((400_000 <= start) && (start <= 465535))
+			if ((MonModbusDataAddress.MIN_START_HOLDING_REGISTERS <= start) && (start <= MonModbusDataAddress.MAX_START_HOLDING_REGISTERS))
 			{
 				return new MonHoldingRegisterPrototype(settings)
 				{
-					StartAddress = start - 400_000,
+					StartAddress = start - MonModbusDataAddress.MIN_START_HOLDING_REGISTERS,
 					NumberOfElements = 1,
 					IsMsb = false,
 					BitIndex = 0
