@@ -41,43 +41,41 @@ namespace Briretec.Mos.Devices.Runtime.Modbus
         /// </summary>
         protected MonRuntimeModbusDevice(IMonModbusDevice creator) : base(creator)
         {
-            var src = creator;
+            var useBigEndianByteOrderPropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.UseBigEndianByteOrder);
+            _useBigEndianByteOrder = this.CreateDesignPropertyProjection(useBigEndianByteOrderPropInfo);
 
-            var p1 = MonLambdaUtils.GetPropertyInfo(src, x => x.UseBigEndianByteOrder);
-            _useBigEndianByteOrder = this.CreateDesignPropertyProjection(p1);
+            var firstWordLowIn32BitPropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.FirstWordLowIn32Bit);
+            _firstWordLowIn32Bit = this.CreateDesignPropertyProjection(firstWordLowIn32BitPropInfo);
 
-            var p2 = MonLambdaUtils.GetPropertyInfo(src, x => x.FirstWordLowIn32Bit);
-            _firstWordLowIn32Bit = this.CreateDesignPropertyProjection(p2);
+            var useFunction06ForSingleRegisterWritesPropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.UseFunction06ForSingleRegisterWrites);
+            _useFunction06ForSingleRegisterWrites = this.CreateDesignPropertyProjection(useFunction06ForSingleRegisterWritesPropInfo);
 
-            var p3 = MonLambdaUtils.GetPropertyInfo(src, x => x.UseFunction06ForSingleRegisterWrites);
-            _useFunction06ForSingleRegisterWrites = this.CreateDesignPropertyProjection(p3);
+            var useFunction05ForSingleCoilWritesPropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.UseFunction05ForSingleCoilWrites);
+            _useFunction05ForSingleCoilWrites = this.CreateDesignPropertyProjection(useFunction05ForSingleCoilWritesPropInfo);
 
-            var p4 = MonLambdaUtils.GetPropertyInfo(src, x => x.UseFunction05ForSingleCoilWrites);
-            _useFunction05ForSingleCoilWrites = this.CreateDesignPropertyProjection(p4);
+            var outputCoilsBlockSizePropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.OutputCoilsBlockSize);
+            _outputCoilsBlockSize = this.CreateDesignPropertyProjection(outputCoilsBlockSizePropInfo);
 
-            var p5 = MonLambdaUtils.GetPropertyInfo(src, x => x.OutputCoilsBlockSize);
-            _outputCoilsBlockSize = this.CreateDesignPropertyProjection(p5);
+            var inputCoilsBlockSizePropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.InputCoilsBlockSize);
+            _inputCoilsBlockSize = this.CreateDesignPropertyProjection(inputCoilsBlockSizePropInfo);
 
-            var p6 = MonLambdaUtils.GetPropertyInfo(src, x => x.InputCoilsBlockSize);
-            _inputCoilsBlockSize = this.CreateDesignPropertyProjection(p6);
+            var internalRegistersBlockSizePropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.InternalRegistersBlockSize);
+            _internalRegistersBlockSize = this.CreateDesignPropertyProjection(internalRegistersBlockSizePropInfo);
 
-            var p7 = MonLambdaUtils.GetPropertyInfo(src, x => x.InternalRegistersBlockSize);
-            _internalRegistersBlockSize = this.CreateDesignPropertyProjection(p7);
+            var holdingRegistersBlockSizePropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.HoldingRegistersBlockSize);
+            _holdingRegistersBlockSize = this.CreateDesignPropertyProjection(holdingRegistersBlockSizePropInfo);
 
-            var p8 = MonLambdaUtils.GetPropertyInfo(src, x => x.HoldingRegistersBlockSize);
-            _holdingRegistersBlockSize = this.CreateDesignPropertyProjection(p8);
+            var slaveIdPropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.SlaveId);
+            _slaveId = this.CreateDesignPropertyProjection(slaveIdPropInfo);
 
-            var p9 = MonLambdaUtils.GetPropertyInfo(src, x => x.SlaveId);
-            _slaveId = this.CreateDesignPropertyProjection(p9);
+            var reverseBitOrderingPropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.ReverseBitOrdering);
+            _reverseBitOrdering = this.CreateDesignPropertyProjection(reverseBitOrderingPropInfo);
 
-            var p10 = MonLambdaUtils.GetPropertyInfo(src, x => x.ReverseBitOrdering);
-            _reverseBitOrdering = this.CreateDesignPropertyProjection(p10);
+            var firstDwordLowIn64BitPropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.FirstDwordLowIn64Bit);
+            _firstDwordLowIn64Bit = this.CreateDesignPropertyProjection(firstDwordLowIn64BitPropInfo);
 
-            var p11 = MonLambdaUtils.GetPropertyInfo(src, x => x.FirstDwordLowIn64Bit);
-            _firstDwordLowIn64Bit = this.CreateDesignPropertyProjection(p11);
-
-            var p12 = MonLambdaUtils.GetPropertyInfo(src, x => x.SwapBytesInString);
-            _swapBytesInString = this.CreateDesignPropertyProjection(p12);
+            var swapBytesInStringPropInfo = MonLambdaUtils.GetPropertyInfo(creator, x => x.SwapBytesInString);
+            _swapBytesInString = this.CreateDesignPropertyProjection(swapBytesInStringPropInfo);
         }
 
         protected override void FillProperties(MonRuntimeObjectPropertyCollection properties)

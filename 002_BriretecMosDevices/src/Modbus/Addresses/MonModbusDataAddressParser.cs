@@ -54,8 +54,7 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
 				// A long digit run can still fail here with an overflow error even though the
 				// pattern matched.
 				var regGroupIntVal = uint.Parse(regGroup.Value, NumberStyles.Any, CultureInfo.InvariantCulture);
-				var outputCoilsProto = GetAddressTypeFromStartAddress(regGroupIntVal, settings);
-				return outputCoilsProto;
+				return GetAddressTypeFromStartAddress(regGroupIntVal, settings);
 			}
 			//Регистр с размером массива.
 			if (regArrGroup.Success)
@@ -64,14 +63,14 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
 				var regS = regArrGroup.Value.Split('@')[0];
 				var index0 = regS.IndexOf("[", 0, StringComparison.OrdinalIgnoreCase);
 				var index1 = regS.IndexOf("]", 0, StringComparison.OrdinalIgnoreCase);
-				var res0 = uint.Parse(regS.Substring(0, index0), NumberStyles.Any, CultureInfo.InvariantCulture);
-				var proto = GetAddressTypeFromStartAddress(res0, settings);
+				var startAddress = uint.Parse(regS.Substring(0, index0), NumberStyles.Any, CultureInfo.InvariantCulture);
+				var proto = GetAddressTypeFromStartAddress(startAddress, settings);
 				// The array length must fit in ushort; more than 65535 throws.
-				var res1 = ushort.Parse(regS.Substring((index0 + 1), index1 - index0 - 1), NumberStyles.Any, CultureInfo.InvariantCulture);
+				var numberOfElements = ushort.Parse(regS.Substring((index0 + 1), index1 - index0 - 1), NumberStyles.Any, CultureInfo.InvariantCulture);
 				// Without an explicit type, bit addresses become Boolean arrays and registers
 				// become Word arrays.
 				proto.DataType = GetDefaultArrayType(proto);
-				proto.NumberOfElements = res1;
+				proto.NumberOfElements = numberOfElements;
 				return proto;
 			}
 
@@ -153,9 +152,9 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
 				var rs0 = regS[0];
 				var index0 = rs0.IndexOf("[", 0, StringComparison.OrdinalIgnoreCase);
 				var index1 = rs0.IndexOf("]", 0, StringComparison.OrdinalIgnoreCase);
-				var idt0 = uint.Parse(rs0.Substring(0, index0), NumberStyles.Any, CultureInfo.InvariantCulture);
+				var startAddress = uint.Parse(rs0.Substring(0, index0), NumberStyles.Any, CultureInfo.InvariantCulture);
 
-				var addressProto = GetAddressTypeFromStartAddress(idt0, settings);
+				var addressProto = GetAddressTypeFromStartAddress(startAddress, settings);
 				var arrSize = ushort.Parse(rs0.Substring((index0 + 1), (index1 - index0 - 1)), NumberStyles.Any, CultureInfo.InvariantCulture);
 				var typeString = regS[1];
 
@@ -191,7 +190,7 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
 		/// </summary>
 		internal MonModbusDataAddressPrototype GetAddressTypeFromStartAddress(uint start, MonPrototypeSettings settings)
 		{
-			if ((0 <= start) && (start <= 65535))
+			if ((MonModbusDataAddress.MIN_START_OUTPUT_COILS <= start) && (start <= MonModbusDataAddress.MAX_START_OUTPUT_COILS))
 			{
 				return new MonOutputCoilsPrototype(settings)
 				{
@@ -200,31 +199,31 @@ namespace Briretec.Mos.Devices.Modbus.Addresses
 				};
 			}
 
-			if ((100_000 <= start) && (start <= 165535))
+			if ((MonModbusDataAddress.MIN_START_INPUT_COILS <= start) && (start <= MonModbusDataAddress.MAX_START_INPUT_COILS))
 			{
 				return new MonInputCoilsPrototype(settings)
 				{
-					StartAddress = start - 100_000,
+					StartAddress = start - MonModbusDataAddress.MIN_START_INPUT_COILS,
 					NumberOfElements = 1,
 				};
 			}
 
-			if ((300_000 <= start) && (start <= 365535))
+			if ((MonModbusDataAddress.MIN_START_INTERNAL_REGISTERS <= start) && (start <= MonModbusDataAddress.MAX_START_INTERNAL_REGISTERS))
 			{
 				return new MonInternalRegisterPrototype(settings)
 				{
-					StartAddress = start - 300_000,
+					StartAddress = start - MonModbusDataAddress.MIN_START_INTERNAL_REGISTERS,
 					NumberOfElements = 1,
 					IsMsb = false,
 					BitIndex = 0
 				};
 			}
 
-			if ((400_000 <= start) && (start <= 465535))
+			if ((MonModbusDataAddress.MIN_START_HOLDING_REGISTERS <= start) && (start <= MonModbusDataAddress.MAX_START_HOLDING_REGISTERS))
 			{
 				return new MonHoldingRegisterPrototype(settings)
 				{
-					StartAddress = start - 400_000,
+					StartAddress = start - MonModbusDataAddress.MIN_START_HOLDING_REGISTERS,
 					NumberOfElements = 1,
 					IsMsb = false,
 					BitIndex = 0
