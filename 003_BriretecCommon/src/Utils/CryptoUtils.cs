@@ -199,33 +199,33 @@ namespace Briretec.Common.Utils
         
         public static byte[] GetSha1Hash(byte[] input)
         {
-            using (SHA1 md5Hash = SHA1.Create())
+            using (SHA1 sha1 = SHA1.Create())
             {
-                return md5Hash.ComputeHash(input);
+                return sha1.ComputeHash(input);
             }
         }
 
         public static byte[] GetSha256Hash(byte[] input)
         {
-            using (SHA256 md5Hash = SHA256.Create())
+            using (SHA256 sha256 = SHA256.Create())
             {
-                return md5Hash.ComputeHash(input);
+                return sha256.ComputeHash(input);
             }
         }
 
         public static byte[] GetSha384Hash(byte[] input)
         {
-            using (SHA384 md5Hash = SHA384.Create())
+            using (SHA384 sha384 = SHA384.Create())
             {
-                return md5Hash.ComputeHash(input);
+                return sha384.ComputeHash(input);
             }
         }
 
         public static byte[] GetSha512Hash(byte[] input)
         {
-            using (SHA512 md5Hash = SHA512.Create())
+            using (SHA512 sha512 = SHA512.Create())
             {
-                return md5Hash.ComputeHash(input);
+                return sha512.ComputeHash(input);
             }
         }
 
