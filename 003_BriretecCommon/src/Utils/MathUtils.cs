@@ -74,23 +74,23 @@ namespace Briretec.Common.Utils
             // the polygon and an odd number when we dive into the polygon.
             int intersections = 0;
 
-            // q always points at the vertex before w. It starts at the last vertex, so the closing
+            // prev always points at the vertex before curr. It starts at the last vertex, so the closing
             // edge from the last point back to the first is tested too.
-            int q = polygon.Length - 1;
+            int prev = polygon.Length - 1;
             // An edge crosses the ray only when its endpoints fall on opposite sides of point.y;
             // "upper" here means a smaller y.
-            bool currIsUpper = polygon[q].y < point.y;
+            bool prevIsUpper = polygon[prev].y < point.y;
 
-            for (int w = 0; w < polygon.Length; w++)
+            for (int curr = 0; curr < polygon.Length; curr++)
             {
                 // Step 1:
                 // Is it considered an intersection when we touch a vertice on our imaginary ray?
-                bool prevIsUpper = polygon[w].y < point.y;
+                bool currIsUpper = polygon[curr].y < point.y;
 
                 // Step 2:
                 // The beginning of both sides of the polygon end (or start) on the same X level.
-                var toPrev = new Point { x = polygon[q].x - point.x, y = polygon[q].y - point.y };
-                var toCurr = new Point { x = polygon[w].x - point.x, y = polygon[w].y - point.y };
+                var toPrev = new Point { x = polygon[prev].x - point.x, y = polygon[prev].y - point.y };
+                var toCurr = new Point { x = polygon[curr].x - point.x, y = polygon[curr].y - point.y };
 
                 // Step 3:
                 // Now we see if the difference between the cross product can be negative or positive.
@@ -99,12 +99,12 @@ namespace Briretec.Common.Utils
 
                 // Step 4:
                 // If we find the beginning of the polygon below the ray and the end is above line or vice versa, count it as an intersection
-                if (prevIsUpper && !currIsUpper && det > 0) intersections++;
-                if (!prevIsUpper && currIsUpper && det < 0) intersections++;
+                if (currIsUpper && !prevIsUpper && det > 0) intersections++;
+                if (!currIsUpper && prevIsUpper && det < 0) intersections++;
 
                 // Set prev value
-                q = w;
-                currIsUpper = prevIsUpper;
+                prev = curr;
+                prevIsUpper = currIsUpper;
             }
 
             // An odd count means the point is inside (even-odd rule). Points lying exactly on an
