@@ -113,8 +113,7 @@ namespace Briretec.Common.Utils
             {
                 byte[] hash = sha1.ComputeHash(input);
 
-                String base64 = Convert.ToBase64String(hash);
-                return base64;
+                return Convert.ToBase64String(hash);
             }
         }
 

@@ -316,8 +316,7 @@ namespace Briretec.Common.Utils
                 {
                     gzip.CopyTo(outputStream);
                 }
-                var result = Encoding.UTF8.GetString(outputStream.ToArray());
-                return result;
+                return Encoding.UTF8.GetString(outputStream.ToArray());
             }
         }
 
@@ -353,8 +352,7 @@ namespace Briretec.Common.Utils
                     // to pass the token.
                     await gzip.CopyToAsync(outputStream, 81920, cancellationToken).ConfigureAwait(false);
                 }
-                var result = Encoding.UTF8.GetString(outputStream.ToArray());
-                return result;
+                return Encoding.UTF8.GetString(outputStream.ToArray());
             }
         }
 
