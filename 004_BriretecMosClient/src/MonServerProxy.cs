@@ -127,8 +127,8 @@ namespace Briretec.Mos.Client {
     }
 
     public static async Task<MonGetStatusResponse> GetStatusAsync(MonConnectionData connectionData, Version clientVersion, SocketsHttpHandler socketsHandler, CancellationToken cancellationToken) {
-      MonServerProxy request = new MonServerProxy(connectionData, clientVersion, socketsHandler);
-      return await request.DoRequestAsync<MonGetStatusResponse>(null, "getstatus", null, cancellationToken);
+      MonServerProxy proxy = new MonServerProxy(connectionData, clientVersion, socketsHandler);
+      return await proxy.DoRequestAsync<MonGetStatusResponse>(null, "getstatus", null, cancellationToken);
     }
 
     public static MonGetSystemInfoResponse GetSystemInfo(MonConnectionData connectionData, Version clientVersion, SocketsHttpHandler socketsHandler) {
@@ -137,8 +137,8 @@ namespace Briretec.Mos.Client {
     }
 
     public static async Task<MonGetSystemInfoResponse> GetSystemInfoAsync(MonConnectionData connectionData, Version clientVersion, SocketsHttpHandler socketsHandler, CancellationToken cancellationToken) {
-      MonServerProxy request = new MonServerProxy(connectionData, clientVersion, socketsHandler);
-      return await request.DoRequestAsync<MonGetSystemInfoResponse>(null, "getsysteminfo", null, cancellationToken);
+      MonServerProxy proxy = new MonServerProxy(connectionData, clientVersion, socketsHandler);
+      return await proxy.DoRequestAsync<MonGetSystemInfoResponse>(null, "getsysteminfo", null, cancellationToken);
     }
 
     public async Task TestAsync(CancellationToken cancellationToken) {
