@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Briretec.Mos.Client.Properties;
+using Briretec.Mos.Core.Interaction;
 using Briretec.Mos.Core.Json;
 using Briretec.Mos.Core.Network;
 using Briretec.Mos.Core.Security;
@@ -92,7 +93,7 @@ namespace Briretec.Mos.Client
 			}
 		}
 
-		private ushort _port = 9881;
+		private ushort _port = MonInteractionUtils.DEFAULT_PORT;
 		
 		public ushort Port
 		{
@@ -107,10 +108,10 @@ namespace Briretec.Mos.Client
 
 		private string _host = "localhost";
 
-		private int _timeout = 60000;
+		private int _timeout = MonClient.DEFAULT_TIMEOUT;
 
-		[MonIntGreaterThanValidation(Second = 1000, FieldName = TIMEOUT_FIELD_NAME)]
-		[MonIntLessThanValidation(Second = 900000, FieldName = TIMEOUT_FIELD_NAME)]
+		[MonIntGreaterThanValidation(Second = MonClient.MIN_TIMEOUT, FieldName = TIMEOUT_FIELD_NAME)]
+		[MonIntLessThanValidation(Second = MonClient.MAX_TIMEOUT, FieldName = TIMEOUT_FIELD_NAME)]
 		public int Timeout
 		{
 			get => _timeout;

@@ -1,5 +1,6 @@
 using System.Net.Http;
 using System.Net.Http.Headers;
+using Briretec.Mos.Core.Interaction;
 
 namespace Briretec.Mos.Client
 {
@@ -8,7 +9,7 @@ namespace Briretec.Mos.Client
         /// <summary>
         /// Gets the millis of a RetryCondition headers, or the given default value if not set
         /// </summary>
-        public static int GetRetryAfterMillis(this HttpResponseMessage httpResponse, int defaultMillis = 300)
+        public static int GetRetryAfterMillis(this HttpResponseMessage httpResponse, int defaultMillis = MonInteractionUtils.DEFAULT_RETRY_AFTER_MILLIS)
         {
             // Only the relative delay form is read; an absolute date leaves Delta null and falls
             // through to the default.

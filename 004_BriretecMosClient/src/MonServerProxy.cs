@@ -246,7 +246,7 @@ namespace Briretec.Mos.Client {
                     }
 
                     // Honours Retry-After when present and otherwise waits 300 ms between polls.
-                    int sleep = MonHttpUtils.GetRetryAfterMillis(httpResponse, 300);
+                    int sleep = MonHttpUtils.GetRetryAfterMillis(httpResponse, MonInteractionUtils.DEFAULT_RETRY_AFTER_MILLIS);
                     BriretecUtils.SleepUtils(() => sleep);
                     Uri nextResponseUri = new Uri($"https://{_connectionData.Host}:{_connectionData.Port}" + httpResponse.Headers.Location);
                     nextUrl = nextResponseUri.ToString();
@@ -365,7 +365,7 @@ namespace Briretec.Mos.Client {
                       }
                     }
 
-                    await MonClock.WaitAsync(MonHttpUtils.GetRetryAfterMillis(httpResponse, 300));
+                    await MonClock.WaitAsync(MonHttpUtils.GetRetryAfterMillis(httpResponse, MonInteractionUtils.DEFAULT_RETRY_AFTER_MILLIS));
                     Uri nextResponseUri = new Uri($"https://{_connectionData.Host}:{_connectionData.Port}" + httpResponse.Headers.Location);
                     nextUrl = nextResponseUri.ToString();
                     nextRequestStream = new MemoryStream();
