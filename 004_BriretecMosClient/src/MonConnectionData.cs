@@ -106,7 +106,7 @@ namespace Briretec.Mos.Client
 			}
 		}
 
-		private string _host = "localhost";
+		private string _host = MonClient.DEFAULT_HOST;
 
 		private int _timeout = MonClient.DEFAULT_TIMEOUT;
 

@@ -17,7 +17,7 @@ namespace Briretec.Common.Utils
 		{
 			var data = typeof(MonBranding).Assembly
 				.GetCustomAttributes<AssemblyMetadataAttribute>()
-				.FirstOrDefault(a => a.Key == "Brand");
+				.FirstOrDefault(a => a.Key == BriretecUtils.AssemblyBrandKey);
 
 			// A missing attribute makes the type initializer throw, so every later use of
 			// MonBranding fails with TypeInitializationException.
