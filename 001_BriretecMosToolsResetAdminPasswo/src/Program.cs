@@ -10,10 +10,10 @@ namespace Briretec.Mos.Tools.ResetAdminPassword {
             // data layer.
             MonJsonTypeBinder.CreateOrNothing();
             Console.WriteLine("Do you want to reset administrator password? (y/n)");
-            var y = Console.ReadLine()?.Trim();
+            var answer = Console.ReadLine()?.Trim();
             // Only "y" or "yes", in any case, proceeds; any other answer, or end of input, exits
             // at once without waiting for a key.
-            if(y?.ToLowerInvariant() == "y" || y?.ToLowerInvariant() == "yes") {
+            if(answer?.ToLowerInvariant() == "y" || answer?.ToLowerInvariant() == "yes") {
                 try {
                     var basedir = AppDomain.CurrentDomain.BaseDirectory;
                     if(basedir == null) throw new InvalidOperationException("Can't get base directory");
