@@ -115,13 +115,13 @@ namespace Briretec.Mos.Administrator.Mvvm.Tags.Addresses.Model
             MonExpressionValueType valueType
         )
         {
-            var newValue = MonMosUtils.GetNextTextIdIndex("key",
+            var nextIndex = MonMosUtils.GetNextTextIdIndex("key",
                 this._columnSetCollection.Select(x => x.Name));
 
             var tag =
                 MonColumnarAddressColumnModelBase.Create(
                     this,
-                    "key" + newValue,
+                    "key" + nextIndex,
                     valueType.GetDefaultValue()
                 );
             this.ColumnSetCollection.Add(tag);
