@@ -92,7 +92,7 @@ namespace Briretec.Mos.Client
         /// The first Guid is a context uid and the second is a record id. Null means no data has
         /// been loaded yet.
         /// </summary>
-        private (Guid guid, Guid recordId)? _lastSynchronizationId;
+        private (Guid contextUid, Guid recordId)? _lastSynchronizationId;
         private Guid? _serverUid;
         private MonUpdateDataResponse _lastUpdateDataResponse;
 
@@ -282,7 +282,7 @@ namespace Briretec.Mos.Client
             }
         }
 
-        private (Guid contextUid, Guid recordId) ThrowOrSyncData(IMonServerProxy proxy, (Guid guid, Guid recordId)? recordId)
+        private (Guid contextUid, Guid recordId) ThrowOrSyncData(IMonServerProxy proxy, (Guid contextUid, Guid recordId)? recordId)
         {
             if (recordId == null)
                 throw new ArgumentNullException(nameof(recordId));
@@ -670,7 +670,7 @@ namespace Briretec.Mos.Client
         /// context and transaction ids, local state already matches and only the fixate step runs.
         /// Any other result undoes everything locally and replays the server log.
         /// </summary>
-        private (Guid guid, Guid recordId) ThrowOrSyncDataCore(IList<MonTransaction> ownTransactions, MonGetChangeLogActionResponse response)
+        private (Guid contextUid, Guid recordId) ThrowOrSyncDataCore(IList<MonTransaction> ownTransactions, MonGetChangeLogActionResponse response)
         {
             var received = response.ChangeLog;
 
@@ -733,7 +733,7 @@ namespace Briretec.Mos.Client
         }
 
         private async Task<(Guid contextUid, Guid recordId)>
-            ThrowOrSyncDataAsync(IMonServerProxy proxy, (Guid guid, Guid recordId)? lastRecordId, CancellationToken cancellation)
+            ThrowOrSyncDataAsync(IMonServerProxy proxy, (Guid contextUid, Guid recordId)? lastRecordId, CancellationToken cancellation)
         {
             if (lastRecordId == null)
                 throw new ArgumentNullException(nameof(lastRecordId));
