@@ -30,7 +30,7 @@ namespace Briretec.Common.Utils
             // in the cancelled state.
             if (millis == -1)
             {
-                using (cancellationToken.Register(scs => ((TaskCompletionSource<bool>)scs).TrySetCanceled(), waitTillElapsedTask))
+                using (cancellationToken.Register(state => ((TaskCompletionSource<bool>)state).TrySetCanceled(), waitTillElapsedTask))
                     await waitTillElapsedTask.Task.ConfigureAwait(continueOnCapturedContext: false);
             }
             else
@@ -38,8 +38,8 @@ namespace Briretec.Common.Utils
                 // The timer fires once (period Infinite). The TrySet* calls allow the timer and
                 // the cancellation to race safely, because whichever comes first wins. Disposing
                 // the timer and the registration afterwards stops either one from firing later.
-                using (new Timer(scs => ((TaskCompletionSource<bool>)scs).TrySetResult(true), waitTillElapsedTask, millis, Timeout.Infinite))
-                using (cancellationToken.Register(scs => ((TaskCompletionSource<bool>)scs).TrySetCanceled(), waitTillElapsedTask))
+                using (new Timer(state => ((TaskCompletionSource<bool>)state).TrySetResult(true), waitTillElapsedTask, millis, Timeout.Infinite))
+                using (cancellationToken.Register(state => ((TaskCompletionSource<bool>)state).TrySetCanceled(), waitTillElapsedTask))
                     await waitTillElapsedTask.Task.ConfigureAwait(continueOnCapturedContext: false);
             }
         }
