@@ -142,15 +142,15 @@ namespace Briretec.Common.Utils
             // character boundaries; the decrypting side has to join all blocks before decoding.
             var inputBytes = Encoding.UTF32.GetBytes(inputString);
             const int blockSize = 86;
-            int m = inputBytes.Length;
-            int blockCount = m / blockSize;
+            int length = inputBytes.Length;
+            int blockCount = length / blockSize;
             var result = new StringBuilder();
             // The loop runs blockCount + 1 times, so the last pass encrypts the remainder. When
             // the length is an exact multiple of 86, as with empty input, that last block is empty
             // but still encrypted.
             for (int blockIndex = 0; blockIndex <= blockCount; blockIndex++)
             {
-                byte[] block = new byte[m - blockSize * blockIndex > blockSize ? blockSize : m - blockSize * blockIndex];
+                byte[] block = new byte[length - blockSize * blockIndex > blockSize ? blockSize : length - blockSize * blockIndex];
                 Buffer.BlockCopy(inputBytes, blockSize * blockIndex, block, 0, block.Length);
                 var blockEncrypt = RsaEncrypt(block, publicKeyPem);
                 // Each block's Base64 output is appended without a separator; RsaDecryptString
