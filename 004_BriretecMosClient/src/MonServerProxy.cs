@@ -127,8 +127,8 @@ namespace Briretec.Mos.Client {
     }
 
     public static async Task<MonGetStatusResponse> GetStatusAsync(MonConnectionData connectionData, Version clientVersion, SocketsHttpHandler socketsHandler, CancellationToken cancellationToken) {
-      MonServerProxy request = new MonServerProxy(connectionData, clientVersion, socketsHandler);
-      return await request.DoRequestAsync<MonGetStatusResponse>(null, "getstatus", null, cancellationToken);
+      MonServerProxy proxy = new MonServerProxy(connectionData, clientVersion, socketsHandler);
+      return await proxy.DoRequestAsync<MonGetStatusResponse>(null, "getstatus", null, cancellationToken);
     }
 
     public static MonGetSystemInfoResponse GetSystemInfo(MonConnectionData connectionData, Version clientVersion, SocketsHttpHandler socketsHandler) {
@@ -137,8 +137,8 @@ namespace Briretec.Mos.Client {
     }
 
     public static async Task<MonGetSystemInfoResponse> GetSystemInfoAsync(MonConnectionData connectionData, Version clientVersion, SocketsHttpHandler socketsHandler, CancellationToken cancellationToken) {
-      MonServerProxy request = new MonServerProxy(connectionData, clientVersion, socketsHandler);
-      return await request.DoRequestAsync<MonGetSystemInfoResponse>(null, "getsysteminfo", null, cancellationToken);
+      MonServerProxy proxy = new MonServerProxy(connectionData, clientVersion, socketsHandler);
+      return await proxy.DoRequestAsync<MonGetSystemInfoResponse>(null, "getsysteminfo", null, cancellationToken);
     }
 
     public async Task TestAsync(CancellationToken cancellationToken) {
@@ -246,7 +246,7 @@ namespace Briretec.Mos.Client {
                     }
 
                     // Honours Retry-After when present and otherwise waits 300 ms between polls.
-                    int sleep = MonHttpUtils.GetRetryAfterMillis(httpResponse, 300);
+                    int sleep = MonHttpUtils.GetRetryAfterMillis(httpResponse, MonInteractionUtils.DEFAULT_RETRY_AFTER_MILLIS);
                     BriretecUtils.SleepUtils(() => sleep);
                     Uri nextResponseUri = new Uri($"https://{_connectionData.Host}:{_connectionData.Port}" + httpResponse.Headers.Location);
                     nextUrl = nextResponseUri.ToString();
@@ -365,7 +365,7 @@ namespace Briretec.Mos.Client {
                       }
                     }
 
-                    await MonClock.WaitAsync(MonHttpUtils.GetRetryAfterMillis(httpResponse, 300));
+                    await MonClock.WaitAsync(MonHttpUtils.GetRetryAfterMillis(httpResponse, MonInteractionUtils.DEFAULT_RETRY_AFTER_MILLIS));
                     Uri nextResponseUri = new Uri($"https://{_connectionData.Host}:{_connectionData.Port}" + httpResponse.Headers.Location);
                     nextUrl = nextResponseUri.ToString();
                     nextRequestStream = new MemoryStream();

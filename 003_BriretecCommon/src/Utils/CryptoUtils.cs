@@ -113,8 +113,7 @@ namespace Briretec.Common.Utils
             {
                 byte[] hash = sha1.ComputeHash(input);
 
-                String base64 = Convert.ToBase64String(hash);
-                return base64;
+                return Convert.ToBase64String(hash);
             }
         }
 
@@ -143,15 +142,15 @@ namespace Briretec.Common.Utils
             // character boundaries; the decrypting side has to join all blocks before decoding.
             var inputBytes = Encoding.UTF32.GetBytes(inputString);
             const int blockSize = 86;
-            int m = inputBytes.Length;
-            int blockCount = m / blockSize;
+            int length = inputBytes.Length;
+            int blockCount = length / blockSize;
             var result = new StringBuilder();
             // The loop runs blockCount + 1 times, so the last pass encrypts the remainder. When
             // the length is an exact multiple of 86, as with empty input, that last block is empty
             // but still encrypted.
             for (int blockIndex = 0; blockIndex <= blockCount; blockIndex++)
             {
-                byte[] block = new byte[m - blockSize * blockIndex > blockSize ? blockSize : m - blockSize * blockIndex];
+                byte[] block = new byte[length - blockSize * blockIndex > blockSize ? blockSize : length - blockSize * blockIndex];
                 Buffer.BlockCopy(inputBytes, blockSize * blockIndex, block, 0, block.Length);
                 var blockEncrypt = RsaEncrypt(block, publicKeyPem);
                 // Each block's Base64 output is appended without a separator; RsaDecryptString
@@ -199,33 +198,33 @@ namespace Briretec.Common.Utils
         
         public static byte[] GetSha1Hash(byte[] input)
         {
-            using (SHA1 md5Hash = SHA1.Create())
+            using (SHA1 sha1 = SHA1.Create())
             {
-                return md5Hash.ComputeHash(input);
+                return sha1.ComputeHash(input);
             }
         }
 
         public static byte[] GetSha256Hash(byte[] input)
         {
-            using (SHA256 md5Hash = SHA256.Create())
+            using (SHA256 sha256 = SHA256.Create())
             {
-                return md5Hash.ComputeHash(input);
+                return sha256.ComputeHash(input);
             }
         }
 
         public static byte[] GetSha384Hash(byte[] input)
         {
-            using (SHA384 md5Hash = SHA384.Create())
+            using (SHA384 sha384 = SHA384.Create())
             {
-                return md5Hash.ComputeHash(input);
+                return sha384.ComputeHash(input);
             }
         }
 
         public static byte[] GetSha512Hash(byte[] input)
         {
-            using (SHA512 md5Hash = SHA512.Create())
+            using (SHA512 sha512 = SHA512.Create())
             {
-                return md5Hash.ComputeHash(input);
+                return sha512.ComputeHash(input);
             }
         }
 
