@@ -1,5 +1,5 @@
 // Small working replacement for Sharp7 (no registry serves it), written for this project from its
-// callers in part 007 (S7).
+// callers in Briretec.Mos.Devices.Runtime (S7).
 namespace Sharp7
 {
     /// <summary>

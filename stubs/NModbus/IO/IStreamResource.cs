@@ -1,5 +1,5 @@
 // Small working replacement for the NModbus library (no registry serves it), written for this
-// project from its callers in part 007 (Modbus/Driver, Modbus/Underlying).
+// project from its callers in Briretec.Mos.Devices.Runtime (Modbus/Driver, Modbus/Underlying).
 using System;
 using System.Collections.Generic;
 using System.Threading;

@@ -1,5 +1,5 @@
 // Small working replacement for Lextm.SharpSnmpLib (no registry serves it), written for this
-// project from its callers in part 007 (Snmp).
+// project from its callers in Briretec.Mos.Devices.Runtime (Snmp).
 using System;
 using System.Net;
 using Lextm.SharpSnmpLib.Messaging;

@@ -1,5 +1,5 @@
 // Small working replacement for lib60870 (IEC 60870-5-101/104; no registry serves it), written for
-// this project from its callers in part 007 (IEC60870).
+// this project from its callers in Briretec.Mos.Devices.Runtime (IEC60870).
 namespace Briretec.Mos.Devices.Runtime.IEC60870.Driver.CS101
 {
     /// <summary>

@@ -19,7 +19,7 @@ namespace Briretec.Mos.Tests.CoreRuntime
     /// <summary>
     /// A server context of the tests: the default object tree (the administrator, the OPC UA
     /// security policies, the OPC UA server listening on its TCP endpoint), a runtime context started
-    /// as the server starts it, with the runtimes of part 006 registered, and the log it writes.
+    /// as the server starts it, with the runtimes of Briretec.Mos.Core.Runtime registered, and the log it writes.
     /// </summary>
     internal sealed class MonTestServerContext : MonContext, IMonServerContext, IDisposable
     {

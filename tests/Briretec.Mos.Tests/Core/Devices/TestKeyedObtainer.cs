@@ -9,7 +9,7 @@ using Briretec.Mos.Core.Devices.Runtime.PollingGroups;
 namespace Briretec.Mos.Tests.Core.Devices
 {
     /// <summary>
-    /// An obtainer of keyed addresses as the SNMP request obtainer of part 007 (a key an OID, here
+    /// An obtainer of keyed addresses as the SNMP request obtainer of Briretec.Mos.Devices.Runtime (a key an OID, here
     /// the start address): at most so many keys a request.
     /// </summary>
     public sealed class TestKeyedObtainer : MonAggregatedCountObtainer<TestRegisterDriver, TestDevice, TestRegister, uint, TestKeyedGroup>

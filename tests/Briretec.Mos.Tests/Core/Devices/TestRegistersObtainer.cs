@@ -10,7 +10,7 @@ using Briretec.Mos.Core.Devices.Runtime.PollingGroups;
 namespace Briretec.Mos.Tests.Core.Devices
 {
     /// <summary>
-    /// A register area obtainer as part 007 writes one (MonModbusObtainer and its holding register
+    /// A register area obtainer as Briretec.Mos.Devices.Runtime writes one (MonModbusObtainer and its holding register
     /// obtainer): blocks no longer than the device's block size, each polled in one request.
     /// </summary>
     public sealed class TestRegistersObtainer : MonSpanObtainer<TestRegisterDriver, TestDevice, TestRegister, TestRegistersGroup>

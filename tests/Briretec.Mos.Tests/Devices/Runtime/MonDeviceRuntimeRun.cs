@@ -15,7 +15,7 @@ namespace Briretec.Mos.Tests.Devices.Runtime
 {
     /// <summary>
     /// A server context running one device with its tags, as the server runs them: the device's
-    /// runtime (from part 007's resolver) connects, polls or listens, and hands the value to the
+    /// runtime (from Briretec.Mos.Devices.Runtime's resolver) connects, polls or listens, and hands the value to the
     /// runtime tags.
     /// </summary>
     internal sealed class MonDeviceRuntimeRun : IDisposable

@@ -20,8 +20,8 @@ namespace Briretec.Mos.Tests.Stores.Runtime
 {
     /// <summary>
     /// A server runtime with one tag T1, one time series S1 that samples it and one store that
-    /// keeps the series, as the server runs them: the runtimes come from the resolvers of parts 006
-    /// and 011, the store writes in its own loop and reads back through its history reader.
+    /// keeps the series, as the server runs them: the runtimes come from the resolvers of
+    /// Briretec.Mos.Core.Runtime and Briretec.Mos.Stores.Runtime, the store writes in its own loop and reads back through its history reader.
     /// </summary>
     internal sealed class MonStoreTestRuntime : IDisposable
     {
