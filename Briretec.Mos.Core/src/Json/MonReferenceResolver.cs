@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Globalization;
-using System.Runtime.CompilerServices;
 using System.Linq;
 using Briretec.Mos.Core.Runtime;
 using Briretec.Mos.Core.Utils;
@@ -18,20 +17,7 @@ namespace Briretec.Mos.Core.Json
         #region Variables
 
         private ulong _referenceCount;
-        private readonly Dictionary<object, ulong> _references = new Dictionary<object, ulong>(new IdentityComparer());
-
-        private sealed class IdentityComparer : IEqualityComparer<object>
-        {
-            public new bool Equals(object x, object y)
-            {
-                return ReferenceEquals(x, y);
-            }
-
-            public int GetHashCode(object obj)
-            {
-                return RuntimeHelpers.GetHashCode(obj);
-            }
-        }
+        private readonly Dictionary<object, ulong> _references = new Dictionary<object, ulong>(ReferenceEqualityComparer.Instance);
 
         #endregion
 

@@ -88,13 +88,10 @@ namespace Briretec.Mos.Stores.Runtime.MySql
         /// Writes the CA certificate as a PEM file in the temp folder, named by its hash, and
         /// returns its path.
         /// </summary>
-        private static string WriteCaCertificateFile(X509Certificate certificate)
+        private static string WriteCaCertificateFile(X509Certificate2 certificate)
         {
             var path = Path.Combine(Path.GetTempPath(), certificate.GetCertHashString() + ".pem");
-            var pem = "-----BEGIN CERTIFICATE-----\n"
-                + Convert.ToBase64String(certificate.Export(X509ContentType.Cert), Base64FormattingOptions.InsertLineBreaks)
-                + "\n-----END CERTIFICATE-----\n";
-            File.WriteAllText(path, pem);
+            File.WriteAllText(path, certificate.ExportCertificatePem());
             return path;
         }
 
