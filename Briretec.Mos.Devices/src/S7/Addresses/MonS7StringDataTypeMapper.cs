@@ -24,9 +24,12 @@ namespace Briretec.Mos.Devices.S7.Addresses
                 throw new System.ArgumentNullException();
             }
 
-            // Parsing ignores case, so "dbx" and "DBX" both match. If parsing fails, type keeps
-            // the enum's default value and is switched on like any parsed alias.
-            Enum.TryParse(typeAlias, true, out MonS7DataTypeAliases type);
+            // Parsing ignores case, so "dbx" and "DBX" both match. An alias that is no member
+            // name throws.
+            if (!Enum.TryParse(typeAlias, true, out MonS7DataTypeAliases type))
+            {
+                throw new System.NotSupportedException();
+            }
 
             switch (type)
             {
