@@ -65,6 +65,9 @@ namespace Briretec.Mos.Core.Security.Runtime
             base.FinalActionCore();
             if (_checkLocalClientAccess)
             {
+                // The flag is cleared before the map is rebuilt, so a change raised meanwhile marks
+                // it stale again.
+                _checkLocalClientAccess = false;
                 var ret = new Dictionary<MonRuntimeRole, MonClientAccessPermissions>();
                 // TryAdd keeps the first entry per role, so a later child with the same role is
                 // silently ignored.
@@ -73,7 +76,6 @@ namespace Briretec.Mos.Core.Security.Runtime
                 // An empty map is stored as null so that HasClientAccess reports Undefined rather
                 // than Denied.
                 LocalPermissions = ret.Count > 0 ? ret : null;
-                _checkLocalClientAccess = false;
             }
         }
 
