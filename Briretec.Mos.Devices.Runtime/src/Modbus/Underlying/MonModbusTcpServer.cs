@@ -76,17 +76,16 @@ namespace Briretec.Mos.Devices.Runtime.Modbus.Underlying
             Start(port, connectionTimeout, requestTimeout, mode);
             Task.Factory.StartNew(async () =>
             {
-                try
+                while (_running)
                 {
-
-                    while (_running)
+                    try
                     {
                         await HandleConnectionAsync(CancellationToken.None).ConfigureAwait(false);
                     }
-                }
-                catch
-                {
-                    // NETWORK OR HANDLE CONNECTION ERROR
+                    catch
+                    {
+                        // NETWORK OR HANDLE CONNECTION ERROR: the next connection is still accepted
+                    }
                 }
             }, TaskCreationOptions.LongRunning);
         }
