@@ -86,7 +86,8 @@ namespace Briretec.Mos.Server.Controllers
             }
 
             GetActionMetadata(context.ActionDescriptor, out var cad, out var actionPermissions);
-            if (actionPermissions.Any(p => p.UnwrapPermissions().Any(@enum => !user.HasAccessTo(@enum))))
+            // With no runtime context there is no user, who then has none of the action's rights.
+            if (actionPermissions.Any(p => p.UnwrapPermissions().Any(@enum => user?.HasAccessTo(@enum) != true)))
             {
                 context.Result = new StatusCodeResult(401);
                 return;
