@@ -37,8 +37,8 @@ namespace Briretec.Mos.Stores.Runtime.Influx.History
         }
 
         /// <summary>
-        /// The server UID argument is null here, while the reader passes _serverUidBase64; tag sets
-        /// built here can therefore differ from the reader's keys.
+        /// The server UID argument is null here, so ToLineProtocolTags encodes the context's server
+        /// UID itself: the same Base64 text that the reader passes as _serverUidBase64.
         /// </summary>
         protected override MonInfluxConnectorTagAddressKey GetTagSet(MonInfluxStoreHistoryParserArgs args,
             MonFixedTimeSeries<IMonInfluxStoreAddressPrototype> fixedItem, IMonInfluxStoreAddressPrototype address)
