@@ -20,17 +20,13 @@ namespace Briretec.Mos.Core.GroupActions {
             // of this item's changes and the other items unaffected.
             if (preparedSettings.Settings.ModifyStoreProvider) {
                 try {
-                    // The prototype is read before the provider is replaced, because switching
-                    // providers may change or clear the existing address.
-                    var prototype = series.StoreAddress
-                        ?.GetPrototype(MonPrototypeSettings.Deep) as IMonStoreAddressPrototype;
                     // StoreProvider may be null if the path was empty or no identical object was
-                    // found; it is still assigned.
+                    // found; it is still assigned. Its setter keeps, rebuilds or defaults the
+                    // address for the new provider.
                     MonPropertyCallerInfo.Set(series, nameof(series.StoreProvider), preparedSettings.StoreProvider);
 
-                    // The address is reset only when asked and no prototype could be taken from
-                    // the old address.
-                    if (preparedSettings.Settings.LeaveAddressEmpty && prototype == null)
+                    // When asked, the address is left unassigned, whatever the setter gave.
+                    if (preparedSettings.Settings.LeaveAddressEmpty)
                         series.ResetStoreAddress();
                 }
                 catch { }

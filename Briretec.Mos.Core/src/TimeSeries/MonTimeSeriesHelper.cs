@@ -52,8 +52,8 @@ namespace Briretec.Mos.Core.TimeSeries
                 // and ignores any appended later.
                 foreach(var srcItem in sourceItemCollection.GetSpan(0, cc.Index + 1))
                 {
-                    // Existing series with the same id are reused and only get their data source
-                    // replaced, so repeated imports do not duplicate.
+                    // Existing series with the same id are reused, so repeated imports do not
+                    // duplicate; they get their data source replaced only when overriding.
                     var destTimeSeries = destItemCollection?.GetItemById(srcItem.ID);
 
                     if(destTimeSeries == null)
@@ -62,6 +62,8 @@ namespace Briretec.Mos.Core.TimeSeries
                             srcItem.ID,
                             MonInstanceOptions.AsCopy(level));
                     }
+                    else if(!settings.OverrideExistSeries)
+                        continue;
 
                     MonPropertyCallerInfo.Set(destTimeSeries, nameof(destTimeSeries.DataSource), srcItem);
                 }

@@ -16,6 +16,7 @@ using Briretec.Mos.Core.OpcUa;
 using Briretec.Mos.Core.Permissions;
 using Briretec.Mos.Core.Scripts;
 using Briretec.Mos.Core.Security;
+using Briretec.Mos.Core.Stores;
 using Briretec.Mos.Core.Tags;
 using Briretec.Mos.Core.TimeSeries;
 using Briretec.Mos.Core.Transactions;
@@ -25,6 +26,7 @@ using Briretec.Mos.Devices.IEC60870.CS104;
 using Briretec.Mos.Devices.Modbus;
 using Briretec.Mos.Devices.Modbus.Addresses;
 using Briretec.Mos.Stores.DataConnectors;
+using Briretec.Mos.Stores.Pgsql;
 using Briretec.Mos.Tests.Core;
 using Briretec.Mos.Tests.Core.CsvAction;
 using Briretec.Mos.Tests.Devices.Runtime;
@@ -197,7 +199,9 @@ namespace Briretec.Mos.Tests.Client
         /// <summary>
         /// A tag group action over the subgroups and an expression group action on the expressions
         /// of the script manager alone reach the server: a second client loads what they changed,
-        /// and the runtime runs the expression by its added trigger with its added module.
+        /// and the runtime runs the expression by its added trigger with its added module. A time
+        /// series group action moves a series with an address to another store and, as asked,
+        /// leaves its address unassigned.
         /// </summary>
         [Fact]
         public void GroupActionsAreSavedAndRun()
@@ -213,6 +217,11 @@ namespace Briretec.Mos.Tests.Client
                 MonTestContext.Call(first.ScriptManager, nameof(MonScriptManager.CreateExpression), new MonTextId("Answer"));
                 MonTestContext.Set(first.ScriptManager.Expressions.Single(), nameof(MonExpression.DataType), MonDataType.Double);
                 MonTestContext.Set(first.ScriptManager.Expressions.Single(), nameof(MonExpression.Code), "return twice(21);");
+                foreach (var id in new[] { "P1", "P2" })
+                    MonTestContext.Call(first.StoreManager, nameof(MonStoreManager.CreateStoreProvider), new MonTextId(id), MonReflectionUtils.GetShortQualifiedName(typeof(MonPgsqlStoreProvider)));
+                MonTestContext.Call(first.TimeSeriesManager, nameof(MonTimeSeriesManager.CreateSeries), new MonTextId("S1"));
+                MonTestContext.Set(first.TimeSeriesManager.TimeSeries.Single(), nameof(MonTimeSeries.StoreProvider), first.StoreManager.StoreProviders.First());
+                Assert.NotNull(first.TimeSeriesManager.TimeSeries.Single().StoreAddress);
                 // Saved first, so the group actions change objects the server already has.
                 first.Synchronize();
 
@@ -228,6 +237,10 @@ namespace Briretec.Mos.Tests.Client
                 };
                 MonTestContext.Call(first.ScriptManager, "PerformActionPrivate", expressionAction,
                     first.ScriptManager.GetHierarchyConcurrencyChecks<MonTextId, IMonExpressionGroup, MonTextId, MonExpression>(false));
+                var seriesAction = new MonTimeSeriesGroupActionSettings
+                    { ModifyStoreProvider = true, StoreProviderPath = first.StoreManager.StoreProviders.Last().GetObjectPath(), LeaveAddressEmpty = true };
+                MonTestContext.Call(first.TimeSeriesManager, "PerformActionPrivate", seriesAction,
+                    first.TimeSeriesManager.GetHierarchyConcurrencyChecks<MonTextId, IMonTimeSeriesGroup, MonTextId, MonTimeSeries>(false));
 
                 Assert.Equal(MonUpdateDataResult.Ok, first.Synchronize().Result);
             }
@@ -244,11 +257,52 @@ namespace Briretec.Mos.Tests.Client
                 var expression = second.ScriptManager.Expressions.Single();
                 Assert.Equal("Tick", Assert.Single(expression.Triggers).ID.ToString());
                 Assert.Equal("Lib", Assert.Single(expression.Modules).Module.ID.ToString());
+                var series = second.TimeSeriesManager.TimeSeries.Single();
+                Assert.Equal("P2", series.StoreProvider.ID.ToString());
+                Assert.Null(series.StoreAddress);
 
                 MonClientSteps.WaitForValue(second, Server, expression, v => Equals(42.0, v.ActualValue));
             }
             finally
             {
+                second.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// An import of series from tags without "override" leaves a series of the same ID with its
+        /// own data source; with it, the series takes the tag of its ID.
+        /// </summary>
+        [Fact]
+        public void ImportFromTagsOverridesExistingSeriesOnlyWhenAsked()
+        {
+            var first = CreateClient("");
+            var second = CreateClient("");
+            try
+            {
+                first.Connect();
+                foreach (var id in new[] { "Boiler", "Pump" })
+                    MonTestContext.Call(first.TagManager, nameof(MonTagManager.CreateTag), new MonTextId(id));
+                MonTestContext.Call(first.TimeSeriesManager, nameof(MonTimeSeriesManager.CreateSeries), new MonTextId("Boiler"));
+                MonTestContext.Set(first.TimeSeriesManager.TimeSeries.Single(), nameof(MonTimeSeries.DataSource), first.TagManager.Tags.Last());
+                second.Connect();
+
+                foreach (var overrideExisting in new[] { false, true })
+                {
+                    var settings = new MonTimeSeriesImportSettings { OverrideExistSeries = overrideExisting, DataSourceGroupPath = first.TagManager.GetObjectPath() };
+                    MonTestContext.Call(first.TimeSeriesManager, "ImportFromTagsPrivate", settings,
+                        first.TagManager.GetHierarchyConcurrencyChecks<MonTextId, IMonTagGroup, MonTextId, MonTag>(false));
+                    Assert.Equal(MonUpdateDataResult.Ok, first.Synchronize().Result);
+                    second.Synchronize();
+
+                    var series = second.TimeSeriesManager.TimeSeries;
+                    Assert.Equal(overrideExisting ? "Boiler" : "Pump", ((MonTag)series.Single(x => x.ID.Text == "Boiler").DataSource).ID.Text);
+                    Assert.Equal("Pump", ((MonTag)series.Single(x => x.ID.Text == "Pump").DataSource).ID.Text);
+                }
+            }
+            finally
+            {
+                first.Dispose();
                 second.Dispose();
             }
         }
