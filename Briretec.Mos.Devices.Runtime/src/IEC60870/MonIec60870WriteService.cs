@@ -234,10 +234,11 @@ namespace Briretec.Mos.Devices.Runtime.IEC60870
                 case IMonCommandWriteBlock wcb:
                     switch (wcb.Command)
                     {
-                    // Only interrogation properties whose ASDU type is C_IC_NA_1 release a slot
-                    // here; other completed command blocks leave the pending count unchanged.
+                    // Only general and counter interrogations release a slot here, as only they
+                    // take one when sent; other completed command blocks leave the pending count
+                    // unchanged.
                     case MonRuntimeInterrogationProperty irp:
-                        if (irp.ASDUType() == TypeID.C_IC_NA_1)
+                        if (irp.ASDUType() == TypeID.C_IC_NA_1 || irp.CommandType == MonCS101SystemCommandType.CounterInterrogation)
                             _canSendReadCommand--;
                         break;
                     }

@@ -77,7 +77,7 @@ namespace Briretec.Mos.Devices.IEC60870.Addresses.Monitor
         /// Links the field to ReadMode for the same tracking reason as _asduType.
         /// </summary>
         [MonAspectSettings(RelatedProperties = new string[] { nameof(ReadMode) })]
-        MonIEC60870ReadMode _readMode = MonIEC60870ReadMode.Request;
+        MonIEC60870ReadMode _readMode = MonIEC60870ReadMode.None;
         #endregion
         
         #region 【IMonIEC60870MonitorDataAddress】
