@@ -190,12 +190,16 @@ namespace Briretec.Mos.Client
 
         /// <summary>
         /// This is called by the socket handler during every TLS handshake. The synchronous event
-        /// runs first, then the signalled one, and both see the same args. The handshake succeeds
-        /// only if the final Accept value is true.
+        /// runs first, then the signalled one, and both see the same args. Accept starts true only
+        /// when the certificate has no policy errors; otherwise Error names them and a handler may
+        /// accept the certificate itself. The handshake succeeds only if the final Accept value is true.
         /// </summary>
         private Boolean ServerCertificateValidationCallback(Object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
             var args = new MonCertificateValidationEventArgs(new X509Certificate2(certificate), new AutoResetEvent(false));
+            args.Accept = sslPolicyErrors == SslPolicyErrors.None;
+            if (sslPolicyErrors != SslPolicyErrors.None)
+                args.Error = sslPolicyErrors.ToString();
 
             RaiseServerCertificateValidating(args);
             RaiseServerCertificateValidatingForAsync(args);

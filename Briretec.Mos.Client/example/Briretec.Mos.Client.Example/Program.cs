@@ -40,8 +40,7 @@ namespace Briretec.Mos.Client.Example
                 client.ServerCertificateValidating += (sender, e) =>
                 {
                     Console.WriteLine($"Server certificate: {e.Certificate.Subject}, thumbprint {e.Certificate.Thumbprint}");
-                    if (thumbprint != null)
-                        e.Accept = string.Equals(e.Certificate.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase);
+                    e.Accept = thumbprint == null || string.Equals(e.Certificate.Thumbprint, thumbprint, StringComparison.OrdinalIgnoreCase);
                 };
 
                 client.Connect();

@@ -44,6 +44,8 @@ namespace Briretec.Mos.Tests.Client
         {
             var client = new MonClient();
             ConnectionData(server, user, password).FillClient(client);
+            // The test server's certificate is self-signed: the client accepts it.
+            client.ServerCertificateValidating += (s, e) => e.Accept = true;
             return client;
         }
 

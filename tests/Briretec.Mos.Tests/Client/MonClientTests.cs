@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using Briretec.Common.Infrastructure.Errors;
 using Briretec.Mos.Client;
 using Briretec.Mos.Core.Converters;
@@ -55,6 +56,35 @@ namespace Briretec.Mos.Tests.Client
                 Assert.NotEqual(Guid.Empty, client.GetServerUid());
                 Assert.Equal("admin", Assert.Single(client.SecurityManager.Users).ID.ToString());
                 Assert.Empty(client.TagManager.Tags);
+            }
+            finally
+            {
+                client.Dispose();
+            }
+        }
+
+        [Fact]
+        public void SelfSignedServerCertificateIsAcceptedOnlyByAHandler()
+        {
+            var client = new MonClient();
+            MonClientSteps.ConnectionData(Server).FillClient(client);
+            try
+            {
+                Assert.Throws<HttpRequestException>(() => client.Connect());
+
+                var accepted = true;
+                string error = null;
+                client.ServerCertificateValidating += (s, e) =>
+                {
+                    accepted = e.Accept;
+                    error = e.Error;
+                    e.Accept = true;
+                };
+                client.Connect();
+
+                Assert.True(client.IsConnected);
+                Assert.False(accepted);
+                Assert.False(string.IsNullOrEmpty(error));
             }
             finally
             {
@@ -708,6 +738,7 @@ namespace Briretec.Mos.Tests.Client
         {
             var client = new MonAlphanumericClient();
             MonClientSteps.ConnectionData(Server).FillClient(client);
+            client.ServerCertificateValidating += (s, e) => e.Accept = true;
             try
             {
                 client.Connect();
