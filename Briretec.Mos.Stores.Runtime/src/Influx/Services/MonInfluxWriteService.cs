@@ -49,6 +49,10 @@ namespace Briretec.Mos.Stores.Runtime.Influx.Services
 
 			List<MonLineProtocolMessageElement> elements = new List<MonLineProtocolMessageElement>(block.Addresses.Count);
 
+			// Values with no line-protocol form (NaN, infinity) are left out of the request, so the
+			// others are still written; they end Bad.
+			List<int> unwritable = new List<int>();
+
 			for(int i = 0; i < block.Addresses.Count; i++)
 			{
 				object value = block.Values[i];
@@ -98,6 +102,12 @@ namespace Briretec.Mos.Stores.Runtime.Influx.Services
 					MonValueStatus.Bad,
 					now);
 
+				if(!lpValue.TryGetLpString(out _))
+				{
+					unwritable.Add(i);
+					continue;
+				}
+
 				MonInfluxLpVariable lpElement = new MonInfluxLpVariable(now, address.FieldKey, lpValue);
 
 				// Line-protocol tags come from the address key pairs, and each element carries a
@@ -125,6 +135,7 @@ namespace Briretec.Mos.Stores.Runtime.Influx.Services
 
 			// Status returns to None only after the database write completes without throwing.
 			block.SetResults(MonValueStatus.None, now);
+			unwritable.ForEach(i => block.SetCertainResult(i, MonValueStatus.Bad, now));
 		}
 
 		//SERVICE:

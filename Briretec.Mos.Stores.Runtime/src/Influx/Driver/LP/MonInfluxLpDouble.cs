@@ -10,8 +10,8 @@ namespace Briretec.Mos.Stores.Runtime.Influx.Driver.LP
 
         public override bool TryGetLpString(out string result)
         {
-            // NaN and infinities have no line-protocol form, so the caller writes the line without
-            // the value field.
+            // NaN and infinities have no line-protocol form, so the caller leaves the value field
+            // out.
             if (double.IsNaN(SourceValue) || double.IsInfinity(SourceValue))
             {
                 result = null;
