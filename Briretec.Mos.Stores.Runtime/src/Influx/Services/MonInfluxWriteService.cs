@@ -49,7 +49,7 @@ namespace Briretec.Mos.Stores.Runtime.Influx.Services
 
 			List<MonLineProtocolMessageElement> elements = new List<MonLineProtocolMessageElement>(block.Addresses.Count);
 
-			// Values with no line-protocol form (NaN, infinity) are left out of the request, so the
+			// Values with no line-protocol form (NaN, infinity, a null string) are left out of the request, so the
 			// others are still written; they end Bad.
 			List<int> unwritable = new List<int>();
 
